@@ -1,0 +1,15 @@
+using System.Drawing;
+
+namespace SOLTADEX.Engine.Paint.Views
+{
+    /// <summary>
+    /// The surface that draws views; it is refreshed after a change.
+    /// </summary>
+    public interface IPanel
+    {
+        void Refresh();
+
+        Point PointToScreen(Point p);
+    }
+   
+}

@@ -1,0 +1,9 @@
+namespace Formatting
+{
+    internal class IntegerFormatter : FormatterBase
+    {
+        public string FormatInt(int i) { return i.ToString(); }
+    }
+
+
+}

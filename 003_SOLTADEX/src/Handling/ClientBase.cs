@@ -1,0 +1,10 @@
+namespace Handling
+{
+	/// <summary>
+	/// Information handler that uses CanHandle to say whether it accepts a given int.
+	/// </summary>
+	internal interface ClientBase : Handlers.IInformationHandler
+	{
+		bool CanHandle(int p0);
+	}
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace IBC6RhGo7QKPG7GdSp
+{
+    /// <summary>
+    /// Looks up names or IDs for a key. Both results are lists of strings.
+    /// </summary>
+    internal interface ILookupProvider
+    {
+        List<string> LookupNames(string key);
+
+        List<string> LookupIds(string key);
+    }
+}

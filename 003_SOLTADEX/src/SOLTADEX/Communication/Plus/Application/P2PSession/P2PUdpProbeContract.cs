@@ -1,0 +1,34 @@
+using System.Net;
+
+using SOLTADEX.Communication.Basic;
+
+namespace SOLTADEX.Communication.Plus.Application.P2PSession
+{
+    /// <summary>
+    /// “P2P内网环境下探测UDP消息类型”消息类。
+    /// </summary>
+    public class P2PUdpProbeContract
+    {
+        /// <summary>
+        /// Leaves EndingIPE null until it is set.
+        /// </summary>
+        public P2PUdpProbeContract()
+        { }
+
+        public P2PUdpProbeContract(IPEndPoint _endingIPE)
+        {
+            // The given IPEndPoint is wrapped in an AgileIPEndPoint rather than stored directly.
+            this.EndingIPE = new AgileIPEndPoint(_endingIPE);
+        }
+
+        /// <summary>
+        /// 发送的内网节点的公网UDP终结点。
+        /// </summary>
+        public AgileIPEndPoint EndingIPE
+        {
+            get;
+            set;
+        }
+        
+    }
+}

@@ -1,0 +1,73 @@
+namespace SOLTADEX.Contracts
+{
+    using SOLTADEX.Communication.Plus.Application.CustomizeInfo;
+
+    /// <summary>
+    /// Holds the numeric code for each message kind; every property defaults to zero because
+    /// nothing assigns it here.
+    /// </summary>
+    public class SOLTADEXInfoTypes : BaseInformationTypes
+    {
+        /// <summary>
+        /// The start key is accepted but ignored, so codes stay zero until set by the caller.
+        /// </summary>
+        public SOLTADEXInfoTypes(int _startKey)
+        {
+        }
+
+        public int AudioFrameData { get; set; }
+
+        public int AudioFrameData2 { get; set; }
+
+        public int AudioFrameData2Broadcast { get; set; }
+
+        public int AudioMessage { get; set; }
+
+        public int BroadcastNotify { get; set; }
+
+        public int Command2Device { get; set; }
+
+        public int Connect { get; set; }
+
+        /// <summary>
+        /// Spelled as it stands; renaming it changes the public property name callers bind to.
+        /// </summary>
+        public int CumtomMessage { get; set; }
+
+        public int Disconnect { get; set; }
+
+        public int DisconnectNotify { get; set; }
+
+        public int ExitChatGroup { get; set; }
+
+        public int ExitChatGroupNotify { get; set; }
+
+        public int GetAuthorization { get; set; }
+
+        public int GetChatGroupMembers { get; set; }
+
+        public int GetConfiguration { get; set; }
+
+        public int GetWhiteboardWork { get; set; }
+
+        public int JoinChatGroupNotify { get; set; }
+
+        public int QueryDeviceInfo { get; set; }
+
+        public int QueryInitializeFinished { get; set; }
+
+        public int RequestJoinChatGroup { get; set; }
+
+        public int SessionBuilt { get; set; }
+
+        public int VideoFrameData { get; set; }
+
+        public int VideoFrameData2 { get; set; }
+
+        public int VideoFrameData2Broadcast { get; set; }
+
+        public int VideoFrameData3 { get; set; }
+
+        public int VideoFrameData3Broadcast { get; set; }
+    }
+}

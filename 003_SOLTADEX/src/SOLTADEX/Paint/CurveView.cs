@@ -1,0 +1,77 @@
+namespace SOLTADEX.Paint
+{
+    using SOLTADEX.Passive;
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Drawing.Drawing2D;
+    using System.Runtime.CompilerServices;
+
+    [Serializable]
+    public class CurveView : BaseRectangleView
+    {
+        /// <summary>
+        /// Starts with two points at the origin, so a default curve is drawable without a null
+        /// array.
+        /// </summary>
+        private Point[] _Points = new Point[] { new Point(0, 0), new Point(0, 0) };
+
+        [Browsable(false)]
+        public System.Collections.Generic.List<Point> Points
+        {
+            get
+            {
+                // An empty point array yields null, not an empty list, so callers must check for
+                // null.
+                if (this._Points.Length == 0)
+                {
+                    return null;
+                }
+                // Returns a copy, so editing the list changes nothing until it is assigned back
+                // through the setter.
+                return new System.Collections.Generic.List<Point>(this._Points);
+            }
+            set
+            {
+                // A null list throws here; the array is replaced whole and bounds are recomputed.
+                this._Points = value.ToArray();
+                this.Refreash();
+            }
+        }
+
+        public CurveView()
+        {
+        }
+
+        public CurveView(Point[] _points)
+        {
+            // The array is cloned so later changes to the caller's array do not move the curve.
+            this._Points = (Point[]) _points.Clone();
+            this.Refreash();
+        }
+
+        public override bool Contains(Point pt)
+        {
+            return this.HitTest(pt);
+        }
+
+        public override void Draw(ISysRender g)
+        {
+            g.DrawCurve(SoltadexRenderer.ConstructPen(this.LineColor, this.LineWidth, this.LineDash, this.LineArrowStyle), this._Points);
+        }
+
+        public override void Move(int deltX, int deltY)
+        {
+            for (int i = 0; i < this._Points.Length; i++)
+            {
+                // Point is a struct, so Offset is called on the array element in place; offsetting
+                // a copy taken from a foreach would have no effect.
+                this._Points[i].Offset(deltX, deltY);
+            }
+            this.Refreash();
+        }
+
+        public override ViewType ViewType =>
+            ViewType.Curve;
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+
+using ESBasic;
+
+using SOLTADEX.Communication.Plus.Application.FileTransfering;
+using SOLTADEX.Communication.Plus.FileTransceiver;
+
+namespace App.FileTransfer
+{
+    /// <summary>
+    /// Shared dispatcher for file-transfer messages. The setters must all have been called before
+    /// ProcessMessage2 runs, because every field is dereferenced without a null check.
+    /// </summary>
+    abstract class FileTransferHandlerBase
+    {
+        private int reserved;
+
+        protected ChannelBase Serializer;
+        protected IFileSender FileSender;
+
+        protected FileMessageTypeRoom MessageTypes;
+        private IFileReceiver fileReceiver;
+
+        protected IProjectManager ProjectManager;
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        
+        public void SetMessageTypes(FileMessageTypeRoom messageTypes)
+        {
+            this.MessageTypes = messageTypes;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        
+        public void SetSerializer(ChannelBase serializer)
+        {
+            this.Serializer = serializer;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        
+        public void SetFileSender(IFileSender fileSender)
+        {
+            this.FileSender = fileSender;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        
+        public void SetProjectManager(IProjectManager projectManager)
+        {
+            this.ProjectManager = projectManager;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        
+        public void SetFileReceiver(IFileReceiver receiver)
+        {
+            this.fileReceiver = receiver;
+        }
+
+
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool CanProcess(int messageType)
+        {
+            // Throws if SetMessageTypes has not been called yet, since MessageTypes is read
+            // without a null check.
+            return MessageTypes.Contains(messageType);
+        }
+
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected Message ProcessMessage2(Message message)
+        {
+            if (message.Header.MessageType == MessageTypes.BeginSendFile)
+            {
+                BeginSendFileContract beginSendFileContract = Serializer.lDg0P0bsa4t<BeginSendFileContract>(message);
+                // Sender and receiver IDs are passed as DestUserID then UserID, the reverse of the
+                // header order; swapping them changes which side the task is recorded for.
+                FileTaskInfo taskInfo = new FileTaskInfo(beginSendFileContract.ProjectID, beginSendFileContract.IsFolder, beginSendFileContract.OriginPath,
+                    beginSendFileContract.LastUpdateTime, message.Header.DestUserID, message.Header.UserID, beginSendFileContract.TotalSize, false, beginSendFileContract.Comment);
+                // The request kind is obtained before the task is handed to the sender, so it
+                // reflects the state before this offer is registered.
+                FileRequestKind requestKind = FileSender.qJX00goa6qm(taskInfo);
+                FileSender.fYu00YbXV9A(taskInfo);
+
+
+                // Only the bare file name from OriginPath is passed on, never the sender's full
+                // path.
+                this.fileReceiver.kOZOBNNNiLQ(beginSendFileContract.ProjectID, message.Header.UserID, ESBasic.Helpers.FileHelper.GetFileNameNoPath(beginSendFileContract.OriginPath),
+                    beginSendFileContract.TotalSize, requestKind, beginSendFileContract.Comment);
+                return null;
+            }
+
+            if (message.Header.MessageType == MessageTypes.RejectOrAcceptFile)
+            {
+                RejectOrAcceptFileContract rejectOrAcceptFileContract = Serializer.lDg0P0bsa4t<RejectOrAcceptFileContract>(message);
+                FileTaskInfo taskInfo = this.ProjectManager.Gdj00ZoPbp3(rejectOrAcceptFileContract.ProjectID);
+                // A reply for a project that is not known locally is dropped silently.
+                if (taskInfo != null)
+                {
+                    // The reject cause is stored before the receiver is notified, so handlers
+                    // already see it even when the offer was accepted.
+                    taskInfo.pQTz4jrSid(rejectOrAcceptFileContract.RejectCause);
+                    this.fileReceiver.QI6OB8R9yme(taskInfo, rejectOrAcceptFileContract.Agree);
+                    if (!rejectOrAcceptFileContract.Agree)//拒绝接收
+                    {
+                        // A rejection ends the project with RejectAccepting; the contract's cause
+                        // is not forwarded here.
+                        this.ProjectManager.XNV0t5U66Ym(rejectOrAcceptFileContract.ProjectID, FileTransDisrupttedType.RejectAccepting, null);
+                    }
+                    else//同意接受
+                    {
+                        // The start time and the flag are set before resuming, so the transfer is
+                        // marked as started when pR80tI9YxQh runs.
+                        taskInfo.aSCOKVf3RFU(System.DateTime.Now);
+                        taskInfo.DkMOK9uGtvS(true);
+                        // The received counts and the interrupted file path let the transfer
+                        // resume rather than restart.
+                        this.ProjectManager.pR80tI9YxQh(rejectOrAcceptFileContract.ProjectID, rejectOrAcceptFileContract.ReceivedCount,
+                                                            rejectOrAcceptFileContract.DisrupttedFileRelativePath,
+                                                            rejectOrAcceptFileContract.DisrupttedFileReceivedCount);
+                    }
+                }
+                return null;
+            }
+
+            if (message.Header.MessageType == MessageTypes.FilePackageData)
+            {
+                FilePackage package = Serializer.lDg0P0bsa4t<FilePackage>(message);
+                // Packages are routed using the header's UserID rather than any ID stored inside
+                // the package.
+                this.FileSender.KfZ00vyOeqQ(message.Header.UserID, package);
+                return null;
+            }
+
+            if ((message.Header.MessageType == MessageTypes.CancelFileSending))
+            {
+                CancelFileContract fileContract = Serializer.lDg0P0bsa4t<CancelFileContract>(message);
+                // Any cancel from the other side maps to either DestInnerError or DestCancel,
+                // never to ActiveCancel.
+                FileTransDisrupttedType disrupttedType = (fileContract.InnerError) ? FileTransDisrupttedType.DestInnerError : FileTransDisrupttedType.DestCancel;
+                this.FileSender.LUl006b9hnt(fileContract.ProjectID, disrupttedType, fileContract.Cause);
+                return null;
+            }
+
+            if ((message.Header.MessageType == MessageTypes.CancelFileReceiving))
+            {
+                CancelFileContract fileContract = Serializer.lDg0P0bsa4t<CancelFileContract>(message);
+                FileTransDisrupttedType disrupttedType = (fileContract.InnerError)? FileTransDisrupttedType.DestInnerError: FileTransDisrupttedType.DestCancel;
+                // A cancel of receiving is routed to the project manager, while a cancel of
+                // sending goes to the file sender.
+                this.ProjectManager.XNV0t5U66Ym(fileContract.ProjectID, disrupttedType, fileContract.Cause);
+                return null;
+            }
+
+            if ((message.Header.MessageType == MessageTypes.SingleFileRevFinishedNotify))
+            {
+                SingleFileNotifyContract fileNotifyContract = Serializer.lDg0P0bsa4t<SingleFileNotifyContract>(message);
+                this.ProjectManager.EWt0tmwwxBZ(fileNotifyContract.ProjectID);
+                return null;
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+namespace Audio.Encoding;
+
+using ESBasic.ObjectManagement;
+using Speex.Native;
+using System;
+using System.Text;
+using System.Threading;
+
+class SpeexEncoder: IAudioEncoder, IDisposable
+{
+    private BatchQueue<byte> frameQueue;
+    private IntPtr encoderHandle;
+    private int frameSize;
+    private int maxEncodedSize;
+    private object syncLock = new object();
+    private volatile bool disposed;
+    public bool IsDisposed => this.disposed;
+
+    public void Dispose()
+    {
+        lock (this.syncLock)
+        {
+            if (this.disposed)
+            {
+                return;
+            }
+            this.disposed = true;
+            // Disposal waits half a second inside the lock before freeing the native encoder.
+            Thread.Sleep(500);
+            SpeexNative.SpeexEncoderDispose(this.encoderHandle);
+        }
+    }
+
+    public byte[] Encode(byte[] frame)
+    {
+        lock (this.syncLock)
+        {
+            if (this.disposed)
+            {
+                return null;
+            }
+            // Input must be exactly one frame of frameSize bytes; other lengths throw rather than
+            // return null.
+            if (frame.Length != this.frameSize)
+            {
+                throw new ArgumentException(string.Format("不正确的帧大小：[{0}]", frame.Length));
+            }
+            try
+            {
+                byte[] array = new byte[this.maxEncodedSize];
+                int num = SpeexNative.SpeexEncode2(this.encoderHandle, frame, array);
+                // A zero-length result is returned as an empty array, distinct from the null used
+                // for disposal or failure.
+                if (num == 0)
+                {
+                    return new byte[0];
+                }
+                // Trims the maxEncodedSize scratch buffer to the byte count the native encoder
+                // reported.
+                byte[] array2 = new byte[num];
+                Buffer.BlockCopy(array, 0, array2, 0, num);
+                return array2;
+            }
+            catch(Exception)
+            {
+            }
+        }
+        // Reached after a swallowed native exception, so callers see null for both disposed and
+        // failed encodes.
+        return null;
+    }
+}

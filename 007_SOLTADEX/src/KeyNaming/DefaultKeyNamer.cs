@@ -1,0 +1,15 @@
+using MessageTypeNaming;
+
+namespace KeyNaming
+{
+    /// <summary>
+    /// Names a message type by its decimal number alone.
+    /// </summary>
+    internal class DefaultKeyNamer : IMessageTypeFactory
+    {
+        public string ToKeyName(int messageType)
+        {
+            return messageType.ToString();
+        }
+    }
+}

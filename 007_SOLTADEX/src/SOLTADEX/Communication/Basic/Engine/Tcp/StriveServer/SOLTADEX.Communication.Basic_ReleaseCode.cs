@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace SOLTADEX.Communication.Basic.Engine.Tcp.StriveServer
+{
+    /// <summary>
+    /// End tokens are the byte sequences that mark the end of a text message.
+    /// </summary>
+    public class DefaultTextContractHelper : ITextContractHelper
+    {
+	    public List<byte[]> EndTokens { [MethodImpl(MethodImplOptions.NoInlining)] get => this.endTokens; }
+
+	    private List<byte[]> endTokens;
+    }
+}
