@@ -1,0 +1,362 @@
+// A replacement for the outside utility library ESBasic, which can't be had: written from its callers in this tree.
+using System.Collections.Generic;
+using System.Threading;
+
+namespace ESBasic.ObjectManagement
+{
+    public interface ICreator<T>
+    {
+        T Create();
+    }
+
+    /// <summary>Hands out increasing numbers, one after the last it gave or was started from.</summary>
+    public class DefaultCreator : ICreator<int>
+    {
+        private int last;
+
+        public DefaultCreator() : this(0) { }
+
+        /// <summary>Starts from the current time's seconds of the day when asked, so IDs of two runs differ.</summary>
+        public DefaultCreator(bool startFromTime) : this(startFromTime ? (int)System.DateTime.Now.TimeOfDay.TotalSeconds * 1000 : 0) { }
+
+        public DefaultCreator(int startAfter)
+        {
+            this.last = startAfter;
+        }
+
+        public int Create()
+        {
+            return Interlocked.Increment(ref this.last);
+        }
+    }
+
+    public interface ICircleQueue<T>
+    {
+        void Enqueue(T item);
+        T Dequeue();
+        int Count { get; }
+    }
+
+    /// <summary>A queue of a fixed size: when full, adding drops the oldest item.</summary>
+    public class CircleQueue<T> : ICircleQueue<T>
+    {
+        private readonly object locker = new object();
+        private readonly Queue<T> queue = new Queue<T>();
+        private int size;
+
+        public CircleQueue(int size)
+        {
+            this.size = size;
+        }
+
+        public int Size
+        {
+            get { return this.size; }
+        }
+
+        public int Count
+        {
+            get { lock (this.locker) { return this.queue.Count; } }
+        }
+
+        public bool Full
+        {
+            get { lock (this.locker) { return this.queue.Count >= this.size; } }
+        }
+
+        public void ChangeSize(int newSize)
+        {
+            lock (this.locker)
+            {
+                this.size = newSize;
+                while (this.queue.Count > this.size)
+                {
+                    this.queue.Dequeue();
+                }
+            }
+        }
+
+        public void Enqueue(T item)
+        {
+            lock (this.locker)
+            {
+                if (this.size > 0 && this.queue.Count >= this.size)
+                {
+                    this.queue.Dequeue();
+                }
+                this.queue.Enqueue(item);
+            }
+        }
+
+        /// <summary>The oldest item, or the default value when empty.</summary>
+        public T Dequeue()
+        {
+            lock (this.locker)
+            {
+                return this.queue.Count == 0 ? default(T) : this.queue.Dequeue();
+            }
+        }
+
+        public void Clear()
+        {
+            lock (this.locker)
+            {
+                this.queue.Clear();
+            }
+        }
+    }
+
+    /// <summary>A queue that takes items in batches and gives them back in batches of the size asked.</summary>
+    public class BatchQueue<T>
+    {
+        private readonly object locker = new object();
+        private readonly List<T> items = new List<T>();
+
+        public int Count
+        {
+            get { lock (this.locker) { return this.items.Count; } }
+        }
+
+        public void Enqueue(T item)
+        {
+            lock (this.locker)
+            {
+                this.items.Add(item);
+            }
+        }
+
+        public void Enqueue(IEnumerable<T> batch)
+        {
+            lock (this.locker)
+            {
+                this.items.AddRange(batch);
+            }
+        }
+
+        /// <summary>The first count items, or null when fewer are queued.</summary>
+        public T[] Dequeue(int count)
+        {
+            lock (this.locker)
+            {
+                if (this.items.Count < count)
+                {
+                    return null;
+                }
+                T[] result = this.items.GetRange(0, count).ToArray();
+                this.items.RemoveRange(0, count);
+                return result;
+            }
+        }
+
+        public void Clear()
+        {
+            lock (this.locker)
+            {
+                this.items.Clear();
+            }
+        }
+    }
+}
+
+namespace ESBasic.ObjectManagement.Managers
+{
+    public interface IObjectManager<TPKey, TObject>
+    {
+        int Count { get; }
+        void Add(TPKey key, TObject obj);
+        void Remove(TPKey key);
+        TObject Get(TPKey key);
+        bool Contains(TPKey key);
+        List<TObject> GetAll();
+        List<TPKey> GetKeyList();
+        void Clear();
+    }
+
+    /// <summary>A thread-safe map from keys to objects.</summary>
+    public class ObjectManager<TPKey, TObject> : IObjectManager<TPKey, TObject>
+    {
+        protected readonly object locker = new object();
+        protected Dictionary<TPKey, TObject> objectDictionary = new Dictionary<TPKey, TObject>();
+
+        public event CbGeneric<TObject> ObjectRegistered;
+        public event CbGeneric<TObject> ObjectUnregistered;
+
+        public int Count
+        {
+            get { lock (this.locker) { return this.objectDictionary.Count; } }
+        }
+
+        /// <summary>A copy of the map.</summary>
+        public Dictionary<TPKey, TObject> ObjectDictionary
+        {
+            get { lock (this.locker) { return new Dictionary<TPKey, TObject>(this.objectDictionary); } }
+        }
+
+        /// <summary>Adds, or replaces the object under the key.</summary>
+        public void Add(TPKey key, TObject obj)
+        {
+            lock (this.locker)
+            {
+                this.objectDictionary[key] = obj;
+            }
+            if (this.ObjectRegistered != null)
+            {
+                this.ObjectRegistered(obj);
+            }
+        }
+
+        public void Remove(TPKey key)
+        {
+            TObject obj;
+            bool removed;
+            lock (this.locker)
+            {
+                removed = this.objectDictionary.TryGetValue(key, out obj) && this.objectDictionary.Remove(key);
+            }
+            if (removed && this.ObjectUnregistered != null)
+            {
+                this.ObjectUnregistered(obj);
+            }
+        }
+
+        /// <summary>The object under the key, or the default value.</summary>
+        public TObject Get(TPKey key)
+        {
+            lock (this.locker)
+            {
+                TObject obj;
+                return this.objectDictionary.TryGetValue(key, out obj) ? obj : default(TObject);
+            }
+        }
+
+        public bool TryGet(TPKey key, out TObject obj)
+        {
+            lock (this.locker)
+            {
+                return this.objectDictionary.TryGetValue(key, out obj);
+            }
+        }
+
+        public bool Contains(TPKey key)
+        {
+            lock (this.locker)
+            {
+                return this.objectDictionary.ContainsKey(key);
+            }
+        }
+
+        public List<TObject> GetAll()
+        {
+            lock (this.locker)
+            {
+                return new List<TObject>(this.objectDictionary.Values);
+            }
+        }
+
+        public List<TPKey> GetKeyList()
+        {
+            lock (this.locker)
+            {
+                return new List<TPKey>(this.objectDictionary.Keys);
+            }
+        }
+
+        public void Clear()
+        {
+            lock (this.locker)
+            {
+                this.objectDictionary.Clear();
+            }
+        }
+    }
+}
+
+namespace ESBasic.ObjectManagement.Managers
+{
+    /// <summary>A thread-safe dictionary.</summary>
+    public class SafeDictionary<TKey, TValue>
+    {
+        private readonly object locker = new object();
+        private readonly Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>();
+
+        public int Count
+        {
+            get { lock (this.locker) { return this.dictionary.Count; } }
+        }
+
+        /// <summary>Adds, or replaces the value under the key.</summary>
+        public void Add(TKey key, TValue value)
+        {
+            lock (this.locker)
+            {
+                this.dictionary[key] = value;
+            }
+        }
+
+        public void Remove(TKey key)
+        {
+            lock (this.locker)
+            {
+                this.dictionary.Remove(key);
+            }
+        }
+
+        /// <summary>The value under the key, or the default value.</summary>
+        public TValue Get(TKey key)
+        {
+            lock (this.locker)
+            {
+                TValue value;
+                return this.dictionary.TryGetValue(key, out value) ? value : default(TValue);
+            }
+        }
+
+        public bool TryGet(TKey key, out TValue value)
+        {
+            lock (this.locker)
+            {
+                return this.dictionary.TryGetValue(key, out value);
+            }
+        }
+
+        public bool ContainsKey(TKey key)
+        {
+            lock (this.locker)
+            {
+                return this.dictionary.ContainsKey(key);
+            }
+        }
+
+        public List<TKey> GetKeyList()
+        {
+            lock (this.locker)
+            {
+                return new List<TKey>(this.dictionary.Keys);
+            }
+        }
+
+        public List<TValue> GetAllReadonly()
+        {
+            lock (this.locker)
+            {
+                return new List<TValue>(this.dictionary.Values);
+            }
+        }
+
+        public Dictionary<TKey, TValue> ToDictionary()
+        {
+            lock (this.locker)
+            {
+                return new Dictionary<TKey, TValue>(this.dictionary);
+            }
+        }
+
+        public void Clear()
+        {
+            lock (this.locker)
+            {
+                this.dictionary.Clear();
+            }
+        }
+    }
+}
