@@ -274,89 +274,21 @@ namespace ESBasic.ObjectManagement.Managers
 namespace ESBasic.ObjectManagement.Managers
 {
     /// <summary>A thread-safe dictionary.</summary>
-    public class SafeDictionary<TKey, TValue>
+    public class SafeDictionary<TKey, TValue> : ObjectManager<TKey, TValue>
     {
-        private readonly object locker = new object();
-        private readonly Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>();
-
-        public int Count
-        {
-            get { lock (this.locker) { return this.dictionary.Count; } }
-        }
-
-        /// <summary>Adds, or replaces the value under the key.</summary>
-        public void Add(TKey key, TValue value)
-        {
-            lock (this.locker)
-            {
-                this.dictionary[key] = value;
-            }
-        }
-
-        public void Remove(TKey key)
-        {
-            lock (this.locker)
-            {
-                this.dictionary.Remove(key);
-            }
-        }
-
-        /// <summary>The value under the key, or the default value.</summary>
-        public TValue Get(TKey key)
-        {
-            lock (this.locker)
-            {
-                TValue value;
-                return this.dictionary.TryGetValue(key, out value) ? value : default(TValue);
-            }
-        }
-
-        public bool TryGet(TKey key, out TValue value)
-        {
-            lock (this.locker)
-            {
-                return this.dictionary.TryGetValue(key, out value);
-            }
-        }
-
         public bool ContainsKey(TKey key)
         {
-            lock (this.locker)
-            {
-                return this.dictionary.ContainsKey(key);
-            }
-        }
-
-        public List<TKey> GetKeyList()
-        {
-            lock (this.locker)
-            {
-                return new List<TKey>(this.dictionary.Keys);
-            }
+            return this.Contains(key);
         }
 
         public List<TValue> GetAllReadonly()
         {
-            lock (this.locker)
-            {
-                return new List<TValue>(this.dictionary.Values);
-            }
+            return this.GetAll();
         }
 
         public Dictionary<TKey, TValue> ToDictionary()
         {
-            lock (this.locker)
-            {
-                return new Dictionary<TKey, TValue>(this.dictionary);
-            }
-        }
-
-        public void Clear()
-        {
-            lock (this.locker)
-            {
-                this.dictionary.Clear();
-            }
+            return this.ObjectDictionary;
         }
     }
 }
