@@ -4,7 +4,7 @@ using System.Net;
 using SOLTADEX.Communication.Basic;
 using SOLTADEX.Communication.Basic.Server.UserManagement;
 using SOLTADEX.Communication.Plus.Application.P2PSession;
-using ResourceStrings;
+using static ResourceStrings;
 
 namespace P2PNetworking
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using SOLTADEX.Communication.Plus.Application.Basic;
 using SOLTADEX.Communication.Basic;
-using ResourceStrings;
+using static ResourceStrings;
 using ESBasic;
 using System.Net;
 
