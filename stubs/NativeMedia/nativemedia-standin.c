@@ -86,7 +86,8 @@ static void yuy2_to_packed(int w, int h, const u8 *in, u8 *out, int bpp, int fli
 /* ---------- the stand-in video "bitstream": header + I420 ---------- */
 
 #define VHDR 16
-static const u8 VMAGIC[4] = {'S', 'D', 'X', 'V'};
+/* An H.264 start code and IDR slice header: each frame stands alone, so each is a key frame. */
+static const u8 VMAGIC[4] = {0, 0, 1, 0x65};
 
 static int vframe_write(u8 *out, int w, int h) {  /* header; the caller fills out+VHDR */
     memcpy(out, VMAGIC, 4);
