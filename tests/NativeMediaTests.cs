@@ -1,5 +1,8 @@
 using System;
 using System.Drawing;
+using System.Threading;
+using CameraCapture;
+using CaptureModel;
 using ESBasic.Loggers;
 using SOLTADEX.Passive.Core;
 using Video.Encoding;
@@ -74,6 +77,25 @@ namespace SOLTADEX.Tests
                 Assert.Equal(30, encoder.QuantCoef);
                 Assert.NotNull(encoder.EncodeYuv420p(new byte[8 * 4 * 3 / 2], false));
             }
+        }
+    
+        [Fact]
+        public void NativeVideoCapture_DeliversFramesOfTheSizeAsked()
+        {
+            NativeVideoCapture capture = new NativeVideoCapture();
+            int length = 0;
+            ManualResetEvent captured = new ManualResetEvent(false);
+            capture.AddFrameHandler((data, len) => { length = len; captured.Set(); });
+            Assert.Equal(CaptureStatus.Succeed, capture.Initialize(0, new Size(16, 8), 30));
+            Assert.True(capture.Start());
+            Assert.True(captured.WaitOne(5000));
+            capture.Stop();
+            capture.Close();
+            Assert.Equal(16 * 8 * 4, length);
+
+            NativeVideoCapture unusable = new NativeVideoCapture();
+            Assert.Equal(CaptureStatus.Failed, unusable.Initialize(0, new Size(0, 0), 30));
+            Assert.False(unusable.Start());
         }
     }
 }

@@ -80,6 +80,7 @@ namespace CameraCapture
             // Starts at -1 so that the value seen is well defined if the native call leaves the
             // error code untouched.
             int error = -1;
+            this.frameCallback = new NativeVideoCapture.FrameCallback(this.OnFrameCaptured);
             this.handle = NativeVideoCapture.VideoCapInit(this.cameraIndex, this.frameRate, this.videoSize.Width, this.videoSize.Height, this.frameCallback, ref error);
             CaptureModel.CaptureStatus result = (CaptureModel.CaptureStatus)error;
             return result;

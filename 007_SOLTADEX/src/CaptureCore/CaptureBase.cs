@@ -1,0 +1,9 @@
+namespace CaptureCore
+{
+    /// <summary>
+    /// The base of the native capture sessions (CameraCapture.NativeVideoCapture).
+    /// </summary>
+    internal abstract class CaptureBase
+    {
+    }
+}
