@@ -245,6 +245,11 @@ namespace ESBasic.ObjectManagement.Managers
             }
         }
 
+        public List<TObject> GetAllReadonly()
+        {
+            return this.GetAll();
+        }
+
         public List<TObject> GetAll()
         {
             lock (this.locker)
@@ -279,11 +284,6 @@ namespace ESBasic.ObjectManagement.Managers
         public bool ContainsKey(TKey key)
         {
             return this.Contains(key);
-        }
-
-        public List<TValue> GetAllReadonly()
-        {
-            return this.GetAll();
         }
 
         public Dictionary<TKey, TValue> ToDictionary()

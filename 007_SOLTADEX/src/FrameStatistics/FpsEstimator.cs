@@ -13,6 +13,12 @@ namespace FrameStatistics
         private int _totalCount;
         private System.Drawing.Size _frameSize;
 
+        public FrameTally(int decodedCount, int totalCount)
+        {
+            _decodedCount = decodedCount;
+            _totalCount = totalCount;
+        }
+
         public int GetDecodedCount()
         {
             return _decodedCount;
