@@ -76,7 +76,13 @@ namespace SOLTADEX.Passive
         Fill = 0,
 
         /// <summary> 缩放，保持长宽比不变，缩放为能容纳此图片的最大值。</summary>
-        Scale = 1
+        Scale = 1,
+
+        /// <summary> 原始大小，不缩放。</summary>
+        Origin = 2,
+
+        /// <summary> 放大，保持长宽比不变，放大到填满容器，超出的部分居中裁掉。</summary>
+        EnlargeToFillContainer = 3
     }
 }
 
