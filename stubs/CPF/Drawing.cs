@@ -326,6 +326,25 @@ namespace CPF.Drawing
         }
     }
 
+    public static class BitmapEncoder
+    {
+        /// <summary>The image as a PNG file.</summary>
+        public static byte[] ToBytes(Image image)
+        {
+            Bitmap bitmap = image as Bitmap ?? new Bitmap(image);
+            using (var target = new System.Drawing.Bitmap(bitmap.Width, bitmap.Height))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                for (int i = 0; i < bitmap.Pixels.Length; i++)
+                {
+                    target.SetPixel(i % bitmap.Width, i / bitmap.Width, System.Drawing.Color.FromArgb((int)bitmap.Pixels[i]));
+                }
+                target.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+    }
+
     public class BitmapLock : IDisposable
     {
         private readonly Bitmap bitmap;

@@ -9,6 +9,15 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace ESBasic.Helpers
 {
+    public static class StringHelper
+    {
+        /// <summary>The items as text, joined by the separator.</summary>
+        public static string ContactString<T>(string separator, IEnumerable<T> items)
+        {
+            return string.Join(separator, items);
+        }
+    }
+
     public static class FileHelper
     {
         public static string GetFilePathSeparatorChar()
