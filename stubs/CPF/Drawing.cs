@@ -340,6 +340,15 @@ namespace CPF.Drawing
             bitmap.Pixels[y * bitmap.Width + x] = Bitmap.Pack(a, r, g, b);
         }
 
+        public void GetPixel(int x, int y, out byte a, out byte r, out byte g, out byte b)
+        {
+            uint p = bitmap.Pixels[y * bitmap.Width + x];
+            a = (byte)(p >> 24);
+            r = (byte)(p >> 16);
+            g = (byte)(p >> 8);
+            b = (byte)p;
+        }
+
         public void Dispose()
         {
         }

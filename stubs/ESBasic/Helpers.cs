@@ -257,6 +257,45 @@ namespace ESBasic.Geometry
             return new Rectangle((int)Math.Round(rect.X * scale), (int)Math.Round(rect.Y * scale), (int)Math.Round(rect.Width * scale), (int)Math.Round(rect.Height * scale));
         }
     }
+
+    /// <summary>A triangle given by its three corners.</summary>
+    public class Triangle
+    {
+        private readonly Point a;
+        private readonly Point b;
+        private readonly Point c;
+
+        public Triangle(Point a, Point b, Point c)
+        {
+            this.a = a;
+            this.b = b;
+            this.c = c;
+        }
+
+        /// <summary>The first three points are the corners.</summary>
+        public Triangle(Point[] points) : this(points[0], points[1], points[2])
+        {
+        }
+
+        public float Area
+        {
+            get { return (float)Math.Abs(Cross(a, b, c)) / 2f; }
+        }
+
+        /// <summary>True for a point inside the triangle or on its edges.</summary>
+        public bool Contains(Point p)
+        {
+            long d1 = Cross(a, b, p), d2 = Cross(b, c, p), d3 = Cross(c, a, p);
+            bool hasNegative = d1 < 0 || d2 < 0 || d3 < 0;
+            bool hasPositive = d1 > 0 || d2 > 0 || d3 > 0;
+            return !(hasNegative && hasPositive);
+        }
+
+        private static long Cross(Point o, Point p, Point q)
+        {
+            return (long)(p.X - o.X) * (q.Y - o.Y) - (long)(p.Y - o.Y) * (q.X - o.X);
+        }
+    }
 }
 
 namespace ESBasic.Security

@@ -62,6 +62,15 @@ namespace SOLTADEX.Paint
             get { return true; }
         }
 
+        public BaseRectangleView()
+        {
+        }
+
+        public BaseRectangleView(System.Drawing.Rectangle rect, bool isSquare)
+        {
+            this.Initialize(rect, isSquare);
+        }
+
         /// <summary>
         /// 初始化
         /// </summary>

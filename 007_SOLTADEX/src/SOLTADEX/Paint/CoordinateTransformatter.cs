@@ -92,5 +92,23 @@ namespace SOLTADEX.Paint
             return rect;
         }
 
+        /// <summary>
+        /// 逆向转换：逻辑坐标转为屏幕坐标（先加上滚动位置，再放大）
+        /// </summary>
+        public Point AntiTranslate(Point pt)
+        {
+            pt.Offset(this.hScrollValue, this.vScrollValue);
+            return GeometryHelper.MultiplePoint(pt, this.Scale);
+        }
+
+        /// <summary>
+        /// 逆向转换矩形，与点的逆向转换相同
+        /// </summary>
+        public Rectangle AntiTranslate(Rectangle rect)
+        {
+            rect.Offset(this.hScrollValue, this.vScrollValue);
+            return GeometryHelper.MultipleRectangle(rect, this.Scale);
+        }
+
     }
 }

@@ -146,16 +146,16 @@ namespace SOLTADEX.Paint
 			{
 				// This segment is drawn from the bend toward start, so an End-style arrow lands on
 				// start. That is how Bidirection gets its second head.
-				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), start, isDrawArrow: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
-				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), new Point(turnPointCoord, end.Y), isDrawArrow: false, LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), start, dash: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), new Point(turnPointCoord, end.Y), dash: false, LineArrowStyle.None);
 				// End and Bidirection both put a head on end.
-				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, end.Y), end, isDrawArrow: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
+				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, end.Y), end, dash: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
 			}
 			else
 			{
-				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), start, isDrawArrow: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
-				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), new Point(end.X, turnPointCoord), isDrawArrow: false, LineArrowStyle.None);
-				g.DrawLine(color2, LineWidth, new Point(end.X, turnPointCoord), end, isDrawArrow: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
+				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), start, dash: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), new Point(end.X, turnPointCoord), dash: false, LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(end.X, turnPointCoord), end, dash: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
 			}
 			if (isDrawMoving)
 			{

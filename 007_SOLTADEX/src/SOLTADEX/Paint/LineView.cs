@@ -54,6 +54,14 @@ namespace SOLTADEX.Paint
         {
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LineView(Point pt1, Point pt2, LineArrowStyle lineArrowStyle)
+        {
+            this.start = pt1;
+            this.end = pt2;
+            this.lineArrowStyle = lineArrowStyle;
+        }
+
         /// <summary>
         /// The drawing kind follows the arrow style: None gives Line, Direction gives
         /// DirectionLine, and any other style gives BidirectionLine.

@@ -67,6 +67,29 @@ namespace SOLTADEX.Paint
         }
 
         /// <summary>
+        /// The image is kept as its bytes too, so the view carries it when serialized.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public PictureView(Rectangle rect, SoltadexImage image)
+            : base(rect, false)
+        {
+            this.image = image;
+            this.imageData = BitmapFactory.SoltadexImageToBytes(image);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public PictureView(SoltadexImage image)
+            : this(new Rectangle(new Point(0, 0), image.Size), image)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public PictureView(SoltadexImage image, Point location)
+            : this(new Rectangle(location, image.Size), image)
+        {
+        }
+
+        /// <summary>
         /// With no image, nothing is drawn, not even the frame or selection handles.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Drawing;
 using ESBasic.Geometry;
 using SOLTADEX.Passive;
+using Handles;
 
 namespace SOLTADEX.Paint
 {
@@ -55,6 +56,29 @@ namespace SOLTADEX.Paint
 
         Rectangle nR;
         bool isSquare;
+
+        public RectHotPointCache()
+        {
+        }
+
+        /// <summary>
+        /// 为矩形rect的四角和四边中点建立热点
+        /// </summary>
+        public RectHotPointCache(Rectangle rect, bool isSquare)
+        {
+            this.nR = rect;
+            this.isSquare = isSquare;
+            int midX = rect.Left + rect.Width / 2;
+            int midY = rect.Top + rect.Height / 2;
+            this.LeftTop = GripGeometry.GetHandleBounds(new Point(rect.Left, rect.Top));
+            this.RightTop = GripGeometry.GetHandleBounds(new Point(rect.Right, rect.Top));
+            this.LeftBot = GripGeometry.GetHandleBounds(new Point(rect.Left, rect.Bottom));
+            this.RightBot = GripGeometry.GetHandleBounds(new Point(rect.Right, rect.Bottom));
+            this.LeftMid = GripGeometry.GetHandleBounds(new Point(rect.Left, midY));
+            this.RightMid = GripGeometry.GetHandleBounds(new Point(rect.Right, midY));
+            this.TopMid = GripGeometry.GetHandleBounds(new Point(midX, rect.Top));
+            this.BotMid = GripGeometry.GetHandleBounds(new Point(midX, rect.Bottom));
+        }
 
         /// <summary>
         /// 测试是否命中了某个热点

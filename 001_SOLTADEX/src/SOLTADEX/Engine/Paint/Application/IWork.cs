@@ -1,10 +1,9 @@
 using ESBasic;
-using SOLTADEX.Engine.Paint.Views;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 
-namespace SOLTADEX.Engine.Paint.Application
+namespace SOLTADEX.Paint
 {
     /// <summary>
     /// Whiteboard document made of pages; it both raises change events and accepts the same changes
@@ -16,15 +15,18 @@ namespace SOLTADEX.Engine.Paint.Application
 
         /// <summary>
         /// Raised alongside ViewChanged for changes that arrive passively rather than from local
-        /// editing; the int is the page ID.
+        /// editing; it carries the page ID and the IDs of the changed views.
         /// </summary>
-        event CbGeneric<int> ViewChangedPassive;
+        event CbGeneric<int, List<string>> ViewChangedPassive;
         
         string Name { get; set; }
 
         object NonSerializedTag { get; set; }
 
-        Page NewPage();
+        /// <summary>
+        /// springEvent decides whether PageAdded is raised.
+        /// </summary>
+        Page NewPage(bool springEvent = true);
 
         /// <summary>
         /// Takes a page ID, while SetCurrentPage and GetPage take an index, so the two must not be
@@ -32,7 +34,7 @@ namespace SOLTADEX.Engine.Paint.Application
         /// </summary>
         void RemovePage(int pageID);
 
-        void SetCurrentPage(int index);
+        void SetCurrentPage(int index, bool springEvent = true);
 
         /// <summary>
         /// Setting a tag raises TagChanged, whose bool tells handlers how the change arose.
@@ -57,7 +59,7 @@ namespace SOLTADEX.Engine.Paint.Application
 
         void SubscribePageEvent();
 
-        void Clear();
+        void Clear(bool springEvent = true);
 
         event CbView ViewAdded;
 

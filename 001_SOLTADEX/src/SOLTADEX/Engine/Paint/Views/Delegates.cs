@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 
-namespace SOLTADEX.Engine.Paint.Views
+namespace SOLTADEX.Paint
 {
     public delegate void CbInt(int index);
 

@@ -3,7 +3,7 @@ using System.Drawing;
 using System;
 using System.Collections.Generic;
 
-namespace SOLTADEX.Engine.Paint.Views
+namespace SOLTADEX.Paint
 {
     /// <summary>
     /// A single whiteboard page holding views in z-order; the On* members apply remote changes, the
@@ -86,9 +86,9 @@ namespace SOLTADEX.Engine.Paint.Views
 
         /// <summary>
         /// springEvent decides whether ViewResized is raised; replayed remote changes pass false so
-        /// they are not sent back.
+        /// they are not sent back. Returns the ID of the resized view.
         /// </summary>
-        void ResizeView(IResizeAction action, Point endPt, Boolean springEvent);
+        string ResizeView(IResizeAction action, Point endPt, Boolean springEvent);
 
         void TopMost(string viewID, Boolean springEvent);
 
@@ -125,7 +125,7 @@ namespace SOLTADEX.Engine.Paint.Views
 
         void ClickRightMouseButton(Point pt);
 
-        void ClickAt(IPanel  panel, Point pt, Boolean ctrlKeyUsed, CoordinateTransformatter transformatter);        
+        void ClickAt(IPaintPanel panel, Point pt, Boolean ctrlKeyUsed, CoordinateTransformatter transformatter);        
 
         void GroupChoose(Rectangle rect, Boolean ctrlKeyUsed);
 

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace SOLTADEX.Engine.Paint.Views
+namespace SOLTADEX.Paint
 {
     /// <summary>
     /// The surface that draws views; it is refreshed after a change.
@@ -10,6 +10,8 @@ namespace SOLTADEX.Engine.Paint.Views
         void Refresh();
 
         Point PointToScreen(Point p);
+
+        Size Size { get; set; }
     }
    
 }

@@ -1,4 +1,4 @@
-namespace SOLTADEX.Engine.Paint.Views
+namespace SOLTADEX.Paint
 {
     /// <summary>
     /// Result of a hot-point test, naming the view being resized so the resize can be replayed by

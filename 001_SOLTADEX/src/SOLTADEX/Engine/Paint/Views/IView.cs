@@ -2,8 +2,9 @@ using System.Drawing;
 using System;
 using ESBasic;
 using ESBasic.ObjectManagement.Managers;
+using SOLTADEX.Passive;
 
-namespace SOLTADEX.Engine.Paint.Views
+namespace SOLTADEX.Paint
 {
     /// <summary>
     /// A drawable shape; each setter has a Set* method, and its events carry the view ID.
@@ -73,6 +74,8 @@ namespace SOLTADEX.Engine.Paint.Views
         /// </summary>
         Boolean AllowRotate { get; }
 
+        void Draw(ISysRender g);
+
         Boolean Contains(Point pt);
 
         void Move(int deltX, int deltY);
@@ -86,7 +89,7 @@ namespace SOLTADEX.Engine.Paint.Views
         /// </summary>
         IResizeAction HotPointTest(Point pt);
 
-        void OnClick(IPanel panel, CoordinateTransformatter transformatter);
+        void OnClick(IPaintPanel panel, CoordinateTransformatter transformatter);
 
         /// <summary>
         /// The area to redraw while dragging from start to ptNow.

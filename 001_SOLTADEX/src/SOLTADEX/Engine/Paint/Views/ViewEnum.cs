@@ -1,4 +1,4 @@
-namespace SOLTADEX.Engine.Paint.Views
+namespace SOLTADEX.Paint
 {
     /// <summary>
     /// The values are fixed numbers, so existing numbers must not change; append new ones at the
@@ -21,6 +21,10 @@ namespace SOLTADEX.Engine.Paint.Views
         Square = 12
     }
 
+}
+
+namespace SOLTADEX.Passive
+{
     /// <summary>
     /// 图形直线带箭头的样式
     /// </summary>
@@ -28,8 +32,16 @@ namespace SOLTADEX.Engine.Paint.Views
     {
         None = 0,
         Direction = 1,
-        Bidirection = 2     
+        Bidirection = 2,
+        /// <summary>
+        /// A head on the end point of the segment drawn, as Direction.
+        /// </summary>
+        End = Direction
     }
+}
+
+namespace SOLTADEX.Paint
+{
 
     /// <summary>
     /// The direction of the first segment of an elbow connector.

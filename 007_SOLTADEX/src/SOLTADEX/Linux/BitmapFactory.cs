@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using CPF.Drawing;
+using SOLTADEX.Passive;
+
+namespace IoLu2Ej3bGrqR1Ks2aG
+{
+    /// <summary>
+    /// Turns the pictures of the whiteboard between their stored bytes (any format System.Drawing
+    /// reads; written as PNG) and the CPF bitmaps the panel draws.
+    /// </summary>
+    public static class BitmapFactory
+    {
+        /// <summary>
+        /// Decodes image bytes into an SoltadexImage holding a CPF Bitmap; null for no bytes.
+        /// </summary>
+        public static SoltadexImage BytesToSoltadexImage(byte[] data)
+        {
+            if (data == null || data.Length == 0)
+            {
+                return null;
+            }
+            using (MemoryStream stream = new MemoryStream(data))
+            using (System.Drawing.Bitmap source = new System.Drawing.Bitmap(stream))
+            {
+                Bitmap bitmap = new Bitmap(source.Width, source.Height);
+                using (BitmapLock bits = bitmap.Lock())
+                {
+                    for (int y = 0; y < source.Height; y++)
+                    {
+                        for (int x = 0; x < source.Width; x++)
+                        {
+                            System.Drawing.Color c = source.GetPixel(x, y);
+                            bits.SetPixel(x, y, c.A, c.R, c.G, c.B);
+                        }
+                    }
+                }
+                return new SoltadexImage { Target = bitmap, Size = new System.Drawing.Size(source.Width, source.Height) };
+            }
+        }
+
+        /// <summary>
+        /// Encodes the image as PNG; null for no image.
+        /// </summary>
+        public static byte[] SoltadexImageToBytes(SoltadexImage image)
+        {
+            Bitmap bitmap = ToBitmap(image);
+            if (bitmap == null)
+            {
+                return null;
+            }
+            using (System.Drawing.Bitmap target = new System.Drawing.Bitmap(bitmap.Width, bitmap.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+            {
+                using (BitmapLock bits = bitmap.Lock())
+                {
+                    for (int y = 0; y < bitmap.Height; y++)
+                    {
+                        for (int x = 0; x < bitmap.Width; x++)
+                        {
+                            byte a, r, g, b;
+                            bits.GetPixel(x, y, out a, out r, out g, out b);
+                            target.SetPixel(x, y, System.Drawing.Color.FromArgb(a, r, g, b));
+                        }
+                    }
+                }
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    target.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                    return stream.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns a copy turned clockwise by angle degrees (0, 90, 180 or 270); null for no image.
+        /// </summary>
+        public static SoltadexImage Rotate(SoltadexImage image, int angle)
+        {
+            Bitmap source = ToBitmap(image);
+            if (source == null)
+            {
+                return null;
+            }
+            angle = ((angle % 360) + 360) % 360;
+            bool turned = angle == 90 || angle == 270;
+            int width = turned ? source.Height : source.Width;
+            int height = turned ? source.Width : source.Height;
+            Bitmap result = new Bitmap(width, height);
+            using (BitmapLock from = source.Lock())
+            using (BitmapLock to = result.Lock())
+            {
+                for (int y = 0; y < source.Height; y++)
+                {
+                    for (int x = 0; x < source.Width; x++)
+                    {
+                        byte a, r, g, b;
+                        from.GetPixel(x, y, out a, out r, out g, out b);
+                        if (angle == 90)
+                        {
+                            to.SetPixel(source.Height - 1 - y, x, a, r, g, b);
+                        }
+                        else if (angle == 180)
+                        {
+                            to.SetPixel(source.Width - 1 - x, source.Height - 1 - y, a, r, g, b);
+                        }
+                        else if (angle == 270)
+                        {
+                            to.SetPixel(y, source.Width - 1 - x, a, r, g, b);
+                        }
+                        else
+                        {
+                            to.SetPixel(x, y, a, r, g, b);
+                        }
+                    }
+                }
+            }
+            return new SoltadexImage { Target = result, Size = new System.Drawing.Size(width, height) };
+        }
+
+        private static Bitmap ToBitmap(SoltadexImage image)
+        {
+            if (image == null)
+            {
+                return null;
+            }
+            Bitmap bitmap = image.Target as Bitmap;
+            if (bitmap == null && image.Target is Image)
+            {
+                bitmap = new Bitmap((Image)image.Target);
+            }
+            return bitmap;
+        }
+    }
+}
