@@ -7,7 +7,7 @@ namespace SOLTADEX.Paint
     /// </summary>
     public class ViewIDCreator : ESBasic.ObjectManagement.ICreator<string>
     {
-        private ESBasic.ObjectManagement.DefaultCreator creator;
+        private ESBasic.ObjectManagement.DefaultCreator creator = new ESBasic.ObjectManagement.DefaultCreator();
 
         /// <summary>
         /// NoInlining keeps Create as its own call frame in optimized builds.

@@ -349,6 +349,10 @@ namespace SOLTADEX.Paint
             get { return this.backImageLocationInPage; }
         }
 
+        public Work()
+        {
+        }
+
         public Work(ICreator<String> _viewIDCreator, ICreator<int> _pageIDCreator)
         {
             this.viewIDCreator = _viewIDCreator;
