@@ -237,6 +237,17 @@ namespace ESBasic.ObjectManagement.Managers
             }
         }
 
+        public bool TryGetObject(TPKey key, out TObject obj)
+        {
+            return this.TryGet(key, out obj);
+        }
+
+        /// <summary>Adds a cached object; a second add under the same key replaces the first.</summary>
+        public void AddTemporaryObject(TPKey key, TObject obj)
+        {
+            this.Add(key, obj);
+        }
+
         public bool Contains(TPKey key)
         {
             lock (this.locker)

@@ -11,6 +11,15 @@ namespace TextBoxOutline
 
         private System.Drawing.Size boundsSize;
 
+        /// <summary>
+        /// transformatter places the edit box on the screen over the text being drawn.
+        /// </summary>
+        public TextBoxShape(SOLTADEX.Paint.IPage page, SOLTADEX.Paint.IPaintPanel paintPanel, SOLTADEX.Paint.CoordinateTransformatter transformatter)
+            : base(page, paintPanel)
+        {
+            this.coordinateTransformatter = transformatter;
+        }
+
         public System.Drawing.Size GetBoundsSize()
         {
             return this.boundsSize;

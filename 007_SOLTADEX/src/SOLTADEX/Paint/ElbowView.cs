@@ -74,6 +74,21 @@ namespace SOLTADEX.Paint
 			}
 		}
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public ElbowView()
+		{
+		}
+
+		/// <summary>
+		/// 从start到end的肘形连接线，拐点在两点正中
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public ElbowView(Point start, Point end)
+		{
+			this.start = start;
+			this.end = end;
+		}
+
 		[System.ComponentModel.DisplayName("肘的形状")]
 		[System.ComponentModel.Category("属性")]
 		public ElbowType ElbowType

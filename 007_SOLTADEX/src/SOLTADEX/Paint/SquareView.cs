@@ -22,5 +22,14 @@ namespace SOLTADEX.Paint
         public SquareView()
         {
         }
+
+        /// <summary>
+        /// The square with its top-left corner at location and sides of sideLength.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public SquareView(System.Drawing.Point location, int sideLength)
+            : base(new System.Drawing.Rectangle(location, new System.Drawing.Size(sideLength, sideLength)), true)
+        {
+        }
     }
 }

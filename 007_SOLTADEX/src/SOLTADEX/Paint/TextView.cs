@@ -57,7 +57,17 @@ namespace SOLTADEX.Paint
             _isInputing = !confirmed;
         }
 
-        private TextFont _textFont;
+        private TextFont _textFont = new TextFont();
+
+        public TextView()
+        {
+        }
+
+        public TextView(Rectangle rect, string content)
+            : base(rect, false)
+        {
+            _content = content;
+        }
         public override void SetTextFont(TextFont newFont)
         {
             _textFont = newFont;

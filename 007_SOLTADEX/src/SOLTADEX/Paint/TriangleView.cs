@@ -120,6 +120,14 @@ namespace SOLTADEX.Paint
         }
 
         /// <summary>
+        /// 以三个顶点建立三角形
+        /// </summary>
+        public TriangleView(Point[] points)
+        {
+            this.Points = new List<Point>(points);
+        }
+
+        /// <summary>
         /// 计算出视图的HotPoints
         /// </summary>
         private Rectangle[] MakrHotPoints(Point[] a)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SOLTADEX.Passive;
 using System.Drawing;
 using ESBasic;
-using SOLTADEX.Render.Advance;
 using PaintViewControl;
 
 namespace SOLTADEX.Paint

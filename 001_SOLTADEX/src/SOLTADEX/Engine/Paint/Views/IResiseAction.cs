@@ -9,6 +9,11 @@ namespace SOLTADEX.Paint
         IView Target { get; }
 
         string ViewID { get; }       
+
+        /// <summary>
+        /// The cursor shown while the handle is dragged.
+        /// </summary>
+        SOLTADEX.Passive.SoltadexCursor Cursor { get; }
     }
 
     /// <summary>

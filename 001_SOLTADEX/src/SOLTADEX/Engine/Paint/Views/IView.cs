@@ -76,6 +76,16 @@ namespace SOLTADEX.Paint
 
         void Draw(ISysRender g);
 
+        /// <summary>
+        /// Draws the view as it would stand after being dragged from start to ptNow.
+        /// </summary>
+        void DrawOnMoving(ISysRender g, Point start, Point ptNow);
+
+        /// <summary>
+        /// Draws the view as it would stand after the handle of action is dragged to ptNow.
+        /// </summary>
+        void DrawOnResizing(IResizeAction action, ISysRender g, Point ptNow);
+
         Boolean Contains(Point pt);
 
         void Move(int deltX, int deltY);
