@@ -57,7 +57,7 @@ namespace SOLTADEX.Paint
 
         public override void Draw(ISysRender g)
         {
-            g.DrawCurve(SoltadexRenderer.ConstructPen(this.LineColor, this.LineWidth, this.LineDash, this.LineArrowStyle), this._Points);
+            g.DrawCurve(this.LineColor, this._Points, this.LineWidth, this.LineDash);
         }
 
         public override void Move(int deltX, int deltY)
@@ -73,5 +73,28 @@ namespace SOLTADEX.Paint
 
         public override ViewType ViewType =>
             ViewType.Curve;
+
+        /// <summary>
+        /// Makes the view's rectangle the bounds of the points, after they changed.
+        /// </summary>
+        private void Refreash()
+        {
+            this.Rectangle = ESBasic.Geometry.GeometryHelper.ComputeBounds(this._Points);
+        }
+
+        /// <summary>
+        /// True when pt lies on, or close to, one of the curve's segments.
+        /// </summary>
+        private bool HitTest(Point pt)
+        {
+            for (int i = 1; i < this._Points.Length; i++)
+            {
+                if (ViewHelper.PointIsOnLine(this._Points[i - 1], this._Points[i], pt))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 }
