@@ -90,6 +90,15 @@ namespace ESBasic.Helpers
         }
     }
 
+    public static class StringHelper
+    {
+        /// <summary>The items' texts joined by the separator, e.g. "*.png;*.jpg".</summary>
+        public static string ContactString<T>(string separator, IEnumerable<T> items)
+        {
+            return string.Join(separator, items);
+        }
+    }
+
     public static class TypeHelper
     {
         /// <summary>The type's name without its namespace, with its generic arguments.</summary>

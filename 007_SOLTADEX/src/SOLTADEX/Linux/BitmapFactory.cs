@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using CPF.Drawing;
+using Dialogs;
 using SOLTADEX.Passive;
 
 namespace IoLu2Ej3bGrqR1Ks2aG
@@ -115,6 +117,25 @@ namespace IoLu2Ej3bGrqR1Ks2aG
                 }
             }
             return new SoltadexImage { Target = result, Size = new System.Drawing.Size(width, height) };
+        }
+
+        /// <summary>
+        /// Asks for an image file over the parent window (a CPF Window); null when none is chosen.
+        /// </summary>
+        public static string SelectImageFile(object parentWindow, string title)
+        {
+            Task<string[]> picking = FileDialogs.PickFiles(parentWindow as CPF.Controls.Window, title, new string[] { "jpg", "jpeg", "png", "bmp", "gif" });
+            string[] files = picking == null ? null : picking.Result;
+            return (files == null || files.Length == 0) ? null : files[0];
+        }
+
+        /// <summary>
+        /// Reads an image file into an SoltadexImage holding a CPF Bitmap.
+        /// </summary>
+        public static SoltadexImage LoadImage(string path)
+        {
+            Bitmap bitmap = new Bitmap(Image.FromFile(path));
+            return new SoltadexImage { Target = bitmap, Size = new System.Drawing.Size(bitmap.Width, bitmap.Height) };
         }
 
         private static Bitmap ToBitmap(SoltadexImage image)

@@ -8,12 +8,18 @@ using SOLTADEX.Passive;
 
 using App.Imaging;
 using App.Localization;
+using IoLu2Ej3bGrqR1Ks2aG;
 
 namespace App.Drawing.Arrows
 {
     internal class ArrowLineTool : Tools.ShapeTool
     {
         private LineArrowStyle arrowStyle;
+
+        public ArrowLineTool(IPage page, IPaintPanel paintPanel, LineArrowStyle arrowStyle) : base(page, paintPanel)
+        {
+            this.arrowStyle = arrowStyle;
+        }
 
         public override void OnMouseUp(Point point)
         {
@@ -61,6 +67,14 @@ namespace App.Drawing.Selection
         private bool? clickedViewSelected;
         private SelectionMode selectionMode;
         private IResizeAction resizeAction;
+
+        /// <summary>
+        /// transformatter goes to the clicked views, e.g. to place a text view's edit box on the screen.
+        /// </summary>
+        public SelectTool(IPage page, IPaintPanel paintPanel, CoordinateTransformatter transformatter) : base(page, paintPanel)
+        {
+            this.transformatter = transformatter;
+        }
 
         public override void OnMouseDown(Point point)
         {
