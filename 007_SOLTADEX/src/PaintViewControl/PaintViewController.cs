@@ -31,6 +31,47 @@ namespace PaintViewControl
 		private bool lineDash;
 		private bool isInteractive;
 
+		/// <summary>
+		/// One tool per view type; the tools draw their previews after what was subscribed to
+		/// the panel's Paint before this controller. The page comes with SetPage.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public PaintViewController(IPaintPanel a, CoordinateTransformatter b)
+		{
+			paintPanel = a;
+			coordinateTransformatter = b;
+			lineColor = Color.Red;
+			fillColor = Color.Transparent;
+			lineWidth = 2;
+			TextBoxOutline.TextBoxShape textTool = new TextBoxOutline.TextBoxShape(null, a, b);
+			textTool.SetTextFont(new TextFont { FontName = "Arial", FontSize = 12, Color = Color.Black });
+			elementDictionary = new Dictionary<ViewType, PaintElement>();
+			elementDictionary[ViewType.None] = new PaintPageLayers.PageRenderer(null, a);
+			elementDictionary[ViewType.Operation] = new SelectTool(null, a, b);
+			elementDictionary[ViewType.Line] = new App.Drawing.Arrows.ArrowLineTool(null, a, LineArrowStyle.None);
+			elementDictionary[ViewType.DirectionLine] = new App.Drawing.Arrows.ArrowLineTool(null, a, LineArrowStyle.Direction);
+			elementDictionary[ViewType.BidirectionLine] = new App.Drawing.Arrows.ArrowLineTool(null, a, LineArrowStyle.Bidirection);
+			elementDictionary[ViewType.Rectangle] = new App.Drawing.Rectangles.RectangleTool(null, a);
+			elementDictionary[ViewType.Ellipse] = new Ellipses.EllipseTool(null, a);
+			elementDictionary[ViewType.Triangle] = new TriangleOutline.TriangleShape(null, a);
+			elementDictionary[ViewType.Elbow] = new Elbows.ElbowTool(null, a);
+			elementDictionary[ViewType.Text] = textTool;
+			elementDictionary[ViewType.Picture] = new App.Drawing.Pictures.PictureTool(null, a);
+			elementDictionary[ViewType.Curve] = new Curves.CurveTool(null, a);
+			elementDictionary[ViewType.Square] = new SquareOutline.SquareShape(null, a);
+			foreach (PaintElement element in elementDictionary.Values)
+			{
+				element.LineColor = lineColor;
+				element.FilledColor = fillColor;
+				element.LineWidth = lineWidth;
+			}
+			currentViewType = ViewType.Operation;
+			a.Paint += OnRender;
+			a.MouseDown += OnMouseDown;
+			a.MouseMove2 += OnMouseMove;
+			a.MouseUp += OnMouseUp;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void AddViewTypeChanged(CbGeneric<ViewType> a)
 		{

@@ -9,6 +9,32 @@ namespace SOLTADEX.Paint
     /// </summary>
     public interface IPaintPanel
     {
+        /// <summary>
+        /// Raised when the panel is drawn; handlers draw in the order they subscribed.
+        /// </summary>
+        event CbGeneric<ISysRender> Paint;
+
+        /// <summary>
+        /// The bool tells whether it is the left button; the point is on the panel.
+        /// </summary>
+        event CbGeneric<bool, Point> MouseDown;
+
+        event CbGeneric<bool, Point> MouseUp;
+
+        /// <summary>
+        /// The bool tells whether the left button is held.
+        /// </summary>
+        event CbGeneric<Point, bool> MouseMove2;
+
+        /// <summary>
+        /// The key code, and whether Ctrl is down.
+        /// </summary>
+        event CbGeneric<int, bool> PreviewKeyDown;
+
+        event CbGeneric<int> MouseWheel;
+
+        event CbGeneric SizeChanged;
+
         int Width { get; }
 
         int Height { get; }

@@ -120,6 +120,27 @@ namespace SOLTADEX.Paint
 
         private IList<IView> copiedViews;
 
+        /// <summary>
+        /// 在绘图面板上编辑页面；页面由SetPage给出
+        /// </summary>
+        public ViewCanvas(IPaintPanel paintPanel)
+        {
+            this.paintPanel = paintPanel;
+            this.coordinateTransformatter = new CoordinateTransformatter();
+            this.keyMoveDistance = 1;
+            this.arrowKeyEnabled = true;
+            this.backgroundColor = Color.White;
+            // The page is drawn first, then the current tool's preview, then the laser pointers.
+            this.paintPanel.Paint += new CbGeneric<ISysRender>(this.DrawPage);
+            this.viewController = new PaintViewController(paintPanel, this.coordinateTransformatter);
+            this.viewController.AddViewTypeChanged(new CbGeneric<ViewType>(this.OnViewTypeChanged));
+            this.workSpaceDevice = new WorkSpaceDevice(paintPanel, this.coordinateTransformatter);
+            this.paintPanel.MouseUp += new CbGeneric<bool, Point>(this.OnMouseClick);
+            this.paintPanel.PreviewKeyDown += new CbGeneric<int, bool>(this.OnKeyDown);
+            this.paintPanel.MouseWheel += new CbGeneric<int>(this.OnScroll);
+            this.paintPanel.SizeChanged += new CbGeneric(this.OnSizeChanged);
+        }
+
         #region events
 
         public event CbGeneric NewPageClicked;

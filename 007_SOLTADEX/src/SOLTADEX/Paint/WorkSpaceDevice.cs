@@ -42,6 +42,24 @@ namespace SOLTADEX.Paint
         private bool isCtrlDowning = false;
 
 
+        /// <summary>
+        /// Draws the laser pointers on the panel and keeps redrawing while one is shown.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public WorkSpaceDevice(IPaintPanel panel, CoordinateTransformatter transformatter)
+        {
+            this.paintPanel = panel;
+            this.coordinateTransformatter = transformatter;
+            this.laserPointerColor = Color.Red;
+            this.remotelaserPointerColor = Color.Blue;
+            this.eventTrigger = new EventSafeTrigger(null, typeof(WorkSpaceDevice).ToString());
+            this.paintPanel.Paint += new CbGeneric<ISysRender>(this.TrackCurLaserPointer);
+            this.isrefreshing = true;
+            Thread loop = new Thread(new ThreadStart(this.LoopTrigger));
+            loop.IsBackground = true;
+            loop.Start();
+        }
+
         public event CbGeneric<Point> LaserPointerPositionChanged
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
