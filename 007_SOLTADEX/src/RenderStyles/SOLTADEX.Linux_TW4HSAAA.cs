@@ -6,7 +6,7 @@ namespace RenderStyles
 {
     /// <summary>
     /// Holds a border's width, brush and dash state; the width setter writes into the held Stroke,
-    /// so a stroke must be set before SetWidth or SetIsEnabled is called.
+    /// so a stroke must be set before SetWidth or SetDashed is called.
     /// </summary>
     class BorderStyle
     {
@@ -14,6 +14,17 @@ namespace RenderStyles
         Brush brush;
         bool isEnabled;
         Stroke stroke;
+
+        /// <summary>
+        /// A solid, or with dashed a dashed, stroke of the width drawn with the brush.
+        /// </summary>
+        internal BorderStyle(float width, Brush brush, bool dashed)
+        {
+            this.stroke = new Stroke(width);
+            this.width = width;
+            this.brush = brush;
+            this.SetDashed(dashed);
+        }
 
         internal float GetWidth() => width;
         internal void SetWidth(float a)
@@ -28,7 +39,7 @@ namespace RenderStyles
             brush = a;
         }
         internal bool GetIsEnabled() => isEnabled;
-        internal void SetIsEnabled(bool a)
+        internal void SetDashed(bool a)
         {
             // Only enabling changes the dash style; disabling leaves the stroke dashed.
             if (a)

@@ -8,6 +8,8 @@ using System.Runtime.CompilerServices;
 
 namespace Rendering
 {
+    using Geometry = CPF.Drawing.Geometry;
+
     class PassiveRenderer : ISysRender
     {
         DrawingContext drawingContext;
