@@ -1,7 +1,9 @@
 using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using ESBasic;
 using SOLTADEX.Paint;
+using SOLTADEX.Passive;
 using Xunit;
 
 namespace SOLTADEX.Tests
@@ -49,6 +51,61 @@ namespace SOLTADEX.Tests
             Assert.Equal(new Rectangle(10, 20, 30, 40), added.Bounds);
             Assert.IsType<RectangleView>(added);
             Assert.NotNull(added.HotPointTest(new Point(40, 60)));
+        }
+
+        [Fact]
+        public void ViewCanvas_DragWithTheRectangleTool_AddsARectangleToThePage()
+        {
+            DragPanel panel = new DragPanel();
+            ViewCanvas canvas = new ViewCanvas(panel);
+            Page page = new Work().NewPage();
+            canvas.SetPage(page);
+            canvas.SetCurrentViewType(ViewType.Rectangle);
+
+            panel.Drag(new Point(10, 10), new Point(60, 40));
+
+            IView view = Assert.Single(page.GetAllViews());
+            Assert.IsType<RectangleView>(view);
+            Assert.Equal(new Rectangle(10, 10, 50, 30), view.Bounds);
+        }
+
+        /// <summary>A paint panel that only passes a mouse drag on and keeps what is set.</summary>
+        private class DragPanel : IPaintPanel
+        {
+            public event CbGeneric<ISysRender> Paint;
+            public event CbGeneric<bool, Point> MouseDown;
+            public event CbGeneric<bool, Point> MouseUp;
+            public event CbGeneric<Point, bool> MouseMove2;
+            public event CbGeneric<int, bool> PreviewKeyDown;
+            public event CbGeneric<int> MouseWheel;
+            public event CbGeneric SizeChanged;
+
+            public void Drag(Point from, Point to)
+            {
+                MouseDown(true, from);
+                MouseMove2(to, true);
+                MouseUp(true, to);
+            }
+
+            public int Width { get { return 800; } }
+            public int Height { get { return 600; } }
+            public Rectangle Bounds { get { return new Rectangle(0, 0, 800, 600); } }
+            public bool IsDisposed { get { return false; } }
+            public Color BackColor { get; set; }
+            public Point AutoScrollPosition { get; set; }
+            public Size AutoScrollMinSize { get; set; }
+            public SoltadexMatrix Matrix { get; set; } = new SoltadexMatrix();
+            public object ParentWindow { get; set; }
+            public void ActionOnUI(CbGeneric foo) { foo(); }
+            public Point GetCursorPosition() { return Point.Empty; }
+            public void SetCursor(SoltadexCursor cursor) { }
+            public bool IsCtrlDown() { return false; }
+            public ITextEditForm CreateTextEditForm(string text, TextFont font) { return null; }
+            public Point PointToScreen(Point p) { return p; }
+            public Point PointToClient(Point p) { return p; }
+            public void Refresh() { }
+            public void ShowMessageBox(string text) { }
+            public bool Focus() { return true; }
         }
     }
 }
