@@ -10,6 +10,20 @@ namespace SOLTADEX.Paint
     [Serializable]
     public class TextFont
     {
+        public TextFont()
+        {
+        }
+
+        /// <summary>
+        /// 以字体名称、像素大小和颜色构造
+        /// </summary>
+        public TextFont(string fontName, float fontSize, Color color)
+        {
+            this.fontName = fontName;
+            this.fontSize = fontSize;
+            this.color = color;
+        }
+
         private float fontSize;
         /// <summary>
         /// 字体像素大小
