@@ -74,6 +74,21 @@ namespace SOLTADEX.Paint
 			}
 		}
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public ElbowView()
+		{
+		}
+
+		/// <summary>
+		/// 从start到end的肘形连接线，拐点在两点正中
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public ElbowView(Point start, Point end)
+		{
+			this.start = start;
+			this.end = end;
+		}
+
 		[System.ComponentModel.DisplayName("肘的形状")]
 		[System.ComponentModel.Category("属性")]
 		public ElbowType ElbowType
@@ -146,16 +161,16 @@ namespace SOLTADEX.Paint
 			{
 				// This segment is drawn from the bend toward start, so an End-style arrow lands on
 				// start. That is how Bidirection gets its second head.
-				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), start, isDrawArrow: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
-				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), new Point(turnPointCoord, end.Y), isDrawArrow: false, LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), start, dash: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, start.Y), new Point(turnPointCoord, end.Y), dash: false, LineArrowStyle.None);
 				// End and Bidirection both put a head on end.
-				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, end.Y), end, isDrawArrow: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
+				g.DrawLine(color2, LineWidth, new Point(turnPointCoord, end.Y), end, dash: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
 			}
 			else
 			{
-				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), start, isDrawArrow: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
-				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), new Point(end.X, turnPointCoord), isDrawArrow: false, LineArrowStyle.None);
-				g.DrawLine(color2, LineWidth, new Point(end.X, turnPointCoord), end, isDrawArrow: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
+				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), start, dash: false, (arrowStyle == LineArrowStyle.Bidirection) ? LineArrowStyle.End : LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(start.X, turnPointCoord), new Point(end.X, turnPointCoord), dash: false, LineArrowStyle.None);
+				g.DrawLine(color2, LineWidth, new Point(end.X, turnPointCoord), end, dash: false, (arrowStyle == LineArrowStyle.None) ? LineArrowStyle.None : LineArrowStyle.End);
 			}
 			if (isDrawMoving)
 			{

@@ -1,4 +1,4 @@
-namespace SOLTADEX.Engine.Paint.Views
+namespace SOLTADEX.Paint
 {
     /// <summary>
     /// Result of a hot-point test, naming the view being resized so the resize can be replayed by
@@ -9,6 +9,11 @@ namespace SOLTADEX.Engine.Paint.Views
         IView Target { get; }
 
         string ViewID { get; }       
+
+        /// <summary>
+        /// The cursor shown while the handle is dragged.
+        /// </summary>
+        SOLTADEX.Passive.SoltadexCursor Cursor { get; }
     }
 
     /// <summary>
