@@ -4,12 +4,13 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using SOLTADEX.Extension.Hikvision;
 using SOLTADEX.Extension.PullStream;
 using Xunit;
 
 namespace SOLTADEX.Tests
 {
-    // The stream server is the test itself, speaking the stand-in puller's plain packet format (stubs/StreamPuller).
+    // The IP camera is the device SDK's stand-in (stubs/HikvisionSDK); the stream server is the test itself, speaking the stand-in puller's plain packet format (stubs/StreamPuller).
     public class CameraAddOnTests
     {
         [Fact]
@@ -51,6 +52,50 @@ namespace SOLTADEX.Tests
                 video.Dispose();
             }
             server.Stop();
+        }
+
+        [Fact]
+        public void HikvisionCapturer_DeliversTheCamerasVideoAndAudioInBlocks()
+        {
+            Assert.ThrowsAny<Exception>(() => new CapturerFactory("192.0.2.1", 8000, "admin", "12345"));
+
+            CapturerFactory factory = new CapturerFactory("127.0.0.1", 8000, "admin", "12345");
+            SOLTADEX.Passive.Core.IVideoCapturer video = factory.CreateVideoCapturer(0);
+            SOLTADEX.Passive.Audio.IAudioCapturer audio = factory.CreateAudioCapturer(0);
+            Assert.Same(video, audio);
+            Assert.Equal(new Size(640, 360), video.VideoSizeRevised);
+
+            byte[] firstFrame = null, block = null;
+            bool firstIsKey = false;
+            ManualResetEvent gotFrame = new ManualResetEvent(false), gotAudio = new ManualResetEvent(false);
+            video.VideoCaptured += (data, key) => { if (firstFrame == null) { firstFrame = data; firstIsKey = key; gotFrame.Set(); } };
+            audio.AudioCaptured += data => { block = data; gotAudio.Set(); };
+            video.StartVideo();
+            Assert.True(gotFrame.WaitOne(5000) && gotAudio.WaitOne(5000));
+            video.StopVideo();
+            ((IDisposable)video).Dispose();
+
+            Assert.True(firstIsKey);
+            Assert.True(Utils.IsIFrame(firstFrame));
+            Assert.Equal(320, block.Length);
+        }
+
+        [Fact]
+        public void GetH246FromPS_TakesThePayloadOfVideoAndAudioPackets()
+        {
+            byte[] h264 = null;
+            bool isVideo, isAudio;
+            Assert.True(Utils.GetH246FromPS(new byte[] { 0, 0, 1, 0xE0, 0, 9, 0x80, 0x80, 2, 0xAA, 0xBB, 0, 0, 0, 1, 0x65 }, ref h264, out isVideo, out isAudio));
+            Assert.True(isVideo && !isAudio);
+            Assert.Equal(new byte[] { 0, 0, 0, 1, 0x65 }, h264);
+
+            Assert.True(Utils.GetH246FromPS(new byte[] { 0, 0, 1, 0xC0, 0, 5, 0x80, 0x80, 0, 7, 8 }, ref h264, out isVideo, out isAudio));
+            Assert.True(isAudio && !isVideo);
+            Assert.Equal(new byte[] { 7, 8 }, h264);
+
+            Assert.False(Utils.GetH246FromPS(new byte[] { 0, 0, 1, 0xBA, 0x44 }, ref h264, out isVideo, out isAudio));
+            Assert.Null(h264);
+            Assert.False(Utils.GetH246FromPS(null, ref h264, out isVideo, out isAudio));
         }
     }
 }

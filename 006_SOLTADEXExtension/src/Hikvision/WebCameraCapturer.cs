@@ -7,6 +7,7 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using SOLTADEX.Passive.Core;
 using SOLTADEX.Passive.Audio;
+using SOLTADEX.Passive;
 using ESBasic;
 using CHCNetSDK;
 using ESBasic.ObjectManagement;

@@ -11,6 +11,10 @@ namespace SOLTADEX.Passive
         Speex = 0,
 
         AAC = 1,
+
+        G711 = 2,
+
+        Opus = 3,
     }
 
     /// <summary>
