@@ -1,4 +1,4 @@
-namespace App.Codec
+namespace Codec.Text
 {
     /// <summary>
     /// 编码和解码的操作应该“对称”，微信的编码器比较特殊，可以在这里自定义编码解码机制.
