@@ -12,6 +12,7 @@ using Xunit;
 namespace SOLTADEX.Tests
 {
     // The native codecs are the stand-in in stubs/NativeMedia, loaded through SOLTADEX.dll.config.
+    [Collection("Native Speex state")]
     public class NativeMediaTests
     {
         [Fact]

@@ -97,6 +97,21 @@ namespace ESBasic.ObjectManagement
             }
         }
 
+        /// <summary>Takes the oldest item; false (and the default value) when empty.</summary>
+        public bool Dequeue(out T item)
+        {
+            lock (this.locker)
+            {
+                if (this.queue.Count == 0)
+                {
+                    item = default(T);
+                    return false;
+                }
+                item = this.queue.Dequeue();
+                return true;
+            }
+        }
+
         public void Clear()
         {
             lock (this.locker)

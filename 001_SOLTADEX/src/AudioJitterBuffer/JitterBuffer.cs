@@ -45,6 +45,24 @@ internal class JitterBuffer
 
 	private int minArrivalCount;
 
+	/// <summary>
+	/// One buffer per remote speaker, decoding with a decoder of its own. The capacity starts at
+	/// twice the smallest and is then tuned between 10 and 50 frames by AdjustDelay; frameLimit is
+	/// the number of frames in one adjustment period, and fewer arrivals than that (never fewer than
+	/// the two a deviation needs) count as too few to judge.
+	/// </summary>
+	public JitterBuffer(IAudioFactory audioFactory, string streamName, int sampleRate, int frameLimit)
+	{
+		this.streamName = streamName;
+		decoder = audioFactory.CreateDecoder(sampleRate);
+		minCapacity = 10;
+		maxCapacity = 50;
+		minArrivalCount = Math.Max(2, frameLimit);
+		arrivalTimes = new List<DateTime>(100);
+		frameQueue = new CircleQueue<byte[]>(minCapacity * 2);
+		autoAdjust = true;
+	}
+
 	public string StreamName
 	{
 		get

@@ -18,22 +18,54 @@ namespace Queues
 
         public WorkQueue(Action<T> handler, int capacity, int interval)
         {
+            this.handler = handler;
+            this.interval = interval;
+            this.queue = new ESBasic.ObjectManagement.CircleQueue<T>(capacity);
         }
 
         public void Enqueue(T item)
         {
+            this.queue.Enqueue(item);
         }
 
+        /// <summary>
+        /// Starts the loop on the thread pool; a second Start while running does nothing.
+        /// </summary>
         public void Start()
         {
+            if (this.running)
+            {
+                return;
+            }
+            this.running = true;
+            System.Threading.Tasks.Task.Run(new Action(this.Run));
         }
 
+        /// <summary>
+        /// The loop ends after the item in hand; items still queued are dropped.
+        /// </summary>
         public void Stop()
         {
+            this.running = false;
+            this.queue.Clear();
         }
 
         private void Run()
         {
+            while (this.running)
+            {
+                // Null means the queue is empty: wait one interval before looking again.
+                T item = this.queue.Dequeue();
+                if (item == null)
+                {
+                    if (this.running)
+                    {
+                        System.Threading.Thread.Sleep(this.interval);
+                    }
+                    continue;
+                }
+                this.handler(item);
+            }
         }
     }
 }

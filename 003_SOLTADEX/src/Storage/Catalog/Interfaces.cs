@@ -30,9 +30,6 @@ void SetState(ChannelState2.IBusyChannel p0);void SetHandler(Transport.P2P.IP2PC
 bool IsP2PChannelExist(string p0);bool SendMessage(Messaging4.ProcessedMessage p0,bool p1,bool p2,SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy p3);
 bool SendMessageWithRoute(Messaging4.ProcessedMessage p0,dDyExaJdYJHGwUGoI6n.ChunkInfo p1,bool p2,string p3,SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy p4);}
 }
-namespace Codecs.Crypto{
-internal interface IAudioEncoder : System.IDisposable{bool IsDisposed { get; }
-byte[] Encode(byte[] p0);}}
 namespace Codecs.Serialization{
 internal interface IAudioCaptureSource{void Deserialize(byte[] p0);byte[] Serialize();}}
 namespace Imaging.Capture{using System;using System.Drawing;

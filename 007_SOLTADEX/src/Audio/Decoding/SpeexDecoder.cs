@@ -2,6 +2,7 @@ namespace Audio.Decoding;
 
 using App.AudioCapture;
 using Speex.Native;
+using SOLTADEX.Passive.OSPlatform;
 using System;
 
 class SpeexDecoder: IAudioDecoder, IDisposable
@@ -11,6 +12,14 @@ class SpeexDecoder: IAudioDecoder, IDisposable
     private object syncLock = new object();
     private volatile bool disposed;
     public bool IsDisposed => this.disposed;
+
+    public SpeexDecoder(int sampleRate)
+    {
+        // One decoded frame is 20 ms of 16-bit mono audio, as SpeexEncoder takes it.
+        int samples = sampleRate / 50;
+        this.frameSize = samples * 2;
+        this.decoderHandle = SpeexNative.SpeexDecoderInitialize2(sampleRate, samples);
+    }
 
     public void Dispose()
     {

@@ -16,6 +16,16 @@ class SpeexEncoder: IAudioEncoder, IDisposable
     private volatile bool disposed;
     public bool IsDisposed => this.disposed;
 
+    public SpeexEncoder(int quality, int sampleRate)
+    {
+        // One frame is 20 ms of 16-bit mono audio: 320 samples, 640 bytes at 16000 Hz. An encoded
+        // frame is never longer than the PCM it came from.
+        int samples = sampleRate / 50;
+        this.frameSize = samples * 2;
+        this.maxEncodedSize = this.frameSize;
+        this.encoderHandle = SpeexNative.SpeexEncoderInitialize2(sampleRate, quality, 2, samples, false, false);
+    }
+
     public void Dispose()
     {
         lock (this.syncLock)

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Audio.Encoding;
+using AudioJitterBuffer;
+using Queues;
+using SOLTADEX.Engine.Audio;
+using SOLTADEX.Passive.OSPlatform;
+using Xunit;
+
+namespace SOLTADEX.Tests
+{
+    // SpeexCodec keeps one global native state, so the tests that use it do not run side by side.
+    [Collection("Native Speex state")]
+    public class AudioTests
+    {
+        // Decoders that hand back what they get, so the jitter buffer's own rules are what is seen.
+        private class PassThroughAudioFactory : IAudioFactory
+        {
+            public IAudioAEC CreateAudioAEC(int micIndex, int speakerIndex) { return null; }
+            public SOLTADEX.Passive.OSPlatform.IAudioEncoder CreateEncoder(int sampleRate, int quality) { return null; }
+            public IAudioDecoder CreateDecoder(int sampleRate) { return new EmptyAudioDecoder(); }
+        }
+
+        [Fact]
+        public void SpeexEncoder_EncodesA20msFrameThatSpeexCodecRestores()
+        {
+            byte[] pcm = new byte[640];
+            for (int i = 0; i < 320; i++)
+            {
+                BitConverter.GetBytes((short)(8000 * Math.Sin(2 * Math.PI * 440 * i / 16000))).CopyTo(pcm, i * 2);
+            }
+            SpeexEncoder encoder = new SpeexEncoder(8, 16000);
+            byte[] encoded = encoder.Encode(pcm);
+            Assert.InRange(encoded.Length, 1, pcm.Length - 1);
+            Assert.Throws<ArgumentException>(() => encoder.Encode(new byte[320]));
+
+            using (SpeexCodec codec = new SpeexCodec(16000, 8, CodecType.DecodeOnly))
+            {
+                byte[] decoded = codec.Decode(encoded);
+                Assert.Equal(pcm.Length, decoded.Length);
+                for (int i = 0; i < 320; i++)
+                {
+                    Assert.InRange(BitConverter.ToInt16(decoded, i * 2) - BitConverter.ToInt16(pcm, i * 2), -400, 400);
+                }
+            }
+
+            encoder.Dispose();
+            Assert.True(encoder.IsDisposed);
+            Assert.Null(encoder.Encode(pcm));
+        }
+
+        [Fact]
+        public void JitterBuffer_KeepsOrderAndDepthFillsLossWithSilenceAndShrinksWhenSteady()
+        {
+            JitterBuffer buffer = new JitterBuffer(new PassThroughAudioFactory(), "aa01", 16000, 5);
+            List<string> underruns = new List<string>();
+            List<byte[]> received = new List<byte[]>();
+            buffer.BufferUnderrun += name => underruns.Add(name);
+            buffer.FrameReceived += (name, frame) => received.Add(frame);
+
+            // Order, and a lost packet kept in its place as silence.
+            buffer.PushFrame(new byte[] { 1 });
+            buffer.PushFrame(null);
+            buffer.PushFrame(new byte[] { 2 });
+            Assert.Equal(3, received.Count);
+            byte[] frame;
+            Assert.True(buffer.TryPullFrame(out frame));
+            Assert.Equal(new byte[] { 1 }, frame);
+            Assert.True(buffer.TryPullFrame(out frame));
+            Assert.Same(JitterBuffer.SilenceFrame, frame);
+            Assert.True(buffer.TryPullFrame(out frame));
+            Assert.Equal(new byte[] { 2 }, frame);
+            Assert.Equal(new[] { "aa01" }, underruns);
+            Assert.False(buffer.TryPullFrame(out frame));
+            Assert.Single(underruns);
+
+            // Depth: past its capacity the buffer drops the oldest frames.
+            int capacity = buffer.GetCapacity();
+            for (int i = 0; i < capacity + 5; i++)
+            {
+                buffer.PushFrame(new byte[] { (byte)i });
+            }
+            Assert.Equal(capacity, buffer.GetFrameCount());
+            Assert.True(buffer.TryPullFrame(out frame));
+            Assert.Equal(new byte[] { 5 }, frame);
+
+            // Fully muted packets are dropped.
+            buffer.Clear();
+            buffer.BufferMode = JitterBufferMode.MuteFully;
+            buffer.PushFrame(new byte[] { 9 });
+            Assert.Equal(0, buffer.GetFrameCount());
+
+            // Steady arrivals: the capacity steps down toward the smallest, at most a fifth at a time.
+            int status = 0;
+            buffer.BufferStatus += (name, size, count) => status = size;
+            buffer.IsMuted = true;
+            for (int i = 0; i < 10; i++)
+            {
+                buffer.RecordArrival();
+            }
+            buffer.AdjustDelay();
+            Assert.Equal(20, capacity);
+            Assert.Equal(15, buffer.GetCapacity());   // 20 less a fifth is 16, rounded down to a multiple of 5
+            Assert.Equal(buffer.GetCapacity(), status);
+        }
+
+        [Fact]
+        public void WorkQueue_HandlesItemsInOrderUntilStopped()
+        {
+            List<string> handled = new List<string>();
+            ManualResetEvent third = new ManualResetEvent(false);
+            WorkQueue<string> queue = new WorkQueue<string>(item =>
+            {
+                lock (handled)
+                {
+                    handled.Add(item);
+                }
+                if (item == "c")
+                {
+                    third.Set();
+                }
+            }, 10, 5);
+            queue.Enqueue("a");
+            queue.Enqueue("b");
+            queue.Enqueue("c");
+            queue.Start();
+            Assert.True(third.WaitOne(5000));
+            Assert.Equal(new[] { "a", "b", "c" }, handled);
+
+            queue.Stop();
+            Thread.Sleep(50);
+            queue.Enqueue("d");
+            Thread.Sleep(100);
+            lock (handled)
+            {
+                Assert.Equal(3, handled.Count);
+            }
+        }
+    }
+}
