@@ -100,8 +100,8 @@ namespace SOLTADEX.Tests
                 buffer.RecordArrival();
             }
             buffer.AdjustDelay();
-            Assert.Equal(20, capacity);
-            Assert.Equal(15, buffer.GetCapacity());   // 20 less a fifth is 16, rounded down to a multiple of 5
+            Assert.Equal(30, capacity);
+            Assert.Equal(20, buffer.GetCapacity());   // 30 less a fifth is 24, rounded down to a multiple of 5
             Assert.Equal(buffer.GetCapacity(), status);
         }
 

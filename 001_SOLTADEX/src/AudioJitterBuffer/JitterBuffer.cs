@@ -47,7 +47,8 @@ internal class JitterBuffer
 
 	/// <summary>
 	/// One buffer per remote speaker, decoding with a decoder of its own. The capacity starts at
-	/// twice the smallest and is then tuned between 10 and 50 frames by AdjustDelay; frameLimit is
+	/// three times the smallest, as AdaptiveBuffer's does, and is then tuned between 10 and 50
+	/// frames by AdjustDelay; frameLimit is
 	/// the number of frames in one adjustment period, and fewer arrivals than that (never fewer than
 	/// the two a deviation needs) count as too few to judge.
 	/// </summary>
@@ -59,7 +60,7 @@ internal class JitterBuffer
 		maxCapacity = 50;
 		minArrivalCount = Math.Max(2, frameLimit);
 		arrivalTimes = new List<DateTime>(100);
-		frameQueue = new CircleQueue<byte[]>(minCapacity * 2);
+		frameQueue = new CircleQueue<byte[]>(minCapacity * 3);
 		autoAdjust = true;
 	}
 
