@@ -1,4 +1,4 @@
-namespace Keys
+namespace KMoPO2vtjTNdhVmapS6
 {
     using aVngQGhCEZ8nH0HnGt4;
     using tQCVklhRuOA4MgukYkr;
