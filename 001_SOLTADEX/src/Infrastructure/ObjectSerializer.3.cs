@@ -7,12 +7,9 @@ namespace Infrastructure
         private static ISerializer instance = new ObjectSerializer();
 
         
-        public static ISerializer DefaultSerializer
+        public static ISerializer DefaultSerializer()
         {
-            get
-            {
-                return instance;
-            }
+            return instance;
         }
 
         /// <summary>
