@@ -3,16 +3,21 @@ namespace SOLTADEX.Contracts
     using SOLTADEX.Communication.Plus.Application.CustomizeInfo;
 
     /// <summary>
-    /// Holds the numeric code for each message kind; every property defaults to zero because
-    /// nothing assigns it here.
+    /// Holds the numeric code for each message kind.
     /// </summary>
     public class SOLTADEXInfoTypes : BaseInformationTypes
     {
         /// <summary>
-        /// The start key is accepted but ignored, so codes stay zero until set by the caller.
+        /// Codes are consecutive ints from _startKey, in the order the properties are declared.
         /// </summary>
         public SOLTADEXInfoTypes(int _startKey)
         {
+            System.Reflection.PropertyInfo[] properties = this.GetType().GetProperties();
+            System.Array.Sort(properties, (x, y) => x.MetadataToken.CompareTo(y.MetadataToken));
+            foreach (System.Reflection.PropertyInfo property in properties)
+            {
+                property.SetValue(this, _startKey++, null);
+            }
         }
 
         public int AudioFrameData { get; set; }
