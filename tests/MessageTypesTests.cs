@@ -1,4 +1,12 @@
 using System.Collections.Generic;
+using SOLTADEX.Communication.Plus.Application.Basic;
+using SOLTADEX.Communication.Plus.Application.CustomizeInfo;
+using SOLTADEX.Communication.Plus.Application.DynamicGroup;
+using SOLTADEX.Communication.Plus.Application.FileTransfering;
+using SOLTADEX.Communication.Plus.Application.Friends;
+using SOLTADEX.Communication.Plus.Application.Group;
+using SOLTADEX.Communication.Plus.Application.P2PSession;
+using SOLTADEX.Communication.Plus.Core;
 using SOLTADEX.Contracts;
 using SOLTADEX.Paint.Messages;
 using Xunit;
@@ -25,6 +33,31 @@ namespace SOLTADEX.Tests
             Assert.True(broadcastTypes.Contains(2000) && broadcastTypes.Contains(2021));
             Assert.False(broadcastTypes.Contains(2022));
             Assert.False(broadcastTypes.Contains(infoTypes.AudioMessage));
+        }
+
+        [Fact]
+        public void MessageTypeRooms_AfterInitialize_HoldTheirOwnTypesInRangesThatDoNotOverlap()
+        {
+            BasicMessageTypeRoom basic = new BasicMessageTypeRoom();
+            CustomizeMessageTypeRoom customize = new CustomizeMessageTypeRoom();
+            List<BaseMessageTypeRoom> rooms = new List<BaseMessageTypeRoom> { basic, customize, new FileMessageTypeRoom(), new P2PSessionMessageTypeRoom(), new FriendsMessageTypeRoom(), new GroupMessageTypeRoom(), new DynamicGroupMessageTypeRoom() };
+            foreach (BaseMessageTypeRoom room in rooms)
+            {
+                room.Initialize();
+            }
+
+            Assert.Equal(100, customize.StartKey);
+            Assert.Equal(101, customize.InformationBySend);
+            Assert.True(customize.Contains(customize.InformationBySend) && customize.Contains(customize.GetClientTimeResponse));
+            Assert.False(customize.Contains(basic.Logon));
+            Assert.True(basic.Contains(basic.Logon) && basic.Contains(basic.PingAck));
+            for (int i = 0; i < rooms.Count; i++)
+            {
+                for (int j = i + 1; j < rooms.Count; j++)
+                {
+                    Assert.True(rooms[i].MaxKeyValue < rooms[j].StartKey || rooms[j].MaxKeyValue < rooms[i].StartKey);
+                }
+            }
         }
     }
 }

@@ -73,7 +73,7 @@ class MessageKeyRegistry : KeyFormatterBase
             foreach (System.Reflection.PropertyInfo property in ps)
             {
                 if (!property.CanWrite || property.PropertyType != typeof(int)
-                        || property.Name == "MaxKeyValue")
+                        || property.Name == "MaxKeyValue" || property.Name == "StartKey")
                 {
                     continue;
                 }

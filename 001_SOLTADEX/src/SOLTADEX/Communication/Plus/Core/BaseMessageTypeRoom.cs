@@ -40,9 +40,9 @@ namespace SOLTADEX.Communication.Plus.Core
 
             foreach (PropertyInfo property in ps)
             {
-                // Only writable public int properties count as keys. StartKey itself passes this
-                // test, so its value is also shifted and can raise the maximum.
-                if (property.CanWrite && property.PropertyType == typeof(int) && property.Name != "MaxKeyValue")
+                // Only writable public int properties count as keys; StartKey is the range's origin,
+                // not a key.
+                if (property.CanWrite && property.PropertyType == typeof(int) && property.Name != "MaxKeyValue" && property.Name != "StartKey")
                 {
                     int theKeyValue = (int)property.GetValue(this, null) + startKey;
                     if (theKeyValue > maxKeyValue)
