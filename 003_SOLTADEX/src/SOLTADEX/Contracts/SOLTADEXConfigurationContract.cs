@@ -5,7 +5,7 @@ namespace SOLTADEX.Contracts
     /// <summary>
     /// 用户和第三方软件传来的配置
     /// </summary>
-    public class SOLTADEXConfigurationContract : SOLTADEX.Passive.SOLTADEXConfiguration
+    public class SOLTADEXConfigurationContract : SOLTADEX.SOLTADEXConfiguration
     {
         /// <summary>
         /// Keeps the base defaults for every setting.
