@@ -2,7 +2,7 @@ namespace SOLTADEX.Server
 {
     /// <summary>
     /// Lets a user in when the user ID is not empty and within GlobalUtil.MaxLengthOfUserID, and,
-    /// once GlobalUtil holds an authorized user, only when ID and password are that user's.
+    /// once GlobalUtil holds a non-empty authorized user, only when ID and password are that user's.
     /// </summary>
     public class DefaultUserVerifier : IUserVerifier
     {
@@ -13,7 +13,7 @@ namespace SOLTADEX.Server
                 return false;
             }
 
-            if (GlobalUtil.AuthorizedUser == null)
+            if (string.IsNullOrEmpty(GlobalUtil.AuthorizedUser))
             {
                 return true;
             }
