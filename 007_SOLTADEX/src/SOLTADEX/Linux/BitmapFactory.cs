@@ -47,30 +47,7 @@ namespace IoLu2Ej3bGrqR1Ks2aG
         public static byte[] SoltadexImageToBytes(SoltadexImage image)
         {
             Bitmap bitmap = ToBitmap(image);
-            if (bitmap == null)
-            {
-                return null;
-            }
-            using (System.Drawing.Bitmap target = new System.Drawing.Bitmap(bitmap.Width, bitmap.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
-            {
-                using (BitmapLock bits = bitmap.Lock())
-                {
-                    for (int y = 0; y < bitmap.Height; y++)
-                    {
-                        for (int x = 0; x < bitmap.Width; x++)
-                        {
-                            byte a, r, g, b;
-                            bits.GetPixel(x, y, out a, out r, out g, out b);
-                            target.SetPixel(x, y, System.Drawing.Color.FromArgb(a, r, g, b));
-                        }
-                    }
-                }
-                using (MemoryStream stream = new MemoryStream())
-                {
-                    target.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                    return stream.ToArray();
-                }
-            }
+            return bitmap == null ? null : BitmapEncoder.ToBytes(bitmap);
         }
 
         /// <summary>
