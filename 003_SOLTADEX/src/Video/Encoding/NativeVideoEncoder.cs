@@ -165,7 +165,6 @@ namespace Video.Encoding
 				}
 				byte[] data = new byte[length];
 				Buffer.BlockCopy(output, 0, data, 0, length);
-				++this.frameCount;
 				EncodedResult result = new EncodedResult(data, this.GetKeyFrameIndex(data, length).HasValue);
 				this.frameEncodedHandler?.Invoke(result);
 				return result;
