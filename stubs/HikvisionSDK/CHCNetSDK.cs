@@ -198,7 +198,7 @@ namespace SOLTADEX.Extension.Hikvision
         {
             lock (locker)
             {
-                return users.Remove(lUserID) || Fail(NET_DVR_PARAMETER_ERROR) >= 0;
+                return users.Remove(lUserID) || Refuse(NET_DVR_PARAMETER_ERROR);
             }
         }
 
@@ -209,7 +209,7 @@ namespace SOLTADEX.Extension.Hikvision
                 NET_DVR_MULTI_STREAM_COMPRESSIONCFG config;
                 if (!users.TryGetValue(lUserID, out config))
                 {
-                    return Fail(NET_DVR_PARAMETER_ERROR) >= 0;
+                    return Refuse(NET_DVR_PARAMETER_ERROR);
                 }
                 lpOutBuffer = config;
                 return true;
@@ -222,7 +222,7 @@ namespace SOLTADEX.Extension.Hikvision
             {
                 if (!users.ContainsKey(lUserID))
                 {
-                    return Fail(NET_DVR_PARAMETER_ERROR) >= 0;
+                    return Refuse(NET_DVR_PARAMETER_ERROR);
                 }
                 users[lUserID] = lpInParamBuffer;
                 return true;
@@ -252,7 +252,7 @@ namespace SOLTADEX.Extension.Hikvision
                 Preview preview;
                 if (!previews.TryGetValue(iRealHandle, out preview))
                 {
-                    return Fail(NET_DVR_PARAMETER_ERROR) >= 0;
+                    return Refuse(NET_DVR_PARAMETER_ERROR);
                 }
                 preview.Callback = fPlayESCallBack;
                 return true;
@@ -266,7 +266,7 @@ namespace SOLTADEX.Extension.Hikvision
                 Preview preview;
                 if (!previews.TryGetValue(iRealHandle, out preview))
                 {
-                    return Fail(NET_DVR_PARAMETER_ERROR) >= 0;
+                    return Refuse(NET_DVR_PARAMETER_ERROR);
                 }
                 preview.Running = false;
                 previews.Remove(iRealHandle);
@@ -303,6 +303,12 @@ namespace SOLTADEX.Extension.Hikvision
         {
             lastError = error;
             return -1;
+        }
+
+        private static bool Refuse(uint error)
+        {
+            lastError = error;
+            return false;
         }
 
         private static void Deliver(int handle, Preview preview)
