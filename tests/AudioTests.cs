@@ -137,5 +137,22 @@ namespace SOLTADEX.Tests
                 Assert.Equal(3, handled.Count);
             }
         }
+
+        [Fact]
+        public void SoundDevice_ListsCaptureAndPlaybackDevicesInIndexOrder()
+        {
+            string[] pcm = { "00-00: ALC892 Analog : ALC892 Analog : playback 1 : capture 1", "00-01: ALC892 Digital : ALC892 Digital : playback 1", "01-00: USB Audio : USB Audio : capture 1" };
+            Assert.Equal(new[] { "ALC892 Analog", "USB Audio" }, SOLTADEX.Windows.SoundDevice.ReadAlsaDeviceNames(pcm, true));
+            Assert.Equal(new[] { "ALC892 Analog", "ALC892 Digital" }, SOLTADEX.Windows.SoundDevice.ReadAlsaDeviceNames(pcm, false));
+
+            // This machine's own devices, whatever they are: listed by index, a sound card when any.
+            List<SOLTADEX.Passive.MicrophoneInformation> microphones = SOLTADEX.Windows.SoundDevice.GetMicrophones();
+            List<SOLTADEX.Passive.SpeakerInformation> speakers = SOLTADEX.Windows.SoundDevice.GetSpeakers();
+            for (int i = 0; i < microphones.Count; i++)
+            {
+                Assert.Equal(i, microphones[i].Index);
+            }
+            Assert.Equal(microphones.Count > 0 || speakers.Count > 0, SOLTADEX.Windows.SoundDevice.IsSoundCardInstalled());
+        }
     }
 }

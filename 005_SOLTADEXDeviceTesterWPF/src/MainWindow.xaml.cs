@@ -325,7 +325,7 @@ namespace SOLTADEX.DeviceTester.WPF
 
             // This flag is read later by button_start_Click to skip the camera connection, so it
             // must be refreshed on every selection change, including the change caused by Refresh.
-            cameraInvalid = SOLTADEX.Windows.Camera.GetCameraState(this.ComboBox_camera.SelectedIndex) == DeviceState.InValid;
+            cameraInvalid = SOLTADEX.Windows.Camera.GetCameraState(this.ComboBox_camera.SelectedIndex) == DeviceState.Invalid;
             if (cameraInvalid)
             {
                 camera_error.Content = "目标摄像头无效！";

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using SOLTADEX.Engine.DShow.Core;
 using SOLTADEX.Passive;
+using SOLTADEX.Tools;
 
 namespace SOLTADEX.Windows
 {

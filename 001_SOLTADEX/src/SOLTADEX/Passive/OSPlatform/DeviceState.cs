@@ -1,4 +1,4 @@
-namespace SOLTADEX.Passive.OSPlatform
+namespace SOLTADEX.Passive
 {
     /// <summary>
     /// 终端设备的当前状态。
