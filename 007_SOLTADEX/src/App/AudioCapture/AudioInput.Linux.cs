@@ -701,7 +701,7 @@ namespace App.AudioCapture
                 // Marked ready before the checks, so each failure path below has to set it back to
                 // false before throwing.
                 SetMicrophoneReady(true);
-                if (!SOLTADEX.Linux.SoundDevice.IsSoundCardInstalled())
+                if (!SOLTADEX.Windows.SoundDevice.IsSoundCardInstalled())
                 {
                     SetMicrophoneReady(false);
                     throw new Exception(ResourceStringLoader.LoadResourceString(23982));
