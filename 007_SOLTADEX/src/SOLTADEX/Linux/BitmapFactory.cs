@@ -42,6 +42,23 @@ namespace IoLu2Ej3bGrqR1Ks2aG
         }
 
         /// <summary>
+        /// Builds a width x height bitmap from a decoded frame: 4 bytes a pixel, row by row, in
+        /// the order B, G, R, A (32-bit ARGB as it lies in memory).
+        /// </summary>
+        public static Bitmap CreateBitmap(byte[] data, int width, int height)
+        {
+            Bitmap bitmap = new Bitmap(width, height);
+            using (BitmapLock bits = bitmap.Lock())
+            {
+                for (int i = 0; i < width * height; i++)
+                {
+                    bits.SetPixel(i % width, i / width, data[i * 4 + 3], data[i * 4 + 2], data[i * 4 + 1], data[i * 4]);
+                }
+            }
+            return bitmap;
+        }
+
+        /// <summary>
         /// Encodes the image as PNG; null for no image.
         /// </summary>
         public static byte[] SoltadexImageToBytes(SoltadexImage image)
