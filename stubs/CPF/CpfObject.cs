@@ -134,6 +134,22 @@ namespace CPF
         public static Cursor Wait { get; } = new Cursor("Wait");
 
         public static Cursor Hand { get; } = new Cursor("Hand");
+
+        public static Cursor Cross { get; } = new Cursor("Cross");
+
+        public static Cursor No { get; } = new Cursor("No");
+
+        public static Cursor DragCopy { get; } = new Cursor("DragCopy");
+
+        public static Cursor SizeAll { get; } = new Cursor("SizeAll");
+
+        public static Cursor SizeNorthSouth { get; } = new Cursor("SizeNorthSouth");
+
+        public static Cursor SizeWestEast { get; } = new Cursor("SizeWestEast");
+
+        public static Cursor TopLeftCorner { get; } = new Cursor("TopLeftCorner");
+
+        public static Cursor TopRightCorner { get; } = new Cursor("TopRightCorner");
     }
 
     /// <summary>

@@ -11,7 +11,6 @@ using CPF.Controls;
 using GControl = CPF.Controls.Control;
 using SOLTADEX.Linux;
 using CPF.Design;
-using QW72LTjyelNLl6SM2Cr;
 using Point = CPF.Drawing.Point;
 using CPF.Drawing;
 using MainThreadLaunchers;
@@ -135,9 +134,8 @@ namespace PanelControls
         internal void OnPanelKeyDown(object sender, CPF.Input.KeyEventArgs e)
         {
             // The converted key is passed only to PreviewKeyDown. KeyDown and KeyUp receive the
-            // raw CPF key value, so listeners of different events see different codes for the same
-            // key.
-            int convertedKey = KeyCodeConverter.FHA7VrQK8d(e.Key);//按键
+            // raw CPF key value, which is the same number (see KeyCodeConverter).
+            int convertedKey = KeyCodeConverter.ToKeyCode(e.Key);//按键
             if (PreviewKeyDown != null)
             {
                 // The flag is true only when Control is the sole modifier, so Ctrl+Shift reports
@@ -309,7 +307,7 @@ namespace PanelControls
 
         public void SetCursor(SoltadexCursor cursor)
         {
-            this.Cursor = BitmapFactory.zORRR02vrQ(cursor);
+            this.Cursor = BitmapFactory.ToCursor(cursor);
         }
 
         public bool IsCtrlDown()

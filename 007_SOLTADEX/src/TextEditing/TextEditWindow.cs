@@ -22,6 +22,13 @@ namespace TextEditing
 		private string errString;
 		private SOLTADEX.Paint.TextFont textFont;
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public TextEditWindow(string text, SOLTADEX.Paint.TextFont font)
+		{
+			errString = text;
+			textFont = font;
+		}
+
 		#region InitializeComponent
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void InitializeComponent()
@@ -129,9 +136,9 @@ namespace TextEditing
 			{
 				var loc = PointToScreen(new CPF.Drawing.Point(0, 0));
 				// The requested point is offset by the window's current screen origin and divided
-				// by the factor from RenderPanel.COjyqjqufR().
-				MarginLeft = (float)(value.X + loc.X) / PanelControls.RenderPanel.COjyqjqufR();
-				MarginTop = (float)(value.Y + loc.Y) / PanelControls.RenderPanel.COjyqjqufR();
+				// by RenderPanel.RenderScale.
+				MarginLeft = (float)(value.X + loc.X) / PanelControls.RenderPanel.RenderScale;
+				MarginTop = (float)(value.Y + loc.Y) / PanelControls.RenderPanel.RenderScale;
 			}
 		}
 

@@ -132,6 +132,36 @@ namespace IoLu2Ej3bGrqR1Ks2aG
             return new SoltadexImage { Target = bitmap, Size = new System.Drawing.Size(bitmap.Width, bitmap.Height) };
         }
 
+        /// <summary>
+        /// The CPF pointer shape for the cursor; diagonal sizing uses the corner shapes.
+        /// </summary>
+        public static CPF.Cursor ToCursor(SoltadexCursor cursor)
+        {
+            switch (cursor)
+            {
+                case SoltadexCursor.Cross:
+                    return CPF.Cursors.Cross;
+                case SoltadexCursor.Hand:
+                    return CPF.Cursors.Hand;
+                case SoltadexCursor.No:
+                    return CPF.Cursors.No;
+                case SoltadexCursor.Copy:
+                    return CPF.Cursors.DragCopy;
+                case SoltadexCursor.SizeAll:
+                    return CPF.Cursors.SizeAll;
+                case SoltadexCursor.SizeNS:
+                    return CPF.Cursors.SizeNorthSouth;
+                case SoltadexCursor.SizeWE:
+                    return CPF.Cursors.SizeWestEast;
+                case SoltadexCursor.SizeNWSE:
+                    return CPF.Cursors.TopLeftCorner;
+                case SoltadexCursor.SizeNESW:
+                    return CPF.Cursors.TopRightCorner;
+                default:
+                    return CPF.Cursors.Arrow;
+            }
+        }
+
         private static Bitmap ToBitmap(SoltadexImage image)
         {
             if (image == null)
