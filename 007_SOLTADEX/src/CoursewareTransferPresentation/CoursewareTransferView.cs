@@ -92,7 +92,7 @@ internal class CoursewareTransferView : Control, ICoursewareTransferView
 	}
 
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-	public void ShowFileTransProgress(string ssCourseId, ulong totalSize, ulong transferredSize)
+	public void ShowFileTransProgress(string ssCourseId, ulong transferredSize, ulong totalSize)
 	{
 		// May be called from a transfer thread; the update is marshalled to the main thread.
 		MainThreadInvoker.RunWithThreeValues<string, ulong, ulong>(UpdateFileProgress, ssCourseId, totalSize, transferredSize);
