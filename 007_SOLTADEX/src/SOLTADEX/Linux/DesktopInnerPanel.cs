@@ -8,10 +8,15 @@ using CPF.Controls;
 using ESBasic;
 using System.Diagnostics;
 using SOLTADEX.Passive;
+using SOLTADEX.Passive.Video;
+using IoLu2Ej3bGrqR1Ks2aG;
 using System.Drawing;
 using Multimedia.Client;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
+using Bitmap = CPF.Drawing.Bitmap;
+using Brush = CPF.Drawing.Brush;
+using Font = CPF.Drawing.Font;
 
 namespace SOLTADEX.Linux
 {
