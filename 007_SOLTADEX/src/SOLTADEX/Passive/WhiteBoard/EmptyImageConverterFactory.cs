@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using SOLTADEX.Engine.WhiteBoard;
 
 namespace SOLTADEX.Passive.WhiteBoard
 {
