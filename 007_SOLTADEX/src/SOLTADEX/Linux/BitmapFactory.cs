@@ -42,6 +42,23 @@ namespace IoLu2Ej3bGrqR1Ks2aG
         }
 
         /// <summary>
+        /// Builds a width x height bitmap from a decoded frame: 4 bytes a pixel, row by row, in
+        /// the order B, G, R, A (32-bit ARGB as it lies in memory).
+        /// </summary>
+        public static Bitmap CreateBitmap(byte[] data, int width, int height)
+        {
+            Bitmap bitmap = new Bitmap(width, height);
+            using (BitmapLock bits = bitmap.Lock())
+            {
+                for (int i = 0; i < width * height; i++)
+                {
+                    bits.SetPixel(i % width, i / width, data[i * 4 + 3], data[i * 4 + 2], data[i * 4 + 1], data[i * 4]);
+                }
+            }
+            return bitmap;
+        }
+
+        /// <summary>
         /// Encodes the image as PNG; null for no image.
         /// </summary>
         public static byte[] SoltadexImageToBytes(SoltadexImage image)
@@ -113,6 +130,36 @@ namespace IoLu2Ej3bGrqR1Ks2aG
         {
             Bitmap bitmap = new Bitmap(Image.FromFile(path));
             return new SoltadexImage { Target = bitmap, Size = new System.Drawing.Size(bitmap.Width, bitmap.Height) };
+        }
+
+        /// <summary>
+        /// The CPF pointer shape for the cursor; diagonal sizing uses the corner shapes.
+        /// </summary>
+        public static CPF.Cursor ToCursor(SoltadexCursor cursor)
+        {
+            switch (cursor)
+            {
+                case SoltadexCursor.Cross:
+                    return CPF.Cursors.Cross;
+                case SoltadexCursor.Hand:
+                    return CPF.Cursors.Hand;
+                case SoltadexCursor.No:
+                    return CPF.Cursors.No;
+                case SoltadexCursor.Copy:
+                    return CPF.Cursors.DragCopy;
+                case SoltadexCursor.SizeAll:
+                    return CPF.Cursors.SizeAll;
+                case SoltadexCursor.SizeNS:
+                    return CPF.Cursors.SizeNorthSouth;
+                case SoltadexCursor.SizeWE:
+                    return CPF.Cursors.SizeWestEast;
+                case SoltadexCursor.SizeNWSE:
+                    return CPF.Cursors.TopLeftCorner;
+                case SoltadexCursor.SizeNESW:
+                    return CPF.Cursors.TopRightCorner;
+                default:
+                    return CPF.Cursors.Arrow;
+            }
         }
 
         private static Bitmap ToBitmap(SoltadexImage image)
