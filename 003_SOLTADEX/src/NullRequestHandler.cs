@@ -1,7 +1,7 @@
 /// <summary>
 /// Handler that ignores information messages and answers every query with null.
 /// </summary>
-internal class NullRequestHandler : IRequestHandler
+internal class NullRequestHandler : InformationHandling.IInformationHandler
 {
     public void HandleInformation(string userID, int informationTypeInt, byte[] contract)
     {

@@ -20,6 +20,8 @@ namespace ObjectTracking
             this.SenderID = senderID;
         }
 
+        public string SenderID { get; private set; }
+
         /// <summary>
         /// A copy is taken under the lock so callers can enumerate it while other threads add or
         /// remove receivers.
@@ -70,11 +72,11 @@ namespace ObjectTracking
             {
                 // Starting at -1 makes the first index handed out 0 when no IDs are stored yet.
                 int key = -1;
-                foreach (string id in this.indexManager.KeyList)
+                foreach (string id in this.indexManager.GetKeyList())
                 {
-                    if (this.indexManager.GetObject(id) > key)
+                    if (this.indexManager.Get(id) > key)
                     {
-                        key = this.indexManager.GetObject(id);
+                        key = this.indexManager.Get(id);
                     }
                 }
 

@@ -17,13 +17,13 @@ namespace SOLTADEX.Communication.Platform.Platform
 		{
 			// An unknown token gives null. sourceServerID is not used in the lookup.
 			string serverID;
-			if (!this.serverTokens.KeyExists(serverToken))
+			if (!this.serverTokens.Contains(serverToken))
 			{
 				serverID = null;
 			}
 			else
 			{
-				serverID = this.serverTokens[serverToken];
+				serverID = this.serverTokens.Get(serverToken);
 			}
 			return serverID;
 		}
@@ -31,7 +31,7 @@ namespace SOLTADEX.Communication.Platform.Platform
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void RemoveToken(string serverToken)
 		{
-			this.serverTokens.RemoveByKey(serverToken);
+			this.serverTokens.Remove(serverToken);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
