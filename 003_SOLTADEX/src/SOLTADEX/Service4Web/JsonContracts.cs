@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SOLTADEX.Network;
-using SOLTADEX.Config;
 
 namespace SOLTADEX.Service4Web
 {

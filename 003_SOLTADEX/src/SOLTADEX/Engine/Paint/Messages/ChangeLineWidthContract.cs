@@ -1,6 +1,3 @@
-using SOLTADEX.Network;
-using SOLTADEX.Engine.NetworkTransmit;
-
 namespace SOLTADEX.Engine.Paint.Messages
 {
     /// <summary>

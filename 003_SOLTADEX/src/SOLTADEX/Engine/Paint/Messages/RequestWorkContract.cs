@@ -1,7 +1,5 @@
 using ESBasic;
 using SOLTADEX.Communication.Basic;
-using SOLTADEX.Communication.Basic.Engine;
-using SOLTADEX.Communication.Basic.Engine.ContractStyle.Stream;
 using SOLTADEX.Communication;
 
 namespace SOLTADEX.Engine.Paint.Messages
