@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using Codec.Text;
-using Messaging.Envelopes;
+using App.Messages;
 
 namespace Addressing
 {

@@ -1,6 +1,6 @@
 using System.Net;
 using System.Runtime.CompilerServices;
-using Messaging.Envelopes;
+using App.Messages;
 
 namespace Messaging4
 {

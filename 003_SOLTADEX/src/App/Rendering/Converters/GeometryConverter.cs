@@ -14,29 +14,21 @@ namespace App.Rendering.Converters
         public static System.Windows.Input.Cursor ToWpfCursor(SoltadexCursor c)
         {
             #region
-            if (c == SoltadexCursor.ArrowCursor)
+            if (c == SoltadexCursor.Default)
                 return System.Windows.Input.Cursors.Arrow;
-            if (c == SoltadexCursor.CrossCursor)
+            if (c == SoltadexCursor.Cross)
                 return System.Windows.Input.Cursors.Cross;
-            if (c == SoltadexCursor.HandPointingCursor)
+            if (c == SoltadexCursor.Hand)
                 return System.Windows.Input.Cursors.Hand;
-            if (c == SoltadexCursor.HelpCursor)
-                return System.Windows.Input.Cursors.Help;
-            if (c == SoltadexCursor.IBeamCursor)
-                return System.Windows.Input.Cursors.IBeam;
-            if (c == SoltadexCursor.WaitCursor)
-                return System.Windows.Input.Cursors.Wait;
-            if (c == SoltadexCursor.PenCursor)
-                return System.Windows.Input.Cursors.Pen;
-            if (c == SoltadexCursor.SizeAllCursor)
+            if (c == SoltadexCursor.SizeAll)
                 return System.Windows.Input.Cursors.SizeAll;
-            if (c == SoltadexCursor.SizeNESWCursor)
+            if (c == SoltadexCursor.SizeNESW)
                 return System.Windows.Input.Cursors.SizeNESW;
-            if (c == SoltadexCursor.SizeNSCursor)
+            if (c == SoltadexCursor.SizeNS)
                 return System.Windows.Input.Cursors.SizeNS;
-            if (c == SoltadexCursor.SizeNWSECursor)
+            if (c == SoltadexCursor.SizeNWSE)
                 return System.Windows.Input.Cursors.SizeNWSE;
-            if (c == SoltadexCursor.SizeWECursor)
+            if (c == SoltadexCursor.SizeWE)
                 return System.Windows.Input.Cursors.SizeWE;
             return System.Windows.Input.Cursors.Arrow;
             #endregion
