@@ -37,7 +37,7 @@ namespace SOLTADEX.Communication.Platform.Platform
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Dictionary<string, string> GetAllServerTokens()
 		{
-			// Returns the manager's own dictionary, so callers see later changes.
+			// ObjectManager.ObjectDictionary is a copy of the map, so later changes do not show in it.
 			return this.serverTokens.ObjectDictionary;
 		}
 	}
