@@ -7,7 +7,7 @@ namespace KeyNaming
     /// </summary>
     internal class DefaultKeyNamer : IMessageTypeFactory
     {
-        public string ToKeyName(int messageType)
+        public string GetKeyName(int messageType)
         {
             return messageType.ToString();
         }

@@ -3,7 +3,7 @@ namespace App.Messaging2
     /// <summary>
     /// Handler that ignores incoming information and answers no query.
     /// </summary>
-    internal class MessageHandler : Contracts3.IInformationHandler
+    internal class MessageHandler : InformationHandling.IInformationHandler
     {
         public MessageHandler()
         {
