@@ -14,21 +14,29 @@ namespace App.Rendering.Converters
         public static System.Windows.Input.Cursor ToWpfCursor(SoltadexCursor c)
         {
             #region
-            if (c == SoltadexCursor.Default)
+            if (c == SoltadexCursor.ArrowCursor)
                 return System.Windows.Input.Cursors.Arrow;
-            if (c == SoltadexCursor.Cross)
+            if (c == SoltadexCursor.CrossCursor)
                 return System.Windows.Input.Cursors.Cross;
-            if (c == SoltadexCursor.Hand)
+            if (c == SoltadexCursor.HandPointingCursor)
                 return System.Windows.Input.Cursors.Hand;
-            if (c == SoltadexCursor.SizeAll)
+            if (c == SoltadexCursor.HelpCursor)
+                return System.Windows.Input.Cursors.Help;
+            if (c == SoltadexCursor.IBeamCursor)
+                return System.Windows.Input.Cursors.IBeam;
+            if (c == SoltadexCursor.WaitCursor)
+                return System.Windows.Input.Cursors.Wait;
+            if (c == SoltadexCursor.PenCursor)
+                return System.Windows.Input.Cursors.Pen;
+            if (c == SoltadexCursor.SizeAllCursor)
                 return System.Windows.Input.Cursors.SizeAll;
-            if (c == SoltadexCursor.SizeNESW)
+            if (c == SoltadexCursor.SizeNESWCursor)
                 return System.Windows.Input.Cursors.SizeNESW;
-            if (c == SoltadexCursor.SizeNS)
+            if (c == SoltadexCursor.SizeNSCursor)
                 return System.Windows.Input.Cursors.SizeNS;
-            if (c == SoltadexCursor.SizeNWSE)
+            if (c == SoltadexCursor.SizeNWSECursor)
                 return System.Windows.Input.Cursors.SizeNWSE;
-            if (c == SoltadexCursor.SizeWE)
+            if (c == SoltadexCursor.SizeWECursor)
                 return System.Windows.Input.Cursors.SizeWE;
             return System.Windows.Input.Cursors.Arrow;
             #endregion
