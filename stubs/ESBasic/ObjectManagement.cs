@@ -1,4 +1,5 @@
 // A replacement for the outside utility library ESBasic, which can't be had: written from its callers in this tree.
+using System;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -268,6 +269,31 @@ namespace ESBasic.ObjectManagement.Managers
             lock (this.locker)
             {
                 return this.objectDictionary.ContainsKey(key);
+            }
+        }
+
+        /// <summary>Removes every object the predicate holds true for.</summary>
+        public void RemoveByPredication(Predicate<TObject> predicate)
+        {
+            List<TObject> removed = new List<TObject>();
+            lock (this.locker)
+            {
+                foreach (TPKey key in new List<TPKey>(this.objectDictionary.Keys))
+                {
+                    TObject obj = this.objectDictionary[key];
+                    if (predicate(obj))
+                    {
+                        this.objectDictionary.Remove(key);
+                        removed.Add(obj);
+                    }
+                }
+            }
+            if (this.ObjectUnregistered != null)
+            {
+                foreach (TObject obj in removed)
+                {
+                    this.ObjectUnregistered(obj);
+                }
             }
         }
 

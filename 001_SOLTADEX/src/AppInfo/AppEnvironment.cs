@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using hQDma6QV23yrd9MeF8X;
 
 
 namespace AppInfo
@@ -26,11 +27,11 @@ namespace AppInfo
                 // The upper bound is exclusive, so the seed falls in 1000000..4999999.
                 SessionSeed = r.Next(1000000, 5000000);
                 // A null result is retried once. If it is still null, DeviceCode stays null.
-                DeviceCode = NetworkTools.NetworkHelper.GetPrimaryIPAddress();
+                DeviceCode = Win32NetTool.GetFirstLocalIPv4();
 
                 if (DeviceCode == null)
                 {
-                    DeviceCode = NetworkTools.NetworkHelper.GetPrimaryIPAddress();
+                    DeviceCode = Win32NetTool.GetFirstLocalIPv4();
                 }
                 AppPath = AppDomain.CurrentDomain.BaseDirectory + AppDomain.CurrentDomain.FriendlyName;
             }
