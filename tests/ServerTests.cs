@@ -1,3 +1,8 @@
+using System.IO;
+using System.Net.Sockets;
+using ChannelRequests;
+using SOLTADEX.Communication.Plus.Application.Basic;
+using SOLTADEX.Packets.Sudp.Enterprise;
 using SOLTADEX.Server;
 using Xunit;
 
@@ -8,7 +13,7 @@ namespace SOLTADEX.Tests
         [Fact]
         public void DefaultUserVerifier_AppliesTheIDLengthLimitAndTheAuthorizedUser()
         {
-            DefaultUserVerifier verifier = new DefaultUserVerifier();
+            SOLTADEX.Server.DefaultUserVerifier verifier = new SOLTADEX.Server.DefaultUserVerifier();
             try
             {
                 GlobalUtil.SetMaxLengthOfUserID(4);
@@ -26,6 +31,33 @@ namespace SOLTADEX.Tests
             {
                 GlobalUtil.SetAuthorizedUser(null, null);
                 GlobalUtil.SetMaxLengthOfUserID(20);
+            }
+        }
+
+        [Fact]
+        public void Server_ListensAndRefusesALogonWithoutTheLicensedSystemToken()
+        {
+            IMultimediaServer server = MultimediaServerFactory.CreateMultimediaServer(0, new SOLTADEX.Server.DefaultUserVerifier(), false, null);
+            try
+            {
+                using (TcpClient client = new TcpClient("127.0.0.1", server.Port))
+                {
+                    BasicMessageTypeRoom types = new BasicMessageTypeRoom();
+                    types.Initialize();
+                    MessageBuilder builder = new MessageBuilder();
+                    byte[] logon = builder.BuildNotifySudpPacket<ReqLogonContract>("aa01", types.Logon, new ReqLogonContract("pw", "aa01", "token"), "").ToStream();
+                    client.GetStream().Write(logon, 0, logon.Length);
+
+                    Message answer = Message.Read(new BinaryReader(client.GetStream()), 1 << 20);
+                    Assert.Equal(types.Logon, answer.Header.MessageType);
+                    Assert.Equal(LogonResult.Failed, builder.GetContractFromPacket<ResLogonContract>(answer).LogonResult);
+                    Assert.False(server.IsUserOnLine("aa01"));
+                    Assert.Empty(server.GetOnlineUserList());
+                }
+            }
+            finally
+            {
+                server.Close();
             }
         }
     }

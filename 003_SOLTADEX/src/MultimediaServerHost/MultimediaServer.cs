@@ -7,18 +7,22 @@ namespace MultimediaServerHost
 	internal partial class MultimediaServer
 		: IMultimediaServer
 	{
+		private Thread4MMS engine;
+		private ESBasic.Loggers.LogPool customDebugger = new ESBasic.Loggers.LogPool(new SOLTADEXConfiguration().RootLogFolder + "\\MultimediaServer");
+		private string specialRoomSystemSN;
+
 		/// <summary>
 		/// Builds a log pool under the configured root log folder's "MultimediaServer" subfolder
 		/// and passes it to the logger overload.
 		/// </summary>
-		public MultimediaServer(int listenPort, IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard)
+		public MultimediaServer(int listenPort, SOLTADEX.Server.IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard)
 			: this(listenPort, userVerifier, config, hasSharedWhiteBoard, new ESBasic.Loggers.LogPool(config.RootLogFolder + "\\MultimediaServer")) { }
 
 		/// <summary>
 		/// Same as the log-pool constructor, then records the given SN through
 		/// SetSpecialRoomSystemSN once the engine exists.
 		/// </summary>
-		public MultimediaServer(int listenPort, IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard, string specialUserSNOnBroadcast)
+		public MultimediaServer(int listenPort, SOLTADEX.Server.IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard, string specialUserSNOnBroadcast)
 			: this(listenPort, userVerifier, config, hasSharedWhiteBoard, new ESBasic.Loggers.LogPool(config.RootLogFolder + "\\MultimediaServer")) 
 		{
 			this.SetSpecialRoomSystemSN(specialUserSNOnBroadcast);
@@ -28,10 +32,17 @@ namespace MultimediaServerHost
 		/// All work is delegated to the Thread4MMS engine created here; the other constructors
 		/// chain to this one.
 		/// </summary>
-		public MultimediaServer(int listenPort, IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard, ESBasic.Loggers.IAgileLogger logger)
+		public MultimediaServer(int listenPort, SOLTADEX.Server.IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard, ESBasic.Loggers.IAgileLogger logger)
 		{
 			customDebugger.L(ESBasic.Loggers.LogLevel.Debug, "Multimecia Server is constructing...");
 			this.engine = new Thread4MMS(listenPort, userVerifier, config, hasSharedWhiteBoard, logger);
+			this.engine.UserConnected += delegate(string userID) { if (this.UserConnected != null) { this.UserConnected(userID); } };
+			this.engine.UserDisconnected += delegate(string userID) { if (this.UserDisconnected != null) { this.UserDisconnected(userID); } };
+		}
+
+		private void SetSpecialRoomSystemSN(string sn)
+		{
+			this.specialRoomSystemSN = sn;
 		}
 
 		/// <summary>
@@ -84,33 +95,26 @@ namespace MultimediaServerHost
 
 		public event ESBasic.CbGeneric<string, string, SOLTADEX.Passive.MicroMessages.MicroMessage> MicroMessagePostFailed;
 
-		/// <summary>
-		/// Always 0, whatever listen port was passed to the constructor.
-		/// </summary>
 		public int Port {
 			get {
-				return 0;
+				return this.engine.Port;
 			}
 		}
 		public int UserCount
 		{
 			get {
-				return 0;
+				return this.engine.GetAllUsers().Count;
 			}
 		}
 
-		/// <summary>
-		/// Always false and GetOnlineUserList always null here, so online checks cannot rely on
-		/// this facade.
-		/// </summary>
 		public bool IsUserOnLine(string uSN)
 		{
-			return false;
+			return this.engine.IsUserOnLine(uSN);
 		}
 
 		public List<string> GetOnlineUserList()
 		{
-			return null;
+			return this.engine.GetAllUsers();
 		}
 
 
@@ -126,9 +130,40 @@ namespace MultimediaServerHost
 		public event ESBasic.CbGeneric<string> UserDisconnected;
 		public event ESBasic.CbGeneric<string> UserConnected;
 
+		public IGuestFilter GuestFilter { get; set; }
+
+		public ServerAdvancedOptions Advanced
+		{
+			get {
+				return ServerAdvancedOptions.GetInstance();
+			}
+		}
+
+		public string CoursewaresRootPath { get; set; }
+
+		public event ESBasic.CbGeneric<string, string, SOLTADEX.Passive.ShortMessages.AudioMessage> AudioMessagePostFailed;
+		public event ESBasic.CbGeneric<SOLTADEX.Contracts.ChatType, string, string> SomeoneJoinChatGroup;
+		public event ESBasic.CbGeneric<SOLTADEX.Contracts.ChatType, string, string> SomeoneQuitChatGroup;
+		public event ESBasic.CbGeneric<MultimediaDeviceType, string, string> FrameDiscarded;
+
+		/// <summary>
+		/// Audio messages, chat groups, coursewares and frames go through the server's information
+		/// handler, which the engine does not run yet.
+		/// </summary>
+		public void SendAudioMessage(string destUserID, SOLTADEX.Passive.ShortMessages.AudioMessage msg)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public void RefreshCoursewares(string whiteBoardID)
+		{
+			throw new System.NotSupportedException();
+		}
+
 
 		public void Close()
 		{
+			this.engine.Close();
 		}
 
 	}

@@ -5,6 +5,8 @@ using SOLTADEX.Communication.Basic;
 using SOLTADEX.Communication.Plus.Application.Basic;
 using SOLTADEX.Packets.Sudp.Enterprise;
 using ESBasic;
+using App.Processing.Contracts;
+using ChannelMessage = ChannelRequests.Message;
 
 namespace RoomMessaging
 {

@@ -1,3 +1,5 @@
+using ChannelRequests;
+
 namespace App.Processing.Contracts
 {
 	/// <summary>

@@ -1,0 +1,9 @@
+namespace ChannelBusyGuessing
+{
+    /// <summary>
+    /// How busy the server guesses the users' channels to be.
+    /// </summary>
+    internal class ChannelBusyState
+    {
+    }
+}

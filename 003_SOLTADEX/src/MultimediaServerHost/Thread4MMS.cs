@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ChannelRequests;
+using ESBasic;
+using ESBasic.Loggers;
+using PeerSessions;
+using RoomMessaging;
+using SOLTADEX;
+using SOLTADEX.Communication.Basic;
+using SOLTADEX.Communication.Basic.Server;
+using SOLTADEX.Communication.Plus.Application.Basic;
+using SOLTADEX.Packets.Sudp.Enterprise;
+using UserVerification;
+
+namespace MultimediaServerHost
+{
+    /// <summary>
+    /// The multimedia server's engine. It accepts TCP connections on the listen port and reads
+    /// messages from each; the basic ones (logon, heartbeat, ping, kick-out, online queries) go to
+    /// RoomMessageHandler, which verifies a logon through PlatformUserVerifier and the application's
+    /// verifier. A connection that has logged on is its user's: any other message it sends goes to
+    /// the user its header names.
+    /// </summary>
+    internal class Thread4MMS : IUserManager, IMessageSender
+    {
+        private TcpListener listener;
+        private IAgileLogger logger;
+        private BasicMessageTypeRoom messageTypes = new BasicMessageTypeRoom();
+        private RoomMessageHandler roomMessageHandler = new RoomMessageHandler();
+        private UserRegistry users = new UserRegistry();
+        private Dictionary<IPEndPoint, Connection> connections = new Dictionary<IPEndPoint, Connection>();
+        private volatile bool closed;
+
+        public Thread4MMS(int port, SOLTADEX.Server.IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard, IAgileLogger logger)
+        {
+            this.logger = logger;
+            this.RelogonMode = RelogonModeInEnterprise.ReplaceOld;
+            this.messageTypes.Initialize();
+
+            PlatformUserVerifier verifier = new PlatformUserVerifier();
+            verifier.Bind(userVerifier, null, this, logger);
+            MyDocker.Instance = new FriendFilter(this.users);
+            this.roomMessageHandler.MessageTypes = this.messageTypes;
+            this.roomMessageHandler.MessageBuilder = new MessageBuilder();
+            this.roomMessageHandler.MessageSender = this;
+            this.roomMessageHandler.UserManager = this;
+            this.roomMessageHandler.UserVerifier = verifier;
+            this.roomMessageHandler.OnlineChecker = MyDocker.Instance;
+            this.roomMessageHandler.UserLoggedOn += this.OnUserLoggedOn;
+            this.roomMessageHandler.SubscribeToPushOuts();
+
+            this.listener = new TcpListener(IPAddress.Any, port);
+            this.listener.Start();
+            this.Port = ((IPEndPoint)this.listener.LocalEndpoint).Port;
+            // A foreground thread: the server's process lives as long as it listens.
+            new Thread(this.Accept).Start();
+        }
+
+        public int Port { get; private set; }
+
+        public RelogonModeInEnterprise RelogonMode { get; set; }
+
+        public event CbGeneric<string> UserConnected;
+
+        public event CbGeneric<string> UserDisconnected;
+
+        public event CbGeneric<UserModel.UserInfo> SomeOneBeingPushedOut;
+
+        public event CbGeneric<UserModel.UserInfo, DisconnectedType> SomeOneDisconnected;
+
+        public IPEndPoint GetUserIpe(string userID)
+        {
+            return this.users.GetEndPoint(userID);
+        }
+
+        public List<string> GetAllUsers()
+        {
+            return this.users.GetUserIds();
+        }
+
+        public bool IsUserOnLine(string userID)
+        {
+            return this.users.ContainsUser(userID);
+        }
+
+        public void PostMessage(Message message, ActionTypeOnChannelIsBusy action)
+        {
+            this.PostMessage(message, this.users.GetEndPoint(message.Header.DestUserID), action);
+        }
+
+        public void PostMessage(Message message, IPEndPoint ipe, ActionTypeOnChannelIsBusy action)
+        {
+            Connection connection = null;
+            lock (this.connections)
+            {
+                if (ipe == null || !this.connections.TryGetValue(ipe, out connection))
+                {
+                    return;
+                }
+            }
+
+            connection.Send(message);
+        }
+
+        public void SendMicroMessage(string toUserSN, SOLTADEX.Passive.MicroMessages.MicroMessage message)
+        {
+            // No message type carries a micro message, and no client reads one.
+            throw new NotSupportedException();
+        }
+
+        public void Close()
+        {
+            this.closed = true;
+            this.listener.Stop();
+            lock (this.connections)
+            {
+                foreach (Connection connection in this.connections.Values)
+                {
+                    connection.Client.Close();
+                }
+            }
+        }
+
+        private void Accept()
+        {
+            while (!this.closed)
+            {
+                TcpClient client;
+                try
+                {
+                    client = this.listener.AcceptTcpClient();
+                }
+                catch (SocketException)
+                {
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+
+                Connection connection = new Connection(client);
+                lock (this.connections)
+                {
+                    this.connections[connection.EndPoint] = connection;
+                }
+
+                Thread reader = new Thread(() => this.Receive(connection));
+                reader.IsBackground = true;
+                reader.Start();
+            }
+        }
+
+        private void Receive(Connection connection)
+        {
+            try
+            {
+                BinaryReader reader = new BinaryReader(connection.Client.GetStream());
+                while (true)
+                {
+                    Message message = Message.Read(reader, GlobalUtil.MaxLengthOfMessage);
+                    message.SourceAddress = connection.EndPoint;
+                    this.Dispatch(connection, message);
+                }
+            }
+            catch (Exception ex)
+            {
+                if (!(ex is IOException || ex is EndOfStreamException || ex is ObjectDisposedException))
+                {
+                    this.logger.Log(ex, "MultimediaServerHost.Thread4MMS.Receive", ErrorLevel.Standard);
+                }
+            }
+
+            this.OnDisconnected(connection);
+        }
+
+        private void Dispatch(Connection connection, Message message)
+        {
+            int type = message.Header.MessageType;
+            if (connection.UserID == null && type != this.messageTypes.Logon)
+            {
+                // Until its user has logged on, a connection may only log on.
+                return;
+            }
+
+            if (connection.UserID != null)
+            {
+                message.Header.UserID = connection.UserID;
+            }
+
+            if (this.roomMessageHandler.CanProcess(type))
+            {
+                Message answer = this.roomMessageHandler.ProcessMessage(message);
+                if (answer != null)
+                {
+                    connection.Send(answer);
+                }
+                return;
+            }
+
+            if (!string.IsNullOrEmpty(message.Header.DestUserID))
+            {
+                this.PostMessage(message, ActionTypeOnChannelIsBusy.Continue);
+            }
+        }
+
+        private void OnUserLoggedOn(string userID, IPEndPoint ipe)
+        {
+            Connection connection;
+            Connection old = null;
+            lock (this.connections)
+            {
+                connection = this.connections[ipe];
+                IPEndPoint oldIpe = this.users.GetEndPoint(userID);
+                if (oldIpe != null)
+                {
+                    this.connections.TryGetValue(oldIpe, out old);
+                    this.users.RemoveUser(userID);
+                }
+
+                UserModel.UserInfo user = new UserModel.UserInfo();
+                user.UserID = userID;
+                user.SetEndPoint(ipe);
+                this.users.AddUser(user);
+                connection.UserID = userID;
+            }
+
+            if (old != null && old != connection)
+            {
+                old.UserID = null;
+                UserModel.UserInfo pushedOut = new UserModel.UserInfo();
+                pushedOut.UserID = userID;
+                pushedOut.SetEndPoint(old.EndPoint);
+                pushedOut.PushedOutID = userID;
+                pushedOut.PushedOutPersonIpe = old.EndPoint;
+                if (this.SomeOneBeingPushedOut != null)
+                {
+                    this.SomeOneBeingPushedOut(pushedOut);
+                }
+                if (this.SomeOneDisconnected != null)
+                {
+                    this.SomeOneDisconnected(pushedOut, DisconnectedType.BeingPushedOut);
+                }
+                old.Client.Close();
+            }
+            else if (this.UserConnected != null)
+            {
+                this.UserConnected(userID);
+            }
+        }
+
+        private void OnDisconnected(Connection connection)
+        {
+            string userID;
+            lock (this.connections)
+            {
+                this.connections.Remove(connection.EndPoint);
+                userID = connection.UserID;
+                if (userID == null || !connection.EndPoint.Equals(this.users.GetEndPoint(userID)))
+                {
+                    connection.Client.Close();
+                    return;
+                }
+
+                this.users.RemoveUser(userID);
+            }
+
+            connection.Client.Close();
+            UserModel.UserInfo user = new UserModel.UserInfo();
+            user.UserID = userID;
+            user.SetEndPoint(connection.EndPoint);
+            if (this.SomeOneDisconnected != null)
+            {
+                this.SomeOneDisconnected(user, DisconnectedType.NetworkInterrupted);
+            }
+            if (this.UserDisconnected != null)
+            {
+                this.UserDisconnected(userID);
+            }
+        }
+
+        /// <summary>
+        /// One client's connection; its user once it has logged on.
+        /// </summary>
+        private class Connection
+        {
+            public Connection(TcpClient client)
+            {
+                this.Client = client;
+                this.EndPoint = (IPEndPoint)client.Client.RemoteEndPoint;
+            }
+
+            public TcpClient Client { get; private set; }
+
+            public IPEndPoint EndPoint { get; private set; }
+
+            public string UserID { get; set; }
+
+            public void Send(Message message)
+            {
+                byte[] data = message.ToStream();
+                try
+                {
+                    lock (this)
+                    {
+                        this.Client.GetStream().Write(data, 0, data.Length);
+                    }
+                }
+                catch (IOException)
+                {
+                    // The reader of a broken connection ends it.
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
+        }
+    }
+}
