@@ -60,5 +60,32 @@ namespace SOLTADEX.Tests
                 server.Close();
             }
         }
+
+        [Fact]
+        public void Server_AnswersNothingBeforeLogonAndDropsAConnectionThatSendsAnOversizedMessage()
+        {
+            IMultimediaServer server = MultimediaServerFactory.CreateMultimediaServer(0, new SOLTADEX.Server.DefaultUserVerifier(), false, null);
+            try
+            {
+                using (TcpClient client = new TcpClient("127.0.0.1", server.Port))
+                {
+                    BasicMessageTypeRoom types = new BasicMessageTypeRoom();
+                    types.Initialize();
+                    byte[] query = new MessageBuilder().BuildNotifySudpPacket<ResUsersContract>("aa01", types.GetAllOnlineUsers, null, "").ToStream();
+                    client.GetStream().Write(query, 0, query.Length);
+
+                    byte[] oversized = new Message(new MessageHeader(types.HeartBeat, 0, "aa01", ""), null).ToStream();
+                    System.BitConverter.GetBytes(GlobalUtil.MaxLengthOfMessage + 1).CopyTo(oversized, oversized.Length - 4);
+                    client.GetStream().Write(oversized, 0, oversized.Length);
+
+                    client.ReceiveTimeout = 5000;
+                    Assert.Equal(0, client.GetStream().Read(new byte[16], 0, 16));
+                }
+            }
+            finally
+            {
+                server.Close();
+            }
+        }
     }
 }
