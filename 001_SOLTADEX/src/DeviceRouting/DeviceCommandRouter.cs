@@ -7,16 +7,16 @@ namespace DeviceRouting
 {
     internal interface DeviceCommandRouter
     {
-        ConnectResult HandleConnect(string p0, MultimediaDeviceType p1);
+        ConnectResult ConnectDevice(string p0, MultimediaDeviceType p1);
 
-        void HandleDisconnect(string p0, MultimediaDeviceType p1);
+        void DisconnectDevice(string p0, MultimediaDeviceType p1);
 
-        void HandleCommand(string p0, MultimediaDeviceType p1, int p2, byte[] p3);
+        void SendDeviceData(string p0, MultimediaDeviceType p1, int p2, byte[] p3);
 
         /// <summary>
-        /// Returns bytes, unlike HandleCommand, which is void.
+        /// Returns bytes, unlike SendDeviceData, which is void.
         /// </summary>
-        byte[] HandleQuery(string p0, MultimediaDeviceType p1, int p2, byte[] p3);
+        byte[] ReceiveDeviceData(string p0, MultimediaDeviceType p1, int p2, byte[] p3);
 
         bool DeviceIsWorking(MultimediaDeviceType p0);
 
@@ -25,12 +25,12 @@ namespace DeviceRouting
         bool IsGuestPresent(string p0);
 
         /// <summary>
-        /// Join and exit share one signature; swapping the calls compiles without error.
+        /// Message and notice share one signature; swapping the calls compiles without error.
         /// </summary>
-        void HandleJoinChatGroup(string p0, string p1, ChatType p2);
+        void SendChatMessage(string p0, string p1, ChatType p2);
 
-        void HandleExitChatGroup(string p0, string p1, ChatType p2);
+        void SendChatNotice(string p0, string p1, ChatType p2);
 
-        void HandleCustomMessage(string p0, string p1);
+        void RemoveGuest(string p0, string p1);
     }
 }
