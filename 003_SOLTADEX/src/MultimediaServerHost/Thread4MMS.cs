@@ -247,7 +247,7 @@ namespace MultimediaServerHost
                 }
                 old.Client.Close();
             }
-            else if (this.UserConnected != null)
+            else if (old == null && this.UserConnected != null)
             {
                 this.UserConnected(userID);
             }
