@@ -103,7 +103,7 @@ namespace MultimediaServerHost
 		public int UserCount
 		{
 			get {
-				return this.engine.GetAllUsers().Count;
+				return this.engine.UserCount;
 			}
 		}
 

@@ -62,6 +62,11 @@ namespace MultimediaServerHost
 
         public int Port { get; private set; }
 
+        public int UserCount
+        {
+            get { return this.users.GetUserCount(); }
+        }
+
         public RelogonModeInEnterprise RelogonMode { get; set; }
 
         public event CbGeneric<string> UserConnected;
@@ -222,19 +227,14 @@ namespace MultimediaServerHost
                     this.users.RemoveUser(userID);
                 }
 
-                UserModel.UserInfo user = new UserModel.UserInfo();
-                user.UserID = userID;
-                user.SetEndPoint(ipe);
-                this.users.AddUser(user);
+                this.users.AddUser(NewUserInfo(userID, ipe));
                 connection.UserID = userID;
             }
 
             if (old != null && old != connection)
             {
                 old.UserID = null;
-                UserModel.UserInfo pushedOut = new UserModel.UserInfo();
-                pushedOut.UserID = userID;
-                pushedOut.SetEndPoint(old.EndPoint);
+                UserModel.UserInfo pushedOut = NewUserInfo(userID, old.EndPoint);
                 pushedOut.PushedOutID = userID;
                 pushedOut.PushedOutPersonIpe = old.EndPoint;
                 if (this.SomeOneBeingPushedOut != null)
@@ -260,27 +260,38 @@ namespace MultimediaServerHost
             {
                 this.connections.Remove(connection.EndPoint);
                 userID = connection.UserID;
-                if (userID == null || !connection.EndPoint.Equals(this.users.GetEndPoint(userID)))
+                if (userID != null && connection.EndPoint.Equals(this.users.GetEndPoint(userID)))
                 {
-                    connection.Client.Close();
-                    return;
+                    this.users.RemoveUser(userID);
                 }
-
-                this.users.RemoveUser(userID);
+                else
+                {
+                    userID = null;
+                }
             }
 
             connection.Client.Close();
-            UserModel.UserInfo user = new UserModel.UserInfo();
-            user.UserID = userID;
-            user.SetEndPoint(connection.EndPoint);
+            if (userID == null)
+            {
+                return;
+            }
+
             if (this.SomeOneDisconnected != null)
             {
-                this.SomeOneDisconnected(user, DisconnectedType.NetworkInterrupted);
+                this.SomeOneDisconnected(NewUserInfo(userID, connection.EndPoint), DisconnectedType.NetworkInterrupted);
             }
             if (this.UserDisconnected != null)
             {
                 this.UserDisconnected(userID);
             }
+        }
+
+        private static UserModel.UserInfo NewUserInfo(string userID, IPEndPoint ipe)
+        {
+            UserModel.UserInfo user = new UserModel.UserInfo();
+            user.UserID = userID;
+            user.SetEndPoint(ipe);
+            return user;
         }
 
         /// <summary>
