@@ -20,7 +20,7 @@ namespace SOLTADEX.Windows
         /// <summary>
         /// 面板窗口发生变化。
         /// </summary>
-        public event System.Action PanelSizeChanged;
+        public event ESBasic.CbGeneric PanelSizeChanged;
 
         /// <summary>
         /// 渲染窗口的句柄。使用DX进行渲染
@@ -29,6 +29,26 @@ namespace SOLTADEX.Windows
         public IntPtr GetWindowHandle()
         {
             return this.VideoWindowHandle;
+        }
+
+        /// <summary>
+        /// The GPU renders into the hosting window's handle (GetWindowHandle), so the rectangle is
+        /// moved by this panel's offset in that window; when the panel is not hosted yet it is
+        /// returned as given.
+        /// </summary>
+        public Rectangle Translate4GpuRender(Rectangle rectFromCurPanelOrigin)
+        {
+            Rectangle rect = rectFromCurPanelOrigin;
+            this.Dispatcher.Invoke(() =>
+            {
+                System.Windows.Interop.HwndSource src = PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource;
+                if (null != src && null != src.RootVisual)
+                {
+                    System.Windows.Point origin = this.TransformToAncestor(src.RootVisual).Transform(new System.Windows.Point(0, 0));
+                    rect.Offset((int)origin.X, (int)origin.Y);
+                }
+            });
+            return rect;
         }
 
         private IntPtr VideoWindowHandle;
