@@ -20,23 +20,24 @@ namespace SOLTADEX.Windows
     /// </summary>
     public partial class WpfPaintPanel : UserControl, IPaintPanel, IPanel
     {
-        public event Action<bool, System.Drawing.Point> MouseDown;
-        public event Action<bool, System.Drawing.Point> MouseUp;
+        public event ESBasic.CbGeneric<bool, System.Drawing.Point> MouseDown;
+        public event ESBasic.CbGeneric<bool, System.Drawing.Point> MouseUp;
         public event Action<System.Drawing.Point> MouseMove;
-        public event Action<int, bool> PreviewKeyDown;
+        public event ESBasic.CbGeneric<int, bool> PreviewKeyDown;
         public event Action<int> KeyDown;
         public event Action<int> KeyUp;
-        public event Action<int> MouseWheel;
+        public event ESBasic.CbGeneric<int> MouseWheel;
         public event Action Scroll;
-        public event Action SizeChanged;
-        public event Action<System.Drawing.Point, bool> MouseMove2;
+        public event ESBasic.CbGeneric SizeChanged;
+        public event ESBasic.CbGeneric<System.Drawing.Point, bool> MouseMove2;
         public event Action MouseHover;
-        public event Action<ISysRender> Paint;
+        public event ESBasic.CbGeneric<ISysRender> Paint;
 
         private SoltadexMatrix matrix;
         private WpfRenderer renderer;
         private System.Drawing.Point autoScrollPosition;
         private bool isLoaded;
+        private object parentWindow;
 
         /// <summary>
         /// 获取一个值，该值指示此对象是否已被释放。如果为 True 表示已经被释放
@@ -56,8 +57,12 @@ namespace SOLTADEX.Windows
         {
             get
             {
-                return null;
+                return this.parentWindow;
 
+            }
+            set
+            {
+                this.parentWindow = value;
             }
         }
         /// <summary>
@@ -366,7 +371,7 @@ namespace SOLTADEX.Windows
         /// 让某一函数执行，但该函数在GUI主线程中执行
         /// </summary>
         /// <param name="action">函数</param>
-        public void ActionOnUI(Action action)
+        public void ActionOnUI(ESBasic.CbGeneric action)
         {
 
         }
