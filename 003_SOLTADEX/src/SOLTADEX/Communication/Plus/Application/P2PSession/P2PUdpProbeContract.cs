@@ -17,14 +17,14 @@ namespace SOLTADEX.Communication.Plus.Application.P2PSession
 
         public P2PUdpProbeContract(IPEndPoint _endingIPE)
         {
-            // The given IPEndPoint is wrapped in an AgileIPEndPoint rather than stored directly.
-            this.EndingIPE = new AgileIPEndPoint(_endingIPE);
+            // The given IPEndPoint is wrapped in an AgileIPE rather than stored directly.
+            this.EndingIPE = new AgileIPE { IPAddress = _endingIPE.Address.ToString(), Port = _endingIPE.Port };
         }
 
         /// <summary>
         /// 发送的内网节点的公网UDP终结点。
         /// </summary>
-        public AgileIPEndPoint EndingIPE
+        public AgileIPE EndingIPE
         {
             get;
             set;
