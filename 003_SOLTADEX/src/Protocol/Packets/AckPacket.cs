@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using ContentBase = MessageBodies.IMessageBody;
 
 namespace Protocol.Packets
 {
