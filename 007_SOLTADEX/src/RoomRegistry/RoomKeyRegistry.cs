@@ -5,7 +5,6 @@ using System.Reflection;
 using App.Localization;
 using ESBasic.Helpers;
 using MessageTypeNaming;
-using MessageTypeRooms;
 using PushServices;
 
 namespace RoomRegistry
@@ -17,22 +16,22 @@ namespace RoomRegistry
     internal class RoomKeyRegistry : IMessageTypeFactory
     {
         private IDictionary<int, string> messageTypeNames;  //消息类型对消息名称的映射
-        private List<IMessageTypeRoom> roomList;
+        private List<IMessageRoom> roomList;
         private IPushKeyTarget pushTarget;
 
-        public RoomKeyRegistry(IEnumerable<IMessageTypeRoom> rooms, IPushKeyTarget server)
+        public RoomKeyRegistry(IEnumerable<IMessageRoom> rooms, IPushKeyTarget server)
         {
             messageTypeNames = new Dictionary<int, string>();
-            roomList = new List<IMessageTypeRoom>();
+            roomList = new List<IMessageRoom>();
             pushTarget = null;
-            roomList = new List<IMessageTypeRoom>(rooms);
+            roomList = new List<IMessageRoom>(rooms);
             pushTarget = server;
         }
 
-        public List<IMessageTypeRoom> Rooms
+        public List<IMessageRoom> Rooms
         {
             // A null value is replaced with an empty list, so later loops never see null.
-            set { roomList = value ?? (new List<IMessageTypeRoom>()); }
+            set { roomList = value ?? (new List<IMessageRoom>()); }
         }
 
         public IPushKeyTarget PushTarget
