@@ -154,7 +154,7 @@ namespace PaintSync
             else if (tag == this.wbBroadcastTypes.RemovePage)
             {
                 RemovePageContract contract = CompactObjectSerializer.Instance().Deserialize<RemovePageContract>(content, 0);
-                whiteBoard.OnPageRemoved(contract.PageID);
+                whiteBoard.OnPageRemoved(contract.PageIndex);
             }
             // 调整控件大小；
             else if (tag == this.wbBroadcastTypes.ResizeView)
