@@ -23,6 +23,14 @@ namespace Packets2
         /// </summary>
         private byte[] payloadData;
 
+        private Packet(FrameHeader header, byte[] extendedPayloadLength, byte[] maskingKey, byte[] payloadData)
+        {
+            this.header = header;
+            this.extendedPayloadLength = extendedPayloadLength;
+            this.maskingKey = maskingKey;
+            this.payloadData = payloadData;
+        }
+
         /// <summary>
         /// Get Frame header.
         /// </summary>

@@ -6,6 +6,13 @@ namespace Packets3
     {
         private byte majorVersion;
 
+        public PacketHeader(byte majorVersion, byte minorVersion, ushort payloadLength)
+        {
+            this.majorVersion = majorVersion;
+            this.minorVersion = minorVersion;
+            this.payloadLength = payloadLength;
+        }
+
         public byte MajorVersion()
         {
             return this.majorVersion;

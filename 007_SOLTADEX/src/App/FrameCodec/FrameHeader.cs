@@ -18,6 +18,21 @@ namespace App.FrameCodec
 
 		private sbyte payloadLength;
 
+		/// <summary>
+		/// Reads the first two bytes of a frame: the flags and opcode, then the mask bit and the
+		/// 7-bit payload length.
+		/// </summary>
+		public FrameHeader(byte[] data)
+		{
+			this.fin = (data[0] & 128) != 0;
+			this.rsv1 = (data[0] & 64) != 0;
+			this.rsv2 = (data[0] & 32) != 0;
+			this.rsv3 = (data[0] & 16) != 0;
+			this.opcode = (sbyte)(data[0] & 15);
+			this.masked = (data[1] & 128) != 0;
+			this.payloadLength = (sbyte)(data[1] & 127);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[SpecialName]
 		public bool GetFin()
