@@ -113,6 +113,15 @@ namespace ESBasic.ObjectManagement
             }
         }
 
+        /// <summary>The items, oldest first, left in the queue.</summary>
+        public List<T> GetAll()
+        {
+            lock (this.locker)
+            {
+                return new List<T>(this.queue);
+            }
+        }
+
         public void Clear()
         {
             lock (this.locker)

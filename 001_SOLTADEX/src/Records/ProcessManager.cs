@@ -25,6 +25,18 @@ namespace Records
 
         #endregion Fields
 
+        /// <summary>
+        /// Starts timing the call; Stop fixes the elapsed time.
+        /// </summary>
+        internal CallRecord(int id, int code, OperationKind kind)
+        {
+            this.threadId = id;
+            this.procId = code;
+            this.info = kind;
+            this.startTime = DateTime.Now;
+            this.watch = Stopwatch.StartNew();
+        }
+
         #region Properties
 
         public int GetId()

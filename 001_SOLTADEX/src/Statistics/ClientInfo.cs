@@ -34,6 +34,16 @@ namespace Statistics
 
         #endregion Fields
 
+        /// <summary>
+        /// The size of the recent-calls queue is given nowhere in the tree, so the queue is not
+        /// created here: until it is, Record of a successful call and GetRecentCalls throw.
+        /// </summary>
+        internal OperationStats(int code, OperationKind kind)
+        {
+            this.threadId = code;
+            this.kind = kind;
+        }
+
         #region Properties
 
         public int GetCode()

@@ -11,10 +11,10 @@ namespace Tracking
     /// </summary>
     internal interface TrackerBase
     {
-        List<OperationStats> GetRecords();
+        List<OperationStats> GetAllStatistics();
 
-        List<CallRecord> GetEntries();
+        List<CallRecord> GetRecords();
 
-        Snapshot GetSnapshot();
+        Snapshot CreateSnapshot();
     }
 }
