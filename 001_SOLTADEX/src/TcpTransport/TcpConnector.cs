@@ -1,12 +1,12 @@
 namespace TcpTransport
 {
-    using NetworkTools;
     using System;
     using System.Collections.Generic;
     using System.Net;
     using System.Net.Sockets;
     using System.Runtime.CompilerServices;
     using TimedConnect;
+    using NetworkHelper = hQDma6QV23yrd9MeF8X.Win32NetTool;
 
     /// <summary>
     /// 是TcpClient的封装。用于解决初始化时远程Server无法访问的情形。
@@ -29,6 +29,15 @@ namespace TcpTransport
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TcpConnector(string strRemoteIPAddress, int int_RemotePort, int int_LocalPort) : this(strRemoteIPAddress, int_RemotePort, int_LocalPort, null)
         {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public TcpConnector(string strRemoteIPAddress, int int_RemotePort, int int_LocalPort, string strLocalAddress)
+        {
+            this.host = strRemoteIPAddress;
+            this.remotePort = int_RemotePort;
+            this.localPort = int_LocalPort;
+            this.localAddress = strLocalAddress;
         }
 
         public string Host
@@ -86,7 +95,7 @@ namespace TcpTransport
             {
                 // Only a host that fails the pattern check goes through DNS; the first resolved
                 // address then replaces the host for later reconnects.
-                if (!NetworkHelper.IsMatchingPattern(this.host))
+                if (!NetworkHelper.MatchesPattern(this.host))
                 {
                     IPHostEntry hostEntry = Dns.GetHostEntry(this.host);
                     if (hostEntry.AddressList.Length > 0)
@@ -125,7 +134,7 @@ namespace TcpTransport
                     {
                         // Only a local port was given, so the first local address of the same
                         // family as the remote is used; an empty list throws here.
-                        List<string> localAddresses = NetworkHelper.GetLocalIPAddressesByFamily(address.AddressFamily);
+                        List<string> localAddresses = NetworkHelper.GetLocalAddressesByFamily(address.AddressFamily);
                         this.localAddress = localAddresses[0];
                     }
                     this.tcpClient = new TcpClient(new IPEndPoint(IPAddress.Parse(this.localAddress), this.localPort));

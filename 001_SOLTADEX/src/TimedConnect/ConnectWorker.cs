@@ -18,6 +18,15 @@ namespace TimedConnect
         private Exception error;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public ConnectWorker(TcpClient tcpClient, string host, int port, int timeout)
+        {
+            this.tcpClient = tcpClient;
+            this.host = host;
+            this.port = port;
+            this.timeout = timeout;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public TcpClient Connect()
         {
             succeeded = false;

@@ -1,0 +1,35 @@
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace SOLTADEX.Tests
+{
+    public class TcpConnectorTests
+    {
+        [Fact]
+        public void TcpConnector_WithoutALocalEndPoint_StoresTheOneTheSystemBound()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                using (TcpTransport.TcpConnector connector = new TcpTransport.TcpConnector("127.0.0.1", port))
+                {
+                    connector.SendBufferSize = 8192;
+                    connector.ReceiveBufferSize = 8192;
+                    using (NetworkStream stream = connector.OpenStream())
+                    using (TcpClient accepted = listener.AcceptTcpClient())
+                    {
+                        Assert.Equal(((IPEndPoint)accepted.Client.RemoteEndPoint).Port, connector.LocalPort);
+                        Assert.Equal("127.0.0.1", connector.LocalAddress);
+                    }
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+    }
+}
