@@ -41,5 +41,15 @@ namespace SOLTADEX.Tests
             ResUsersContract received = ObjectSerializer.DefaultSerializer().Deserialize<ResUsersContract>(packet, 3);
             Assert.Equal(new List<string> { "aa01", "", "bb02" }, received.UserList);
         }
+
+        [Fact]
+        public void CurrentCoursewareFileInfo_TagStringKeepsTheManagerAndAnEmptyFile()
+        {
+            CurrentCoursewareFileInfo received = new CurrentCoursewareFileInfo(new CurrentCoursewareFileInfo(null, "aa01").ToTagString());
+
+            Assert.Null(received.FileNameOrUrl);
+            Assert.Equal("aa01", received.ManagerUserID);
+            Assert.Equal("第一课.ppt", new CurrentCoursewareFileInfo(new CurrentCoursewareFileInfo("第一课.ppt", "").ToTagString()).FileNameOrUrl);
+        }
     }
 }

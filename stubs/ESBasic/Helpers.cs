@@ -3,9 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml.Linq;
 
 namespace ESBasic.Helpers
 {
@@ -146,6 +149,39 @@ namespace ESBasic.Helpers
         {
             byte[] buffer = File.ReadAllBytes(filePath);
             return DeserializeBytes(buffer, 0, buffer.Length);
+        }
+    }
+
+    /// <summary>
+    /// XML of an object's public fields, one element each under an element named after the type; a
+    /// null field is left out. Reading back needs no parameterless constructor: the fields are set
+    /// on an uninitialized instance. Fields are simple values (strings, numbers, bools).
+    /// </summary>
+    public static class ObjectHelper
+    {
+        public static string XmlSerialize(object obj)
+        {
+            XElement root = new XElement(obj.GetType().Name);
+            foreach (FieldInfo field in obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                object value = field.GetValue(obj);
+                if (value != null)
+                {
+                    root.Add(new XElement(field.Name, Convert.ToString(value, CultureInfo.InvariantCulture)));
+                }
+            }
+            return root.ToString();
+        }
+
+        public static T XmlDeserialize<T>(string xml)
+        {
+            T obj = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            foreach (XElement element in XElement.Parse(xml).Elements())
+            {
+                FieldInfo field = typeof(T).GetField(element.Name.LocalName, BindingFlags.Public | BindingFlags.Instance);
+                field.SetValue(obj, Convert.ChangeType(element.Value, field.FieldType, CultureInfo.InvariantCulture));
+            }
+            return obj;
         }
     }
 
