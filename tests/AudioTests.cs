@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using AdaptiveBuffering;
 using Audio.Encoding;
 using AudioJitterBuffer;
 using Queues;
@@ -103,6 +104,29 @@ namespace SOLTADEX.Tests
             Assert.Equal(30, capacity);
             Assert.Equal(20, buffer.GetCapacity());   // 30 less a fifth is 24, rounded down to a multiple of 5
             Assert.Equal(buffer.GetCapacity(), status);
+        }
+
+        [Fact]
+        public void AdaptiveBuffer_GrowsByHalfWhenTooFewFramesArriveAndKeepsItsSizeWhenNoneDo()
+        {
+            // 20 frames a package over a 10 s span: fewer than 30 arrivals is a poor link.
+            AdaptiveBuffer buffer = new AdaptiveBuffer("aa01", 20, 10);
+            List<int> sizes = new List<int>();
+            buffer.BufferDepthChanged += (id, size, count) => sizes.Add(size);
+
+            buffer.AdjustBufferSize();
+            Assert.Equal(90, buffer.Size);
+
+            buffer.EnqueueFrame(new byte[] { 1 });
+            buffer.RecordFrameArrival();
+            buffer.RecordFrameArrival();
+            buffer.AdjustBufferSize();
+            Assert.Equal(135, buffer.Size);
+            Assert.Equal(new List<int> { 135 }, sizes);
+
+            byte[] frame;
+            Assert.True(buffer.TryDequeueFrame(out frame));
+            Assert.Equal(new byte[] { 1 }, frame);
         }
 
         [Fact]

@@ -1,0 +1,9 @@
+namespace G9UfGHsNAUgdfooA4iO
+{
+    /// <summary>
+    /// What AdaptiveBuffer implements; nothing calls it through this interface.
+    /// </summary>
+    internal interface IBufferDepthSource
+    {
+    }
+}
