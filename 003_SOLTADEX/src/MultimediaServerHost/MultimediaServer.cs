@@ -8,7 +8,7 @@ namespace MultimediaServerHost
 		: IMultimediaServer
 	{
 		private Thread4MMS engine;
-		private ESBasic.Loggers.LogPool customDebugger = new ESBasic.Loggers.LogPool(new SOLTADEXConfiguration().RootLogFolder + "\\MultimediaServer");
+		private ESBasic.Loggers.LogPool customDebugger;
 		private string specialRoomSystemSN;
 
 		/// <summary>
@@ -34,6 +34,7 @@ namespace MultimediaServerHost
 		/// </summary>
 		public MultimediaServer(int listenPort, SOLTADEX.Server.IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard, ESBasic.Loggers.IAgileLogger logger)
 		{
+			this.customDebugger = new ESBasic.Loggers.LogPool(config.RootLogFolder + "\\MultimediaServer");
 			customDebugger.L(ESBasic.Loggers.LogLevel.Debug, "Multimecia Server is constructing...");
 			this.engine = new Thread4MMS(listenPort, userVerifier, config, hasSharedWhiteBoard, logger);
 			this.engine.UserConnected += delegate(string userID) { if (this.UserConnected != null) { this.UserConnected(userID); } };
