@@ -22,13 +22,13 @@ namespace GroupMessaging
 
 	using Networking3;
 
-	using PrefixUtilities;
+	using PrefixHelpers;
 
 	using Resources;
 
 	internal class GroupChatClient : BroadcasterBase
 	{
-		private SafeDictionary<string, SortedArray<string>> groupMembers;
+		private SafeDictionary<string, SortedArray<string>> groupMembers = new SafeDictionary<string, SortedArray<string>>();
 
 		private GroupInfoTypes groupInfoTypes;
 
@@ -84,7 +84,7 @@ namespace GroupMessaging
 			{
 				sortedArray.Add(memberID);
 				if (connectToGroupmates)
-					channelClient.RWJxDXmMKKO().KDZxfwa2yc2(memberID);
+					channelClient.GetP2PController().TryP2PConnect(memberID);
 			}
 			if (SomeoneJoinGroup != null)
 				SomeoneJoinGroup(groupID, memberID);
@@ -142,8 +142,8 @@ namespace GroupMessaging
 				if (!groupMembers.Contains(groupID))
 				{
 					string groupName = PrefixHelper.AddPrefix(groupID);
-					byte[] responseBuffer = channelClient.eqLxDCMG57n().wr1xGy1mR3l(groupName, groupInfoTypes.GetGroupMembers, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<GroupContract>(new GroupContract(groupID)));
-					List<string> list = ObjectSerializer.DefaultSerializer().ywXxYZprI0E<List<string>>(responseBuffer, 0);
+					byte[] responseBuffer = channelClient.GetMessenger().Query(groupName, groupInfoTypes.GetGroupMembers, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));
+					List<string> list = ObjectSerializer.DefaultSerializer().Deserialize<List<string>>(responseBuffer, 0);
 					// A null reply is not cached, so the next call asks the server again.
 					if (list == null)
 						return null;
@@ -151,7 +151,7 @@ namespace GroupMessaging
 					if (connectToGroupmates)
 						foreach (string current in list)
 							if (current != currentUserID)
-								channelClient.RWJxDXmMKKO().KDZxfwa2yc2(current);
+								channelClient.GetP2PController().TryP2PConnect(current);
 				}
 				return groupMembers.Get(groupID);
 			}
@@ -183,14 +183,14 @@ namespace GroupMessaging
 		public void JoinGroup(string groupID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
-			channelClient.eqLxDCMG57n().Send(groupName, groupInfoTypes.Join, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<GroupContract>(new GroupContract(groupID)));
+			channelClient.GetMessenger().Send(groupName, groupInfoTypes.Join, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Recruit(string groupID, string memberID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
-			byte[] responseBuffer = channelClient.eqLxDCMG57n().wr1xGy1mR3l(groupName, groupInfoTypes.Recruit, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));
+			byte[] responseBuffer = channelClient.GetMessenger().Query(groupName, groupInfoTypes.Recruit, ObjectSerializer.DefaultSerializer().Serialize<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));
 			bool result = BitConverter.ToBoolean(responseBuffer, 0);
 			// The local cache is updated only when the server reports success.
 			if (result)
@@ -199,7 +199,7 @@ namespace GroupMessaging
 				if (sortedArray != null)
 					sortedArray.Add(memberID);
 				if (connectToGroupmates)
-					channelClient.RWJxDXmMKKO().KDZxfwa2yc2(memberID);
+					channelClient.GetP2PController().TryP2PConnect(memberID);
 			}
 			return result;
 		}
@@ -208,7 +208,7 @@ namespace GroupMessaging
 		public void Fire(string groupID, string memberID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
-			channelClient.eqLxDCMG57n().Send(groupName, groupInfoTypes.Fire, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));
+			channelClient.GetMessenger().Send(groupName, groupInfoTypes.Fire, ObjectSerializer.DefaultSerializer().Serialize<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));
 			// The cache is updated right after sending, without waiting for the server to confirm.
 			SortedArray<string> sortedArray = groupMembers.Get(groupID);
 			if (sortedArray != null)
@@ -219,14 +219,14 @@ namespace GroupMessaging
 		public void QuitGroup(string groupID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
-			channelClient.eqLxDCMG57n().Send(groupName, groupInfoTypes.QuitGroup, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<GroupContract>(new GroupContract(groupID)));
+			channelClient.GetMessenger().Send(groupName, groupInfoTypes.QuitGroup, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DestroyGroup(string groupID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
-			channelClient.eqLxDCMG57n().Send(groupName, groupInfoTypes.DestroyGroup, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<GroupContract>(new GroupContract(groupID)));
+			channelClient.GetMessenger().Send(groupName, groupInfoTypes.DestroyGroup, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -242,8 +242,8 @@ namespace GroupMessaging
 		public List<string> GetGroupMembersFromServer(string groupID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
-			byte[] responseBuffer = channelClient.eqLxDCMG57n().wr1xGy1mR3l(groupName, groupInfoTypes.GetGroupMembers, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<GroupContract>(new GroupContract(groupID)));
-			List<string> result = ObjectSerializer.DefaultSerializer().ywXxYZprI0E<List<string>>(responseBuffer, 0);
+			byte[] responseBuffer = channelClient.GetMessenger().Query(groupName, groupInfoTypes.GetGroupMembers, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));
+			List<string> result = ObjectSerializer.DefaultSerializer().Deserialize<List<string>>(responseBuffer, 0);
 			return result;
 		}
 
@@ -252,7 +252,7 @@ namespace GroupMessaging
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			BroadcastContract broadcastContract = new BroadcastContract(currentUserID, groupID, informationType, content, actionType, false);
-			channelClient.eqLxDCMG57n().Send(groupName, groupInfoTypes.BroadcastByServer, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<BroadcastContract>(broadcastContract));
+			channelClient.GetMessenger().Send(groupName, groupInfoTypes.BroadcastByServer, ObjectSerializer.DefaultSerializer().Serialize<BroadcastContract>(broadcastContract));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -298,8 +298,8 @@ namespace GroupMessaging
 				// Receivers need the index and the last-fragment flag, together with the blob ID,
 				// to put the blob back together in order and to know when it is complete.
 				BlobFragmentContract blobFragmentContract = new BlobFragmentContract(currentUserID, blobID, informationType, i, fragment, i == fragmentCount - 1, groupID);
-				byte[] data = ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<BlobFragmentContract>(blobFragmentContract);
-				channelClient.eqLxDCMG57n().Send(groupName, groupInfoTypes.BroadcastBlobByServer, data, true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
+				byte[] data = ObjectSerializer.DefaultSerializer().Serialize<BlobFragmentContract>(blobFragmentContract);
+				channelClient.GetMessenger().Send(groupName, groupInfoTypes.BroadcastBlobByServer, data, true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 				// The pause only comes between fragments, never after the last one. This call
 				// blocks the calling thread for about (fragmentCount - 1) * spanTimeInMSecs
 				// milliseconds.
@@ -313,7 +313,7 @@ namespace GroupMessaging
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			BroadcastAudioContract broadcastAudioContract = new BroadcastAudioContract(currentUserID, groupID, audioData);
-			channelClient.eqLxDCMG57n().Send(groupName, groupInfoTypes.BroadcastAudioByServer, ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<BroadcastAudioContract>(broadcastAudioContract), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
+			channelClient.GetMessenger().Send(groupName, groupInfoTypes.BroadcastAudioByServer, ObjectSerializer.DefaultSerializer().Serialize<BroadcastAudioContract>(broadcastAudioContract), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 		}
 	}
 }

@@ -66,7 +66,17 @@ namespace SOLTADEX.Passive
         /// <summary>
         /// 平均码率控制。
         /// </summary>
-        ABR = 2
+        ABR = 2,
+
+        /// <summary>
+        /// 不控制码率。
+        /// </summary>
+        None = 3,
+
+        /// <summary>
+        /// 尽量降低耗电。
+        /// </summary>
+        DrainPower = 4
     }
 
     /// <summary> 视频绘制模式。 </summary>

@@ -1,10 +1,10 @@
 namespace Signaling
 {
     using System;
-    using ClientCore;
+    using Handling;
     using DeviceRouting;
     using ESBasic.Loggers;
-    using Handlers;
+    using InformationHandling;
     using Infrastructure;
     using SOLTADEX.Communication.Basic;
     using Resources;
@@ -41,6 +41,35 @@ namespace Signaling
         private bool initialized;
         private GroupMessaging.GroupChatClient groupChatClient;
         private ESBasic.Collections.SortedArray<SOLTADEX.MultimediaDeviceType, ESBasic.Collections.SortedArray<System.String>> deviceUsers;
+
+        /// <summary>
+        /// Connects to the server and logs on (a refused logon throws), then asks the server for
+        /// its configuration and this user's authorization. Broadcasts go through the server when
+        /// broadcastViaServer is set, else through the group chat client.
+        /// </summary>
+        public MultimediaClient(bool broadcastViaServer, string userID, string password, string serverIP, int serverPort, DeviceCommandRouter deviceCommandRouter, SOLTADEX.Passive.ChannelMode channelMode, ESBasic.Loggers.IAgileLogger logger, bool loggingEnabled, bool autoReconnect, bool allowDiscardFrameWhenBroadcast, SOLTADEX.Passive.AdvancedOptions advanced)
+        {
+            this.broadcastViaServer = broadcastViaServer;
+            this.deviceCommandRouter = deviceCommandRouter;
+            this.channelMode = channelMode;
+            this.logger = logger;
+            this.loggingEnabled = loggingEnabled;
+            this.infoTypes = new SOLTADEX.Contracts.SOLTADEXInfoTypes(SOLTADEX.Contracts.SOLTADEXInfoTypes.StartKey);
+            this.eventSafeTrigger = new ESBasic.Helpers.EventSafeTrigger(logger, typeof(MultimediaClient).FullName);
+            this.deviceUsers = new ESBasic.Collections.SortedArray<SOLTADEX.MultimediaDeviceType, ESBasic.Collections.SortedArray<string>>();
+            this.channelClient = new Networking3.ChannelClient(userID, password, new SOLTADEX.Communication.Basic.AgileIPE { IPAddress = serverIP, Port = serverPort }, autoReconnect, this, logger);
+            this.channelClient.ConnectionInterrupted += this.OnConnectionInterrupted;
+            this.channelClient.ConnectionRebuildSucceed += this.OnConnectionRebuildSucceed;
+            this.channelClient.FriendOffline += this.OnFriendOffline;
+            this.groupChatClient = new GroupMessaging.GroupChatClient();
+            this.groupChatClient.ChannelClient = this.channelClient;
+            this.groupChatClient.BroadcastReceived += this.OnP2PInformationReceived;
+            this.groupChatClient.AudioBroadcastReceived += this.OnAudioFrameReceived;
+            this.channelClient.Initialize();
+            this.groupChatClient.Initialize(userID);
+            this.configuration = this.RequestConfiguration();
+            this.authorization = this.RequestAuthorization();
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialName]
@@ -703,7 +732,7 @@ namespace Signaling
                 // A self-connect skips the online wait, P2P and network query entirely.
                 if (destUserID == this.GetCurrentUserID())
                 {
-                    return this.deviceCommandRouter.HandleConnect(this.GetCurrentUserID(), deviceType);
+                    return this.deviceCommandRouter.RequestDeviceConnect(this.GetCurrentUserID(), deviceType);
                 }
 
                 bool online = true;
@@ -784,7 +813,7 @@ namespace Signaling
             // Disconnecting from oneself is routed locally and never reaches the network.
             if (destUserID == this.GetCurrentUserID())
             {
-                this.deviceCommandRouter.HandleDisconnect(this.GetCurrentUserID(), deviceType);
+                this.deviceCommandRouter.DisconnectGuestFromDevice(this.GetCurrentUserID(), deviceType);
                 return;
             }
 
@@ -801,7 +830,7 @@ namespace Signaling
         {
             if (destUserID == this.GetCurrentUserID())
             {
-                this.deviceCommandRouter.HandleCommand(this.GetCurrentUserID(), deviceType, commandType, command);
+                this.deviceCommandRouter.SendMediaData(this.GetCurrentUserID(), deviceType, commandType, command);
                 return;
             }
 
@@ -820,7 +849,7 @@ namespace Signaling
             byte[] result;
             if (destUserID == this.GetCurrentUserID())
             {
-                result = this.deviceCommandRouter.HandleQuery(this.GetCurrentUserID(), deviceType, queryType, query);
+                result = this.deviceCommandRouter.ReceiveMediaData(this.GetCurrentUserID(), deviceType, queryType, query);
                 return result;
             }
 
@@ -964,7 +993,7 @@ namespace Signaling
                 return;
             }
 
-            this.groupChatClient.BroadcastAudioFrame(groupID, frame);
+            this.groupChatClient.BroadcastAudio(groupID, frame);
         }
 
         /// <summary>
@@ -1059,7 +1088,7 @@ namespace Signaling
         {
             if (destUserID == this.GetCurrentUserID())
             {
-                this.deviceCommandRouter.HandleCustomMessage(destUserID, message);
+                this.deviceCommandRouter.RaiseChatMessage(destUserID, message);
                 return;
             }
 
@@ -1112,14 +1141,14 @@ namespace Signaling
             if (informationType == this.infoTypes.Disconnect)
             {
                 SOLTADEX.Contracts.DeviceTypeContract contract = ObjectSerializer.DefaultSerializer().Deserialize<SOLTADEX.Contracts.DeviceTypeContract>(info, 0);
-                this.deviceCommandRouter.HandleDisconnect(sourceUserID, contract.MultimediaDeviceType);
+                this.deviceCommandRouter.DisconnectGuestFromDevice(sourceUserID, contract.MultimediaDeviceType);
                 return;
             }
 
             if (informationType == this.infoTypes.Command2Device)
             {
                 SOLTADEX.Contracts.CommandOrQueryContract command = ObjectSerializer.DefaultSerializer().Deserialize<SOLTADEX.Contracts.CommandOrQueryContract>(info, 0);
-                this.deviceCommandRouter.HandleCommand(sourceUserID, command.MultimediaDeviceType, command.CommandType, command.Command);
+                this.deviceCommandRouter.SendMediaData(sourceUserID, command.MultimediaDeviceType, command.CommandType, command.Command);
                 return;
             }
 
@@ -1148,21 +1177,21 @@ namespace Signaling
             if (informationType == this.infoTypes.JoinChatGroupNotify)
             {
                 SOLTADEX.Contracts.ChatGroupNotifyContract notify = ObjectSerializer.DefaultSerializer().Deserialize<SOLTADEX.Contracts.ChatGroupNotifyContract>(info, 0);
-                this.deviceCommandRouter.HandleJoinChatGroup(notify.UserID, notify.GroupID, notify.ChatType);
+                this.deviceCommandRouter.StartChatGroup(notify.UserID, notify.GroupID, notify.ChatType);
                 return;
             }
 
             if (informationType == this.infoTypes.ExitChatGroupNotify)
             {
                 SOLTADEX.Contracts.ChatGroupNotifyContract notify = ObjectSerializer.DefaultSerializer().Deserialize<SOLTADEX.Contracts.ChatGroupNotifyContract>(info, 0);
-                this.deviceCommandRouter.HandleExitChatGroup(notify.UserID, notify.GroupID, notify.ChatType);
+                this.deviceCommandRouter.EnterChatGroup(notify.UserID, notify.GroupID, notify.ChatType);
                 return;
             }
 
             if (informationType == this.infoTypes.CumtomMessage)
             {
                 string message = System.Text.Encoding.UTF8.GetString(info);
-                this.deviceCommandRouter.HandleCustomMessage(sourceUserID, message);
+                this.deviceCommandRouter.RaiseChatMessage(sourceUserID, message);
             }
         }
 
@@ -1182,7 +1211,7 @@ namespace Signaling
             if (informationType == this.infoTypes.Connect)
             {
                 SOLTADEX.Contracts.DeviceTypeContract contract = ObjectSerializer.DefaultSerializer().Deserialize<SOLTADEX.Contracts.DeviceTypeContract>(info, 0);
-                SOLTADEX.Passive.ConnectResult connectResult = this.deviceCommandRouter.HandleConnect(sourceUserID, contract.MultimediaDeviceType);
+                SOLTADEX.Passive.ConnectResult connectResult = this.deviceCommandRouter.RequestDeviceConnect(sourceUserID, contract.MultimediaDeviceType);
                 result = ObjectSerializer.DefaultSerializer().Serialize<SOLTADEX.Passive.ConnectResult>(connectResult);
                 return result;
             }
@@ -1190,7 +1219,7 @@ namespace Signaling
             if (informationType == this.infoTypes.QueryDeviceInfo)
             {
                 SOLTADEX.Contracts.CommandOrQueryContract query = ObjectSerializer.DefaultSerializer().Deserialize<SOLTADEX.Contracts.CommandOrQueryContract>(info, 0);
-                result = this.deviceCommandRouter.HandleQuery(sourceUserID, query.MultimediaDeviceType, query.CommandType, query.Command);
+                result = this.deviceCommandRouter.ReceiveMediaData(sourceUserID, query.MultimediaDeviceType, query.CommandType, query.Command);
                 return result;
             }
 

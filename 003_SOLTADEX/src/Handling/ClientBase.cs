@@ -3,7 +3,7 @@ namespace Handling
 	/// <summary>
 	/// Information handler that uses CanHandle to say whether it accepts a given int.
 	/// </summary>
-	internal interface ClientBase : Handlers.IInformationHandler
+	internal interface ClientBase : InformationHandling.IInformationHandler
 	{
 		bool CanHandle(int p0);
 	}

@@ -13,6 +13,7 @@ using SOLTADEX;
 using SOLTADEX.Communication.Basic;
 using SOLTADEX.Communication.Basic.Server;
 using SOLTADEX.Communication.Plus.Application.Basic;
+using SOLTADEX.Communication.Plus.Application.CustomizeInfo;
 using SOLTADEX.Packets.Sudp.Enterprise;
 using UserVerification;
 
@@ -23,13 +24,16 @@ namespace MultimediaServerHost
     /// messages from each; the basic ones (logon, heartbeat, ping, kick-out, online queries) go to
     /// RoomMessageHandler, which verifies a logon through PlatformUserVerifier and the application's
     /// verifier. A connection that has logged on is its user's: any other message it sends goes to
-    /// the user its header names.
+    /// the user its header names. Information and queries that name no user are the server's: its
+    /// information handler takes them, and a query is answered with the same message ID.
     /// </summary>
     internal class Thread4MMS : IUserManager, IMessageSender
     {
         private TcpListener listener;
         private IAgileLogger logger;
         private BasicMessageTypeRoom messageTypes = new BasicMessageTypeRoom();
+        private CustomizeMessageTypeRoom customizeTypes = new CustomizeMessageTypeRoom();
+        private MessageBuilder messageBuilder = new MessageBuilder();
         private RoomMessageHandler roomMessageHandler = new RoomMessageHandler();
         private UserRegistry users = new UserRegistry();
         private Dictionary<IPEndPoint, Connection> connections = new Dictionary<IPEndPoint, Connection>();
@@ -40,6 +44,7 @@ namespace MultimediaServerHost
             this.logger = logger;
             this.RelogonMode = RelogonModeInEnterprise.ReplaceOld;
             this.messageTypes.Initialize();
+            this.customizeTypes.Initialize();
 
             PlatformUserVerifier verifier = new PlatformUserVerifier();
             verifier.Bind(userVerifier, null, this, logger);
@@ -68,6 +73,11 @@ namespace MultimediaServerHost
         }
 
         public RelogonModeInEnterprise RelogonMode { get; set; }
+
+        /// <summary>
+        /// Takes the information and queries sent to the server itself.
+        /// </summary>
+        public Handling.ClientBase InformationHandler { get; set; }
 
         public event CbGeneric<string> UserConnected;
 
@@ -210,7 +220,34 @@ namespace MultimediaServerHost
             if (!string.IsNullOrEmpty(message.Header.DestUserID))
             {
                 this.PostMessage(message, ActionTypeOnChannelIsBusy.Continue);
+                return;
             }
+
+            if (type == this.customizeTypes.InformationBySend || type == this.customizeTypes.Request)
+            {
+                this.HandleInformation(connection, message);
+            }
+        }
+
+        private void HandleInformation(Connection connection, Message message)
+        {
+            BinaryInformationContract info = this.messageBuilder.GetContractFromPacket<BinaryInformationContract>(message);
+            Handling.ClientBase handler = this.InformationHandler;
+            bool handled = handler != null && handler.CanHandle(info.InformationType);
+            if (message.Header.MessageType == this.customizeTypes.InformationBySend)
+            {
+                if (handled)
+                {
+                    handler.HandleInformation(message.Header.UserID, info.InformationType, info.Content);
+                }
+                return;
+            }
+
+            // A query the handler does not take is still answered, with no content.
+            BinaryInformationContract answer = new BinaryInformationContract();
+            answer.InformationType = info.InformationType;
+            answer.Content = handled ? handler.HandleQuery(message.Header.UserID, info.InformationType, info.Content) : null;
+            connection.Send(this.messageBuilder.BuildPacketWithContract<BinaryInformationContract>(new MessageHeader(this.customizeTypes.Response, message.Header.MessageID, "", message.Header.UserID), answer));
         }
 
         private void OnUserLoggedOn(string userID, IPEndPoint ipe)

@@ -48,6 +48,9 @@ namespace SOLTADEX.Passive
         DecibelTop2 = 2,
 
         /// <summary> 按分贝取Top3</summary>
-        DecibelTop3 = 3
+        DecibelTop3 = 3,
+
+        /// <summary> 等量混合</summary>
+        Euqal = 4
     }
 }

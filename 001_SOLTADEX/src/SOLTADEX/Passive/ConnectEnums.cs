@@ -7,7 +7,12 @@ namespace SOLTADEX.Passive
         /// With P2PChannelFirst a direct channel is tried first, otherwise the server relays.
         /// </summary>
         P2PDisabled = 0,
-        P2PChannelFirst = 1
+        P2PChannelFirst = 1,
+
+        /// <summary>
+        /// A conference: no direct channel is tried.
+        /// </summary>
+        Conference = 2
     }
 
     /// <summary> 连接设备的结果。</summary>

@@ -18,7 +18,10 @@ namespace SOLTADEX.Passive
         DiscardStandard = 2,
 
         /// <summary> 需要时丢帧。 </summary>
-        DiscardWhenNeed = 3
+        DiscardWhenNeed = 3,
+
+        /// <summary> 全部丢弃。 </summary>
+        DiscardAll = 4
     }
 }
 

@@ -8,6 +8,11 @@ namespace SOLTADEX.Contracts
     public class SOLTADEXInfoTypes : BaseInformationTypes
     {
         /// <summary>
+        /// The first code, which the client and the server both count from.
+        /// </summary>
+        internal const int StartKey = 0;
+
+        /// <summary>
         /// Codes are consecutive ints from _startKey, in the order the properties are declared.
         /// </summary>
         public SOLTADEXInfoTypes(int _startKey)
@@ -74,5 +79,9 @@ namespace SOLTADEX.Contracts
         public int VideoFrameData3 { get; set; }
 
         public int VideoFrameData3Broadcast { get; set; }
+
+        public int CoursewareLoaded { get; set; }
+
+        public int CoursewareLoadedNotify { get; set; }
     }
 }
