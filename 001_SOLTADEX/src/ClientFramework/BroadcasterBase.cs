@@ -5,5 +5,10 @@ namespace ClientFramework
     /// </summary>
     internal abstract class BroadcasterBase
     {
+        public abstract void JoinGroup(string groupID);
+
+        public abstract bool Recruit(string groupID, string memberID);
+
+        public abstract void Fire(string groupID, string memberID);
     }
 }

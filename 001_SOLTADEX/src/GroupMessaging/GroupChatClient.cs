@@ -180,14 +180,14 @@ namespace GroupMessaging
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void JoinGroup(string groupID)
+		public override void JoinGroup(string groupID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			channelClient.GetMessenger().Send(groupName, groupInfoTypes.Join, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool Recruit(string groupID, string memberID)
+		public override bool Recruit(string groupID, string memberID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			byte[] responseBuffer = channelClient.GetMessenger().Query(groupName, groupInfoTypes.Recruit, ObjectSerializer.DefaultSerializer().Serialize<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));
@@ -205,7 +205,7 @@ namespace GroupMessaging
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void Fire(string groupID, string memberID)
+		public override void Fire(string groupID, string memberID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			channelClient.GetMessenger().Send(groupName, groupInfoTypes.Fire, ObjectSerializer.DefaultSerializer().Serialize<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));

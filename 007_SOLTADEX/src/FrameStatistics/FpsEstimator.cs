@@ -73,6 +73,14 @@ namespace SOLTADEX.Passive.Video
         private bool _output;
         private MachineType _machine_type; 
 
+        public CameraInfoContract() { }
+
+        public CameraInfoContract(Size videoSize, bool output)
+        {
+            _video_size = videoSize;
+            _output = output;
+        }
+
         public Size VideoSize
         {
             get => _video_size;

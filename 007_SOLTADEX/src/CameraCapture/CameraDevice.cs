@@ -1,5 +1,5 @@
 using SOLTADEX.Linux;
-using SOLTADEX.Passive.Core;
+using SOLTADEX.Passive.OSPlatform;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -8,35 +8,72 @@ using System.Threading;
 using SOLTADEX.Passive.Video;
 using SOLTADEX.Contracts;
 using System.Threading.Tasks;
-using ObjectSerialization;
+using ESBasic;
+using GuestBase;
+using Infrastructure;
+using Signaling;
 
-namespace CameraDevices
+namespace CameraCapture
 {
     /// <summary>
     /// 摄像头设备
     /// </summary>
-    class CameraDeviceAdapter : DeviceContracts.IVideoMaker, IDisposable
+    class CameraDevice : IRemoteChannel
     {
         #region Protected Variables
         private volatile bool hasRemoteGuests = false;
         private int reservedValue = 0;
         private byte[] reservedBuffer = null;
         private string ownerID = null;
-        private GuestManagement.GuestRegistry guestRegistry = null;
-        private DeviceMessaging.DeviceMessenger messenger = null;
-        private VideoCapturing.VideoCapturer capturer = null;
+        private ESBasic.Collections.SortedArray<string> guestRegistry = null;
+        private MultimediaClient messenger = null;
+        private IVideoCapturer capturer = null;
+        private IVideoEncoder encoder = null;
         private ESBasic.Loggers.IAgileLogger logger = null;
         private int cameraIndex = 0;
         private int requestedFrameRate;
 
-        private IVideoCapturerFactory capturerFactory = null;
-        private IVideoCodecFactory codecFactory = null;
+        private SOLTADEX.Passive.Core.IVideoCapturerFactory capturerFactory = null;
+        private IVideoFactory codecFactory = null;
         private object reservedLocker = null;
 
         private const int CameraInfoNotify = 0;
         private const int OutputVideoNotify = 1;
         private const int FrameRateNotify = 2;
         #endregion
+
+        /// <summary>
+        /// Captures through the manager's video factory and encodes with an encoder it makes for
+        /// the capturer's size. The camera counts as present when the factory lists its index.
+        /// </summary>
+        public CameraDevice(string currentUserID, MultimediaClient client, IVideoFactory videoFactory, int cameraIndex, Size videoSize, int maxFrameRate, int encodeQuality, ESBasic.Loggers.IAgileLogger logger)
+        {
+            this.ownerID = currentUserID;
+            this.messenger = client;
+            this.codecFactory = videoFactory;
+            this.cameraIndex = cameraIndex;
+            this.frameInterval = 1000 / Math.Max(maxFrameRate, 1);
+            this.requestedFrameRate = encodeQuality;
+            this.logger = logger;
+            this.outputVideo = true;
+            this.guestRegistry = new ESBasic.Collections.SortedArray<string>();
+            this.sizeSupported = cameraIndex >= 0 && cameraIndex < videoFactory.GetCameraCount();
+            this.capturer = videoFactory.CreateVideoCapturer(cameraIndex);
+            this.capturer.ChangeVideoSize(videoSize);
+            this.CreateEncoder(this.capturer.VideoSizeRevised);
+            this.capturer.VideoCaptured += this.OnVideoCaptured;
+            this.capturer.VideoError += this.OnCaptureError;
+            this.capturer.VideoSizeChanged += this.OnVideoSizeChanged;
+        }
+
+        private int frameInterval;
+        private bool encodingEnabled;
+        private volatile bool keyFrameRequested;
+        private volatile bool busy;
+        private DateTime lastFrameTime;
+        private DateTime statStartTime = DateTime.Now;
+        private int capturedCount = 0;
+        private int discardedCount = 0;
 
 
         #region IMultimediaDevice 成员
@@ -57,10 +94,13 @@ namespace CameraDevices
         /// <summary>
         /// 是否输出视频
         /// </summary>
-        public bool OutputVideo
+        public bool IsCameraOpen()
         {
-            get { return this.outputVideo; }
-            set
+            return this.outputVideo;
+        }
+
+        public void SetCameraOpen(bool value)
+        {
             {
                 // Setting the same value again sends no notification.
                 if (value == this.outputVideo) return;
@@ -68,38 +108,38 @@ namespace CameraDevices
                 this.outputVideo = value;
                 // With no viewer there is nobody to notify. The new state is still kept and is
                 // reported later through GetCameraInfo and CreateConnectResponse.
-                if (this.guestRegistry.GetTotalCount() == 0) return;
+                if (this.guestRegistry.Count == 0) return;
 
-                this.messenger.SendNotify(this.hardwareID, this.MultimediaDeviceType, OutputVideoNotify, BitConverter.GetBytes(this.outputVideo), this.guestRegistry.ContainsOwner());
+                this.messenger.SendNotify(this.hardwareID, this.MultimediaDeviceType, OutputVideoNotify, BitConverter.GetBytes(this.outputVideo), this.guestRegistry.Contains(this.ownerID));
             }
         }
 
         private bool sizeSupported;
-        public bool IsSizeSupported()
+        public bool IsConnected()
         {
             return sizeSupported;
         }
-        public int GetCaptureFrameRate()
+        public int GetCaptureQuality()
         {
-            return this.capturer.GetFrameRate();
+            return this.encoder.QuantCoef;
         }
-        public void SetCaptureFrameRate(int outputFPS)
+        public void SetQuality(int outputFPS)
         {
-            this.capturer.SetFrameRate(outputFPS);
+            this.encoder.QuantCoef = outputFPS;
         }
 
-        public void SetRequestedFrameRate(int frameRate)
+        public void SetPreferredQuality(int frameRate)
         {
             this.requestedFrameRate = frameRate;
         }
 
         public List<string> GetGuests()
         {
-            return this.guestRegistry.GetGuests();
+            return this.guestRegistry.GetAll();
         }
-        public bool IsStreaming()
+        public bool IsSessionActive()
         {
-            return this.guestRegistry.ContainsOwner();
+            return this.guestRegistry.Contains(this.ownerID);
         }
 
         /// <summary>
@@ -107,12 +147,12 @@ namespace CameraDevices
         /// Registration and the encoding switch happen under captureLocker, so IsCameraAvailable
         /// never sees a half-registered viewer. Starting the capture itself runs on a worker task.
         /// </summary>
-        public void StartCapture(string guest)
+        public void RequestConnect(string guest)
         {
             lock (captureLocker)
             {
-                this.guestRegistry.Register(guest);
-                this.capturer.EnableEncoding(this.guestRegistry.GetRemoteGuestCount() > 0 || !SOLTADEX.Passive.AdvancedOptions.Instance().UseOriginImage4Myself);
+                this.guestRegistry.Add(guest);
+                this.encodingEnabled = (this.GetRemoteGuestCount() > 0 || !SOLTADEX.Passive.AdvancedOptions.GetInstance().UseOriginImage4Myself);
 
                 Task.Run(() =>
                 {
@@ -129,7 +169,7 @@ namespace CameraDevices
             bool flag = guest != this.ownerID;
             if (flag)
             {
-                this.messenger.GetDeviceCenter().NotifyGuestAdded(this.hardwareID, guest);
+                this.messenger.GetBroadcaster().Recruit(this.hardwareID, guest);
             }
             Thread.Sleep(2000);
             this.ActivateCapture();
@@ -145,20 +185,15 @@ namespace CameraDevices
             {
                 try
                 {
-                    this.hasRemoteGuests = this.guestRegistry.GetRemoteGuestCount() > 0;
-                    // The requested frame rate and the settings are applied only on a cold start
-                    // with at least one viewer. If capture is already running, StartCapture is
-                    // simply called again.
-                    if (!this.capturer.IsCapturing && this.guestRegistry.GetTotalCount() > 0)
+                    this.hasRemoteGuests = this.GetRemoteGuestCount() > 0;
+                    // The preferred quality is applied only on a cold start with at least one
+                    // viewer. Either way the next frame is encoded as a key frame for the new viewer.
+                    if (!this.capturer.IsVideoCapturing && this.guestRegistry.Count > 0)
                     {
-                        this.capturer.SetFrameRate(this.requestedFrameRate);
-                        this.capturer.StartCapture();
-                        this.capturer.ApplySettings();
+                        this.encoder.QuantCoef = this.requestedFrameRate;
+                        this.capturer.StartVideo();
                     }
-                    else
-                    {
-                        this.capturer.StartCapture();
-                    }
+                    this.keyFrameRequested = true;
                 }
                 catch (Exception error)
                 {
@@ -168,7 +203,7 @@ namespace CameraDevices
            
         }
 
-        public bool IsCameraNamed(string guest)
+        public bool IsGuestAllowed(string guest)
         {
             return this.guestRegistry.Contains(guest);
         }
@@ -178,27 +213,27 @@ namespace CameraDevices
         /// from the remaining viewers, and the stream is closed once the last viewer, owner
         /// included, has left.
         /// </summary>
-        public void StopCapture(string guest)
+        public void Disconnect(string guest)
         {
-            this.guestRegistry.Unregister(guest);
+            this.guestRegistry.Remove(guest);
 
-            this.capturer.EnableEncoding(this.guestRegistry.GetRemoteGuestCount() > 0 || !SOLTADEX.Passive.AdvancedOptions.Instance().UseOriginImage4Myself);
+            this.encodingEnabled = (this.GetRemoteGuestCount() > 0 || !SOLTADEX.Passive.AdvancedOptions.GetInstance().UseOriginImage4Myself);
 
             if (guest != this.ownerID)
             {
-                this.messenger.GetDeviceCenter().NotifyGuestRemoved(this.hardwareID, guest);
+                this.messenger.GetBroadcaster().Fire(this.hardwareID, guest);
             }
 
-            if (this.guestRegistry.GetTotalCount() == 0)
+            if (this.guestRegistry.Count == 0)
             {
                 //关闭旧的Stream
-                this.capturer.CloseStream();
+                this.capturer.StopVideo();
             }
 
-            this.hasRemoteGuests = this.guestRegistry.GetRemoteGuestCount() > 0;
+            this.hasRemoteGuests = this.GetRemoteGuestCount() > 0;
         }
 
-        public void HandleCommand(string guest, int cmd, byte[] cmdPara)
+        public void SendData(string guest, int cmd, byte[] cmdPara)
         {
             //是否注册了本机
             if (this.guestRegistry.Contains(guest) == false) return;
@@ -213,16 +248,16 @@ namespace CameraDevices
                         int capSize = BitConverter.ToInt32(cmdPara, 0);
                         //转换
                         Size capSizeWithRatio = SOLTADEX.Linux.Camera.MatchCameraVideoSize2(this.cameraIndex, capSize);
-                        this.ChangeVideoSize(capSizeWithRatio);
+                        this.ChangeVideoSize2(capSizeWithRatio);
 
                         break;
                     }
                 case SOLTADEX.Passive.Cmd.Ratio:
                     {
-                        // The Ratio command's Int32 payload is applied directly as the capture
-                        // frame rate.
+                        // The Ratio command's Int32 payload is applied directly as the encode
+                        // quality.
                         int ratio_percent = BitConverter.ToInt32(cmdPara, 0);
-                        this.SetCaptureFrameRate(ratio_percent);
+                        this.SetQuality(ratio_percent);
 
                         break;
                     }
@@ -239,21 +274,21 @@ namespace CameraDevices
                 case SOLTADEX.Passive.Cmd.OutputVideo:
                     {
                         bool output = BitConverter.ToBoolean(cmdPara, 0);
-                        this.OutputVideo = output;
+                        this.SetCameraOpen(output);
                         break;
                     }
                 default:
                     break;
             }
         }
-        public byte[] GetCameraInfo(string guest, int cmd, byte[] cmdPara)
+        public byte[] ReceiveData(string guest, int cmd, byte[] cmdPara)
         {
             byte[] backData = null;
 
             // Only ConnectCmd yields data. Every other command returns null.
             if ((SOLTADEX.Passive.Cmd)cmd == SOLTADEX.Passive.Cmd.ConnectCmd)
             {
-                backData = PropertySerializer.GetDefaultInstance().Serialize<SOLTADEX.Passive.Video.CameraInfoContract>(new SOLTADEX.Passive.Video.CameraInfoContract(this.capturer.VideoSizeRevised, this.outputVideo));
+                backData = ObjectSerializer.DefaultSerializer().Serialize<SOLTADEX.Passive.Video.CameraInfoContract>(new SOLTADEX.Passive.Video.CameraInfoContract(this.capturer.VideoSizeRevised, this.outputVideo));
 
             }
 
@@ -263,10 +298,10 @@ namespace CameraDevices
         /// All viewers, the owner included, are dropped at once. No removal notices are sent for
         /// them.
         /// </summary>
-        public void ResetSession()
+        public void Close()
         {
             this.guestRegistry.Clear();
-            this.capturer.CloseStream();
+            this.capturer.StopVideo();
         }
         #endregion
 
@@ -274,17 +309,18 @@ namespace CameraDevices
 
         public void Dispose()
         {
-            this.capturer.Stop();
+            this.capturer.StopVideo();
             this.capturer.Dispose();
+            this.encoder.Dispose();
         }
 
         #endregion
 
         #region IVideoMaker Members
 
-        public void ReapplyFrameRate()
+        public void ReapplyQuality()
         {
-            this.SetCaptureFrameRate(this.requestedFrameRate);
+            this.SetQuality(this.requestedFrameRate);
         }
 
         public ConnectResponseContract CreateConnectResponse()
@@ -296,6 +332,82 @@ namespace CameraDevices
    
 
         public event ESBasic.CbGeneric<int, int> FrameSizeChanged = null;
+        public void AddQualityChanged(ESBasic.CbGeneric<int, int> handler) { this.FrameSizeChanged += handler; }
+        public void AddGuestStateChanged(ESBasic.CbGeneric<string, bool> handler) { this.OutputStateChanged += handler; }
+        public void AddVideoSizeChanged(ESBasic.CbGeneric<Size> handler) { this.VideoSizeChanged += handler; }
+
+        void CreateEncoder(Size videoSize)
+        {
+            int quality = this.encoder == null ? this.requestedFrameRate : this.encoder.QuantCoef;
+            this.encoder = this.codecFactory.CreateVideoEncoder(videoSize);
+            this.encoder.QuantCoef = quality;
+            this.encoder.FrameEncoded += (result) => this.OnImageEncoded(result.Data.ToArray(), result.IsIFrame);
+        }
+
+        /// <summary>
+        /// Raw frames closer than 80% of the frame interval are skipped, and so is a frame coming
+        /// while the one before is still being encoded and sent; the captured and discarded counts
+        /// are reported every 10 seconds (FrameSizeChanged).
+        /// </summary>
+        void OnVideoCaptured(byte[] frame, bool isKeyFrame)
+        {
+            if ((DateTime.Now - this.statStartTime).TotalSeconds >= 10)
+            {
+                this.RaiseFrameSizeChanged(this.capturedCount, this.discardedCount);
+                this.statStartTime = DateTime.Now;
+                this.capturedCount = 0;
+                this.discardedCount = 0;
+            }
+            if (this.capturer.IsEncodedVideoData)
+            {
+                this.OnImageEncoded(frame, isKeyFrame);
+                return;
+            }
+            double sinceLast = (DateTime.Now - this.lastFrameTime).TotalMilliseconds;
+            if (sinceLast > 0 && sinceLast <= this.frameInterval * 0.8)
+            {
+                return;
+            }
+            this.lastFrameTime = DateTime.Now;
+            this.capturedCount++;
+            if (this.busy)
+            {
+                this.discardedCount++;
+                return;
+            }
+            this.busy = true;
+            try
+            {
+                this.OnOriginImageCaptured(frame);
+                if (!this.encodingEnabled)
+                {
+                    return;
+                }
+                bool keyFrame = this.keyFrameRequested;
+                this.keyFrameRequested = false;
+                bool iFrame;
+                byte frameNumber;
+                DataBuffer encoded = this.encoder.Encode(frame, keyFrame, out iFrame, out frameNumber);
+                if (encoded != null)
+                {
+                    this.OnImageEncoded(encoded.ToArray(), iFrame);
+                }
+            }
+            finally
+            {
+                this.busy = false;
+            }
+        }
+
+        int GetRemoteGuestCount()
+        {
+            return this.guestRegistry.Count - (this.guestRegistry.Contains(this.ownerID) ? 1 : 0);
+        }
+
+        string GetFirstRemoteGuest()
+        {
+            return this.guestRegistry.GetAll().Find(guest => guest != this.ownerID);
+        }
         void RaiseFrameSizeChanged(int mostRecentFPS, int captureFPS)
         {
             if (this.FrameSizeChanged != null)
@@ -304,9 +416,9 @@ namespace CameraDevices
             }
         }
 
-        public void SendFrameRate(int frameRate)
+        public void SendQualityLevel(int frameRate)
         {
-            this.messenger.SendNotify(this.hardwareID, this.MultimediaDeviceType, FrameRateNotify, BitConverter.GetBytes(frameRate), this.guestRegistry.ContainsOwner());
+            this.messenger.SendNotify(this.hardwareID, this.MultimediaDeviceType, FrameRateNotify, BitConverter.GetBytes(frameRate), this.guestRegistry.Contains(this.ownerID));
         }
 
         /// <summary>
@@ -316,13 +428,15 @@ namespace CameraDevices
         {
             SOLTADEX.Passive.Video.CameraInfoContract info = new SOLTADEX.Passive.Video.CameraInfoContract(this.capturer.VideoSizeRevised, this.outputVideo); ;
             //发送
-            this.messenger.SendNotify(this.hardwareID, MultimediaDeviceType, CameraInfoNotify, PropertySerializer.GetDefaultInstance().Serialize<SOLTADEX.Passive.Video.CameraInfoContract>(info), this.guestRegistry.ContainsOwner());
+            this.messenger.SendNotify(this.hardwareID, MultimediaDeviceType, CameraInfoNotify, ObjectSerializer.DefaultSerializer().Serialize<SOLTADEX.Passive.Video.CameraInfoContract>(info), this.guestRegistry.Contains(this.ownerID));
 
         }
 
         public event ESBasic.CbGeneric<Size> VideoSizeChanged = null;
-        void OnVideoSizeChanged(VideoCapturing.VideoCapturer comingImg, Size videoSizeRevised)
+        void OnVideoSizeChanged(Size videoSizeRevised)
         {
+            this.encoder.Dispose();
+            this.CreateEncoder(videoSizeRevised);
             if (this.VideoSizeChanged != null)
             {
                 this.VideoSizeChanged(videoSizeRevised);
@@ -331,25 +445,25 @@ namespace CameraDevices
             var info = new SOLTADEX.Passive.Video.CameraInfoContract(videoSizeRevised, this.outputVideo);
 
             //发送
-            this.messenger.SendNotify(this.hardwareID, MultimediaDeviceType, CameraInfoNotify, PropertySerializer.GetDefaultInstance().Serialize<SOLTADEX.Passive.Video.CameraInfoContract>(info), this.guestRegistry.ContainsOwner());
+            this.messenger.SendNotify(this.hardwareID, MultimediaDeviceType, CameraInfoNotify, ObjectSerializer.DefaultSerializer().Serialize<SOLTADEX.Passive.Video.CameraInfoContract>(info), this.guestRegistry.Contains(this.ownerID));
         }
 
         /// <summary>
         /// Raw images go only to the owner, and only when raw images are enabled for the owner.
         /// Package index and frame rate are sent as 0 here.
         /// </summary>
-        void OnOriginImageCaptured(VideoCapturing.VideoCapturer comingImg, byte[] processedImg)
+        void OnOriginImageCaptured(byte[] processedImg)
         {
-            if (this.guestRegistry.ContainsOwner() && SOLTADEX.Passive.AdvancedOptions.Instance().UseOriginImage4Myself)
+            if (this.guestRegistry.Contains(this.ownerID) && SOLTADEX.Passive.AdvancedOptions.GetInstance().UseOriginImage4Myself)
             {
                 //内存直通
                 byte[] data = processedImg;
-                this.messenger.SendImageToGuest(this.MultimediaDeviceType, this.ownerID, 0, 0, data);
+                this.messenger.SendVideoFrame(this.MultimediaDeviceType, this.ownerID, 0, 0, data);
             }
         }
         public event ESBasic.CbGeneric<string, bool> OutputStateChanged = null;
 
-        void OnCaptureError(VideoCapturing.VideoCapturer comingImg, Exception error)
+        void OnCaptureError(Exception error)
         {
             if (this.DeviceErrorOccurred != null)
             {
@@ -363,14 +477,14 @@ namespace CameraDevices
         /// Frames are dropped when nothing was encoded or no viewer is registered. When only the
         /// owner watches and the owner is fed raw images, encoded frames go nowhere.
         /// </summary>
-        void OnImageEncoded(VideoCapturing.VideoCapturer comingImg, byte[] processedImg, bool isKeyFrame)
+        void OnImageEncoded(byte[] processedImg, bool isKeyFrame)
         {
-            if (processedImg == null || this.guestRegistry.GetTotalCount() == 0)
+            if (processedImg == null || this.guestRegistry.Count == 0)
             {
                 return;
             }
 
-            if (this.guestRegistry.GetRemoteGuestCount() == 0 && SOLTADEX.Passive.AdvancedOptions.Instance().UseOriginImage4Myself)
+            if (this.GetRemoteGuestCount() == 0 && SOLTADEX.Passive.AdvancedOptions.GetInstance().UseOriginImage4Myself)
             {
                 return;
             }
@@ -389,13 +503,13 @@ namespace CameraDevices
             byte[] data = processedImg;
             // The owner gets the encoded frame only when raw images are not used for the owner.
             // Otherwise the owner already received it in OnOriginImageCaptured.
-            if (this.guestRegistry.ContainsOwner() && !SOLTADEX.Passive.AdvancedOptions.Instance().UseOriginImage4Myself)
+            if (this.guestRegistry.Contains(this.ownerID) && !SOLTADEX.Passive.AdvancedOptions.GetInstance().UseOriginImage4Myself)
             {
                 //内存直通
-                this.messenger.SendImageToGuest(this.MultimediaDeviceType, this.ownerID, this.packageIndex, (byte)this.capturer.GetFrameRate(), data);
+                this.messenger.SendVideoFrame(this.MultimediaDeviceType, this.ownerID, this.packageIndex, (byte)this.encoder.QuantCoef, data);
             }
 
-            if (this.guestRegistry.GetRemoteGuestCount() == 0)
+            if (this.GetRemoteGuestCount() == 0)
             {
                 return;
             }
@@ -404,30 +518,30 @@ namespace CameraDevices
             // broadcast. The direct send also waits for hasRemoteGuests, which is refreshed only
             // in ActivateCapture and StopCapture. So a viewer just registered gets no frames until
             // the delayed activation has run.
-            if (this.guestRegistry.GetRemoteGuestCount() == 1)
+            if (this.GetRemoteGuestCount() == 1)
             {
                 if (this.hasRemoteGuests)
                 {
-                    string guest = this.guestRegistry.GetFirstRemoteGuest();
-                    this.messenger.SendImageToGuest(this.MultimediaDeviceType, guest, this.packageIndex, (byte)this.capturer.GetFrameRate(), data);
+                    string guest = this.GetFirstRemoteGuest();
+                    this.messenger.SendVideoFrame(this.MultimediaDeviceType, guest, this.packageIndex, (byte)this.encoder.QuantCoef, data);
                 }
                 return;
             }
 
             //发送
-            this.messenger.BroadcastImage(this.MultimediaDeviceType, this.hardwareID, this.packageIndex, (byte)this.capturer.GetFrameRate(), data);
+            this.messenger.BroadcastVideoFrame(this.MultimediaDeviceType, this.hardwareID, this.packageIndex, (byte)this.encoder.QuantCoef, data);
         }
 
         /// <summary>
         /// 判断是否摄像头被使用了, True 表示使用了， False 表示没有
         /// </summary>
         /// <returns></returns>
-        public bool IsCameraAvailable()
+        public bool IsAvailable()
         {
             // Any own viewer, running capture, an earlier state check or a custom capturer factory
             // rules out the check, and false is returned.
-            if (this.guestRegistry.GetTotalCount() != 0 ||
-                this.capturer.IsCapturing ||
+            if (this.guestRegistry.Count != 0 ||
+                this.capturer.IsVideoCapturing ||
                 this.cameraStateChecked)
             {
                 return false;
@@ -442,16 +556,16 @@ namespace CameraDevices
             {
                 // This is checked again under the lock, because a viewer may have registered since
                 // the first unlocked check.
-                if (this.guestRegistry.GetTotalCount() != 0)
+                if (this.guestRegistry.Count != 0)
                 {
                     return false;
                 }
 
-                SOLTADEX.Passive.DeviceState state = SOLTADEX.Linux.Camera.GetCameraState(this.cameraIndex);
+                SOLTADEX.Passive.DeviceState state = this.codecFactory.GetCameraState(this.cameraIndex);
 
                 // Unless every call must check, a camera found not in use is remembered. From then
                 // on the method returns false without querying the device again.
-                if (!SOLTADEX.Passive.AdvancedOptions.Instance().CheckCameraStateEveryTime &&
+                if (!SOLTADEX.Passive.AdvancedOptions.GetInstance().CheckCameraStateEveryTime &&
                     state != SOLTADEX.Passive.DeviceState.InUsing)
                 {
                     this.cameraStateChecked = true;
@@ -465,7 +579,7 @@ namespace CameraDevices
         Object captureLocker = new Object();
         string hardwareID = null;
 
-        public void ChangeVideoSize(Size capSizeWithRatio)
+        public void ChangeVideoSize2(Size capSizeWithRatio)
         {
             // Size changes are ignored entirely when the camera does not support resizing.
             if (!this.sizeSupported)
@@ -477,7 +591,7 @@ namespace CameraDevices
             // This throws NotSupportedException for a size the camera rejects, so the device size
             // is left unchanged.
             this.CheckVideoSize(this.cameraIndex, capSizeWithRatio);
-            this.capturer.GetCaptureDevice().ChangeVideoSize(capSizeWithRatio);
+            this.capturer.ChangeVideoSize(capSizeWithRatio);
         }
 
         int CheckVideoSize(int machineID, Size capSizeWithRatio)
@@ -501,11 +615,10 @@ namespace CameraDevices
         /// The hardware ID is derived from the owner and the device type. It must be set before any
         /// notify or guest notice, since those all carry it.
         /// </summary>
-        public void RefreshHardwareID()
+        public void RegisterSession()
         {
-            this.hardwareID = DeviceIdentity.HardwareIdProvider.GetHardwareID(this.ownerID, MultimediaDeviceType);
-            this.messenger.GetDeviceCenter().RegisterDevice(this.hardwareID);
-            this.messenger.GetDeviceCenter().PublishDevice(this.hardwareID);
+            this.hardwareID = DeviceKeys.DeviceKeyHelper.BuildDeviceKey(this.ownerID, MultimediaDeviceType);
+            this.messenger.GetBroadcaster().JoinGroup(this.hardwareID);
         }
     }
 }
