@@ -123,6 +123,20 @@ namespace ESBasic.Collections
             }
         }
 
+        /// <summary>Adds, or replaces the value under the key, under the lock.</summary>
+        public void AddSafely(TKey key, TValue value)
+        {
+            this.Add(key, value);
+        }
+
+        public bool TryGet(TKey key, out TValue value)
+        {
+            lock (this.locker)
+            {
+                return this.dictionary.TryGetValue(key, out value);
+            }
+        }
+
         public void RemoveByKey(TKey key)
         {
             lock (this.locker)

@@ -13,7 +13,7 @@ namespace AudioCapture
     /// Captures microphone audio through an echo-cancelling device, encodes it and emits serialized
     /// packets of encoded frames; it also feeds mixed playback audio back to that device.
     /// </summary>
-    class AudioCapturer : AudioPipeline, IDisposable, IAudioProvider
+    class AudioCapturer : IDisposable, IAudioProvider
     {
         #region fields
 
@@ -22,7 +22,7 @@ namespace AudioCapture
         private int audioCaptureSampleRate;
         private IAudioFactory audioFactory;
         private IAudioAEC audioCapture;
-        private IAudioEncoder encoder;
+        private SOLTADEX.Passive.OSPlatform.IAudioEncoder encoder;
         private ESBasic.Loggers.IAgileLogger logger;
         private bool isStart = false;
         private object lockObj;
@@ -42,14 +42,46 @@ namespace AudioCapture
 
         #endregion
 
-        public StreamMixer InputSource
+        /// <summary>
+        /// Captures with the devices of the given indices through the factory's echo-cancelling
+        /// device, at 16 kHz with the high encoding quality (8, as AudioCaptureManager maps it); the
+        /// thread that encodes and packs captured frames runs until Dispose.
+        /// </summary>
+        public AudioCapturer(IAudioFactory audioFactory, int microphoneDeviceIndex, int speakerIndex, ESBasic.Loggers.IAgileLogger logger)
         {
-            get { return this.player; }
+            this.audioFactory = audioFactory;
+            this.microphoneDeviceIndex = microphoneDeviceIndex;
+            this.speakerIndex = speakerIndex;
+            this.logger = logger;
+            this.lockObj = new object();
+            this.audioCaptureSampleRate = (int)WaveSampleRate.SR16K;
+            this.encoder = audioFactory.CreateEncoder(this.audioCaptureSampleRate, 8);
+            this.player = new StreamMixer(audioFactory, WaveSampleRate.SR16K, 20);
+            // One playback buffer is 20 ms of 16-bit mono PCM, the length of a decoded frame.
+            this.playbackSilenceBufferLength = this.audioCaptureSampleRate * 2 / 50;
+            this.playbackSilenceBuffer = new byte[this.playbackSilenceBufferLength];
+            this.rawFrameQueue = new CircleQueue<byte[]>(100);
+            this.encodedQueue = new List<byte[]>();
+            this.playbackRawQueue = new BatchQueue<byte>();
+            this.OutputAudio = true;
+            this.sendMsgThread = new Thread(this.SendAudioMsgRun);
+            this.sendMsgThread.IsBackground = true;
+            this.sendMsgThread.Start();
+        }
+
+        public StreamMixer GetMixer()
+        {
+            return this.player;
         }
 
         public bool IsRunning
         {
             get { return this.isRunning; }
+        }
+
+        public bool IsConnected()
+        {
+            return this.isStart;
         }
 
         #region IAudioProvider Members

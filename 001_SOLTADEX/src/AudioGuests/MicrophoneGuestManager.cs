@@ -22,7 +22,7 @@ namespace AudioGuests
     /// </summary>
     internal class MicrophoneGuestManager : IRemoteChannel, IDisposable
     {
-        private AppEngineHost engineHost;
+        private AudioEngine engineHost;
         private string currentUserID;
         private MultimediaClient multimediaClient;
         private SortedArray<string, DateTime> guestTable;
@@ -30,6 +30,16 @@ namespace AudioGuests
         public event CbGeneric<MultimediaDeviceType, int, string> DeviceErrorOccurred;
 
         private string deviceUri;                         //在server端的URI
+
+        public MicrophoneGuestManager(string currentUserID, MultimediaClient multimediaClient, AudioEngine engineHost)
+        {
+            this.currentUserID = currentUserID;
+            this.multimediaClient = multimediaClient;
+            this.engineHost = engineHost;
+            this.guestTable = new SortedArray<string, DateTime>();
+            this.guestList = new List<string>();
+            this.engineHost.GetPipeline().AudioCaptured += this.OnAudioCaptured;
+        }
 
         public MultimediaDeviceType MultimediaDeviceType
         {
@@ -108,7 +118,7 @@ namespace AudioGuests
 
             // In the group case the local user is sent its own copy separately, so it still gets
             // the frame when listed as a guest.
-            this.multimediaClient.SendGroupAudioFrame(deviceUri,audioData);
+            this.multimediaClient.BroadcastAudioFrame(deviceUri,audioData);
 
             if (hasMyself)
             {
@@ -194,7 +204,7 @@ namespace AudioGuests
             // MicResponseContract; other types return null.
             if (informationType == 1)
             {
-                MicResponseContract contract = new MicResponseContract(this.IsOutputAudioOn());
+                MicResponseContract contract = new MicResponseContract { OutputAudio = this.IsOutputAudioOn() };
                 
                 return ObjectSerializer.DefaultSerializer().Serialize<MicResponseContract>(contract);
             }

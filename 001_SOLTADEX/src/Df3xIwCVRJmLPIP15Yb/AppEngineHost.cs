@@ -4,7 +4,7 @@ using SOLTADEX.Passive.OSPlatform;
 
 namespace Df3xIwCVRJmLPIP15Yb
 {
-    partial class AppEngineHost : IDisposable
+    partial class AudioEngine : IDisposable
     {
         //Field
         private IAgileLogger mlogger = null;
@@ -14,30 +14,36 @@ namespace Df3xIwCVRJmLPIP15Yb
         /// </summary>
         private int mPlayStatus = 0x0;
         private int mPlayCount = 0;
-        private static AppEngineHost instance = null;
-        private mwjBEQCP5xnJiyCqIU1.AudioPipeline pipeline = null;
+        private static AudioEngine instance = null;
+        private AudioCapture.AudioCapturer pipeline = null;
     
         /// <summary>
         /// 获取单例，不存在时创建。
         /// </summary>
-        public static AppEngineHost GetOrCreate
+        public static AudioEngine GetOrCreate
         (
             IAudioFactory IAudioFactory,
-            int queueSize,
-            int queueDelay,
+            int microphoneDeviceIndex,
+            int speakerIndex,
             IAgileLogger lgr
         )
         {
             // Later calls return the existing instance and ignore their arguments.
             if (instance == null)
             {
-                instance = new AppEngineHost(IAudioFactory, queueSize, queueDelay, lgr);
+                instance = new AudioEngine(IAudioFactory, microphoneDeviceIndex, speakerIndex, lgr);
             }
 
             return instance;
         }
        
-        internal mwjBEQCP5xnJiyCqIU1.AudioPipeline GetPipeline()
+        private AudioEngine(IAudioFactory audioFactory, int microphoneDeviceIndex, int speakerIndex, IAgileLogger lgr)
+        {
+            this.mlogger = lgr;
+            this.pipeline = new AudioCapture.AudioCapturer(audioFactory, microphoneDeviceIndex, speakerIndex, lgr);
+        }
+
+        internal AudioCapture.AudioCapturer GetPipeline()
         {
             return pipeline;
         }
@@ -45,7 +51,7 @@ namespace Df3xIwCVRJmLPIP15Yb
         /// <summary>
         /// 获取单例。
         /// </summary>
-        public static AppEngineHost Instance()
+        public static AudioEngine Instance()
         {
             
           return instance;
@@ -83,7 +89,7 @@ namespace Df3xIwCVRJmLPIP15Yb
             // Both counters at zero stops the pipeline through this call.
             if (this.mPlayStatus == 0x0 && this.mPlayCount == 0)
             {
-                this.pipeline.HWLx7mEM6cA();
+                this.pipeline.Stop();
                 return;
             }
 
@@ -103,7 +109,7 @@ namespace Df3xIwCVRJmLPIP15Yb
 
             this.pipeline = null;
             // Clearing the static reference lets the next GetOrCreate build a new host.
-            AppEngineHost.instance = null;
+            AudioEngine.instance = null;
         }
     }
 }

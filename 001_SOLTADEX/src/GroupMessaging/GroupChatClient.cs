@@ -179,15 +179,25 @@ namespace GroupMessaging
 			groupMembers.Clear();
 		}
 
+		/// <summary>
+		/// A group left under this ID from an earlier session is destroyed, so the group joined
+		/// next starts with no members (007's devices likewise unregister before registering).
+		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void JoinGroup(string groupID)
+		public override void RegisterGroup(string groupID)
+		{
+			DestroyGroup(groupID);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override void JoinGroup(string groupID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			channelClient.GetMessenger().Send(groupName, groupInfoTypes.Join, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool Recruit(string groupID, string memberID)
+		public override bool AddGroupMember(string groupID, string memberID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			byte[] responseBuffer = channelClient.GetMessenger().Query(groupName, groupInfoTypes.Recruit, ObjectSerializer.DefaultSerializer().Serialize<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));
@@ -205,7 +215,7 @@ namespace GroupMessaging
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void Fire(string groupID, string memberID)
+		public override void RemoveGroupMember(string groupID, string memberID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			channelClient.GetMessenger().Send(groupName, groupInfoTypes.Fire, ObjectSerializer.DefaultSerializer().Serialize<RecruitOrFireContract>(new RecruitOrFireContract(groupID, memberID)));

@@ -9,6 +9,8 @@ using SOLTADEX.Passive.OSPlatform;
 using AudioJitterBuffer;
 using AudioSpectrumAnalysis;
 using Infrastructure;
+using Audio;
+using WorkItems;
 
 namespace App.Audio
 {
@@ -36,12 +38,12 @@ namespace App.Audio
         private byte[] lastMixedFrame;
         private int mixCount;
 
-        public void AddBufferLevelHandler(CbGeneric<string, int, int> handler)
+        public void AddJitterBufferDepthChanged(CbGeneric<string, int, int> handler)
         {
             this.AudioFrameInsertedToJitter += handler;
         }
 
-        public void RemoveBufferLevelHandler(CbGeneric<string, int, int> handler)
+        public void RemoveJitterBufferDepthChanged(CbGeneric<string, int, int> handler)
         {
             this.AudioFrameInsertedToJitter -= handler;
         }
@@ -69,7 +71,7 @@ namespace App.Audio
         /// <summary>
         /// 音量
         /// </summary>
-        public float GetVolume()
+        public float GetAmplifyFactor()
         {
             return codecNoloss.Volume;
         }
@@ -77,19 +79,19 @@ namespace App.Audio
         /// <summary>
         /// 音量
         /// </summary>
-        public void SetVolume(float volume)
+        public void SetAmplifyFactor(float volume)
         {
             codecNoloss.Volume = volume;
         }
 
         int temp;
 
-        public int GetJitterDelay()
+        public int GetMaxEndSoundSpan()
         {
             return temp;
         }
 
-        public void SetJitterDelay(int value)
+        public void SetMaxEndSoundSpan(int value)
         {
             temp = value;
             if (temp < 0) temp = 0;
@@ -132,7 +134,9 @@ namespace App.Audio
             this.audioFrameLimit = frameTimeInterval / 20;
             this.audioFactory = audioFactory;
 
-            this.codecNoloss = audioFactory.CreateCodec((int)sampleRate);
+            this.codecNoloss = new FrameMixing.FrameMixer();
+            this.engine.EngineActor = this;
+            this.engine.Start();
         }
 #endregion....................................................................
 
@@ -255,13 +259,13 @@ namespace App.Audio
                     //排序
                     foreach (var item in list)
                     {
-                        tempList.Add(new SortableFrame(item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
+                        tempList.Add(new SortableFrame(null, item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
                     }
                     tempList.Sort();
                     list.Clear();
-                    list.Add(tempList[0].Frame);
-                    list.Add(tempList[1].Frame);
-                    list.Add(tempList[2].Frame);
+                    list.Add((byte[])tempList[0].FrameData);
+                    list.Add((byte[])tempList[1].FrameData);
+                    list.Add((byte[])tempList[2].FrameData);
                 }
             }
 
@@ -274,12 +278,12 @@ namespace App.Audio
                     //排序
                     foreach (var item in list)
                     {
-                        tempList.Add(new SortableFrame(item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
+                        tempList.Add(new SortableFrame(null, item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
                     }
                     tempList.Sort();
                     list.Clear();
-                    list.Add(tempList[0].Frame);
-                    list.Add(tempList[1].Frame);
+                    list.Add((byte[])tempList[0].FrameData);
+                    list.Add((byte[])tempList[1].FrameData);
                 }
             }
             
@@ -292,11 +296,11 @@ namespace App.Audio
 
                     foreach (var item in list)
                     {
-                        tempList.Add(new SortableFrame(item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
+                        tempList.Add(new SortableFrame(null, item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
                     }
                     tempList.Sort();
                     list.Clear();
-                    list.Add(tempList[0].Frame);
+                    list.Add((byte[])tempList[0].FrameData);
                 }
             }
             
@@ -317,7 +321,7 @@ namespace App.Audio
                     return null;
                 }
 
-                this.lastMixedFrame = this.codecNoloss.Mix(list);
+                this.lastMixedFrame = this.codecNoloss.MixBuffers(list);
                 this.mixCount = 0;
                 buff = this.lastMixedFrame;
             }

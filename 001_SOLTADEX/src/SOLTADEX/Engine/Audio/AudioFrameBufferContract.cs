@@ -21,6 +21,10 @@ namespace SOLTADEX.Engine.Audio
             set { frameList = value; }
         }
 
+        public AudioFrameBufferContract()
+        {
+        }
+
         /// <summary>
         /// Keeps the given list itself; later changes to that list show through this object.
         /// </summary>

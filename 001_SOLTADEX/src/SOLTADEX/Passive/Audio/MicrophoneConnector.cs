@@ -75,7 +75,7 @@ namespace SOLTADEX.Passive.Audio
                 // playback to the Normal jitter buffer mode set below.
                 if (this.mute && this.ownerUserId != null)
                 {
-                    AppEngineHost.Instance().GetPipeline().GetAudioProcessor().ChangePlayStatus(this.ownerUserId);
+                    AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangePlayStatus(this.ownerUserId);
                 }
                 this.ChangeMuteStatus(true);
             }
@@ -94,17 +94,17 @@ namespace SOLTADEX.Passive.Audio
 
             if (!this.mute)
             {
-                AppEngineHost.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.Normal);
+                AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.Normal);
             }
             else
             {
                 if (this.springReceivedEventWhenMute)
                 {
-                    AppEngineHost.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteButSpringReceivedEvent);
+                    AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteButSpringReceivedEvent);
                 }
                 else 
                 {
-                    AppEngineHost.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteFully);
+                    AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteFully);
                 }
             }             
         }
@@ -145,12 +145,12 @@ namespace SOLTADEX.Passive.Audio
 
             // The audio processor is told the owner's output state before handlers are registered,
             // so no frame is handled under a stale state.
-            AppEngineHost.Instance().GetPipeline().GetAudioProcessor().ChangeOwnerOutput(this.ownerUserId, this.ownerOutput);
-            AppEngineHost.Instance().ChangeAudioReceivingStatus(true);
+            AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeOwnerOutput(this.ownerUserId, this.ownerOutput);
+            AudioEngine.Instance().ChangePlayCount(true);
 
             this.friendManager.RegisterForDeviceOpened(this.OnDeviceNotified);
             this.friendManager.RegisterForEncodedAudioData(this.OnEncodedAudioDataReceived);
-            AppEngineHost.Instance().GetPipeline().GetAudioProcessor().RegisterForAudioData(this.OnAudioDataDecoded);
+            AudioEngine.Instance().GetPipeline().GetAudioProcessor().RegisterForAudioData(this.OnAudioDataDecoded);
         }
 
         private void OnAudioDataDecoded(string tmpOwnerID, byte[] receivedData)
@@ -187,7 +187,7 @@ namespace SOLTADEX.Passive.Audio
 
             // Reads the first byte of packetData as the flag; an empty array throws.
             this.ownerOutput = BitConverter.ToBoolean(packetData, 0);
-            AppEngineHost.Instance().GetPipeline().GetAudioProcessor().ChangeOwnerOutput(this.ownerUserId, this.ownerOutput);
+            AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeOwnerOutput(this.ownerUserId, this.ownerOutput);
 
             if (this.OwnerOutputChanged != null)
             {
@@ -209,11 +209,11 @@ namespace SOLTADEX.Passive.Audio
 
             // The host may already be gone during shutdown, in which case the player cleanup and
             // unregistration are skipped.
-            if (AppEngineHost.Instance() != null)
+            if (AudioEngine.Instance() != null)
             {
-                AppEngineHost.Instance().GetPipeline().GetAudioProcessor().CloseASpeakerPlayer(this.ownerUserId);
-                AppEngineHost.Instance().ChangeAudioReceivingStatus(false);
-                AppEngineHost.Instance().GetPipeline().GetAudioProcessor().UnRegisterForAudioData(this.OnAudioDataDecoded);
+                AudioEngine.Instance().GetPipeline().GetAudioProcessor().CloseASpeakerPlayer(this.ownerUserId);
+                AudioEngine.Instance().ChangePlayCount(false);
+                AudioEngine.Instance().GetPipeline().GetAudioProcessor().UnRegisterForAudioData(this.OnAudioDataDecoded);
             }
         }
 
@@ -240,7 +240,7 @@ namespace SOLTADEX.Passive.Audio
             {
                 this.AudioDataEncodedReceived(data);
             }
-            AppEngineHost.Instance().GetPipeline().GetAudioProcessor().SendAudioData(owner, data);
+            AudioEngine.Instance().GetPipeline().GetAudioProcessor().SendAudioData(owner, data);
         }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace SOLTADEX.Passive.Audio
         /// <returns></returns>
         public int GetPercentOfFrameLatestSecond()
         {
-            return AppEngineHost.Instance().GetPipeline().GetAudioProcessor().GetFramePercentRecentSecond(this.ownerUserId);
+            return AudioEngine.Instance().GetPipeline().GetAudioProcessor().GetFramePercentRecentSecond(this.ownerUserId);
         }        
     }
 }
