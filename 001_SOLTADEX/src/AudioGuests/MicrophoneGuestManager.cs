@@ -22,7 +22,7 @@ namespace AudioGuests
     /// </summary>
     internal class MicrophoneGuestManager : IRemoteChannel, IDisposable
     {
-        private AppEngineHost engineHost;
+        private AudioEngine engineHost;
         private string currentUserID;
         private MultimediaClient multimediaClient;
         private SortedArray<string, DateTime> guestTable;
@@ -30,6 +30,16 @@ namespace AudioGuests
         public event CbGeneric<MultimediaDeviceType, int, string> DeviceErrorOccurred;
 
         private string deviceUri;                         //在server端的URI
+
+        public MicrophoneGuestManager(string currentUserID, MultimediaClient multimediaClient, AudioEngine engineHost)
+        {
+            this.currentUserID = currentUserID;
+            this.multimediaClient = multimediaClient;
+            this.engineHost = engineHost;
+            this.guestTable = new SortedArray<string, DateTime>();
+            this.guestList = new List<string>();
+            this.engineHost.GetPipeline().AudioCaptured += this.OnAudioCaptured;
+        }
 
         public MultimediaDeviceType MultimediaDeviceType
         {
@@ -76,7 +86,7 @@ namespace AudioGuests
         {
             
             this.deviceUri = DeviceKeyHelper.BuildDeviceKey(this.currentUserID, MultimediaDeviceType);
-            this.multimediaClient.GetBroadcaster().RegisterGroup(this.deviceUri);
+            this.multimediaClient.GetBroadcaster().DestroyGroup(this.deviceUri);
             this.multimediaClient.GetBroadcaster().JoinGroup(this.deviceUri);
         }
 
@@ -108,7 +118,7 @@ namespace AudioGuests
 
             // In the group case the local user is sent its own copy separately, so it still gets
             // the frame when listed as a guest.
-            this.multimediaClient.SendGroupAudioFrame(deviceUri,audioData);
+            this.multimediaClient.BroadcastAudioFrame(deviceUri,audioData);
 
             if (hasMyself)
             {
@@ -138,7 +148,7 @@ namespace AudioGuests
                   // A new list replaces the old one on each change, so a reference already held by
                   // OnAudioCaptured never changes under it.
                   this.guestList = this.guestTable.GetAllKeyList();  //保证数组不会改变
-                  this.multimediaClient.GetBroadcaster().AddGroupMember(this.deviceUri, guestID);
+                  this.multimediaClient.GetBroadcaster().Recruit(this.deviceUri, guestID);
                   // The engine is told the new receiver count after the group membership is
                   // updated.
                   this.engineHost.SetUsers(this.guestList.Count);
@@ -167,7 +177,7 @@ namespace AudioGuests
             this.guestTable.RemoveByKey(guestID);
             this.guestList = this.guestTable.GetAllKeyList();
             this.engineHost.SetUsers(this.guestList.Count);
-            this.multimediaClient.GetBroadcaster().RemoveGroupMember(this.deviceUri, guestID);
+            this.multimediaClient.GetBroadcaster().Fire(this.deviceUri, guestID);
         }
 
         public void SendData(string guestID, int informationType, byte[] info)
@@ -194,7 +204,7 @@ namespace AudioGuests
             // MicResponseContract; other types return null.
             if (informationType == 1)
             {
-                MicResponseContract contract = new MicResponseContract(this.IsOutputAudioOn());
+                MicResponseContract contract = new MicResponseContract { OutputAudio = this.IsOutputAudioOn() };
                 
                 return ObjectSerializer.DefaultSerializer().Serialize<MicResponseContract>(contract);
             }

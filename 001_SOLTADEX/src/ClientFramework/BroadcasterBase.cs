@@ -10,5 +10,7 @@ namespace ClientFramework
         public abstract bool Recruit(string groupID, string memberID);
 
         public abstract void Fire(string groupID, string memberID);
+
+        public abstract void DestroyGroup(string groupID);
     }
 }

@@ -223,7 +223,7 @@ namespace GroupMessaging
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void DestroyGroup(string groupID)
+		public override void DestroyGroup(string groupID)
 		{
 			string groupName = PrefixHelper.AddPrefix(groupID);
 			channelClient.GetMessenger().Send(groupName, groupInfoTypes.DestroyGroup, ObjectSerializer.DefaultSerializer().Serialize<GroupContract>(new GroupContract(groupID)));

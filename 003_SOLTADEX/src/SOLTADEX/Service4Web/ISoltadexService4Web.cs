@@ -1,0 +1,9 @@
+namespace SOLTADEX.Service4Web
+{
+    /// <summary>
+    /// The service through which a local web page drives the library.
+    /// </summary>
+    public interface ISoltadexService4Web
+    {
+    }
+}
