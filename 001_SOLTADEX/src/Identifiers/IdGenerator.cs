@@ -19,6 +19,14 @@ namespace Identifiers
             return prefix + "_" + id.ToString();
         }
 
+        public static int GetRandomInt()
+        {
+            lock (random)
+            {
+                return random.Next();
+            }
+        }
+
         static IdGenerator()
         {
             random = new System.Random();

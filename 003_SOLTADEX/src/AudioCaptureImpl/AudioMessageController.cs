@@ -8,24 +8,24 @@ using ESBasic.Threading;
 using ESBasic.Threading.Actions;
 using SOLTADEX;
 
-using SOLTADEX.Helpers;
-using SOLTADEX.Utilities;
 using SOLTADEX.Passive.ShortMessages;
 using AudioPlaybackImpl;
-using Connection;
-using AudioCapture2;
+using Df3xIwCVRJmLPIP15Yb;
+using Identifiers;
+using Signaling;
 
 namespace AudioCaptureImpl
 {
-    internal class AudioMessageController : IAudioMessageController, IDisposable
+    internal class ShortMessageController : IAudioMessageController, IDisposable
     {
         /// <summary>
         /// Never read in this class.
         /// </summary>
         private int maxSecond;
         private object syncFrameList = new object();
-        private PassiveConnection connection;
-        private AudioCaptureSession captureSession;
+        private MultimediaClient connection;
+        private AudioEngine captureSession;
+        private bool initialized;
         private DateTime startTime = DateTime.Now;
         private int frameCount = 0;
         public event CbGeneric<AudioMessage> AudioMessageReceived;
@@ -33,11 +33,12 @@ namespace AudioCaptureImpl
         private AudioMessagePlayer player; //语音播放器
         private List<byte[]> frameList = new List<byte[]>();
 
-        public AudioMessageController(PassiveConnection connection, AudioCaptureSession captureSession)
+        public ShortMessageController(MultimediaClient connection, AudioEngine captureSession)
         {
             this.connection = connection;
             this.captureSession = captureSession;
             this.player = new AudioMessagePlayer(captureSession);
+            this.connection.AddAudioMessageHandler(this.OnCaptureFinished);
         }
 
         //接收到的音频帧，加入帧列表。
@@ -74,7 +75,7 @@ namespace AudioCaptureImpl
 
         public bool Initialized
         {
-            get { return this.captureSession.Initialized; }
+            get { return this.initialized; }
         }
 
         public bool IsCapturing
@@ -89,12 +90,13 @@ namespace AudioCaptureImpl
 
         public void Initialize()
         {
-            this.captureSession.Init(this.OnFrameReceived);
+            this.captureSession.GetPipeline().AudioCaptured += this.OnFrameReceived;
+            this.initialized = true;
         }
 
         public void StartCapture()
         {
-            this.captureSession.Start();
+            this.captureSession.ChangePlayCount(true);
             this.isCapturing = true;
         }
 
@@ -103,7 +105,7 @@ namespace AudioCaptureImpl
             // Taken before stopping the capture, so the span excludes the time Stop takes. If no
             // frame arrived since the last stop, startTime is stale and the span is too long.
             long milliSeconds = (long)DateTime.Now.Subtract(this.startTime).TotalMilliseconds; //监测时，总会轻微误差
-            this.captureSession.Stop();
+            this.captureSession.ChangePlayCount(false);
             this.isCapturing = false;
             AudioMessage audio = new AudioMessage();
             lock (this.syncFrameList)
@@ -127,17 +129,11 @@ namespace AudioCaptureImpl
             this.player.Dispose();
         }
 
-        public void Send(AudioMessage audio, string creatorID)
+        public void Send(AudioMessage audio, string destUserID)
         {
-            audio.CreatorID = creatorID;
-            // Math.Abs throws OverflowException if the random value is int.MinValue.
-            audio.ID = Math.Abs(Common.GetRandomInt());
-            // Sending only raises AudioMessageReceived locally, the same event OnCaptureFinished
-            // raises.
-            if (this.AudioMessageReceived != null)
-            {
-                this.AudioMessageReceived(audio);
-            }
+            audio.CreatorID = this.connection.GetCurrentUserID();
+            audio.ID = Math.Abs(IdGenerator.GetRandomInt());
+            this.connection.SendAudioMessage(destUserID, audio);
         }
     }
 }

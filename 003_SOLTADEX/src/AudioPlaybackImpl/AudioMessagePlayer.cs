@@ -7,12 +7,9 @@ using ESBasic.Security;
 using ESBasic.Threading.Actions;
 using SOLTADEX;
 using SOLTADEX.Passive.File;
-using SOLTADEX.ShortMessages.WinUI;
 using SOLTADEX.Helpers;
-using SOLTADEX.Utilities;
 using SOLTADEX.Passive.ShortMessages;
-using SOLTADEX.Passive.IO;
-using AudioCapture2;
+using Df3xIwCVRJmLPIP15Yb;
 
 namespace AudioPlaybackImpl
 {
@@ -22,11 +19,11 @@ namespace AudioPlaybackImpl
         public event CbGeneric<AudioMessage> PlayFinished;
         public event CbGeneric<AudioMessage> PlayInterrupted;
 
-        private AudioCaptureSession captureSession;
+        private AudioEngine captureSession;
         private object syncPlayer = new object();
         private PlayController currentController;
 
-        public AudioMessagePlayer(AudioCaptureSession captureSession)
+        public AudioMessagePlayer(AudioEngine captureSession)
         {
             this.captureSession = captureSession;
         }
