@@ -4,6 +4,9 @@ using System.Threading;
 using AdaptiveBuffering;
 using Audio.Encoding;
 using AudioJitterBuffer;
+using Df3xIwCVRJmLPIP15Yb;
+using ESBasic;
+using Infrastructure;
 using Queues;
 using SOLTADEX.Engine.Audio;
 using SOLTADEX.Passive.OSPlatform;
@@ -18,8 +21,9 @@ namespace SOLTADEX.Tests
         // Decoders that hand back what they get, so the jitter buffer's own rules are what is seen.
         private class PassThroughAudioFactory : IAudioFactory
         {
-            public IAudioAEC CreateAudioAEC(int micIndex, int speakerIndex) { return null; }
-            public SOLTADEX.Passive.OSPlatform.IAudioEncoder CreateEncoder(int sampleRate, int quality) { return null; }
+            public IAudioAEC Aec;
+            public IAudioAEC CreateAudioAEC(int micIndex, int speakerIndex) { return this.Aec; }
+            public SOLTADEX.Passive.OSPlatform.IAudioEncoder CreateEncoder(int sampleRate, int quality) { return new EmptyAudioEncoder(); }
             public IAudioDecoder CreateDecoder(int sampleRate) { return new EmptyAudioDecoder(); }
         }
 
@@ -49,6 +53,58 @@ namespace SOLTADEX.Tests
             encoder.Dispose();
             Assert.True(encoder.IsDisposed);
             Assert.Null(encoder.Encode(pcm));
+        }
+
+        // An echo-cancelling device whose capture the test raises, keeping the provider of the audio to play.
+        private class TestAec : IAudioAEC
+        {
+            public event CbGeneric<byte[]> AudioCaptured;
+            public IAudioProvider Provider;
+            public bool Started;
+            public void Initialize(IAudioProvider provider) { this.Provider = provider; }
+            public void Start() { this.Started = true; }
+            public void Stop() { this.Started = false; }
+            public void Dispose() { }
+            public void Capture(byte[] pcm) { this.AudioCaptured(pcm); }
+        }
+
+        [Fact]
+        public void AudioEngine_RunsWhileGuestsListenPacksCapturedPcmAndPlaysWhatItsMixerGets()
+        {
+            TestAec aec = new TestAec();
+            AudioEngine engine = AudioEngine.GetOrCreate(new PassThroughAudioFactory { Aec = aec }, 0, 0, null);
+            try
+            {
+                byte[] package = null;
+                ManualResetEvent packed = new ManualResetEvent(false);
+                engine.GetPipeline().AudioCaptured += p => { package = p; packed.Set(); };
+                Assert.False(aec.Started);
+                engine.SetUsers(1);
+                Assert.True(aec.Started && engine.GetPipeline().IsConnected());
+
+                byte[] pcm = new byte[640];
+                for (int i = 0; i < pcm.Length; i++)
+                {
+                    pcm[i] = (byte)(i * 7);
+                }
+                aec.Capture(pcm);
+                Assert.True(packed.WaitOne(5000));
+                Assert.Equal(new List<byte[]> { pcm }, ObjectSerializer.DefaultSerializer().Deserialize<AudioFrameBufferContract>(package, 0).FrameList);
+
+                // What a guest sends back is mixed into the audio the device plays; muted, silence.
+                engine.GetPipeline().GetMixer().PushFrame("aa01", package);
+                Assert.Equal(pcm, aec.Provider.GetAudioToPlay());
+                engine.GetPipeline().GetMixer().PushFrame("aa01", package);
+                engine.GetPipeline().Mute = true;
+                Assert.Equal(new byte[640], aec.Provider.GetAudioToPlay());
+
+                engine.SetUsers(0);
+                Assert.False(aec.Started);
+            }
+            finally
+            {
+                engine.Dispose();
+            }
         }
 
         [Fact]
