@@ -102,4 +102,18 @@ namespace ESBasic.Helpers
             Task.Run(() => this.Action<T1, T2, T3, T4, T5>(eventPath, handler, a1, a2, a3, a4, a5));
         }
     }
+
+    /// <summary>Raises an event on a worker thread through an EventSafeTrigger, so that a handler that throws is logged.</summary>
+    public static class EventHelper
+    {
+        public static void SpringEventSafelyAsyn(IAgileLogger logger, string eventPath, CbGeneric handler)
+        {
+            new EventSafeTrigger(logger, "").ActionAsyn(eventPath, handler);
+        }
+
+        public static void SpringEventSafelyAsyn<T>(IAgileLogger logger, string eventPath, Delegate handler, T arg)
+        {
+            new EventSafeTrigger(logger, "").ActionAsyn<T>(eventPath, (CbGeneric<T>)handler, arg);
+        }
+    }
 }

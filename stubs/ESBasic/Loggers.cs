@@ -69,6 +69,9 @@ namespace ESBasic.Loggers
             get { return this.filePath; }
         }
 
+        /// <summary>Once the file has reached this many bytes, it is set aside and a new one begun (0: never).</summary>
+        public long MaxLength4ChangeFile { get; set; }
+
         public void Log(Exception ee, string location, ErrorLevel level)
         {
             this.LogWithTime(string.Format("{0} [{1}] {2}", location, level, ee));
@@ -91,6 +94,10 @@ namespace ESBasic.Loggers
                 if (!Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
+                }
+                if (this.MaxLength4ChangeFile > 0 && File.Exists(this.filePath) && new FileInfo(this.filePath).Length >= this.MaxLength4ChangeFile)
+                {
+                    File.Move(this.filePath, this.filePath + "." + DateTime.Now.ToString("yyyyMMddHHmmssfff"));
                 }
                 File.AppendAllText(this.filePath, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " : " + msg + Environment.NewLine);
             }

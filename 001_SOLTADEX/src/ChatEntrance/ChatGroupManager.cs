@@ -57,6 +57,13 @@ namespace ChatEntrance
         private SafeDictionary<string, ChatGroups.ChatGroup> videoChatGroupDic;
         private Signaling.MultimediaClient multimediaClient;
 
+        public ChatGroupManager(Signaling.MultimediaClient multimediaClient)
+        {
+            this.multimediaClient = multimediaClient;
+            this.audioChatGroupDic = new SafeDictionary<string, ChatGroups.ChatGroup>();
+            this.videoChatGroupDic = new SafeDictionary<string, ChatGroups.ChatGroup>();
+        }
+
         /// <summary>
         /// Clear
         /// </summary>

@@ -26,6 +26,18 @@ namespace ChatMembers
         private MicrophoneConnector microphoneConnector;
         private DynamicCameraConnector dynamicCameraConnector;//null when audio chat
 
+        internal ChatMember(string memberID, ChatType chatType)
+        {
+            this.memberID = memberID;
+            this.chatType = chatType;
+            this.valid = true;
+            this.microphoneConnector = new MicrophoneConnector();
+            if (chatType == ChatType.Video)
+            {
+                this.dynamicCameraConnector = new DynamicCameraConnector();
+            }
+        }
+
         public MicrophoneConnector MicrophoneConnector
         {
             get { return this.microphoneConnector; }

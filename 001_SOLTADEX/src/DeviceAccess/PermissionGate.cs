@@ -22,5 +22,14 @@ namespace DeviceAccess {
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal static bool HasPrivilegedLicense() => LicenseValidator.GetInstance().LicenseCode == ResourceDecoder.ReadEmbeddedString(0) || LicenseValidator.GetInstance().LicenseCode == ResourceDecoder.ReadEmbeddedString(20); [MethodImpl(MethodImplOptions.NoInlining)]
     internal static void CheckExpiry(bool flag) { if (LicenseValidator.GetInstance().HasExpiry && DateTime.Now > LicenseValidator.GetInstance().ExpiryDate) throw new Exception(ResourceDecoder.ReadEmbeddedString(44)); }
+    /// <summary>
+    /// Without a licence code the library runs as a trial; only the privileged licence lifts its
+    /// limit, and a limited trial keeps a connector for TrialSpanInMinutes.
+    /// </summary>
+    private static bool active;
+    internal static void SetActive(bool value) { active = value; }
+    internal static bool IsTrialVersion => LicenseValidator.GetInstance().LicenseCode == null;
+    internal static bool IsTrialLimited() => !HasPrivilegedLicense();
+    internal const int TrialSpanInMinutes = 30;
   }
 }

@@ -5,13 +5,14 @@ namespace Multimedia
     using CameraCapture;
     using DeviceAccess;
     using Df3xIwCVRJmLPIP15Yb;
+    using DeviceRouting;
     using ESBasic;
     using ESBasic.Helpers;
     using ESBasic.Loggers;
     using ESBasic.ObjectManagement.Managers;
-    using gSMyCPCWjgPWV7watPt;
+    using ChatEntrance;
     using GuestBase;
-    using OM8dJ9EV55yIVRt0R4T;
+    using Licensing.Core;
     using SOLTADEX;
     using SOLTADEX.Communication.Basic;
     using SOLTADEX.Contracts;
@@ -21,7 +22,7 @@ namespace Multimedia
     using SOLTADEX.Passive.ShortMessages;
     using Resources;
     using Signaling;
-    using sYGwk6ChNLCWECEq8in;
+    using AudioCaptureImpl;
     using System;
     using System.Collections.Generic;
     using System.Drawing;
@@ -30,7 +31,6 @@ namespace Multimedia
     using System.Runtime.CompilerServices;
     using System.Threading;
     using System.Threading.Tasks;
-    using u1CEHIPuDqVvNrK0rK;
 
     /// <summary>
     /// Session facade over one main MultimediaClient plus optional per-device clients. Most
@@ -76,7 +76,20 @@ namespace Multimedia
         private bool autoReconnect;
         private string coursewaresRootPath;
         private object locker;
-        private Authorization authorization;
+        private SOLTADEX.Authorization authorization;
+
+        /// <summary>
+        /// Only the tables, the lock, the access controller and the quality gate exist before
+        /// Initialize; clients and devices are made by Initialize.
+        /// </summary>
+        public MultimediaSession()
+        {
+            this.locker = new object();
+            this.deviceClients = new SafeDictionary<MultimediaDeviceType, MultimediaClient>();
+            this.accessController = new DefaultAccessController();
+            this.qualityGate = new MeetingAudioGate();
+            this.volumeAmplifyFactor = 1;
+        }
 
         public event CbGeneric<IPEndPoint> ConnectionInterrupted;
 
@@ -975,6 +988,7 @@ namespace Multimedia
                 {
                     throw new Exception(ResourceDecoder.ReadEmbeddedString(6400));
                 }
+                this.authorization = this.mainClient.GetAuthorization();
                 this.mainClient.ConnectionInterrupted += new CbGeneric<MultimediaClient>(this.OnConnectionInterrupted);
                 this.mainClient.ConnectionRebuildSucceed += new CbGeneric<MultimediaClient>(this.OnConnectionRebuildSucceed);
                 this.mainClient.FriendOffline += new CbGeneric<MultimediaClient, string>(this.OnFriendOffline);
@@ -1352,7 +1366,7 @@ namespace Multimedia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsP2PChannelExist(string userID)
         {
-            return (!this.Available ? false : this.mainClient.GetEngine().GetP2PController().IsP2PChannelExist(userID));
+            return (!this.Available ? false : this.mainClient.GetChannelClient().GetP2PController().IsP2PChannelExist(userID));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1500,7 +1514,7 @@ namespace Multimedia
             // Notifies the group manager that the member left, then drops the user from the
             // microphone, and also from the camera for video chats. The disconnects do not notify
             // the remote side.
-            this.chatGroupManager.NotifyMemberLeft(userID, groupID, chatType);
+            this.chatGroupManager.NotifyMemberExited(userID, groupID, chatType);
             this.DisconnectGuest(userID, MultimediaDeviceType.Microphone, false);
             if (chatType == ChatType.Video)
             {

@@ -30,7 +30,10 @@ namespace SOLTADEX
         WhiteBoard = 3,
 
         /// <summary> 短消息。</summary>
-        ShortMessage = 4
+        ShortMessage = 4,
+
+        /// <summary> 虚拟摄像头。</summary>
+        VirtualCamera = 5
     }
 
     /// <summary> 旋转角度。</summary>

@@ -203,7 +203,7 @@ namespace App.Audio
                 targetBuffer = this.GetBufferSafely(account);
                 if (targetBuffer == null) break;
 
-                targetBuffer.IsMuted = enable;
+                targetBuffer.IsMuted = !enable;
                 break;
             }
         }

@@ -483,13 +483,13 @@ namespace SOLTADEX.Passive
                     // Waits 1 s while the own channel is down and 2 s while the owner is offline;
                     // the loop ends only on dispose, turning AutoReconnect off, or one connect
                     // attempt.
-                    if (!this.friendManager.GetClient().Connected)
+                    if (!this.friendManager.GetChannelClient().Connected)
                     {
                         Thread.Sleep(1000);
                         continue;
                     }
 
-                    if (!this.friendManager.GetClient().GetBasicOutter().IsUserOnline(this.OwnerID))
+                    if (!this.friendManager.GetChannelClient().GetUserStatusService().IsUserOnline(this.OwnerID))
                     {
                         Thread.Sleep(2000);
                         continue;

@@ -1,4 +1,4 @@
-using App.Multimedia;
+using Multimedia;
 
 namespace SOLTADEX.Passive
 {
@@ -8,16 +8,19 @@ namespace SOLTADEX.Passive
         /// Built once per AppDomain by the static initializer, before any member of this class is
         /// first used; readonly keeps this reference fixed from then on.
         /// </summary>
-        private static readonly MultimediaManager multimediaManager = new MultimediaManager();
+        private static readonly MultimediaSession multimediaManager = new MultimediaSession();
 
         public static IMultimediaManager GetSingleton()
         {
-            return null;
+            return multimediaManager;
         }
 
+        /// <summary>
+        /// With createNew, a manager of its own rather than the shared one.
+        /// </summary>
         public static IMultimediaManager GetSingleton(bool createNew)
         {
-            return null;
+            return createNew ? new MultimediaSession() : multimediaManager;
         }
 
         /// <summary>

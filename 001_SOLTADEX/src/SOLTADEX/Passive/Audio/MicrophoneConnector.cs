@@ -6,7 +6,6 @@ using System.ComponentModel;
 
 using ESBasic;
 using ESBasic.ObjectManagement.Managers;
-using SOLTADEX.Network.Contracts;
 using Df3xIwCVRJmLPIP15Yb;
 using Infrastructure;
 
@@ -75,7 +74,7 @@ namespace SOLTADEX.Passive.Audio
                 // playback to the Normal jitter buffer mode set below.
                 if (this.mute && this.ownerUserId != null)
                 {
-                    AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangePlayStatus(this.ownerUserId);
+                    AudioEngine.Instance().GetPipeline().GetMixer().ReleaseStream(this.ownerUserId);
                 }
                 this.ChangeMuteStatus(true);
             }
@@ -94,17 +93,17 @@ namespace SOLTADEX.Passive.Audio
 
             if (!this.mute)
             {
-                AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.Normal);
+                AudioEngine.Instance().GetPipeline().GetMixer().SetJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.Normal);
             }
             else
             {
                 if (this.springReceivedEventWhenMute)
                 {
-                    AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteButSpringReceivedEvent);
+                    AudioEngine.Instance().GetPipeline().GetMixer().SetJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteButSpringReceivedEvent);
                 }
                 else 
                 {
-                    AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteFully);
+                    AudioEngine.Instance().GetPipeline().GetMixer().SetJitterBufferMode(this.ownerUserId, Engine.Audio.JitterBufferMode.MuteFully);
                 }
             }             
         }
@@ -139,18 +138,18 @@ namespace SOLTADEX.Passive.Audio
 
             // The 1 and null are passed as given; the returned bytes must deserialize as a
             // MicResponseContract at offset 0, or the next line fails.
-            byte[] responseData = this.friendManager.FetchResponseParas(this.ownerUserId, this.MultimediaDeviceType, 1, null);
+            byte[] responseData = this.friendManager.QueryDevice(this.ownerUserId, this.MultimediaDeviceType, 1, null);
             MicResponseContract response = ObjectSerializer.DefaultSerializer().Deserialize<MicResponseContract>(responseData, 0);
             this.ownerOutput = response.OutputAudio;
 
             // The audio processor is told the owner's output state before handlers are registered,
             // so no frame is handled under a stale state.
-            AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeOwnerOutput(this.ownerUserId, this.ownerOutput);
+            AudioEngine.Instance().GetPipeline().GetMixer().SetStreamEnabled(this.ownerUserId, this.ownerOutput);
             AudioEngine.Instance().ChangePlayCount(true);
 
-            this.friendManager.RegisterForDeviceOpened(this.OnDeviceNotified);
-            this.friendManager.RegisterForEncodedAudioData(this.OnEncodedAudioDataReceived);
-            AudioEngine.Instance().GetPipeline().GetAudioProcessor().RegisterForAudioData(this.OnAudioDataDecoded);
+            this.friendManager.AddDeviceCommandHandler(this.OnDeviceNotified);
+            this.friendManager.AddCustomMessageHandler(this.OnEncodedAudioDataReceived);
+            AudioEngine.Instance().GetPipeline().GetMixer().AddFrameHandler(this.OnAudioDataDecoded);
         }
 
         private void OnAudioDataDecoded(string tmpOwnerID, byte[] receivedData)
@@ -187,7 +186,7 @@ namespace SOLTADEX.Passive.Audio
 
             // Reads the first byte of packetData as the flag; an empty array throws.
             this.ownerOutput = BitConverter.ToBoolean(packetData, 0);
-            AudioEngine.Instance().GetPipeline().GetAudioProcessor().ChangeOwnerOutput(this.ownerUserId, this.ownerOutput);
+            AudioEngine.Instance().GetPipeline().GetMixer().SetStreamEnabled(this.ownerUserId, this.ownerOutput);
 
             if (this.OwnerOutputChanged != null)
             {
@@ -204,23 +203,23 @@ namespace SOLTADEX.Passive.Audio
             // Reset so OwnerOutput reads false while disconnected; the next connection fetches it
             // again.
             this.ownerOutput = false;
-            this.friendManager.RemoveDeviceOpeningMonitor(this.OnDeviceNotified);
-            this.friendManager.UnRegisterForEncodedAudioData(this.OnEncodedAudioDataReceived);
+            this.friendManager.RemoveDeviceCommandHandler(this.OnDeviceNotified);
+            this.friendManager.RemoveCustomMessageHandler(this.OnEncodedAudioDataReceived);
 
             // The host may already be gone during shutdown, in which case the player cleanup and
             // unregistration are skipped.
             if (AudioEngine.Instance() != null)
             {
-                AudioEngine.Instance().GetPipeline().GetAudioProcessor().CloseASpeakerPlayer(this.ownerUserId);
+                AudioEngine.Instance().GetPipeline().GetMixer().RemoveStream(this.ownerUserId);
                 AudioEngine.Instance().ChangePlayCount(false);
-                AudioEngine.Instance().GetPipeline().GetAudioProcessor().UnRegisterForAudioData(this.OnAudioDataDecoded);
+                AudioEngine.Instance().GetPipeline().GetMixer().RemoveFrameHandler(this.OnAudioDataDecoded);
             }
         }
 
         private void OnEncodedAudioDataReceived(string owner, byte[] data)
         {
             // Frames are dropped while disconnected or when P2P hole punching has halted.
-            if (!this.Connected || this.friendManager.IsP2PHolePunchingHalted())
+            if (!this.Connected || this.friendManager.IsInitialized())
             {
                 return;
             }
@@ -240,7 +239,7 @@ namespace SOLTADEX.Passive.Audio
             {
                 this.AudioDataEncodedReceived(data);
             }
-            AudioEngine.Instance().GetPipeline().GetAudioProcessor().SendAudioData(owner, data);
+            AudioEngine.Instance().GetPipeline().GetMixer().PushFrame(owner, data);
         }
 
         /// <summary>
@@ -251,7 +250,7 @@ namespace SOLTADEX.Passive.Audio
         {
             // Sends type 2 with the flag as bytes; the local OwnerOutput changes only when the
             // owner answers with a type 0 notification.
-            this.friendManager.SendStaticTypemultimediaPacket(OwnerID, MultimediaDeviceType, 2, BitConverter.GetBytes(output));
+            this.friendManager.SendCommand(OwnerID, MultimediaDeviceType, 2, BitConverter.GetBytes(output));
         }
 
         /// <summary>
@@ -260,7 +259,7 @@ namespace SOLTADEX.Passive.Audio
         /// <returns></returns>
         public int GetPercentOfFrameLatestSecond()
         {
-            return AudioEngine.Instance().GetPipeline().GetAudioProcessor().GetFramePercentRecentSecond(this.ownerUserId);
+            return AudioEngine.Instance().GetPipeline().GetMixer().GetFrameCount(this.ownerUserId);
         }        
     }
 }

@@ -222,13 +222,13 @@ namespace SOLTADEX.Passive.Video
             // before the handlers are registered. Info changes that arrive before registration are
             // not seen here.
             this.receivedFrameCount = 0;
-            byte[] infoData = this.friendManager.GetMultimediaInfo(this.ownerUserId, this.MultimediaDeviceType, 0, null);
+            byte[] infoData = this.friendManager.QueryDevice(this.ownerUserId, this.MultimediaDeviceType, 0, null);
             CameraInfoContract contract = ObjectSerializer.DefaultSerializer().Deserialize<CameraInfoContract>(infoData, 0);
             this.ownerOutput = contract.Output;
             this.ownerMachineType = contract.MachineType;
             this.ChangeVideoSize(contract.VideoSize);
-            this.friendManager.RegisterMultimediaUserControlHandler(new CbGeneric<string, MultimediaDeviceType, short, byte, byte[]>(this.OnPacketReceived));
-            this.friendManager.RegisterMutimediaInfoChangedHandler(new CbGeneric<string, MultimediaDeviceType, int, byte[]>(this.OnMultimediaInfoChanged));
+            this.friendManager.AddVideoFrameReceived(new CbGeneric<string, MultimediaDeviceType, short, byte, byte[]>(this.OnPacketReceived));
+            this.friendManager.AddDeviceCommandHandler(new CbGeneric<string, MultimediaDeviceType, int, byte[]>(this.OnMultimediaInfoChanged));
         }
 
         #region 多媒体控制
@@ -314,7 +314,7 @@ namespace SOLTADEX.Passive.Video
 
             // Info type 1 asks the owner to change capture size. Types 2, 3 and 4 carry output,
             // auto quality adjustment and encode quality.
-            this.friendManager.SendMultimediaInfo(this.OwnerID, this.MultimediaDeviceType, 1, BitConverter.GetBytes(widthAddHeight));
+            this.friendManager.SendCommand(this.OwnerID, this.MultimediaDeviceType, 1, BitConverter.GetBytes(widthAddHeight));
         }
         /// <summary>
         /// 更改（Owner）摄像头的视频质量自动控制。如果目前没有连接上，则该调用不起作用。
@@ -326,7 +326,7 @@ namespace SOLTADEX.Passive.Video
             {
                 return;
             }
-            this.friendManager.SendMultimediaInfo(this.OwnerID, this.MultimediaDeviceType, 3, BitConverter.GetBytes(autoAdjust));
+            this.friendManager.SendCommand(this.OwnerID, this.MultimediaDeviceType, 3, BitConverter.GetBytes(autoAdjust));
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace SOLTADEX.Passive.Video
                 return;
             }
 
-            this.friendManager.SendMultimediaInfo(this.OwnerID, this.MultimediaDeviceType, 2, BitConverter.GetBytes(output));
+            this.friendManager.SendCommand(this.OwnerID, this.MultimediaDeviceType, 2, BitConverter.GetBytes(output));
         }
         /// <summary>
         /// 改变远端（Owner）摄像头的视频编码质量。如果目前没有连接上，则该调用不起作用。
@@ -350,7 +350,7 @@ namespace SOLTADEX.Passive.Video
         {
             if (this.Connected)
             {
-                this.friendManager.SendMultimediaInfo(this.OwnerID, this.MultimediaDeviceType, 4, BitConverter.GetBytes(quality));
+                this.friendManager.SendCommand(this.OwnerID, this.MultimediaDeviceType, 4, BitConverter.GetBytes(quality));
             }
         }
 
@@ -387,8 +387,8 @@ namespace SOLTADEX.Passive.Video
             this.ownerOutput = false;
             // A new delegate over the same method and target compares equal to the one registered,
             // so this removes the earlier registration.
-            this.friendManager.UnregisterMultimediaUserControlHandler(new CbGeneric<string, MultimediaDeviceType, short, byte, byte[]>(this.OnPacketReceived));
-            this.friendManager.UnregisterMutimediaInfoChangedHandler(new CbGeneric<string, MultimediaDeviceType, int, byte[]>(this.OnMultimediaInfoChanged));
+            this.friendManager.RemoveVideoFrameReceived(new CbGeneric<string, MultimediaDeviceType, short, byte, byte[]>(this.OnPacketReceived));
+            this.friendManager.RemoveDeviceCommandHandler(new CbGeneric<string, MultimediaDeviceType, int, byte[]>(this.OnMultimediaInfoChanged));
             if (this.decoder != null)
             {
                 this.decoder.Dispose();
@@ -404,7 +404,7 @@ namespace SOLTADEX.Passive.Video
             {
                 return;
             }
-            if (!this.Connected || this.friendManager.IsDisposed())
+            if (!this.Connected || this.friendManager.IsInitialized())
             {
                 return;
             }
