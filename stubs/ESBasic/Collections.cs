@@ -80,6 +80,12 @@ namespace ESBasic.Collections
             }
         }
 
+        /// <summary>A copy of the items, which later changes of the array leave as it is.</summary>
+        public List<T> GetAllReadonly()
+        {
+            return this.GetAll();
+        }
+
         public T[] ToArray()
         {
             lock (this.locker)

@@ -3,10 +3,8 @@ namespace ChatService
     using ESBasic;
     using ESBasic.Collections;
     using ESBasic.ObjectManagement.Managers;
-    using jlDMPk57OJCqQH7ekK6;
-    using o6CYgFWjuDDVMxsrD09;
+    using SOLTADEX.Communication.Basic.Server;
     using SOLTADEX.Contracts;
-    using PeerModels;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -24,6 +22,14 @@ namespace ChatService
         private CbGeneric<string, string, List<string>, ChatType> userJoinedHandler;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private CbGeneric<string, string, List<string>, ChatType> userLeftHandler;
+
+        public ChatSessionManager()
+        {
+            this.audioSubscribers = new SafeDictionary<string, SortedArray<string>>();
+            this.videoSubscribers = new SafeDictionary<string, SortedArray<string>>();
+            this.audioLocker = new object();
+            this.videoLocker = new object();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddAudioSubscriptionHandler(CbGeneric<string, string, List<string>, ChatType> handler)
@@ -95,11 +101,11 @@ namespace ChatService
         public void BindConnection(ChatConnection chatConnection)
         {
             this.connection = chatConnection;
-            this.connection.avdxDJDwldC().SomeOneDisconnected += new CbGeneric<PeerInfo, AuditDetail>(this.OnSomeOneDisconnected);
+            this.connection.GetSessionManagement().SomeOneDisconnected += new CbGeneric<UserModel.UserInfo, DisconnectedType>(this.OnSomeOneDisconnected);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnSomeOneDisconnected(PeerInfo peer, AuditDetail detail)
+        private void OnSomeOneDisconnected(UserModel.UserInfo peer, DisconnectedType detail)
         {
             // A disconnect drops the user from both the audio and the video maps, each under its
             // own lock, so listeners get separate leave notifications per chat type.

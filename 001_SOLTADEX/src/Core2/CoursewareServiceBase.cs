@@ -1,12 +1,12 @@
-using SOLTADEX.Engine.Paint.Application;
+using SOLTADEX.Paint;
 
 namespace Core2
 {
     internal interface CoursewareServiceBase
     {
         /// <summary>
-        /// Looks up a Work by a string key.
+        /// Looks up a Work by a string key, creating it when there is none.
         /// </summary>
-        Work FindWork(string p0);
+        Work GetOrCreateWork(string p0);
     }
 }

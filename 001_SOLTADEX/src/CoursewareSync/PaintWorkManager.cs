@@ -6,8 +6,7 @@ using ESBasic;
 using ESBasic.Helpers;
 using SOLTADEX.Communication.Basic;
 using SOLTADEX.Contracts;
-using SOLTADEX.Engine.Paint.Application;
-using SOLTADEX.Engine.Paint.Messages;
+using SOLTADEX.Paint;
 
 namespace CoursewareSync
 {
@@ -16,10 +15,19 @@ namespace CoursewareSync
         private SortedDictionary<string, Work> works;
         private Size boardSize;
         private SOLTADEXInfoTypes infoTypes;
-        private Broadcasting.Channel channel;
+        private Broadcasting2.Channel channel;
         private Indexing.CoursewareIndex coursewareIndex;
         private WBBroadcastTypes broadcastTypes;
         private Storage2.PathProvider pathProvider;
+
+        public PaintWorkManager(SOLTADEXInfoTypes infoTypes, Broadcasting2.Channel channel, Indexing.CoursewareIndex coursewareIndex, Storage2.PathProvider pathProvider)
+        {
+            this.works = new SortedDictionary<string, Work>();
+            this.infoTypes = infoTypes;
+            this.channel = channel;
+            this.coursewareIndex = coursewareIndex;
+            this.pathProvider = pathProvider;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RemoveWorkTag(string workName, string memberID)
@@ -79,7 +87,7 @@ namespace CoursewareSync
         private Coursewares LoadCoursewares(string workName)
         {
             Coursewares coursewares = new Coursewares();
-            string path = this.pathProvider.Oi8vserTXB() + workName + FileHelper.GetFilePathSeparatorChar().ToString();
+            string path = this.pathProvider.GetCoursewaresRootPath() + workName + FileHelper.GetFilePathSeparatorChar().ToString();
             // The path is checked against the courseware root first, so a board name with ".."
             // cannot list files outside it. A missing directory gives an empty list.
             if (this.IsWithinCoursewareRoot(path) && Directory.Exists(path))
@@ -105,7 +113,7 @@ namespace CoursewareSync
         {
             try
             {
-                string root = this.pathProvider.Oi8vserTXB();
+                string root = this.pathProvider.GetCoursewaresRootPath();
                 // An empty or null root falls back to the current directory.
                 string rootFull = Path.GetFullPath(string.IsNullOrEmpty(root) ? "." : root);
                 // A trailing separator makes "root2/x" fail the prefix test against "root/".
@@ -138,7 +146,7 @@ namespace CoursewareSync
                 if (flag)
                 {
                     workTags.AddTag(memberID);
-                    List<string> list = this.coursewareIndex.IJjxf2HDU5Y(workName);
+                    List<string> list = this.coursewareIndex.GetMembersInChatGroup(workName);
                     // With no index entries the member is still tagged, but nothing is broadcast.
                     bool flag2 = list == null || list.Count == 0;
                     if (flag2)
@@ -193,7 +201,7 @@ namespace CoursewareSync
                     string tagValue = value;
                     string name = work.Name;
                     Coursewares coursewares = Coursewares.Deserialize(tagValue);
-                    string path = this.pathProvider.Oi8vserTXB() + name + FileHelper.GetFilePathSeparatorChar().ToString();
+                    string path = this.pathProvider.GetCoursewaresRootPath() + name + FileHelper.GetFilePathSeparatorChar().ToString();
                     if (this.IsWithinCoursewareRoot(path) && Directory.Exists(path))
                     {
                         List<string> offspringFiles = FileHelper.GetOffspringFiles(path);
@@ -212,7 +220,7 @@ namespace CoursewareSync
                     // the file changes.
                     CurrentCoursewareFileInfo currentCoursewareFileInfo = new CurrentCoursewareFileInfo(value);
                     WorkState.WorkTags workTags = (WorkState.WorkTags)work.NonSerializedTag;
-                    workTags.SetWorkName(currentCoursewareFileInfo.FileName);
+                    workTags.SetWorkName(currentCoursewareFileInfo.FileNameOrUrl);
                 }
             }
             catch (System.Exception)

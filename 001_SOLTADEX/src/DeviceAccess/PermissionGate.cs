@@ -10,6 +10,14 @@ namespace DeviceAccess {
   /// LicenseValidator instance.
   /// </summary>
   internal class PermissionGate {
+    private static bool active;
+    /// <summary>
+    /// What this machine's licence grants: everything with the privileged licence, else no device.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    internal static Authorization ReadFromMachine() => HasPrivilegedLicense() ? GetFullAuthorization() : new Authorization();
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    internal static void SetActive(bool value) { active = value; }
     /// <summary>
     /// Returns a new object each call, so a caller changing its flags affects no other caller.
     /// </summary>

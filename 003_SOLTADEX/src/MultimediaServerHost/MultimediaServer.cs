@@ -5,9 +5,11 @@ using SOLTADEX.Server;
 namespace MultimediaServerHost
 {
 	internal partial class MultimediaServer
-		: IMultimediaServer
+		: IMultimediaServer, Storage2.PathProvider
 	{
 		private Thread4MMS engine;
+		private SOLTADEX.Contracts.SOLTADEXInfoTypes infoTypes = new SOLTADEX.Contracts.SOLTADEXInfoTypes(SOLTADEX.Contracts.SOLTADEXInfoTypes.StartKey);
+		private Classroom.Relay.ChatMessageHandler chatMessageHandler = new Classroom.Relay.ChatMessageHandler();
 		private ESBasic.Loggers.LogPool customDebugger;
 		private string specialRoomSystemSN;
 
@@ -29,8 +31,9 @@ namespace MultimediaServerHost
 		}
 
 		/// <summary>
-		/// All work is delegated to the Thread4MMS engine created here; the other constructors
-		/// chain to this one.
+		/// All work is delegated to the Thread4MMS engine created here, with the chat message
+		/// handler answering what is asked of the server and the group handler keeping the groups;
+		/// the other constructors chain to this one. A user gone offline is told to its contacts.
 		/// </summary>
 		public MultimediaServer(int listenPort, SOLTADEX.Server.IUserVerifier userVerifier, SOLTADEXConfiguration config, bool hasSharedWhiteBoard, ESBasic.Loggers.IAgileLogger logger)
 		{
@@ -39,6 +42,15 @@ namespace MultimediaServerHost
 			this.engine = new Thread4MMS(listenPort, userVerifier, config, hasSharedWhiteBoard, logger);
 			this.engine.UserConnected += delegate(string userID) { if (this.UserConnected != null) { this.UserConnected(userID); } };
 			this.engine.UserDisconnected += delegate(string userID) { if (this.UserDisconnected != null) { this.UserDisconnected(userID); } };
+			GroupInfoHandler groupHandler = new GroupInfoHandler(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes(SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes.StartKey), this.engine);
+			ChatService.Storage.ContactIndex contactIndex = new ChatService.Storage.ContactIndex();
+			this.engine.UserDisconnected += delegate(string userID) { this.engine.NotifyFriendOffline(userID, contactIndex.GetContactList(userID, null)); contactIndex.RemoveUser(userID); };
+			this.chatMessageHandler.Initialize(this.engine, this.infoTypes, config, contactIndex, new CoursewareSync.PaintWorkManager(this.infoTypes, groupHandler, groupHandler, this), groupHandler);
+			this.chatMessageHandler.AddChatGroupJoined(delegate(SOLTADEX.Contracts.ChatType chatType, string groupID, string userID) { if (this.SomeoneJoinChatGroup != null) { this.SomeoneJoinChatGroup(chatType, groupID, userID); } });
+			this.chatMessageHandler.AddChatGroupExited(delegate(SOLTADEX.Contracts.ChatType chatType, string groupID, string userID) { if (this.SomeoneQuitChatGroup != null) { this.SomeoneQuitChatGroup(chatType, groupID, userID); } });
+			this.chatMessageHandler.AddFrameSent(delegate(MultimediaDeviceType deviceType, string sourceUserID, string destUserID) { if (this.FrameDiscarded != null) { this.FrameDiscarded(deviceType, sourceUserID, destUserID); } });
+			this.engine.InformationHandler = this.chatMessageHandler;
+			this.engine.GroupHandler = groupHandler;
 		}
 
 		private void SetSpecialRoomSystemSN(string sn)
@@ -56,7 +68,7 @@ namespace MultimediaServerHost
 
 		internal SOLTADEX.Contracts.SOLTADEXInfoTypes GetInfoTypes()
 		{
-			return null;
+			return this.infoTypes;
 		}
 
 		internal SOLTADEX.Paint.Messages.WBBroadcastTypes GetBroadcastTypes()
@@ -121,7 +133,7 @@ namespace MultimediaServerHost
 
 		public List<string> GetMultiChatMembers(SOLTADEX.Contracts.ChatType chatType, string groupSN)
 		{
-			return null;
+			return this.chatMessageHandler.FindChatGroupMembers(chatType, groupSN);
 		}
 
 		void LogUserDisconnected(UserSessions.UserSession user)
@@ -131,7 +143,11 @@ namespace MultimediaServerHost
 		public event ESBasic.CbGeneric<string> UserDisconnected;
 		public event ESBasic.CbGeneric<string> UserConnected;
 
-		public IGuestFilter GuestFilter { get; set; }
+		public IGuestFilter GuestFilter
+		{
+			get { return this.chatMessageHandler.GetGuestFilter(); }
+			set { this.chatMessageHandler.SetGuestFilter(value); }
+		}
 
 		public ServerAdvancedOptions Advanced
 		{
@@ -141,6 +157,11 @@ namespace MultimediaServerHost
 		}
 
 		public string CoursewaresRootPath { get; set; }
+
+		public string GetCoursewaresRootPath()
+		{
+			return this.CoursewaresRootPath;
+		}
 
 		public event ESBasic.CbGeneric<string, string, SOLTADEX.Passive.ShortMessages.AudioMessage> AudioMessagePostFailed;
 		public event ESBasic.CbGeneric<SOLTADEX.Contracts.ChatType, string, string> SomeoneJoinChatGroup;

@@ -14,8 +14,10 @@ using SOLTADEX.Communication.Basic;
 using SOLTADEX.Communication.Basic.Server;
 using SOLTADEX.Communication.Plus.Application.Basic;
 using SOLTADEX.Communication.Plus.Application.CustomizeInfo;
+using SOLTADEX.Communication.Plus.Application.Friends;
 using SOLTADEX.Packets.Sudp.Enterprise;
 using UserVerification;
+using PrefixHelpers;
 
 namespace MultimediaServerHost
 {
@@ -24,15 +26,17 @@ namespace MultimediaServerHost
     /// messages from each; the basic ones (logon, heartbeat, ping, kick-out, online queries) go to
     /// RoomMessageHandler, which verifies a logon through PlatformUserVerifier and the application's
     /// verifier. A connection that has logged on is its user's: any other message it sends goes to
-    /// the user its header names. Information and queries that name no user are the server's: its
-    /// information handler takes them, and a query is answered with the same message ID.
+    /// the user its header names, or, when it names a group (a prefixed name), to the group handler.
+    /// Information and queries that name no user are the server's: its information handler takes
+    /// them, and a query is answered with the same message ID.
     /// </summary>
-    internal class Thread4MMS : IUserManager, IMessageSender
+    internal class Thread4MMS : IUserManager, IMessageSender, ChatService.ChatConnection
     {
         private TcpListener listener;
         private IAgileLogger logger;
         private BasicMessageTypeRoom messageTypes = new BasicMessageTypeRoom();
         private CustomizeMessageTypeRoom customizeTypes = new CustomizeMessageTypeRoom();
+        private FriendsMessageTypeRoom friendsTypes = new FriendsMessageTypeRoom();
         private MessageBuilder messageBuilder = new MessageBuilder();
         private RoomMessageHandler roomMessageHandler = new RoomMessageHandler();
         private UserRegistry users = new UserRegistry();
@@ -45,6 +49,7 @@ namespace MultimediaServerHost
             this.RelogonMode = RelogonModeInEnterprise.ReplaceOld;
             this.messageTypes.Initialize();
             this.customizeTypes.Initialize();
+            this.friendsTypes.Initialize();
 
             PlatformUserVerifier verifier = new PlatformUserVerifier();
             verifier.Bind(userVerifier, null, this, logger);
@@ -78,6 +83,11 @@ namespace MultimediaServerHost
         /// Takes the information and queries sent to the server itself.
         /// </summary>
         public Handling.ClientBase InformationHandler { get; set; }
+
+        /// <summary>
+        /// Takes the information and queries sent to a group (a prefixed name).
+        /// </summary>
+        public Handling.ClientBase GroupHandler { get; set; }
 
         public event CbGeneric<string> UserConnected;
 
@@ -119,6 +129,52 @@ namespace MultimediaServerHost
             }
 
             connection.Send(message);
+        }
+
+        public IMessageSender GetServerSender()
+        {
+            return this;
+        }
+
+        public IUserManager GetSessionManagement()
+        {
+            return this;
+        }
+
+        public void Send(string userID, int informationType, byte[] data, bool post, ActionTypeOnChannelIsBusy action)
+        {
+            this.SendInformation(userID, informationType, data, null, "", 0, false);
+        }
+
+        /// <summary>
+        /// The information goes as if sourceUserID had sent it. Each connection writes its messages
+        /// in order as they come, so none waits uncompleted and none is discarded: it is not sent
+        /// only when the user is not online.
+        /// </summary>
+        public bool SendInformation(string userID, int informationType, byte[] data, string tag, string sourceUserID, int unCompletedCount, bool discardable)
+        {
+            IPEndPoint ipe = this.users.GetEndPoint(userID);
+            if (ipe == null)
+            {
+                return false;
+            }
+
+            BinaryInformationContract info = new BinaryInformationContract();
+            info.InformationType = informationType;
+            info.Content = data;
+            this.PostMessage(this.messageBuilder.BuildPacketWithContract<BinaryInformationContract>(new MessageHeader(this.customizeTypes.InformationBySend, 0, sourceUserID, userID), info), ipe, ActionTypeOnChannelIsBusy.Continue);
+            return true;
+        }
+
+        /// <summary>
+        /// Tells each contact that the user has gone offline (a FriendNotify naming the user).
+        /// </summary>
+        public void NotifyFriendOffline(string userID, List<string> contacts)
+        {
+            foreach (string contact in contacts)
+            {
+                this.PostMessage(new Message(new MessageHeader(this.friendsTypes.FriendNotify, 0, userID, contact), null), ActionTypeOnChannelIsBusy.Continue);
+            }
         }
 
         public void SendMicroMessage(string toUserSN, SOLTADEX.Passive.MicroMessages.MicroMessage message)
@@ -217,22 +273,28 @@ namespace MultimediaServerHost
                 return;
             }
 
+            bool isInformation = type == this.customizeTypes.InformationBySend || type == this.customizeTypes.Request;
+            if (isInformation && this.GroupHandler != null && PrefixHelper.StripPrefix(message.Header.DestUserID) != null)
+            {
+                this.HandleInformation(connection, message, this.GroupHandler);
+                return;
+            }
+
             if (!string.IsNullOrEmpty(message.Header.DestUserID))
             {
                 this.PostMessage(message, ActionTypeOnChannelIsBusy.Continue);
                 return;
             }
 
-            if (type == this.customizeTypes.InformationBySend || type == this.customizeTypes.Request)
+            if (isInformation)
             {
-                this.HandleInformation(connection, message);
+                this.HandleInformation(connection, message, this.InformationHandler);
             }
         }
 
-        private void HandleInformation(Connection connection, Message message)
+        private void HandleInformation(Connection connection, Message message, Handling.ClientBase handler)
         {
             BinaryInformationContract info = this.messageBuilder.GetContractFromPacket<BinaryInformationContract>(message);
-            Handling.ClientBase handler = this.InformationHandler;
             bool handled = handler != null && handler.CanHandle(info.InformationType);
             if (message.Header.MessageType == this.customizeTypes.InformationBySend)
             {

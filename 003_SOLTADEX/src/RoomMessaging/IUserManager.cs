@@ -16,6 +16,8 @@ internal interface IUserManager
 
     List<string> GetAllUsers();
 
+    bool IsUserOnLine(string userID);
+
     RelogonModeInEnterprise RelogonMode { get; }
 
     event CbGeneric<UserModel.UserInfo> SomeOneBeingPushedOut;

@@ -31,7 +31,7 @@ namespace PrefixHelpers
             {
                 return null;
             }
-            return text.Substring(1);
+            return text.Substring(Prefix.Length);
         }
 
         /// <summary>

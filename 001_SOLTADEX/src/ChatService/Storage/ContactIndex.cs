@@ -7,7 +7,7 @@ namespace ChatService.Storage
 
     internal class ContactIndex
     {
-        private SortedArray<string, SortedArray<string>> contacts;
+        private SortedArray<string, SortedArray<string>> contacts = new SortedArray<string, SortedArray<string>>();
 
         /// <summary>
         /// The category argument is not used. Unknown owners get a new empty list.

@@ -15,6 +15,8 @@ using Indexing;
 using DeviceAccess;
 using Infrastructure;
 using Resources;
+using Handling;
+using InformationHandling;
 
 namespace Classroom.Relay
 { 

@@ -9,6 +9,11 @@ namespace SOLTADEX.Communication.Plus.Raid.DynamicGroup
     public class GroupInfoTypes : BaseInformationTypes
     {
         /// <summary>
+        /// The first code, which the client and the server both count from; past SOLTADEXInfoTypes' codes.
+        /// </summary>
+        internal const int StartKey = 100;
+
+        /// <summary>
         /// Codes are consecutive ints from startKey, in the order the properties are declared.
         /// </summary>
         public GroupInfoTypes(int startKey)
