@@ -8,6 +8,7 @@ using Xunit;
 
 namespace SOLTADEX.Tests
 {
+    [Collection("Server")]
     public class ServerTests
     {
         [Fact]

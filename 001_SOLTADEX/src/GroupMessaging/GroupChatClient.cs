@@ -26,7 +26,7 @@ namespace GroupMessaging
 
 	using Resources;
 
-	internal class GroupChatClient : BroadcasterBase
+	internal class GroupChatClient : BroadcasterBase, InformationHandling.IInformationHandler
 	{
 		private SafeDictionary<string, SortedArray<string>> groupMembers = new SafeDictionary<string, SortedArray<string>>();
 
@@ -129,6 +129,29 @@ namespace GroupMessaging
 		{
 			if (AudioBroadcastReceived != null)
 				AudioBroadcastReceived(broadcasterID, groupID, audioData);
+		}
+
+		/// <summary>
+		/// Takes the broadcasts the server relays from a group (the sender is the group's prefixed
+		/// name).
+		/// </summary>
+		public void HandleInformation(string groupName, int informationType, byte[] info)
+		{
+			if (informationType == groupInfoTypes.BroadcastByServer)
+			{
+				BroadcastContract broadcastContract = ObjectSerializer.DefaultSerializer().Deserialize<BroadcastContract>(info, 0);
+				OnBroadcastReceived(broadcastContract.BroadcasterID, broadcastContract.GroupID, broadcastContract.InformationType, broadcastContract.Content);
+			}
+			else if (informationType == groupInfoTypes.BroadcastAudioByServer)
+			{
+				BroadcastAudioContract broadcastAudioContract = ObjectSerializer.DefaultSerializer().Deserialize<BroadcastAudioContract>(info, 0);
+				OnAudioBroadcastReceived(broadcastAudioContract.BroadcasterID, broadcastAudioContract.GroupID, broadcastAudioContract.Data);
+			}
+		}
+
+		public byte[] HandleQuery(string groupName, int informationType, byte[] info)
+		{
+			return null;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

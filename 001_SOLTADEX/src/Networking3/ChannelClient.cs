@@ -10,6 +10,7 @@ namespace Networking3
     using ESBasic.Loggers;
     using InformationHandling;
     using Licensing.Core;
+    using PrefixHelpers;
     using SOLTADEX;
     using SOLTADEX.Communication.Basic;
     using SOLTADEX.Communication.Plus.Application.Basic;
@@ -21,8 +22,8 @@ namespace Networking3
     /// A client's channel to the server program: one TCP connection of ChannelRequests.Message
     /// frames. It logs on with ReqLogonContract and the licence's code as the system token. An
     /// information (InformationBySend) or query (Request) goes to the user its header names, or to
-    /// the server when none is named; the ones that arrive go to the information handler, and a
-    /// query's answer (Response) is matched to its request by the message ID. After a broken
+    /// the server when none is named; the ones that arrive go to the information handler (those a
+    /// group sends, from its prefixed name, to the group information handler), and a query's answer (Response) is matched to its request by the message ID. After a broken
     /// connection it logs on again every few seconds when autoReconnect is set.
     /// </summary>
     internal class ChannelClient
@@ -76,6 +77,11 @@ namespace Networking3
         }
 
         public int QueryTimeoutInSecs { get; set; }
+
+        /// <summary>
+        /// Takes the information a group sends (its sender is the group's prefixed name).
+        /// </summary>
+        public IInformationHandler GroupInformationHandler { get; set; }
 
         /// <summary>
         /// Connects and logs on; a refused logon closes the connection and throws with its cause.
@@ -327,7 +333,8 @@ namespace Networking3
             if (type == this.customizeTypes.InformationBySend)
             {
                 BinaryInformationContract info = this.GetContract<BinaryInformationContract>(message);
-                this.handler.HandleInformation(header.UserID, info.InformationType, info.Content);
+                IInformationHandler target = this.GroupInformationHandler != null && PrefixHelper.StripPrefix(header.UserID) != null ? this.GroupInformationHandler : this.handler;
+                target.HandleInformation(header.UserID, info.InformationType, info.Content);
                 return;
             }
 

@@ -63,6 +63,8 @@ namespace Signaling
             this.channelClient.FriendOffline += this.OnFriendOffline;
             this.groupChatClient = new GroupMessaging.GroupChatClient();
             this.groupChatClient.ChannelClient = this.channelClient;
+            this.groupChatClient.GroupInfoTypes = new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes(SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes.StartKey);
+            this.channelClient.GroupInformationHandler = this.groupChatClient;
             this.groupChatClient.BroadcastReceived += this.OnP2PInformationReceived;
             this.groupChatClient.AudioBroadcastReceived += this.OnAudioFrameReceived;
             this.channelClient.Initialize();
