@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using SOLTADEX.Contracts;
 using SOLTADEX.Server;
@@ -27,6 +28,36 @@ namespace SOLTADEX.Tests
                 b.ExitChatGroup("g1", ChatType.Audio);
                 Assert.True(routerA.WaitFor("EnterChatGroup bb02 g1 Audio"));
                 Assert.Equal(new List<string> { "aa01" }, server.GetMultiChatMembers(ChatType.Audio, "g1"));
+            }
+            finally
+            {
+                a.Close();
+                b.Close();
+                server.Close();
+            }
+        }
+
+        [Fact]
+        public void Server_RelaysAGroupBroadcastToTheGroupsOtherMembers()
+        {
+            IMultimediaServer server = BehindTheGate.StartServer();
+            MultimediaClient a = BehindTheGate.Connect(server, "aa01", new BehindTheGate.Router());
+            MultimediaClient b = BehindTheGate.Connect(server, "bb02", new BehindTheGate.Router());
+            try
+            {
+                GroupMessaging.GroupChatClient groupA = (GroupMessaging.GroupChatClient)a.GetBroadcaster();
+                GroupMessaging.GroupChatClient groupB = (GroupMessaging.GroupChatClient)b.GetBroadcaster();
+                groupA.JoinGroup("room");
+                groupA.GetGroupMembersFromServer("room");
+                groupB.JoinGroup("room");
+                Assert.Equal(new List<string> { "aa01", "bb02" }, groupB.GetGroupMembersFromServer("room"));
+
+                BlockingCollection<string> received = new BlockingCollection<string>();
+                b.AddDeviceCommandHandler((source, deviceType, notifyType, content) => received.Add(source + " " + deviceType + " " + notifyType + " " + content.Length));
+                a.SendNotify("room", MultimediaDeviceType.Camera, 7, new byte[3], false);
+                string notify;
+                Assert.True(received.TryTake(out notify, 5000));
+                Assert.Equal("aa01 Camera 7 3", notify);
             }
             finally
             {
