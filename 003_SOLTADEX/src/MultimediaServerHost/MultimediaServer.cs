@@ -169,8 +169,8 @@ namespace MultimediaServerHost
 		public event ESBasic.CbGeneric<MultimediaDeviceType, string, string> FrameDiscarded;
 
 		/// <summary>
-		/// Audio messages, chat groups, coursewares and frames go through the server's information
-		/// handler, which the engine does not run yet.
+		/// The server sends no audio message and refreshes no courseware of its own yet (nothing in
+		/// its information handler does either).
 		/// </summary>
 		public void SendAudioMessage(string destUserID, SOLTADEX.Passive.ShortMessages.AudioMessage msg)
 		{
