@@ -34,8 +34,6 @@ namespace DeviceAccess {
     /// Without a licence code the library runs as a trial; only the privileged licence lifts its
     /// limit, and a limited trial keeps a connector for TrialSpanInMinutes.
     /// </summary>
-    private static bool active;
-    internal static void SetActive(bool value) { active = value; }
     internal static bool IsTrialVersion => LicenseValidator.GetInstance().LicenseCode == null;
     internal static bool IsTrialLimited() => !HasPrivilegedLicense();
     internal const int TrialSpanInMinutes = 30;
