@@ -36,6 +36,24 @@ namespace SOLTADEX.Tests
             return new MultimediaClient(true, userID, "pw", "127.0.0.1", server.Port, router, ChannelMode.P2PDisabled, new ESBasic.Loggers.EmptyAgileLogger(), false, false, false, AdvancedOptions.GetInstance());
         }
 
+        /// <summary>
+        /// A manager initialized as Initialize leaves it once the licence check has passed, with the
+        /// authorization a licence would give its user; configure sets it up before that.
+        /// </summary>
+        public static Multimedia.MultimediaSession StartSession(IMultimediaServer server, string userID, System.Action<Multimedia.MultimediaSession> configure)
+        {
+            Multimedia.MultimediaSession session = (Multimedia.MultimediaSession)MultimediaManagerFactory.GetSingleton(true);
+            if (configure != null)
+            {
+                configure(session);
+            }
+            session.InitializeSession(userID, "pw", "127.0.0.1", server.Port, null);
+            Authorization full = DeviceAccess.PermissionGate.GetFullAuthorization();
+            typeof(Multimedia.MultimediaSession).GetField("authorization", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(session, full);
+            typeof(MultimediaClient).GetField("authorization", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(session.GetDeviceClient(MultimediaDeviceType.Camera), full);
+            return session;
+        }
+
         private static object Field(object target, string name)
         {
             return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
@@ -99,11 +117,11 @@ namespace SOLTADEX.Tests
             public ConnectResult RequestDeviceConnect(string userID, MultimediaDeviceType deviceType) { return ConnectResult.Succeed; }
             public void DisconnectGuestFromDevice(string userID, MultimediaDeviceType deviceType) { }
             public void SendMediaData(string userID, MultimediaDeviceType deviceType, int commandType, byte[] command) { }
-            public byte[] ReceiveMediaData(string userID, MultimediaDeviceType deviceType, int commandType, byte[] command) { return null; }
+            public byte[] ReceiveMediaData(string userID, MultimediaDeviceType deviceType, int commandType, byte[] command) { return System.Text.Encoding.UTF8.GetBytes("ReceiveMediaData " + userID + " " + deviceType + " " + commandType + " " + command.Length); }
             public bool DeviceIsWorking(MultimediaDeviceType deviceType) { return false; }
             public List<string> GetGuests(MultimediaDeviceType deviceType) { return new List<string>(); }
             public bool HasGuest(string userID) { return false; }
-            public void RaiseChatMessage(string userID, string message) { }
+            public void RaiseChatMessage(string userID, string message) { this.Record("RaiseChatMessage " + userID + " " + message); }
         }
     }
 }

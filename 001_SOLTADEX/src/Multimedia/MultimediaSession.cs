@@ -959,6 +959,15 @@ namespace Multimedia
             {
                 throw new Exception(ResourceDecoder.ReadEmbeddedString(2938));
             }
+            this.InitializeSession(account, localUserID, serverIP, serverPort, deviceServers);
+        }
+
+        /// <summary>
+        /// What Initialize does once the licence check has passed.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void InitializeSession(string account, string localUserID, string serverIP, int serverPort, Dictionary<MultimediaDeviceType, AgileIPE> deviceServers)
+        {
             lock (this.locker)
             {
                 this.localUserID = localUserID;
