@@ -447,12 +447,12 @@ API int VideoCapStart(camera *c) {
 API void VideoCapStop(camera *c) { if (c) camera_stop(c); }
 API void VideoCapRelease(camera *c) { if (c) { camera_stop(c); pthread_mutex_destroy(&c->mu); free(c); } }
 API void VideoChangeFps(camera *c, int fps) { if (c && fps > 0) { pthread_mutex_lock(&c->mu); c->fps = fps; pthread_mutex_unlock(&c->mu); } }
-/* count: in = capacity of caps, out = entries written. */
+/* count: in = capacity of caps, out = entries written. The machine has one camera, index 0. */
 API int GetCameraCapacity(int index, camera_capacity *caps, int *count) {
     static const camera_capacity all[] = {{640, 480, 30}, {320, 240, 30}, {1280, 720, 30}};
     int n = 0;
-    (void)index;
     if (!count) return 0;
+    if (index != 0) { *count = 0; return 0; }
     for (; caps && n < *count && n < 3; n++) caps[n] = all[n];
     *count = n;
     return 1;

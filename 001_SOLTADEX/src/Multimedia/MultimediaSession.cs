@@ -79,8 +79,8 @@ namespace Multimedia
         private SOLTADEX.Authorization authorization;
 
         /// <summary>
-        /// Only the tables, the lock, the access controller and the quality gate exist before
-        /// Initialize; clients and devices are made by Initialize.
+        /// Only the tables, the lock, the access controller, the quality gate and the default video
+        /// factory exist before Initialize; clients and devices are made by Initialize.
         /// </summary>
         public MultimediaSession()
         {
@@ -89,6 +89,7 @@ namespace Multimedia
             this.accessController = new DefaultAccessController();
             this.qualityGate = new MeetingAudioGate();
             this.volumeAmplifyFactor = 1;
+            this.videoFactory = new SOLTADEX.Linux.VideoFactory(this);
         }
 
         public event CbGeneric<IPEndPoint> ConnectionInterrupted;

@@ -12,7 +12,7 @@ namespace Video.Encoding
 	/// Wraps a native video encoder handle; the handle comes from the native library and has to be
 	/// released through that library, not by the garbage collector.
 	/// </summary>
-	internal class NativeVideoEncoder : IVideoEncoder, IDisposable
+	internal class NativeVideoEncoder : IVideoEncoder, SOLTADEX.Passive.OSPlatform.IVideoEncoder, IDisposable
 	{
 		private object logger;
 
@@ -169,6 +169,28 @@ namespace Video.Encoding
 				this.frameEncodedHandler?.Invoke(result);
 				return result;
 			}
+		}
+
+		/// <summary>
+		/// The platform encoder's form of Encode: the frame number restarts at 0 on each key frame.
+		/// </summary>
+		DataBuffer SOLTADEX.Passive.OSPlatform.IVideoEncoder.Encode(byte[] imageBuff, bool forceIFrame, out bool iFrame, out byte frameNumber)
+		{
+			EncodedResult result = this.Encode(imageBuff, forceIFrame);
+			iFrame = result != null && result.IsIFrame;
+			this.frameCount = iFrame ? 0 : this.frameCount + 1;
+			frameNumber = (byte)this.frameCount;
+			return result == null ? null : new DataBuffer(result.Data);
+		}
+
+		/// <summary>
+		/// Never raised: the platform encoder's results come from Encode's return value, which
+		/// CameraDevice sends on as it does what this event hands it.
+		/// </summary>
+		event CbGeneric<SOLTADEX.Passive.OSPlatform.EncodedResult> SOLTADEX.Passive.OSPlatform.IVideoEncoder.FrameEncoded
+		{
+			add { }
+			remove { }
 		}
 
 		/// <summary>

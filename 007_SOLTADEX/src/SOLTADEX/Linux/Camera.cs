@@ -20,6 +20,37 @@ namespace SOLTADEX.Linux
             return capacities;
         }
 
+        /// <summary>
+        /// Cameras are numbered from 0; each one lists the sizes it offers.
+        /// </summary>
+        public static int GetCameraCount()
+        {
+            int count = 0;
+            while (GetCapacities(count).Length > 0)
+            {
+                count++;
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// As the Windows camera does it: a camera that exists is opened and started at its first
+        /// size, and one that will not start counts as in use.
+        /// </summary>
+        public static SOLTADEX.Passive.DeviceState GetCameraState(int cameraIndex)
+        {
+            if (cameraIndex < 0 || cameraIndex >= GetCameraCount())
+            {
+                return SOLTADEX.Passive.DeviceState.NotExist;
+            }
+            CameraCapacity first = GetCapacities(cameraIndex)[0];
+            CameraCapture.NativeVideoCapture capture = new CameraCapture.NativeVideoCapture();
+            bool started = capture.Initialize(cameraIndex, new Size(first.Width, first.Height), first.FrameRate) == CaptureModel.CaptureStatus.Succeed && capture.Start();
+            capture.Stop();
+            capture.Close();
+            return started ? SOLTADEX.Passive.DeviceState.Normal : SOLTADEX.Passive.DeviceState.InUsing;
+        }
+
         public static bool Support(int cameraIndex, Size videoSize, out int fps)
         {
             fps = 0;
