@@ -175,7 +175,7 @@ namespace SOLTADEX.Extension.PullStream
         /// <summary>
         /// 对应的解码器无需视频帧含有头信息。
         /// </summary>
-        bool Passive.Core.IVideoCapturer.IsEncodedVideoData
+        bool Passive.OSPlatform.IVideoCapturer.IsEncodedVideoData
         {
             get
             {

@@ -37,11 +37,12 @@ namespace Video.Decoding
 			byte[] output;
 			lock (this.locker)
 			{
-				if (this.decoderHandle == IntPtr.Zero || data == null)
+				output = new byte[this.videoSize.Width * this.videoSize.Height * 4];
+				// An empty output would tell the native decoder it is large enough for any frame.
+				if (this.decoderHandle == IntPtr.Zero || data == null || output.Length == 0)
 				{
 					return null;
 				}
-				output = new byte[this.videoSize.Width * this.videoSize.Height * 4];
 				int length = output.Length;
 				if (!NativeCodecs.VideoDecodeToRGBA32(this.decoderHandle, data, data.Length, output, ref length))
 				{

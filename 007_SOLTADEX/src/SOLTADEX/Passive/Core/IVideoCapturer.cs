@@ -5,22 +5,11 @@ using ESBasic;
 namespace SOLTADEX.Passive.Core
 {
     /// <summary>
-    /// 视频采集器：摄像头、桌面或者外部视频源。
+    /// 视频采集器：摄像头、桌面或者外部视频源。The platform capturer (OSPlatform.IVideoCapturer,
+    /// which the manager's camera captures through) with what a Core source adds.
     /// </summary>
-    public interface IVideoCapturer : IDisposable
+    public interface IVideoCapturer : SOLTADEX.Passive.OSPlatform.IVideoCapturer
     {
-        /// <summary>
-        /// True when VideoCaptured hands out encoded frames rather than raw pixels.
-        /// </summary>
-        bool IsEncodedVideoData { get; }
-
-        /// <summary>
-        /// The size actually used, which can differ from the one requested.
-        /// </summary>
-        Size VideoSizeRevised { get; }
-
-        bool IsVideoCapturing { get; }
-
         /// <summary>
         /// Raw frames come out as RGBA32 when set, else as RGB24.
         /// </summary>
@@ -31,23 +20,8 @@ namespace SOLTADEX.Passive.Core
         /// </summary>
         bool SupportOutputYuv420p { get; }
 
-        void StartVideo();
-
-        void StopVideo();
-
-        void ChangeVideoSize(Size newSize);
-
         void ChangeFrameRate(int fps);
 
-        /// <summary>
-        /// The bool tells whether the frame is a key frame.
-        /// </summary>
-        event CbGeneric<byte[], bool> VideoCaptured;
-
         event CbGeneric<byte[]> Yuv420pCaptured;
-
-        event CbGeneric<Exception> VideoError;
-
-        event CbGeneric<Size> VideoSizeChanged;
     }
 }
