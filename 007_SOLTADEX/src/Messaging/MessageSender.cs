@@ -13,6 +13,13 @@ namespace Messaging
     {
         private IAgileLogger logger;
         private TcpSessionHandler sessionHandler;
+
+        public MessageSender(TcpSessionHandler sessionHandler, IAgileLogger logger)
+        {
+            this.sessionHandler = sessionHandler;
+            this.logger = logger;
+        }
+
         public IAgileLogger Logger()
         {
             return this.logger;
@@ -27,7 +34,7 @@ namespace Messaging
                 string packet = requestIndex + ResourceStringLoader.LoadResourceString(27454) + message + ResourceStringLoader.LoadResourceString(27304);
                 // The send has to run synchronously. Otherwise concurrent packets can interleave,
                 // and several JSON strings end up run together on the wire.
-                this.sessionHandler.CSOOU7wTwpx(endPoint, Encoding.UTF8.GetBytes(packet)); //该方法不可异步，不然，多个串jion在一块发生
+                this.sessionHandler.SendMessage(endPoint, Encoding.UTF8.GetBytes(packet)); //该方法不可异步，不然，多个串jion在一块发生
             }
             catch (Exception ex)
             {
@@ -43,11 +50,11 @@ namespace Messaging
         {
             // Used to keep a single page connection. Every endpoint except keptEndPoint is
             // disconnected, including duplicates of the same address that are not equal to it.
-            foreach (IPEndPoint endPoint in this.sessionHandler.osmOUZ0cWOI())
+            foreach (IPEndPoint endPoint in this.sessionHandler.GetClients())
             {
                 if (!endPoint.Equals(keptEndPoint))
                 {
-                    this.sessionHandler.PZfOUyuAlBP(endPoint);
+                    this.sessionHandler.CloseClient(endPoint);
                 }
             }
         }

@@ -7,6 +7,7 @@ using SOLTADEX.Passive;
 using SOLTADEX.Passive.MultiChat;
 using SOLTADEX.Service4Web;
 using Messaging;
+using ChatGroupContract = SOLTADEX.Service4Web.ChatGroupContract;
 
 namespace MultiChatGroups
 {
@@ -18,7 +19,7 @@ namespace MultiChatGroups
     {
         private IPEndPoint clientEndPoint;
         private MessageSender messageSender;
-        private ObjectManager<string, IChatGroup> groupManager;
+        private ObjectManager<string, IChatGroup> groupManager = new ObjectManager<string, IChatGroup>();
 
         private static ChatGroupManager singleton;
         /// <summary>

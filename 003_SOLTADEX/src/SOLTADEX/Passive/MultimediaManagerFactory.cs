@@ -29,7 +29,7 @@ namespace SOLTADEX.Passive
         /// <returns>SOLTADEX.Service4Web.ISoltadexService4Web.</returns>
         public static SOLTADEX.Service4Web.ISoltadexService4Web CreateSoltadexService4Web()
         {
-            return null;
+            return new DesktopCapture.Bridge.CaptureHost();
         }
     }
 }

@@ -39,7 +39,7 @@ namespace DesktopCapture.Bridge
                 window4DesktopCapture = value;
                 // clientSession is null until Initialize runs. Until then the value is only
                 // stored, and Initialize passes it on.
-                clientSession?.TjL3hoi5D2(value);
+                clientSession?.SetWindow4DesktopCapture(value);
             }
         }               
 
@@ -62,11 +62,16 @@ namespace DesktopCapture.Bridge
             set
             {
                 callBeforeLogin = value;
-                clientSession?.uI03tirlmM(value);
+                clientSession?.SetCallBeforeLogin(value);
             }
         }         
 
         #endregion
+
+        public CaptureHost()
+        {
+            this.logger = new EmptyAgileLogger();
+        }
         
         public IAgileLogger Logger
         {
@@ -98,7 +103,7 @@ namespace DesktopCapture.Bridge
             this.sessionHandler.ClientDisconnected += new CbGeneric<IPEndPoint>(this.OnClientDisconnected);
             this.sessionHandler.MessageReceived += new CbGeneric<IPEndPoint, byte[]>(this.OnMessageReceived);
             // Caps a single message at 10 MB (10 * 1024 * 1024 = 10485760 bytes).
-            this.sessionHandler.LOjOUjIrOul(1024 * 1024 * 10); //10M
+            this.sessionHandler.SetMaxMessageSize(1024 * 1024 * 10); //10M
             this.sessionHandler.Initialize();
 
             this.messageSender = new MessageSender(this.sessionHandler, logger);            
@@ -107,10 +112,10 @@ namespace DesktopCapture.Bridge
             // through the properties before Initialize are handed over on the next two lines, and
             // later property assignments forward them directly.
             this.clientSession = new ClientSession(this.messageSender, logger, this);
-            this.clientSession.uI03tirlmM(this.callBeforeLogin);
-            this.clientSession.TjL3hoi5D2(this.window4DesktopCapture);
+            this.clientSession.SetCallBeforeLogin(this.callBeforeLogin);
+            this.clientSession.SetWindow4DesktopCapture(this.window4DesktopCapture);
 
-            DeviceHub.eYVng7jvVo().o9JaL4U1xy(new CbGeneric<string, MultimediaDeviceType>(this.OnVideoFrameDiscarded));
+            DeviceHub.GetInstance().SetVideoFrameDiscardedHandler(new CbGeneric<string, MultimediaDeviceType>(this.OnVideoFrameDiscarded));
         }
 
         private void OnVideoFrameDiscarded(string deviceName, MultimediaDeviceType deviceType)
@@ -134,7 +139,7 @@ namespace DesktopCapture.Bridge
                 int requestIndex = -1;
 
                 //每个json包的数据格式为：  [requestIndex]$[jsonMsg]       
-                if (message.Contains('$'))
+                if (message.Contains("$"))
                 {
                     string[] parts = message.Split(new char[] { '$' });
                     if (parts.Length > 1)
@@ -162,7 +167,7 @@ namespace DesktopCapture.Bridge
             // Disconnects from any endpoint other than the one the session tracks are ignored.
             // This prevents a stray connection from tearing down devices and groups that belong to
             // the active page.
-            if (!endPoint.Equals(this.clientSession.MVs34lAvGn()))
+            if (!endPoint.Equals(this.clientSession.GetClientEndPoint()))
             {
                 return;
             }
@@ -177,7 +182,7 @@ namespace DesktopCapture.Bridge
                 return;
             }
 
-            DeviceHub.eYVng7jvVo().iH7neTFBCc();
+            DeviceHub.GetInstance().Reset();
             ChatGroupManager.GetInstance().ClearGroups();
             manager.Dispose();
         }
@@ -208,12 +213,12 @@ namespace DesktopCapture.Bridge
 
             if (this.sessionHandler != null)
             {
-                this.sessionHandler.nysOUH2X7Cv();
-                this.sessionHandler.c4gOUgUBv9i();
+                this.sessionHandler.Stop();
+                this.sessionHandler.CloseAllClients();
                 this.sessionHandler = null;
             }
 
-            DeviceHub.eYVng7jvVo().XjqnSlpWdr();
+            DeviceHub.GetInstance().Release();
             this.logger.LogWithTime(ResourceStringLoader.LoadResourceString(27440));
         }
         #endregion
@@ -227,7 +232,7 @@ namespace DesktopCapture.Bridge
         {
             // Replies always go to the endpoint the session currently tracks, not to the endpoint
             // the request came from.
-            this.messageSender.SendToClient(this.clientSession.MVs34lAvGn(), requestIndex, message);
+            this.messageSender.SendToClient(this.clientSession.GetClientEndPoint(), requestIndex, message);
         }
 
         public event CbGeneric<int, string> JsMessageReceived;

@@ -4,10 +4,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using ESBasic.Loggers;
-using App.Licensing;
 using App.Localization;
 using App.Net;
 using App.Net.Text;
+using Licensing.Core;
 using SOLTADEX.Communication.Basic.Engine.Tcp.StriveServer;
 
 namespace App.Net.Receive
@@ -15,6 +15,11 @@ namespace App.Net.Receive
 	internal class TcpSessionHandler : TcpConnectionBase
 	{
 		private ITextContractHelper contractHelper;
+
+		public TcpSessionHandler(int port, ITextContractHelper helper) : base(port)
+		{
+			this.contractHelper = helper;
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ITextContractHelper GetContractHelper()
@@ -43,7 +48,7 @@ namespace App.Net.Receive
 			bool flag2 = flag;
 			if (flag2)
 			{
-				string text = ClientInfoProvider.GetInstance().GetErrorMessage();
+				string text = LicenseValidator.GetInstance().GetStatusMessage();
 				bool flag3 = text != null;
 				bool flag4 = !flag3;
 				if (!flag4)

@@ -11,5 +11,17 @@ namespace SOLTADEX.Communication.Basic.Engine.Tcp.StriveServer
 	    public List<byte[]> EndTokens { [MethodImpl(MethodImplOptions.NoInlining)] get => this.endTokens; }
 
 	    private List<byte[]> endTokens;
+
+	    /// <summary>
+	    /// Each end token is taken as its UTF-8 bytes.
+	    /// </summary>
+	    public DefaultTextContractHelper(string[] endTokens)
+	    {
+		    this.endTokens = new List<byte[]>();
+		    foreach (string token in endTokens)
+		    {
+			    this.endTokens.Add(System.Text.Encoding.UTF8.GetBytes(token));
+		    }
+	    }
     }
 }
