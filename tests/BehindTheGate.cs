@@ -54,6 +54,34 @@ namespace SOLTADEX.Tests
             return session;
         }
 
+        /// <summary>
+        /// The web bridge as Initialize(port) leaves it once its listener's licence check has passed:
+        /// the listener accepting (TcpConnectionBase.Initialize), the sender and the page's session made.
+        /// </summary>
+        public static SOLTADEX.Service4Web.ISoltadexService4Web StartBridge(int port)
+        {
+            DesktopCapture.Bridge.CaptureHost host = (DesktopCapture.Bridge.CaptureHost)MultimediaManagerFactory.CreateSoltadexService4Web();
+            try
+            {
+                host.Initialize(port);
+            }
+            catch (System.Exception)
+            {
+                // The listener's licence check: no licence here.
+            }
+            App.Net.Receive.TcpSessionHandler handler = (App.Net.Receive.TcpSessionHandler)Field(host, "sessionHandler");
+            System.Reflection.Emit.DynamicMethod listen = new System.Reflection.Emit.DynamicMethod("Listen", null, new[] { typeof(App.Net.TcpConnectionBase) }, typeof(App.Net.TcpConnectionBase), true);
+            System.Reflection.Emit.ILGenerator il = listen.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
+            il.Emit(System.Reflection.Emit.OpCodes.Call, typeof(App.Net.TcpConnectionBase).GetMethod("Initialize"));
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            listen.Invoke(null, new object[] { handler });
+            Messaging.MessageSender sender = new Messaging.MessageSender(handler, host.Logger);
+            typeof(DesktopCapture.Bridge.CaptureHost).GetField("messageSender", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(host, sender);
+            typeof(DesktopCapture.Bridge.CaptureHost).GetField("clientSession", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(host, new ttKsEndnomj2v84PPtO.ClientSession(sender, host.Logger, host));
+            return host;
+        }
+
         private static object Field(object target, string name)
         {
             return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);

@@ -134,7 +134,7 @@ namespace ttKsEndnomj2v84PPtO
         }
 
         /// <summary>
-        /// Sets the manager up as the contract says, then logs on to the server.
+        /// Sets the manager up as the contract says, logs on to the server, then switches the outputs.
         /// </summary>
         private void Logon(IMultimediaManager manager, LogonSOLTADEXContract contract)
         {
@@ -146,10 +146,8 @@ namespace ttKsEndnomj2v84PPtO
             manager.CameraVideoSize = new Size(contract.CameraVideoWidth, contract.CameraVideoHeight);
             manager.MaxCameraFrameRate = contract.MaxCameraFrameRate;
             manager.CameraEncodeQuality = contract.CameraEncodeQuality;
-            manager.OutputVideo = contract.OutputVideo;
             manager.MicrophoneDeviceIndex = contract.MicrophoneDeviceIndex;
             manager.SpeakerIndex = contract.SpeakerIndex;
-            manager.OutputAudio = contract.OutputAudio;
             manager.Advanced.AudioMixedStrategy = (AudioMixedStrategy)contract.AudioMixedStrategy;
             manager.DesktopIndex = contract.DesktopIndex;
             manager.DesktopEncodeQuality = contract.DesktopEncodeQuality;
@@ -158,9 +156,12 @@ namespace ttKsEndnomj2v84PPtO
             {
                 manager.DesktopRegion = new Rectangle(contract.DesktopX.Value, contract.DesktopY.Value, contract.DesktopWidth.Value, contract.DesktopHeight.Value);
             }
-            manager.OutputDesktop = contract.OutputDesktop;
             this.callBeforeLogin?.Invoke(manager);
             manager.Initialize(contract.UserID, contract.Password, contract.ServerIP, contract.ServerPort);
+            // The outputs are switched on a started manager only.
+            manager.OutputVideo = contract.OutputVideo;
+            manager.OutputAudio = contract.OutputAudio;
+            manager.OutputDesktop = contract.OutputDesktop;
             this.host.RaiseLoginSoltadexServer(contract.UserID);
         }
     }
