@@ -462,13 +462,17 @@ API int GetCameraCapacity(int index, camera_capacity *caps, int *count) {
 /* Init(capture, render): while started, a thread calls capture(block, &len, timestampMs) every
  * 20 ms with a 440 Hz tone, 16-bit, at the rate/channels set by MyAudioAECSetSoundDevices
  * (third argument packed as rate << 16 | bits << 8 | channels; 0 gives 16000 Hz mono). For
- * dxbase.dll the same call lets the managed side fill the block instead. The render callback is
- * kept but never called: the stand-in speaker plays nothing. */
+ * dxbase.dll the same call lets the managed side fill the block instead. After each block the
+ * speaker asks the render callback, render(block, &len) with len the block's size, for as much
+ * audio to play (the echo reference); the stand-in speaker then drops it. */
 typedef void (*capture_cb)(void *pcm, int *len, long long ts);
+typedef void (*render_cb)(void *pcm, int *len);
 static struct { pthread_mutex_t mu; pthread_t th; capture_cb cap; void *render; unsigned fmt; int running, started; } aud = {.mu = PTHREAD_MUTEX_INITIALIZER};
 
 typedef struct { capture_cb cb; void *pcm; int len; long long ts; } audio_call;
 static void audio_deliver(void *p) { audio_call *a = p; a->cb(a->pcm, &a->len, a->ts); }
+typedef struct { render_cb cb; void *pcm; int len; } render_call;
+static void render_deliver(void *p) { render_call *r = p; r->cb(r->pcm, &r->len); }
 
 static void *audio_loop(void *arg) {
     (void)arg;
@@ -477,18 +481,21 @@ static void *audio_loop(void *arg) {
     if (rate <= 0) rate = 16000;
     if (ch <= 0) ch = 1;
     int frames = rate / 50, bytes = frames * ch * 2;
-    int16_t *buf = malloc((size_t)bytes);
+    int16_t *buf = malloc((size_t)bytes), *play = malloc((size_t)bytes);
     struct timespec t, t0; clock_gettime(CLOCK_MONOTONIC, &t); t0 = t;
     for (long long k = 0;; ) {
-        pthread_mutex_lock(&aud.mu); int run = aud.running; capture_cb cb = aud.cap; pthread_mutex_unlock(&aud.mu);
+        pthread_mutex_lock(&aud.mu); int run = aud.running; capture_cb cb = aud.cap; render_cb rd = (render_cb)aud.render; pthread_mutex_unlock(&aud.mu);
         if (!run) break;
         for (int i = 0; i < frames; i++, k++)
             for (int c = 0; c < ch; c++) buf[i * ch + c] = (int16_t)(8000 * sin(2 * M_PI * 440.0 * k / rate));
         audio_call a = {cb, buf, bytes, (t.tv_sec - t0.tv_sec) * 1000LL + (t.tv_nsec - t0.tv_nsec) / 1000000};
         if (cb) call_on_own_thread(audio_deliver, &a);
+        render_call r = {rd, play, bytes};
+        if (rd) call_on_own_thread(render_deliver, &r);
         sleep_until(&t, 20000000L);
     }
     free(buf);
+    free(play);
     return NULL;
 }
 

@@ -79,12 +79,13 @@ namespace Multimedia
         private SOLTADEX.Authorization authorization;
 
         /// <summary>
-        /// Only the tables, the lock, the access controller and the quality gate exist before
-        /// Initialize; clients and devices are made by Initialize.
+        /// Only the tables, the lock, the access controller, the quality gate and the platform's
+        /// audio factory exist before Initialize; clients and devices are made by Initialize.
         /// </summary>
         public MultimediaSession()
         {
             this.locker = new object();
+            this.audioFactory = new SOLTADEX.Linux.AudioFactory();
             this.deviceClients = new SafeDictionary<MultimediaDeviceType, MultimediaClient>();
             this.accessController = new DefaultAccessController();
             this.qualityGate = new MeetingAudioGate();

@@ -1,6 +1,6 @@
 namespace Audio.Decoding;
 
-using App.AudioCapture;
+using AudioJitterBuffer;
 using Speex.Native;
 using SOLTADEX.Passive.OSPlatform;
 using System;
@@ -42,11 +42,11 @@ class SpeexDecoder: IAudioDecoder, IDisposable
             {
                 return null;
             }
-            // An empty input yields the shared AudioInput buffer rather than a new array, so
+            // An empty input yields the shared silence frame rather than a new array, so
             // callers share it.
             if (encoded.Length == 0)
             {
-                return AudioInput.pcmBuffer;
+                return JitterBuffer.SilenceFrame;
             }
             try
             {

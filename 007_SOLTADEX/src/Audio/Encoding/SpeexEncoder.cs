@@ -3,10 +3,11 @@ namespace Audio.Encoding;
 using ESBasic.ObjectManagement;
 using Speex.Native;
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 
-class SpeexEncoder: IAudioEncoder, IDisposable
+class SpeexEncoder: IAudioEncoder, SOLTADEX.Passive.OSPlatform.IAudioEncoder, IDisposable
 {
     private BatchQueue<byte> frameQueue;
     private IntPtr encoderHandle;
@@ -23,6 +24,7 @@ class SpeexEncoder: IAudioEncoder, IDisposable
         int samples = sampleRate / 50;
         this.frameSize = samples * 2;
         this.maxEncodedSize = this.frameSize;
+        this.frameQueue = new BatchQueue<byte>();
         this.encoderHandle = SpeexNative.SpeexEncoderInitialize2(sampleRate, quality, 2, samples, false, false);
     }
 
@@ -78,5 +80,20 @@ class SpeexEncoder: IAudioEncoder, IDisposable
         // Reached after a swallowed native exception, so callers see null for both disposed and
         // failed encodes.
         return null;
+    }
+
+    /// <summary>
+    /// The audio pipeline's form: input of any length is gathered in frameQueue, and each whole
+    /// frame is encoded.
+    /// </summary>
+    List<byte[]> SOLTADEX.Passive.OSPlatform.IAudioEncoder.Encode(byte[] data)
+    {
+        List<byte[]> encoded = new List<byte[]>();
+        this.frameQueue.Enqueue(data);
+        for (byte[] frame = this.frameQueue.Dequeue(this.frameSize); frame != null; frame = this.frameQueue.Dequeue(this.frameSize))
+        {
+            encoded.Add(this.Encode(frame));
+        }
+        return encoded;
     }
 }
