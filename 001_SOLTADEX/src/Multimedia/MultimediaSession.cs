@@ -79,12 +79,14 @@ namespace Multimedia
         private SOLTADEX.Authorization authorization;
 
         /// <summary>
-        /// Only the tables, the lock, the access controller, the quality gate and the default video
-        /// factory exist before Initialize; clients and devices are made by Initialize.
+        /// Only the tables, the lock, the access controller, the quality gate and the platform's
+        /// video and audio factories exist before Initialize; clients and devices are made by
+        /// Initialize.
         /// </summary>
         public MultimediaSession()
         {
             this.locker = new object();
+            this.audioFactory = new SOLTADEX.Linux.AudioFactory();
             this.deviceClients = new SafeDictionary<MultimediaDeviceType, MultimediaClient>();
             this.accessController = new DefaultAccessController();
             this.qualityGate = new MeetingAudioGate();
