@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Net;
@@ -6,13 +7,83 @@ using System.Net.Sockets;
 using System.Threading;
 using SOLTADEX.Extension.Hikvision;
 using SOLTADEX.Extension.PullStream;
+using SOLTADEX.Passive;
+using SOLTADEX.Passive.OSPlatform;
+using SOLTADEX.Passive.Video;
+using SOLTADEX.Server;
 using Xunit;
 
 namespace SOLTADEX.Tests
 {
     // The IP camera is the device SDK's stand-in (stubs/HikvisionSDK); the stream server is the test itself, speaking the stand-in puller's plain packet format (stubs/StreamPuller).
+    [Collection("Server")]
     public class CameraAddOnTests
     {
+        [Fact]
+        public void DynamicCameraConnector_ReceivesTheOwnersCameraFedByAHikvisionOrAPullStreamSource()
+        {
+            IMultimediaServer server = BehindTheGate.StartServer();
+            TcpListener source = new TcpListener(IPAddress.Loopback, 0);
+            source.Start();
+            CapturerFactory hikvision = new CapturerFactory("127.0.0.1", 8000, "admin", "12345");
+            PullStreamCaptureFactory pullStream = new PullStreamCaptureFactory("127.0.0.1", ((IPEndPoint)source.LocalEndpoint).Port, "room1");
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.VideoFactory = new AddOnVideoFactory(s.VideoFactory, hikvision));
+            Multimedia.MultimediaSession c = BehindTheGate.StartSession(server, "cc03", s => s.VideoFactory = new AddOnVideoFactory(s.VideoFactory, pullStream));
+            Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
+            DynamicCameraConnector toB = new DynamicCameraConnector(), toC = new DynamicCameraConnector();
+            using (TcpClient stream = source.AcceptTcpClient())
+            {
+                try
+                {
+                    List<byte[]> fromB = CameraTests.ReceiveFrames(toB, a, "bb02", 1, true);
+                    Assert.True(Utils.IsIFrame(fromB[0]));
+
+                    BinaryWriter writer = new BinaryWriter(stream.GetStream());
+                    System.Threading.Tasks.Task.Run(() =>
+                    {
+                        for (int i = 0; i < 100 && toC.GetReceivedFrameCount() == 0; i++, Thread.Sleep(100))
+                        {
+                            writer.Write((byte)1); writer.Write(13); writer.Write(320); writer.Write(240); writer.Write((byte)1); writer.Write(new byte[] { 0, 0, 1, 0x65 });
+                        }
+                    });
+                    Assert.Equal(new byte[] { 0, 0, 1, 0x65 }, CameraTests.ReceiveFrames(toC, a, "cc03", 1, true)[0]);
+                }
+                finally
+                {
+                    toB.Dispose();
+                    toC.Dispose();
+                    a.Dispose();
+                    b.Dispose();
+                    c.Dispose();
+                    server.Close();
+                    source.Stop();
+                }
+            }
+        }
+
+        /// <summary>
+        /// What a program hands the manager as its video factory to feed the camera from an add-on:
+        /// the platform's video factory that is also the add-on's capturer factory.
+        /// </summary>
+        private class AddOnVideoFactory : IVideoFactory, SOLTADEX.Passive.Core.IVideoCapturerFactory
+        {
+            private IVideoFactory platform;
+            private SOLTADEX.Passive.Core.IVideoCapturerFactory addOn;
+
+            public AddOnVideoFactory(IVideoFactory platform, SOLTADEX.Passive.Core.IVideoCapturerFactory addOn)
+            {
+                this.platform = platform;
+                this.addOn = addOn;
+            }
+
+            SOLTADEX.Passive.Core.IVideoCapturer SOLTADEX.Passive.Core.IVideoCapturerFactory.CreateVideoCapturer(int deviceIndex) { return this.addOn.CreateVideoCapturer(deviceIndex); }
+            public IVideoCapturer CreateVideoCapturer(int deviceIndex) { return this.platform.CreateVideoCapturer(deviceIndex); }
+            public int GetCameraCount() { return this.platform.GetCameraCount(); }
+            public DeviceState GetCameraState(int cameraDeviceIndex) { return this.platform.GetCameraState(cameraDeviceIndex); }
+            public IVideoEncoder CreateVideoEncoder(Size videoSize) { return this.platform.CreateVideoEncoder(videoSize); }
+            public IVideoDecoder CreateVideoDecoder(Size videoSize, bool swapRGB_BGR) { return this.platform.CreateVideoDecoder(videoSize, swapRGB_BGR); }
+        }
+
         [Fact]
         public void PullStreamCapturer_HandsOnTheStreamsFramesAndPcm()
         {
@@ -57,7 +128,7 @@ namespace SOLTADEX.Tests
         [Fact]
         public void HikvisionCapturer_DeliversTheCamerasVideoAndAudioInBlocks()
         {
-            Assert.ThrowsAny<Exception>(() => new CapturerFactory("192.0.2.1", 8000, "admin", "12345"));
+            Assert.Equal("NET_DVR_Login_V40 failed, error code= 7", Assert.ThrowsAny<Exception>(() => new CapturerFactory("192.0.2.1", 8000, "admin", "12345")).Message);
 
             CapturerFactory factory = new CapturerFactory("127.0.0.1", 8000, "admin", "12345");
             SOLTADEX.Passive.Core.IVideoCapturer video = factory.CreateVideoCapturer(0);
