@@ -32,9 +32,8 @@ namespace SOLTADEX.Contracts
         /// </summary>
         public bool AllowControl
         {
-            // Always reports true and ignores assignments, so the backing field is never read.
-            get { return true; }
-            set { }
+            get { return allowControl; }
+            set { allowControl = value; }
         }
         private bool allowControl;
 
@@ -43,9 +42,8 @@ namespace SOLTADEX.Contracts
         /// </summary>
         public bool Output
         {
-            // Always reports true and ignores assignments, like AllowControl.
-            get { return true; }
-            set { }
+            get { return output; }
+            set { output = value; }
         }
         private bool output;
         

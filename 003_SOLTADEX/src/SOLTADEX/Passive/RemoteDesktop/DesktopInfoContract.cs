@@ -73,13 +73,10 @@ namespace SOLTADEX.Passive.RemoteDesktop
             set { _type = value; }
         } 
 
-        /// <summary>
-        /// Always returns null whatever bytes are passed, so callers must handle a null result.
-        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DesktopInfoContract DeserializeCompatitable(byte[] contract)
         {                      
-            return null;    
+            return Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<DesktopInfoContract>(contract, 0);    
         }
     }
 }

@@ -1,9 +1,12 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using System.ComponentModel;
 using SOLTADEX.Passive.Video;
 using SOLTADEX.Contracts;
 using ESBasic;
+using Infrastructure;
 using SOLTADEX.Passive.Core;
 using SOLTADEX.Windows;
  
@@ -24,26 +27,39 @@ namespace SOLTADEX.Passive.RemoteDesktop
         private bool mouseDown;
         private Point lastMouseLocation;
         private IContainer components;
+        private CbGeneric<string> ownerAllowControlChanged;
+        private byte[] currentFrame;
+
+        public override MultimediaDeviceType MultimediaDeviceType
+        {
+            get { return MultimediaDeviceType.Desktop; }
+        }
 
         protected override void OnConnectSucceed(ConnectResponseContract contract)
         {
-             
+            this.ownerAllowControl = contract.AllowControl;
+            this.sourceRect = this.GetCurrentVidoeSourceRect(this.videoDrawMode);
         }
 
         protected override void OnDisconnect()
         {
-             
+            base.OnDisconnect();
+            this.currentFrame = null;
+            if (this.desktopPanel != null)
+            {
+                this.desktopPanel.ClearImage();
+            }
         }
 
         protected override void Prepair(Size vSize)
         {
-            
+            base.Prepair(vSize);
         }
 
         protected override IntPtr GetWindowHandle(ref Rectangle rect)
         {
-            // Returns IntPtr.Zero and leaves rect unchanged, so the base class gets no native
-            // window handle to render into.
+            // Returns IntPtr.Zero and leaves rect unchanged: the desktop is drawn by the panel
+            // from decoded frames, into no native window handle.
             return IntPtr.Zero;
         }
 
@@ -52,25 +68,50 @@ namespace SOLTADEX.Passive.RemoteDesktop
              
         }
           
+        /// <summary>
+        /// The owner's desktop info (notify 0) tells whether it allows control now.
+        /// </summary>
         protected override void OnNotifyReceived(string ownerID, MultimediaDeviceType deviceType, int notifyType, byte[] content)
         {
-
+            if (notifyType != (int)DesktopCmd.DesktopInfoNotify)
+            {
+                return;
+            }
+            DesktopInfoContract info = DesktopInfoContract.DeserializeCompatitable(content);
+            if (info.AllowControl != this.ownerAllowControl)
+            {
+                this.ownerAllowControl = info.AllowControl;
+                if (this.ownerAllowControlChanged != null)
+                {
+                    this.ownerAllowControlChanged(ownerID);
+                }
+            }
         }
 
         protected override void DrawFrame(byte[] decoded)
         {
-            
+            this.currentFrame = decoded;
+            if (this.desktopPanel == null)
+            {
+                return;
+            }
+            if (this.sourceRect == null)
+            {
+                this.sourceRect = this.GetCurrentVidoeSourceRect(this.videoDrawMode);
+                if (this.sourceRect == null) return;
+            }
+            this.desktopPanel.DrawImage(decoded, this.VideoSize, this.sourceRect.Value, null, null);
         }
 
         public event CbGeneric<string> OwnerAllowControlChanged
         {
-            // Handlers are neither stored nor raised, so subscribing to OwnerAllowControlChanged
-            // has no effect.
             add
             {
+                this.ownerAllowControlChanged += value;
             }
             remove
             {
+                this.ownerAllowControlChanged -= value;
             }
         }
 
@@ -80,9 +121,7 @@ namespace SOLTADEX.Passive.RemoteDesktop
         {
             get
             {
-                // Always returns true whatever the owner side reports, so the precondition in the
-                // Description never blocks WatchingOnly here.
-                return true;
+                return this.ownerAllowControl;
             }
         }
         
@@ -92,12 +131,11 @@ namespace SOLTADEX.Passive.RemoteDesktop
         {
             get
             {
-                // Always returns true, and the setter discards the value, so callers cannot switch
-                // off view-only mode through this property.
-                return true;
+                return this.watchingOnly;
             }
             set
             {
+                this.watchingOnly = value;
             }
         }
 
@@ -105,10 +143,10 @@ namespace SOLTADEX.Passive.RemoteDesktop
         [Description("是否在远程桌面上显示Owner的鼠标光标。")]
         public bool ShowMouseCursor
         {
-            // Always true, and the setter ignores its value.
-            get { return true; }
+            get { return this.showMouseCursor; }
             set 
             { 
+                this.showMouseCursor = value;
             }
         }
 
@@ -116,103 +154,243 @@ namespace SOLTADEX.Passive.RemoteDesktop
         [Description("视频图像绘制模式。")]
         public VideoDrawMode VideoDrawMode
         {
-            // Returns null rather than a mode, so callers must handle a null VideoDrawMode.
-            get { return null; }
+            get { return this.videoDrawMode; }
             set
             {
+                this.videoDrawMode = value;
+                this.sourceRect = this.GetCurrentVidoeSourceRect(value);
             }
         }
 
          
 
+        /// <summary>
+        /// The area of the panel the desktop is drawn into, and the rates from panel to desktop
+        /// coordinates; null until both the panel and the desktop size are known.
+        /// </summary>
         private Rectangle? GetCurrentVidoeSourceRect(VideoDrawMode videoDrawMode)
         {
-             
-            // A null draw mode yields no source rectangle; callers treat null as "use the whole
-            // frame".
-            if (videoDrawMode == null) return null;
-              
-            // Every path returns null, so no cropping rectangle is ever produced.
-            return null;
-        }
-
-        private Rectangle? GetDefaulDesktoptSourceRect(VideoDrawMode videoDrawMode)
-        {
-               
-            if (videoDrawMode == null) return null;
-            
-            return null;
+            Size vSize = this.VideoSize;
+            if (this.desktopPanel == null || vSize.Width == 0 || vSize.Height == 0 || this.desktopPanel.Size.Width == 0 || this.desktopPanel.Size.Height == 0) return null;
+            if (videoDrawMode == VideoDrawMode.Fill)
+            {
+                this.scaleXRate = vSize.Width * 1.0f / this.desktopPanel.Size.Width;
+                this.scaleYRate = vSize.Height * 1.0f / this.desktopPanel.Size.Height;
+                return new Rectangle(new Point(0, 0), this.desktopPanel.Size);
+            }
+            if (videoDrawMode == VideoDrawMode.Origin)
+            {
+                this.scaleXRate = 1;
+                this.scaleYRate = 1;
+                return new Rectangle(new Point(0, 0), vSize);
+            }
+            return this.GetDefaulDesktoptSourceRect(videoDrawMode);
         }
 
         /// <summary>
-        /// This overload has a separate body from the IDesktopPanel one, so changes to one are not
-        /// picked up by the other.
+        /// Keeps the desktop's aspect: Scale fits the whole desktop in the panel, the other modes
+        /// fill the panel and centre what overflows.
         /// </summary>
-        public void SetViewer(WpfDesktopPanel newPanel)
+        private Rectangle? GetDefaulDesktoptSourceRect(VideoDrawMode videoDrawMode)
         {
+            Size vSize = this.VideoSize;
+            Size pSize = this.desktopPanel.Size;
+            float xMultipler = pSize.Width * 1.0f / vSize.Width;
+            float yMultipler = pSize.Height * 1.0f / vSize.Height;
+            float multipler = (xMultipler < yMultipler) == (videoDrawMode == VideoDrawMode.Scale) ? xMultipler : yMultipler;
+            this.scaleXRate = 1 / multipler;
+            this.scaleYRate = this.scaleXRate;
+            int width = (int)(multipler * vSize.Width);
+            int height = (int)(multipler * vSize.Height);
+            return new Rectangle((pSize.Width - width) / 2, (pSize.Height - height) / 2, width, height);
         }
 
+        /// <summary>
+        /// The old panel's mouse and keys no longer go to the owner; the new one's do.
+        /// </summary>
         public void SetViewer(IDesktopPanel newPanel)
         {
+            IDesktopPanel oldPanel = this.desktopPanel;
+            if (oldPanel != null)
+            {
+                oldPanel.MouseDown -= this.OnPanelMouseDown;
+                oldPanel.MouseUp -= this.OnPanelMouseUp;
+                oldPanel.MouseMove -= this.OnPanelMouseMove;
+                oldPanel.KeyDown -= this.OnPanelKeyDown;
+                oldPanel.KeyUp -= this.OnPanelKeyUp;
+                oldPanel.SizeChanged -= this.OnPanelSizeChanged;
+                oldPanel.ClearImage();
+            }
+            this.desktopPanel = newPanel;
+            if (newPanel != null)
+            {
+                newPanel.MouseDown += this.OnPanelMouseDown;
+                newPanel.MouseUp += this.OnPanelMouseUp;
+                newPanel.MouseMove += this.OnPanelMouseMove;
+                newPanel.KeyDown += this.OnPanelKeyDown;
+                newPanel.KeyUp += this.OnPanelKeyUp;
+                newPanel.SizeChanged += this.OnPanelSizeChanged;
+            }
+            this.sourceRect = this.GetCurrentVidoeSourceRect(this.videoDrawMode);
+        }
+
+        private void OnPanelSizeChanged()
+        {
+            this.sourceRect = this.GetCurrentVidoeSourceRect(this.videoDrawMode);
+        }
+
+        private void OnPanelMouseDown(bool leftButton, Point location)
+        {
+            this.mouseDown = true;
+            this.SendMouseOperation(this.ToDesktopLocation(location), leftButton, true);
+        }
+
+        private void OnPanelMouseUp(bool leftButton, Point location)
+        {
+            this.mouseDown = false;
+            this.SendMouseOperation(this.ToDesktopLocation(location), leftButton, false);
+        }
+
+        private void OnPanelMouseMove(Point location)
+        {
+            Point desktopLocation = this.ToDesktopLocation(location);
+            if (desktopLocation == this.lastMouseLocation)
+            {
+                return;
+            }
+            this.lastMouseLocation = desktopLocation;
+            this.SendMouseMove(desktopLocation);
+        }
+
+        private void OnPanelKeyDown(int keyValue)
+        {
+            this.SendKeyOperation(keyValue, true);
+        }
+
+        private void OnPanelKeyUp(int keyValue)
+        {
+            this.SendKeyOperation(keyValue, false);
+        }
+
+        private Point ToDesktopLocation(Point panelLocation)
+        {
+            Rectangle rect = this.sourceRect ?? Rectangle.Empty;
+            return new Point((int)((panelLocation.X - rect.X) * this.scaleXRate), (int)((panelLocation.Y - rect.Y) * this.scaleYRate));
+        }
+
+        /// <summary>
+        /// Mouse and keys go to the owner only while connected, the owner allows control and this
+        /// guest is not watching only.
+        /// </summary>
+        private bool CanControl()
+        {
+            return this.Connected && this.ownerAllowControl && !this.watchingOnly;
+        }
+
+        private void SendToOwner(DesktopCmd cmd, byte[] content)
+        {
+            this.friendManager.SendCommand(this.OwnerID, this.MultimediaDeviceType, (int)cmd, content);
         }
 
 #region 更改远端的相关状态
 
         public void ChangeOwnerOutput(bool output)
         {
+            if (this.Connected)
+            {
+                this.SendToOwner(DesktopCmd.OutputDesktop, BitConverter.GetBytes(output));
+            }
         }
  
         public void ChangeOwnerDesktopEncodeQuality(int quality)
         { 
+            if (this.Connected)
+            {
+                this.SendToOwner(DesktopCmd.EncodeQuality, BitConverter.GetBytes(quality));
+            }
         }
 
         public void ChangeOwnerDesktopZoomCoef(float coef)
         {
-             
+            if (this.Connected)
+            {
+                this.SendToOwner(DesktopCmd.ZoomCoef, BitConverter.GetBytes(coef));
+            }
         }
        
         public void SendMouseOperation(Point location, bool leftButton, bool down)
         {
+            if (this.CanControl())
+            {
+                this.SendToOwner(DesktopCmd.MousePress, ObjectSerializer.DefaultSerializer().Serialize<MousePressCommandContract>(new MousePressCommandContract(down, leftButton, location)));
+            }
         }
 
         public void SendKeyOperation(int keyValue, bool down)
         {
+            if (this.CanControl())
+            {
+                this.SendToOwner(DesktopCmd.Keyboard, ObjectSerializer.DefaultSerializer().Serialize<KeyboardCommandContract>(new KeyboardCommandContract(down, keyValue)));
+            }
         }
 
         public void SendMouseMove(Point location)
         {
-           
+            if (this.CanControl())
+            {
+                this.SendToOwner(DesktopCmd.MouseMove, ObjectSerializer.DefaultSerializer().Serialize<MouseMoveContract>(new MouseMoveContract(location)));
+            }
         }
 
         public void CtrlGoToMainDesktop()
         {
-             
+            if (this.CanControl())
+            {
+                this.SendToOwner(DesktopCmd.GoToMainDesktop, null);
+            }
         }
 
         public void CtrlGoBack()
         {
-             
+            if (this.CanControl())
+            {
+                this.SendToOwner(DesktopCmd.GoBack, null);
+            }
         }
 
         public void CtrlGoToRunningAppList()
         {
-             
+            if (this.CanControl())
+            {
+                this.SendToOwner(DesktopCmd.GoToRunningAppList, null);
+            }
         }
 #endregion
 
+        /// <summary>
+        /// The last frame of the owner's desktop; null before the first.
+        /// </summary>
         public Bitmap GetCurrentImage()
         {
-            // Returns null, so callers must check the result before using the Bitmap.
-            return null;  
+            byte[] frame = this.currentFrame;
+            Size size = this.VideoSize;
+            if (frame == null || size.IsEmpty) return null;
+            Bitmap image = new Bitmap(size.Width, size.Height, PixelFormat.Format32bppArgb);
+            BitmapData data = image.LockBits(new Rectangle(Point.Empty, size), ImageLockMode.WriteOnly, image.PixelFormat);
+            Marshal.Copy(frame, 0, data.Scan0, Math.Min(frame.Length, data.Stride * size.Height));
+            image.UnlockBits(data);
+            return image;  
         }
 
 
 
-        /// <summary>
-        /// The base Dispose is not called and components is not disposed here.
-        /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && this.components != null)
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }
