@@ -45,6 +45,7 @@ namespace Multimedia
         private SafeDictionary<MultimediaDeviceType, MultimediaClient> deviceClients;
         private AudioEngine audioEngine;
         private CameraDevice camera;
+        private Video.Capturing.DesktopDevice desktop;
         private MicrophoneGuestManager microphone;
         private IAudioMessageController audioMessageController;
         private MeetingAudioGate qualityGate;
@@ -89,6 +90,7 @@ namespace Multimedia
             this.accessController = new DefaultAccessController();
             this.qualityGate = new MeetingAudioGate();
             this.volumeAmplifyFactor = 1;
+            this.desktopZoomCoef = 1f;
         }
 
         public event CbGeneric<IPEndPoint> ConnectionInterrupted;
@@ -355,9 +357,7 @@ namespace Multimedia
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Desktop sharing is never active in this session. The getter is fixed at false
-                // and the setter only validates the initialized state.
-                return false;
+                return this.desktop != null && this.desktop.Output;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -366,6 +366,7 @@ namespace Multimedia
                 {
                     throw new Exception(ResourceDecoder.ReadEmbeddedString(4660));
                 }
+                this.desktop.Output = value;
             }
         }
 
@@ -374,7 +375,7 @@ namespace Multimedia
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return false;
+                return this.desktop != null && this.desktop.AllowControl;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -383,6 +384,7 @@ namespace Multimedia
                 {
                     throw new Exception(ResourceDecoder.ReadEmbeddedString(4776));
                 }
+                this.desktop.AllowControl = value;
             }
         }
 
@@ -767,8 +769,7 @@ namespace Multimedia
             set
             {
                 this.desktopIndex = value;
-                // Every index currently resolves to the same fixed bounds, so changing
-                // DesktopIndex always resets DesktopRegion to 0,0,1920,1080.
+                // Changing DesktopIndex resets DesktopRegion to that screen's bounds.
                 this.DesktopRegion = new Rectangle?(this.GetDesktopBounds(this.desktopIndex));
             }
         }
@@ -776,7 +777,7 @@ namespace Multimedia
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Rectangle GetDesktopBounds(int index)
         {
-            return new Rectangle(0, 0, 1920, 1080);
+            return System.Windows.Forms.Screen.AllScreens[index].Bounds;
         }
 
         public float DesktopZoomCoef
@@ -1065,8 +1066,10 @@ namespace Multimedia
                 this.camera.AddVideoSizeChanged(new CbGeneric<Size>(this.OnVideoSizeChanged));
                 // The error and size handlers are attached before RegisterSession, so errors
                 // raised during registration still reach the session.
+                this.desktop = new Video.Capturing.DesktopDevice(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Desktop), this.videoFactory, this.maxDesktopFrameRate, this.desktopEncodeQuality, this.desktopRegion, this.desktopZoomCoef, this.logger);
                 this.microphone.RegisterSession();
                 this.camera.RegisterSession();
+                this.desktop.RegisterSession();
                 this.qualityGate.MonitorRoom(this.camera);
                 this.audioMessageController = new ShortMessageController(this.deviceClients.Get(MultimediaDeviceType.ShortMessage), this.audioEngine);
                 this.chatGroupManager = new ChatGroupManager(this.mainClient);
@@ -1279,12 +1282,16 @@ namespace Multimedia
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IRemoteChannel GetChannel(MultimediaDeviceType deviceType)
         {
-            // Only camera and microphone have channels. Every other device type returns null,
+            // Camera, microphone and desktop have channels. Every other device type returns null,
             // which callers treat as having no guests or as an invalid device.
             IRemoteChannel channel = null;
             if (deviceType == MultimediaDeviceType.Camera)
             {
                 channel = this.camera;
+            }
+            else if (deviceType == MultimediaDeviceType.Desktop)
+            {
+                channel = this.desktop;
             }
             else if (deviceType == MultimediaDeviceType.Microphone)
             {
@@ -1305,8 +1312,8 @@ namespace Multimedia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool HasGuest(string userID)
         {
-            // True if the user is a guest on any of the four device types. WhiteBoard and Desktop
-            // have no channel here, so in practice only camera and microphone can match.
+            // True if the user is a guest on any of the four device types. WhiteBoard has no
+            // channel here, so in practice only camera, desktop and microphone can match.
             while (true)
             {
                 if (this.GetGuests(MultimediaDeviceType.Camera).Contains(userID))
@@ -1487,9 +1494,10 @@ namespace Multimedia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendMediaData(string userID, MultimediaDeviceType deviceType, int informationType, byte[] data)
         {
-            // Data for device types without a channel is silently dropped.
+            // Data for device types without a channel, or from a user the access controller
+            // refuses, is silently dropped.
             IRemoteChannel channel = this.GetChannel(deviceType);
-            if (channel != null)
+            if (channel != null && this.accessController.AllowAccess(userID, deviceType))
             {
                 channel.SendData(userID, informationType, data);
             }
@@ -1578,6 +1586,11 @@ namespace Multimedia
                     {
                         this.camera.Dispose();
                         this.camera = null;
+                    }
+                    if (this.desktop != null)
+                    {
+                        this.desktop.Dispose();
+                        this.desktop = null;
                     }
                     // The audio engine is disposed only inside the microphone branch, so an engine
                     // whose microphone was never created is left alone.

@@ -4,6 +4,9 @@ namespace Video.Capturing
     using System.Runtime.CompilerServices;
     using SOLTADEX.Passive.Core;
     using System.Drawing;
+    using System.Drawing.Imaging;
+    using System.Runtime.InteropServices;
+    using System.Threading;
     using System.Windows.Forms;
     using Newtonsoft.Json;
     using ESBasic;
@@ -89,6 +92,7 @@ namespace Video.Capturing
         private object _getCapturerRectangLock = new object();
         private object _getVideoSizeRevisedLock = new object();
         protected int frameRate;
+        private Thread captureThread;
 
         protected Rectangle captureRect = new Rectangle();//正在使用的采集区域
         protected Size outputSize; // 正在使用的视频尺寸。
@@ -101,12 +105,18 @@ namespace Video.Capturing
         private Size lastVideoSize;
         private long lastTimestamp;
 
-        public bool IsEncodedVideoData => true;
+        public bool IsEncodedVideoData => false;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetFrameRate()
         {
-            return 0;
+            return this.frameRate;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ChangeFrameRate(int fps)
+        {
+            this.frameRate = Math.Max(fps, 1);
         }
 
         /// <summary>
@@ -115,7 +125,7 @@ namespace Video.Capturing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ScreenVideoCapturer(int minFrameInterval, Rectangle? _capturerRect, float replayScale) : base()
         {
-            // The frame interval is not stored, and GetFrameRate always returns 0.
+            this.frameRate = 1000 / Math.Max(minFrameInterval, 1);
             this.ConfigureCapture(_capturerRect, replayScale);
         }
 
@@ -232,16 +242,66 @@ namespace Video.Capturing
             }
             return s;
         }
-        public bool IsVideoCapturing => true;
+        public bool IsVideoCapturing => this.captureThread != null;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StartVideo()
         {
+            lock (this._getCapturerRectangLock)
+            {
+                if (this.captureThread == null)
+                {
+                    this.captureThread = new Thread(this.CaptureLoop) { IsBackground = true };
+                    this.captureThread.Start();
+                }
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void StopVideo()
+        public override void StopVideo()
         {
+            Thread thread = this.captureThread;
+            this.captureThread = null;
+            if (thread != null && thread != Thread.CurrentThread)
+            {
+                thread.Join();
+            }
+        }
+
+        /// <summary>
+        /// Copies the capture area from the screen once a frame interval, scaled to the video
+        /// size, and raises it as RGBA32 (the bitmap's 32-bit ARGB bytes).
+        /// </summary>
+        private void CaptureLoop()
+        {
+            while (this.captureThread == Thread.CurrentThread)
+            {
+                try
+                {
+                    Rectangle rect = this.GetSourceRect();
+                    Size size = this.GetVideoSize();
+                    using (Bitmap screen = new Bitmap(rect.Width, rect.Height, PixelFormat.Format32bppArgb))
+                    {
+                        using (Graphics g = Graphics.FromImage(screen))
+                        {
+                            g.CopyFromScreen(rect.Location, Point.Empty, rect.Size);
+                        }
+                        using (Bitmap frame = size == rect.Size ? (Bitmap)screen.Clone() : new Bitmap(screen, size))
+                        {
+                            BitmapData data = frame.LockBits(new Rectangle(Point.Empty, size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                            byte[] rgba = new byte[size.Width * size.Height * 4];
+                            Marshal.Copy(data.Scan0, rgba, 0, rgba.Length);
+                            frame.UnlockBits(data);
+                            this.RaiseYuv420pCaptured(rgba);
+                        }
+                    }
+                }
+                catch (Exception err)
+                {
+                    this.RaiseVideoError(err);
+                }
+                Thread.Sleep(1000 / this.frameRate);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -253,7 +313,6 @@ namespace Video.Capturing
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Dispose()
         {
-            // This calls a Dispose(bool) overload that is not defined in this class.
             this.Dispose(true);
         }
 
