@@ -11,7 +11,7 @@ using SOLTADEX.Passive;
 using SOLTADEX.Passive.Video;
 using IoLu2Ej3bGrqR1Ks2aG;
 using System.Drawing;
-using Multimedia.Client;
+using Multimedia;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
 using Bitmap = CPF.Drawing.Bitmap;
@@ -369,14 +369,14 @@ namespace SOLTADEX.Linux
             // The logged label reads KeyDown although this is the key-up path, so both directions
             // show up under the same text in the log.
             int key = KeyCodeConverter.ToKeyCode(arg2.Key);
-            ((MultimediaManager)MultimediaManagerFactory.GetSingleton()).GetLogger().LogWithTime($"DesktopInnerPanel_KeyDown:{key}");
+            ((MultimediaSession)MultimediaManagerFactory.GetSingleton()).GetLogger().LogWithTime($"DesktopInnerPanel_KeyDown:{key}");
             this._KeyUp?.Invoke(key);
         }
 
         private void DesktopInnerPanel_KeyDown(object arg1, CPF.Input.KeyEventArgs arg2)
         {
             int key = KeyCodeConverter.ToKeyCode(arg2.Key);
-            ((MultimediaManager)MultimediaManagerFactory.GetSingleton()).GetLogger().LogWithTime($"DesktopInnerPanel_KeyDown:{key}");
+            ((MultimediaSession)MultimediaManagerFactory.GetSingleton()).GetLogger().LogWithTime($"DesktopInnerPanel_KeyDown:{key}");
             this._KeyDown?.Invoke(key);
         }
 

@@ -39,8 +39,7 @@ namespace SOLTADEX.Linux
         {
             get
             {
-                // Reads through to the connector, which this file never assigns, so the property
-                // depends on connector being set before use.
+                // Reads through to the connector, made when the control template is loaded.
                 return connector.Connected;
             }
         }
@@ -123,10 +122,11 @@ namespace SOLTADEX.Linux
             // stay the same.
             videoPanel = this.FindPresenterByName<DesktopPanel>("videoPanel");
             // The viewer is set before the events are hooked so the panel is ready when a connect
-            // result arrives.
-            connector.SetViewer(videoPanel);
-            connector.ConnectEnded += connector_ConnectEnded;
-            connector.Disconnected += new CbGeneric<string, ConnectorDisconnectedType>(this.connector_Disconnected);
+            // result arrives; the connector's events are passed on with its owner.
+            connector = new DynamicDesktopConnector();
+            connector.SetViewer(videoPanel.GetInnerPanel());
+            connector.ConnectEnded += result => this.connector_ConnectEnded(connector.OwnerID, result);
+            connector.Disconnected += type => this.connector_Disconnected(connector.OwnerID, type);
         }
 
         private void connector_Disconnected(string arg1, ConnectorDisconnectedType arg2)
