@@ -112,6 +112,8 @@ namespace Multimedia
 
         public event CbGeneric<string, int, int, int> JitterBufferDepthChanged;
 
+        public event CbGeneric<string, int> MaxVoiceSpeakerNotified;
+
         /// <summary>
         /// Lock-free add: the delegate is recombined and swapped in with CompareExchange, retrying
         /// until no other thread replaced the field between the read and the swap, so concurrent
@@ -1057,6 +1059,7 @@ namespace Multimedia
                 // passed as 50.
                 this.audioEngine.GetPipeline().GetMixer().SetMaxEndSoundSpan(this.Advanced.MaxEndSoundSpanInMSecs / 10);
                 this.audioEngine.GetPipeline().GetMixer().AddJitterBufferDepthChanged(new CbGeneric<string, int, int>(this.OnJitterBufferDepthChanged));
+                this.audioEngine.GetPipeline().GetMixer().MaxVoiceSpeakerNotified += this.OnMaxVoiceSpeakerNotified;
                 // The devices are built from whichever client is mapped to their type, so a device
                 // type routed to a separate server is driven through that server's connection.
                 this.microphone = new MicrophoneGuestManager(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Microphone), this.audioEngine);
@@ -1163,6 +1166,15 @@ namespace Multimedia
             {
                 this.JitterBufferDepthChanged(userID, this.Advanced.MinJitterBufferSize, this.Advanced.MaxJitterBufferSize, depth);
                 return;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OnMaxVoiceSpeakerNotified(string userID, int decibel)
+        {
+            if (this.MaxVoiceSpeakerNotified != null)
+            {
+                this.MaxVoiceSpeakerNotified(userID, decibel);
             }
         }
 

@@ -33,6 +33,11 @@ namespace App.Audio
         private event CbGeneric<string> OnJitterBufferError;
         private event CbGeneric<string, byte[]> OnAudioFrameOut;
 
+        /// <summary>
+        /// The loudest speaker of a mix that sorts its speakers by loudness, and the level.
+        /// </summary>
+        public event CbGeneric<string, int> MaxVoiceSpeakerNotified;
+
         private int cycleCount;
         private byte[] silenceFrame;
         private byte[] lastMixedFrame;
@@ -240,13 +245,17 @@ namespace App.Audio
             byte[] buff = null;
 
             List<byte[]> list = new List<byte[]>();
+            Dictionary<byte[], string> speakers = new Dictionary<byte[], string>();
 
             foreach (var item in jitterBufferMap.GetAllValueList())
             {
                 if (item.TryPullFrame(out buff))
                 {
                     if(buff.Length!=0 && buff != JitterBuffer.SilenceFrame)
+                    {
                         list.Add(buff);
+                        speakers[buff] = item.StreamName;
+                    }
                 }
             }
 
@@ -259,9 +268,10 @@ namespace App.Audio
                     //排序
                     foreach (var item in list)
                     {
-                        tempList.Add(new SortableFrame(null, item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
+                        tempList.Add(new SortableFrame(speakers[item], item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
                     }
                     tempList.Sort();
+                    this.RaiseMaxVoiceSpeaker(tempList[0]);
                     list.Clear();
                     list.Add((byte[])tempList[0].FrameData);
                     list.Add((byte[])tempList[1].FrameData);
@@ -278,9 +288,10 @@ namespace App.Audio
                     //排序
                     foreach (var item in list)
                     {
-                        tempList.Add(new SortableFrame(null, item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
+                        tempList.Add(new SortableFrame(speakers[item], item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
                     }
                     tempList.Sort();
+                    this.RaiseMaxVoiceSpeaker(tempList[0]);
                     list.Clear();
                     list.Add((byte[])tempList[0].FrameData);
                     list.Add((byte[])tempList[1].FrameData);
@@ -296,9 +307,10 @@ namespace App.Audio
 
                     foreach (var item in list)
                     {
-                        tempList.Add(new SortableFrame(null, item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
+                        tempList.Add(new SortableFrame(speakers[item], item, SpectrumAnalyzer.AverageSpectrumLevel(item)));
                     }
                     tempList.Sort();
+                    this.RaiseMaxVoiceSpeaker(tempList[0]);
                     list.Clear();
                     list.Add((byte[])tempList[0].FrameData);
                 }
@@ -360,6 +372,14 @@ namespace App.Audio
             }
 
             return this.jitterBufferMap[account];
+        }
+
+        private void RaiseMaxVoiceSpeaker(SortableFrame loudest)
+        {
+            if (this.MaxVoiceSpeakerNotified != null)
+            {
+                this.MaxVoiceSpeakerNotified((string)loudest.SourceId, loudest.Sequence);
+            }
         }
 
         private void newBuffer_OnAudioFrameOut(string account, byte[] audioFrame)

@@ -68,6 +68,11 @@ namespace SOLTADEX.Passive
         /// </summary>
         event CbGeneric<string, int, int, int> JitterBufferDepthChanged;
 
+        /// <summary>
+        /// The loudest of the users heard, and the level, whenever the mix picks its loudest.
+        /// </summary>
+        event CbGeneric<string, int> MaxVoiceSpeakerNotified;
+
         // 视频接口。
         IVideoFactory VideoFactory { get; set; }
 
