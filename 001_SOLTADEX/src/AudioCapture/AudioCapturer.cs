@@ -183,6 +183,11 @@ namespace AudioCapture
 
         public event ESBasic.CbGeneric<List<byte[]>> FrameBatchReady;
 
+        /// <summary>
+        /// The PCM each GetAudioToPlay hands the device to play.
+        /// </summary>
+        public event ESBasic.CbGeneric<byte[]> AudioPlayed;
+
         private bool isDisposed = false; 
 
         public bool IsDisposed
@@ -379,6 +384,10 @@ namespace AudioCapture
                 result = this.playbackSilenceBuffer;
             }
 
+            if (this.AudioPlayed != null)
+            {
+                this.AudioPlayed(result);
+            }
             return result;
         }
 
