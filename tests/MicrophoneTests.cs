@@ -67,12 +67,19 @@ namespace SOLTADEX.Tests
                 {
                     BitConverter.GetBytes((short)(24000 * Math.Sin(2 * Math.PI * 440 * i / 16000))).CopyTo(pcmC, i * 2);
                 }
-                byte[] package = ObjectSerializer.DefaultSerializer().Serialize(new AudioFrameBufferContract(a.AudioFactory.CreateEncoder(16000, 8).Encode(pcmC)));
+                byte[] package = ObjectSerializer.DefaultSerializer().Serialize(new AudioFrameBufferContract(new SOLTADEX.Linux.AudioFactory().CreateEncoder(16000, 8).Encode(pcmC)));
                 for (int i = 0; i < 100 && !named.WaitOne(20); i++)
                 {
                     c.SendAudioFrame("aa01", package);
                 }
                 Assert.Equal("cc03", louder);
+
+                // A asks B's microphone to stop sending; B answers with its new state.
+                ManualResetEvent changed = new ManualResetEvent(false);
+                fromB.OwnerOutputChanged += () => changed.Set();
+                fromB.ChangeOwnerOutput(false);
+                Assert.True(changed.WaitOne(5000));
+                Assert.False(fromB.OwnerOutput || b.OutputAudio);
 
                 ConnectResult offline = ConnectResult.Succeed;
                 ManualResetEvent ended = new ManualResetEvent(false);

@@ -79,9 +79,13 @@ namespace AudioCapture
             get { return this.isRunning; }
         }
 
+        /// <summary>
+        /// The microphone can be used until Dispose; it starts with its first listener, so a
+        /// listener's connect must not wait for it to run.
+        /// </summary>
         public bool IsConnected()
         {
-            return this.isStart;
+            return !this.isDisposed;
         }
 
         #region IAudioProvider Members
