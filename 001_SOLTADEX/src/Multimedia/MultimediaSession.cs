@@ -80,7 +80,8 @@ namespace Multimedia
 
         /// <summary>
         /// Only the tables, the lock, the access controller, the quality gate and the platform's
-        /// audio factory exist before Initialize; clients and devices are made by Initialize.
+        /// default audio and video factories exist before Initialize; clients and devices are made
+        /// by Initialize.
         /// </summary>
         public MultimediaSession()
         {
@@ -90,6 +91,7 @@ namespace Multimedia
             this.accessController = new DefaultAccessController();
             this.qualityGate = new MeetingAudioGate();
             this.volumeAmplifyFactor = 1;
+            this.videoFactory = new SOLTADEX.Linux.VideoFactory(this);
         }
 
         public event CbGeneric<IPEndPoint> ConnectionInterrupted;
