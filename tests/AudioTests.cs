@@ -14,7 +14,13 @@ using Xunit;
 
 namespace SOLTADEX.Tests
 {
-    // SpeexCodec keeps one global native state, so the tests that use it do not run side by side.
+    // SpeexCodec keeps one global native state, so the tests that use it do not run side by side;
+    // the audio engine is one per process, which the server tests' sessions use, so they run alone.
+    [CollectionDefinition("Native Speex state", DisableParallelization = true)]
+    public class NativeSpeexState
+    {
+    }
+
     [Collection("Native Speex state")]
     public class AudioTests
     {

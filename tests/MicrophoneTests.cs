@@ -53,13 +53,13 @@ namespace SOLTADEX.Tests
                 a.AudioPlayed += pcm => { if (BitConverter.ToInt16(pcm, 2) != 0) played.Set(); };
 
                 // B's tone (the native stand-in's microphone) reaches A's connector and A's speaker.
-                ManualResetEvent connectedC = new ManualResetEvent(false);
                 MicrophoneConnector fromB = Connect(a, "bb02", null);
                 fromB.AudioDataReceived += pcm => heard.Set();
                 Assert.True(heard.WaitOne(5000) && played.WaitOne(5000));
                 Assert.Contains("aa01", b.GetGuests(MultimediaDeviceType.Microphone));
 
                 // C speaks three times as loud as B, and A's mix names C.
+                ManualResetEvent connectedC = new ManualResetEvent(false);
                 Connect(a, "cc03", r => { if (r == ConnectResult.Succeed) connectedC.Set(); });
                 Assert.True(connectedC.WaitOne(5000));
                 byte[] pcmC = new byte[640];
