@@ -80,8 +80,8 @@ namespace Multimedia
 
         /// <summary>
         /// Only the tables, the lock, the access controller, the quality gate and the platform's
-        /// default audio and video factories exist before Initialize; clients and devices are made
-        /// by Initialize.
+        /// video and audio factories exist before Initialize; clients and devices are made by
+        /// Initialize.
         /// </summary>
         public MultimediaSession()
         {
