@@ -79,9 +79,13 @@ namespace AudioCapture
             get { return this.isRunning; }
         }
 
+        /// <summary>
+        /// The microphone can be used until Dispose; it starts with its first listener, so a
+        /// listener's connect must not wait for it to run.
+        /// </summary>
         public bool IsConnected()
         {
-            return this.isStart;
+            return !this.isDisposed;
         }
 
         #region IAudioProvider Members
@@ -182,6 +186,11 @@ namespace AudioCapture
         public event ESBasic.CbGeneric<byte[]> AudioCaptured;
 
         public event ESBasic.CbGeneric<List<byte[]>> FrameBatchReady;
+
+        /// <summary>
+        /// The PCM each GetAudioToPlay hands the device to play.
+        /// </summary>
+        public event ESBasic.CbGeneric<byte[]> AudioPlayed;
 
         private bool isDisposed = false; 
 
@@ -379,6 +388,10 @@ namespace AudioCapture
                 result = this.playbackSilenceBuffer;
             }
 
+            if (this.AudioPlayed != null)
+            {
+                this.AudioPlayed(result);
+            }
             return result;
         }
 
