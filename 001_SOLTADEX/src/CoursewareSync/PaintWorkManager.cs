@@ -20,10 +20,12 @@ namespace CoursewareSync
         private WBBroadcastTypes broadcastTypes;
         private Storage2.PathProvider pathProvider;
 
-        public PaintWorkManager(SOLTADEXInfoTypes infoTypes, Broadcasting2.Channel channel, Indexing.CoursewareIndex coursewareIndex, Storage2.PathProvider pathProvider)
+        public PaintWorkManager(SOLTADEXInfoTypes infoTypes, WBBroadcastTypes broadcastTypes, Size boardSize, Broadcasting2.Channel channel, Indexing.CoursewareIndex coursewareIndex, Storage2.PathProvider pathProvider)
         {
             this.works = new SortedDictionary<string, Work>();
             this.infoTypes = infoTypes;
+            this.broadcastTypes = broadcastTypes;
+            this.boardSize = boardSize;
             this.channel = channel;
             this.coursewareIndex = coursewareIndex;
             this.pathProvider = pathProvider;
@@ -77,7 +79,7 @@ namespace CoursewareSync
                 // The list is stored in tag 0 before it is broadcast, so members joining later
                 // read the same list that was sent.
                 work.SetTag(0, serialized);
-                byte[] data = Infrastructure.ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<TagChangedContract>(new TagChangedContract(0, serialized));
+                byte[] data = Infrastructure.ObjectSerializer.DefaultSerializer().Serialize<TagChangedContract>(new TagChangedContract(0, serialized));
                 // Continue keeps the broadcast going when the channel is busy.
                 this.channel.Broadcast(workName, this.broadcastTypes.TagChanged, data, ActionTypeOnChannelIsBusy.Continue);
             }
@@ -156,7 +158,7 @@ namespace CoursewareSync
                     // The notice carries the total file count and the number of members that have
                     // loaded the current file.
                     CoursewareLoadedNotifyContract data = new CoursewareLoadedNotifyContract(workName, fileName, list.Count, workTags.GetTags().Count);
-                    byte[] data2 = Infrastructure.ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<CoursewareLoadedNotifyContract>(data);
+                    byte[] data2 = Infrastructure.ObjectSerializer.DefaultSerializer().Serialize<CoursewareLoadedNotifyContract>(data);
                     this.channel.Broadcast(workName, this.infoTypes.CoursewareLoadedNotify, data2, ActionTypeOnChannelIsBusy.Continue);
                 }
             }

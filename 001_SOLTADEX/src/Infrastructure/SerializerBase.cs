@@ -96,6 +96,21 @@ namespace Infrastructure
                 return;
             }
 
+            // A view or action declared by its interface or abstract base can't be rebuilt property
+            // by property: it goes whole, as its own type.
+            if (type.IsInterface || type.IsAbstract)
+            {
+                byte[] whole = null;
+                if (value != null)
+                {
+                    MemoryStream stream = new MemoryStream();
+                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, value);
+                    whole = stream.ToArray();
+                }
+                this.WriteValue(ms, typeof(byte[]), whole);
+                return;
+            }
+
             this.WriteObject(type, value, ms);
         }
 
@@ -158,6 +173,12 @@ namespace Infrastructure
                     pairs[key] = this.ReadValue(pairTypes[1], buffer, ref startIndex);
                 }
                 return pairs;
+            }
+
+            if (type.IsInterface || type.IsAbstract)
+            {
+                byte[] whole = (byte[])this.ReadValue(typeof(byte[]), buffer, ref startIndex);
+                return whole == null ? null : new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(new MemoryStream(whole));
             }
 
             return this.ReadObject(type, buffer, ref startIndex);

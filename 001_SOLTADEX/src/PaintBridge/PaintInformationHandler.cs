@@ -1,6 +1,8 @@
 using ESBasic;
-using SOLTADEX.Engine.Paint.Application;
-using SOLTADEX.Engine.Paint.Messages;
+using SOLTADEX.Paint;
+using Handling;
+using Broadcasting;
+using InformationHandling;
 using System;
 using System.Threading.Tasks;
 
@@ -11,10 +13,10 @@ namespace PaintBridge
     /// </summary>
     internal class PaintInformationHandler : ClientBase, IInformationHandler
     {
-        private SOLTADEX.Engine.Paint.Messages.WBBroadcastTypes m_broadcastTypes;
+        private WBBroadcastTypes m_broadcastTypes;
         private int m_RequestTypeID;
         private Core2.CoursewareServiceBase m_WorkManager;
-        private Broadcasting.Channel m_CmdManager;
+        private Broadcasting2.Channel m_CmdManager;
         private ResponseSender m_ResponseSender;
 
         /// <summary>
@@ -22,7 +24,7 @@ namespace PaintBridge
         /// fields, and the broadcast subscription is made only here. Calling it twice subscribes
         /// the handler twice, so each broadcast would be applied twice.
         /// </summary>
-        public void Initialize(int requestTypeID, SOLTADEX.Engine.Paint.Messages.WBBroadcastTypes broadcastTypes, Core2.CoursewareServiceBase workManager, Broadcasting.Channel cmdManager, ResponseSender responseSender)
+        public void Initialize(int requestTypeID, WBBroadcastTypes broadcastTypes, Core2.CoursewareServiceBase workManager, Broadcasting2.Channel cmdManager, ResponseSender responseSender)
         {
             //外界的参数
             this.m_RequestTypeID = requestTypeID;
@@ -53,38 +55,33 @@ namespace PaintBridge
                     return;
                 }
 
-                // Edits for a group with no local whiteboard are dropped silently rather than
-                // treated as an error.
-                IWork work2 = this.m_WorkManager.GetWork(grpID);
-                if (work2 == null)
-                {
-                    return;
-                }
+                // The group's whiteboard is made on its first edit.
+                IWork work2 = this.m_WorkManager.GetOrCreateWork(grpID);
 
                 // Each branch deserializes the buffer from offset 0 into the contract for that
                 // type and returns, so exactly one handler runs per broadcast. A cmdType that
                 // passed the Contains check but matches no branch falls through and does nothing.
                 if (cmdType == this.m_broadcastTypes.AddView)
                 {
-                    AddViewContract addViewContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<AddViewContract>(buffer, 0);
+                    AddViewContract addViewContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<AddViewContract>(buffer, 0);
                     work2.OnViewAdded(addViewContract.PageID, addViewContract.View);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.RemoveView)
                 {
-                    BasicViewContract removeViewContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<BasicViewContract>(buffer, 0);
+                    BasicViewContract removeViewContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<BasicViewContract>(buffer, 0);
                     work2.OnViewRemoved(removeViewContract.PageID, removeViewContract.ViewID);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.MoveViews)
                 {
-                    MoveViewsContract moveViewsContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<MoveViewsContract>(buffer, 0);
+                    MoveViewsContract moveViewsContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<MoveViewsContract>(buffer, 0);
                     work2.OnViewsMoved(moveViewsContract.PageID, moveViewsContract.Views, moveViewsContract.DeltX, moveViewsContract.DeltY);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.ResizeView)
                 {
-                    ResizeViewContract resizeViewContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ResizeViewContract>(buffer, 0);
+                    ResizeViewContract resizeViewContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ResizeViewContract>(buffer, 0);
                     work2.OnViewResized(resizeViewContract.PageID, resizeViewContract.Action, resizeViewContract.EndPt);
                     return;
                 }
@@ -93,49 +90,49 @@ namespace PaintBridge
                     // TopMost, BottomMost, TopMove and BottomMove share ChangeLevelContract; only
                     // the cmdType tells whether the view goes to the very top or bottom or moves
                     // one step.
-                    ChangeLevelContract changeLevelContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeLevelContract>(buffer, 0);
+                    ChangeLevelContract changeLevelContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeLevelContract>(buffer, 0);
                     work2.OnViewTopMost(changeLevelContract.PageID, changeLevelContract.ViewID);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.BottomMost)
                 {
-                    ChangeLevelContract changeLevelContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeLevelContract>(buffer, 0);
+                    ChangeLevelContract changeLevelContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeLevelContract>(buffer, 0);
                     work2.OnViewBotMost(changeLevelContract.PageID, changeLevelContract.ViewID);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.TopMove)
                 {
-                    ChangeLevelContract changeLevelContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeLevelContract>(buffer, 0);
+                    ChangeLevelContract changeLevelContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeLevelContract>(buffer, 0);
                     work2.OnViewTopStep(changeLevelContract.PageID, changeLevelContract.ViewID);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.BottomMove)
                 {
-                    ChangeLevelContract changeLevelContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeLevelContract>(buffer, 0);
+                    ChangeLevelContract changeLevelContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeLevelContract>(buffer, 0);
                     work2.OnViewBotStep(changeLevelContract.PageID, changeLevelContract.ViewID);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.Rotate)
                 {
-                    RotateContract rotateContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<RotateContract>(buffer, 0);
+                    RotateContract rotateContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<RotateContract>(buffer, 0);
                     work2.OnViewRotated(rotateContract.PageID, rotateContract.ViewID, rotateContract.RotateAngle);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.PictureViewSetAsBackImage)
                 {
-                    BasicViewContract basicViewContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<BasicViewContract>(buffer, 0);
+                    BasicViewContract basicViewContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<BasicViewContract>(buffer, 0);
                     work2.OnPictureViewSetAsBackImage(basicViewContract.PageID, basicViewContract.ViewID);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.ChangeLineWidth)
                 {
-                    ChangeLineWidthContract changeLineWidthContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeLineWidthContract>(buffer, 0);
+                    ChangeLineWidthContract changeLineWidthContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeLineWidthContract>(buffer, 0);
                     work2.OnLineWidthChanged(changeLineWidthContract.PageID, changeLineWidthContract.ViewID, changeLineWidthContract.LineWidth);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.ChangeLineDash)
                 {
-                    ChangeLineDashContract changeLineDashContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeLineDashContract>(buffer, 0);
+                    ChangeLineDashContract changeLineDashContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeLineDashContract>(buffer, 0);
                     work2.OnLineDashChanged(changeLineDashContract.PageID, changeLineDashContract.ViewID, changeLineDashContract.IsDash);
                     return;
                 }
@@ -143,25 +140,25 @@ namespace PaintBridge
                 {
                     // Line colour and fill colour share ChangeColorContract; cmdType alone decides
                     // which colour is applied.
-                    ChangeColorContract changeColorContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeColorContract>(buffer, 0);
+                    ChangeColorContract changeColorContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeColorContract>(buffer, 0);
                     work2.OnLineColorChanged(changeColorContract.PageID, changeColorContract.ViewID, changeColorContract.Color);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.ChangeFilledColor)
                 {
-                    ChangeColorContract changeColorContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeColorContract>(buffer, 0);
+                    ChangeColorContract changeColorContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeColorContract>(buffer, 0);
                     work2.OnFilledColorChanged(changeColorContract.PageID, changeColorContract.ViewID, changeColorContract.Color);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.ChangeTextFont)
                 {
-                    ChangeFontContract changeFontContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeFontContract>(buffer, 0);
+                    ChangeFontContract changeFontContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeFontContract>(buffer, 0);
                     work2.OnTextFontChanged(changeFontContract.PageID, changeFontContract.ViewID, changeFontContract.Font);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.ChangeContent)
                 {
-                    ChangeContentContract changeContentContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ChangeContentContract>(buffer, 0);
+                    ChangeContentContract changeContentContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ChangeContentContract>(buffer, 0);
                     work2.OnContentChanged(changeContentContract.PageID, changeContentContract.ViewID, changeContentContract.Content);
                     return;
                 }
@@ -170,19 +167,19 @@ namespace PaintBridge
                     // Pages are removed by index, while most other edits address a page by PageID;
                     // the sender and this side must agree on page order for the index to hit the
                     // same page.
-                    RemovePageContract removePageContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<RemovePageContract>(buffer, 0);
+                    RemovePageContract removePageContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<RemovePageContract>(buffer, 0);
                     work2.OnPageRemoved(removePageContract.PageIndex);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.AddPage)
                 {
-                    AddPageContract addPageContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<AddPageContract>(buffer, 0);
+                    AddPageContract addPageContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<AddPageContract>(buffer, 0);
                     work2.OnPageAdded(addPageContract.Page);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.ClearPage)
                 {
-                    ClearPageContract clearPageContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<ClearPageContract>(buffer, 0);
+                    ClearPageContract clearPageContract = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<ClearPageContract>(buffer, 0);
                     work2.OnPageCleared(clearPageContract.PageID);
                     return;
                 }
@@ -194,13 +191,13 @@ namespace PaintBridge
                 }
                 else if (cmdType == this.m_broadcastTypes.CurrentPageIndexChanged)
                 {
-                    CurrentPageIndexChangedContract cpc = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<CurrentPageIndexChangedContract>(buffer, 0);
+                    CurrentPageIndexChangedContract cpc = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<CurrentPageIndexChangedContract>(buffer, 0);
                     work2.OnCurrentPageIndexChanged(cpc.PageIndex);
                     return;
                 }
                 else if (cmdType == this.m_broadcastTypes.TagChanged)
                 {
-                    TagChangedContract tc = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<TagChangedContract>(buffer, 0);
+                    TagChangedContract tc = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<TagChangedContract>(buffer, 0);
                     work2.OnTagChanged(tc.TagType, tc.Tag);
                     return;
                 }
@@ -230,13 +227,13 @@ namespace PaintBridge
             if (requestTypeID == this.m_RequestTypeID)
             {
 
-                var rwc = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<RequestWorkContract>(request, 0);
-                // GetWork may return null for an unknown group; the reply is still built and sent
-                // with that null work, so the requester always gets a response.
-                var work = m_WorkManager.GetWork(rwc.GroupID);
+                var rwc = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<RequestWorkContract>(request, 0);
+                // The group's whiteboard is made when it is first asked for, so a user who joins
+                // later gets what was drawn before.
+                var work = m_WorkManager.GetOrCreateWork(rwc.GroupID);
 
                 var rrw = new ResponseWorkContract(rwc.GroupID, work);
-                var buf = Infrastructure.ObjectSerializer.DefaultSerializer().Serialize<ResponseWorkContract>(rrw);
+                var buf = CompactSerialization.CompactObjectSerializer.Instance().Serialize<ResponseWorkContract>(rrw);
                 // Replies of up to 2048 bytes are sent on the calling thread; larger ones go to a
                 // background task so this handler returns before the send finishes. The 2048
                 // passed to Send is the same figure in both branches, so changing the threshold

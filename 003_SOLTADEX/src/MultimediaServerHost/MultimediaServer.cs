@@ -10,6 +10,8 @@ namespace MultimediaServerHost
 		private Thread4MMS engine;
 		private SOLTADEX.Contracts.SOLTADEXInfoTypes infoTypes = new SOLTADEX.Contracts.SOLTADEXInfoTypes(SOLTADEX.Contracts.SOLTADEXInfoTypes.StartKey);
 		private Classroom.Relay.ChatMessageHandler chatMessageHandler = new Classroom.Relay.ChatMessageHandler();
+		private SOLTADEX.Paint.WBBroadcastTypes broadcastTypes = new SOLTADEX.Paint.WBBroadcastTypes(SOLTADEX.Paint.WBBroadcastTypes.StartKey);
+		private PaintBridge.PaintInformationHandler whiteBoardHandler = new PaintBridge.PaintInformationHandler();
 		private ESBasic.Loggers.LogPool customDebugger;
 		private string specialRoomSystemSN;
 
@@ -45,11 +47,16 @@ namespace MultimediaServerHost
 			GroupInfoHandler groupHandler = new GroupInfoHandler(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes(SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes.StartKey), this.engine);
 			ChatService.Storage.ContactIndex contactIndex = new ChatService.Storage.ContactIndex();
 			this.engine.UserDisconnected += delegate(string userID) { this.engine.NotifyFriendOffline(userID, contactIndex.GetContactList(userID, null)); contactIndex.RemoveUser(userID); };
-			this.chatMessageHandler.Initialize(this.engine, this.infoTypes, config, contactIndex, new CoursewareSync.PaintWorkManager(this.infoTypes, groupHandler, groupHandler, this), groupHandler);
+			// The whiteboards of the groups: a group's work keeps its members' edits and is handed to a
+			// member who asks for it (800x600 pages).
+			CoursewareSync.PaintWorkManager paintWorkManager = new CoursewareSync.PaintWorkManager(this.infoTypes, this.broadcastTypes, new System.Drawing.Size(800, 600), groupHandler, groupHandler, this);
+			this.chatMessageHandler.Initialize(this.engine, this.infoTypes, config, contactIndex, paintWorkManager, groupHandler);
+			this.whiteBoardHandler.Initialize(this.infoTypes.GetWhiteboardWork, this.broadcastTypes, paintWorkManager, groupHandler, this.engine);
 			this.chatMessageHandler.AddChatGroupJoined(delegate(SOLTADEX.Contracts.ChatType chatType, string groupID, string userID) { if (this.SomeoneJoinChatGroup != null) { this.SomeoneJoinChatGroup(chatType, groupID, userID); } });
 			this.chatMessageHandler.AddChatGroupExited(delegate(SOLTADEX.Contracts.ChatType chatType, string groupID, string userID) { if (this.SomeoneQuitChatGroup != null) { this.SomeoneQuitChatGroup(chatType, groupID, userID); } });
 			this.chatMessageHandler.AddFrameSent(delegate(MultimediaDeviceType deviceType, string sourceUserID, string destUserID) { if (this.FrameDiscarded != null) { this.FrameDiscarded(deviceType, sourceUserID, destUserID); } });
 			this.engine.InformationHandler = this.chatMessageHandler;
+			this.engine.WhiteBoardHandler = this.whiteBoardHandler;
 			this.engine.GroupHandler = groupHandler;
 		}
 
@@ -71,9 +78,9 @@ namespace MultimediaServerHost
 			return this.infoTypes;
 		}
 
-		internal SOLTADEX.Paint.Messages.WBBroadcastTypes GetBroadcastTypes()
+		internal SOLTADEX.Paint.WBBroadcastTypes GetBroadcastTypes()
 		{
-			return null;
+			return this.broadcastTypes;
 		}
 
 		private void LogApplicationEvent(SOLTADEX.Communication.Plus.Application.Information info)

@@ -30,7 +30,7 @@ namespace MultimediaServerHost
     /// Information and queries that name no user are the server's: its information handler takes
     /// them, and a query is answered with the same message ID.
     /// </summary>
-    internal class Thread4MMS : IUserManager, IMessageSender, ChatService.ChatConnection
+    internal class Thread4MMS : IUserManager, IMessageSender, ChatService.ChatConnection, Broadcasting.ResponseSender
     {
         private TcpListener listener;
         private IAgileLogger logger;
@@ -83,6 +83,11 @@ namespace MultimediaServerHost
         /// Takes the information and queries sent to the server itself.
         /// </summary>
         public Handling.ClientBase InformationHandler { get; set; }
+
+        /// <summary>
+        /// Takes the whiteboard's information sent to the server, which InformationHandler leaves.
+        /// </summary>
+        public Handling.ClientBase WhiteBoardHandler { get; set; }
 
         /// <summary>
         /// Takes the information and queries sent to a group (a prefixed name).
@@ -164,6 +169,15 @@ namespace MultimediaServerHost
             info.Content = data;
             this.PostMessage(this.messageBuilder.BuildPacketWithContract<BinaryInformationContract>(new MessageHeader(this.customizeTypes.InformationBySend, 0, sourceUserID, userID), info), ipe, ActionTypeOnChannelIsBusy.Continue);
             return true;
+        }
+
+        /// <summary>
+        /// A reply goes whole: the engine writes each message as it comes, of any length up to
+        /// the longest message, so it needs no fragments.
+        /// </summary>
+        public void Send(string userID, int informationType, byte[] blob, int fragmentSize)
+        {
+            this.SendInformation(userID, informationType, blob, null, "", 0, false);
         }
 
         /// <summary>
@@ -288,14 +302,16 @@ namespace MultimediaServerHost
 
             if (isInformation)
             {
-                this.HandleInformation(connection, message, this.InformationHandler);
+                this.HandleInformation(connection, message, this.InformationHandler, this.WhiteBoardHandler);
             }
         }
 
-        private void HandleInformation(Connection connection, Message message, Handling.ClientBase handler)
+        private void HandleInformation(Connection connection, Message message, params Handling.ClientBase[] handlers)
         {
             BinaryInformationContract info = this.messageBuilder.GetContractFromPacket<BinaryInformationContract>(message);
-            bool handled = handler != null && handler.CanHandle(info.InformationType);
+            // The first handler that takes the type handles it.
+            Handling.ClientBase handler = System.Array.Find(handlers, h => h != null && h.CanHandle(info.InformationType));
+            bool handled = handler != null;
             if (message.Header.MessageType == this.customizeTypes.InformationBySend)
             {
                 if (handled)

@@ -27,6 +27,16 @@ namespace PaintSync
 
         private event CbGeneric<ResponseWorkContract> SyncEvent;
 
+        /// <summary>
+        /// tag is the information type of a full-work response; the other tags are the
+        /// whiteboard's broadcast types.
+        /// </summary>
+        public PaintWorkBroadcaster(WBBroadcastTypes wbBroadcastTypes, int tag)
+        {
+            this.wbBroadcastTypes = wbBroadcastTypes;
+            this.tag = tag;
+        }
+
         public void AddResponseHandler(CbGeneric<ResponseWorkContract> handler)
         {
             this.SyncEvent += handler;

@@ -8,6 +8,15 @@ namespace SOLTADEX.Paint
     [Serializable]
     public class AddPageContract
     {
+        public AddPageContract()
+        {
+        }
+
+        public AddPageContract(Page page)
+        {
+            this.page = page;
+        }
+
         /// <summary>
         /// Carries the whole page object, so Page must be serializable for this message to be sent.
         /// </summary>

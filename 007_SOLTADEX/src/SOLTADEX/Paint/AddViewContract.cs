@@ -8,6 +8,16 @@ namespace SOLTADEX.Paint
     [Serializable]
     public class AddViewContract
     {
+        public AddViewContract()
+        {
+        }
+
+        public AddViewContract(int pageID, IView view)
+        {
+            this.pageID = pageID;
+            this.view = view;
+        }
+
         /// <summary>
         /// Tells the receiver which page to add the view to; the view alone does not name its page.
         /// </summary>

@@ -5,6 +5,16 @@ namespace SOLTADEX.Paint
     /// </summary>
     public class BasicViewContract
     {
+        public BasicViewContract()
+        {
+        }
+
+        public BasicViewContract(int pageID, string viewID)
+        {
+            this.pageID = pageID;
+            this.viewID = viewID;
+        }
+
         private int pageID;
 
         /// <summary>

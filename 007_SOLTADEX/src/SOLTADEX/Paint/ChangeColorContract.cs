@@ -9,6 +9,17 @@ namespace SOLTADEX.Paint
     [Serializable]
     public class ChangeColorContract
     {
+        public ChangeColorContract()
+        {
+        }
+
+        public ChangeColorContract(int pageID, string viewID, Color color)
+        {
+            this.pageID = pageID;
+            this.viewID = viewID;
+            this.color = color;
+        }
+
         private int pageID;
 
         /// <summary>

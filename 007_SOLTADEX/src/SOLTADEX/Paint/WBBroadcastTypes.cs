@@ -5,13 +5,28 @@ namespace SOLTADEX.Paint
 {
     /// <summary>
     /// Each property holds the message code used when broadcasting one kind of whiteboard change to
-    /// other participants; the codes are meant to be told apart when received.
+    /// other participants; the codes are told apart when received.
     /// </summary>
     public class WBBroadcastTypes:BaseInformationTypes
     {
         /// <summary>
-        /// The codes carry no values here, so every one stays zero until it is set.
+        /// The first code, which the client and the server both count from; past SOLTADEXInfoTypes' codes.
         /// </summary>
+        internal const int StartKey = 100;
+
+        /// <summary>
+        /// Codes are consecutive ints from _startKey, in the order the properties are declared.
+        /// </summary>
+        public WBBroadcastTypes(int _startKey)
+        {
+            System.Reflection.PropertyInfo[] properties = this.GetType().GetProperties();
+            System.Array.Sort(properties, (x, y) => x.MetadataToken.CompareTo(y.MetadataToken));
+            foreach (System.Reflection.PropertyInfo property in properties)
+            {
+                property.SetValue(this, _startKey++, null);
+            }
+        }
+
         public int AddView{get;set;} 
         public int RemoveView{get;set;}
         public int MoveViews{get;set;}

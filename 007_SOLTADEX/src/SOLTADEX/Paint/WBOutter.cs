@@ -1,9 +1,6 @@
 using System;
 using System.Threading;
-using SOLTADEX.Communication;
-using SOLTADEX.Packages.Paint;
 using SOLTADEX.Communication.Basic;
-using SOLTADEX.Communication.MessageGenerator;
 using System.Drawing;
 using ESBasic.ObjectManagement.Managers;
 using ESBasic;
@@ -25,8 +22,8 @@ namespace SOLTADEX.Paint
         private string replyToUser;
         private WBBroadcastTypes broadcastType;
 
-        private P2PMessageSender sender;
-        private BroadcastChannel broadcastChannel;
+        private Networking3.Messenger sender;
+        private Broadcasting2.Channel broadcastChannel;
         private IEventBridge evtOuter;
         private IEventBridge evtInner;
 
@@ -38,6 +35,19 @@ namespace SOLTADEX.Paint
         {
             get { return timeout4LoadContent; }
             set { timeout4LoadContent = value; }
+        }
+
+        /// <summary>
+        /// Edits go to the group replyToUser over broadcastChannel; whole works come through the
+        /// handler, which gives each response to this outter.
+        /// </summary>
+        internal WBOutter(WBBroadcastTypes types, Networking3.Messenger sender, Broadcasting2.Channel broadcastChannel, string replyToUser, PaintSync.PaintWorkBroadcaster handler)
+        {
+            this.broadcastType = types;
+            this.sender = sender;
+            this.broadcastChannel = broadcastChannel;
+            this.replyToUser = replyToUser;
+            handler.AddResponseHandler(this.dataRecived);
         }
 
         #region 接收器
@@ -76,10 +86,9 @@ namespace SOLTADEX.Paint
             // because all requests share one event and one response field.
             lock (this)
             {
-                string sender = GroupNameEncoder.ConverToString(this.replyToUser);
-                // The request goes straight to the encoded replyToUser instead of through the
-                // broadcast channel, with pageID as the message type argument.
-                this.sender.Send(sender, pageID, CompactObjectSerializer.Instance().Serialize<RequestWorkContract>(new RequestWorkContract(this.replyToUser)));
+                // The request goes straight to the server, which keeps the group's work, instead of
+                // through the broadcast channel, with pageID as the message type argument.
+                this.sender.Send(null, pageID, CompactObjectSerializer.Instance().Serialize<RequestWorkContract>(new RequestWorkContract(this.replyToUser)));
 
                 while (true)
                 {
@@ -118,7 +127,7 @@ namespace SOLTADEX.Paint
             while (!visible)
             {               
                 byte[] data = CompactObjectSerializer.Instance().Serialize<PositionChangedContract>(new PositionChangedContract(null));
-                this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.LaserPointerPositionChanged, data, ActionTypeOnChannelIsBusy.Continue);
+                this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.LaserPointerPositionChanged, data, ActionTypeOnChannelIsBusy.Continue);
                 break;
             }
         }
@@ -126,13 +135,13 @@ namespace SOLTADEX.Paint
         public void OnLaserPointerPositionChanged(Point pos)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<PositionChangedContract>(new PositionChangedContract(pos));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.LaserPointerPositionChanged, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.LaserPointerPositionChanged, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnWorkSpaceScrollPositionChanged(Point pos)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<PositionChangedContract>(new PositionChangedContract(pos));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ScrollPositionChanged, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ScrollPositionChanged, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         /// <summary>
@@ -164,7 +173,7 @@ namespace SOLTADEX.Paint
                 {
                     TagChangedContract contract = new TagChangedContract(tagType, tag);
                     byte[] data = CompactObjectSerializer.Instance().Serialize<TagChangedContract>(contract);
-                    this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.TagChanged, data, ActionTypeOnChannelIsBusy.Continue);
+                    this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.TagChanged, data, ActionTypeOnChannelIsBusy.Continue);
                     break;
                 }
                 break;
@@ -175,97 +184,97 @@ namespace SOLTADEX.Paint
         public void OnViewAdded(int pageID, IView view)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<AddViewContract>(new AddViewContract(pageID, view));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.AddView, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.AddView, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewRemoved(int pageID, string viewID)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<BasicViewContract>(new BasicViewContract(pageID, viewID));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.RemoveView, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.RemoveView, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewsMoved(int pageID, List<string> views, int deltX, int deltY)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<MoveViewsContract>(new MoveViewsContract(pageID, views, deltX, deltY));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.MoveViews, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.MoveViews, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewResized(int pageID, IResizeAction action, Point endPt)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ResizeViewContract>(new ResizeViewContract(pageID, action, endPt));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ResizeView, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ResizeView, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewTopMost(int pageID, string viewID)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeLevelContract>(new ChangeLevelContract(pageID, viewID));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.TopMost, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.TopMost, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewBotMost(int pageID, string viewID)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeLevelContract>(new ChangeLevelContract(pageID, viewID));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.BottomMost, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.BottomMost, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewTopStep(int pageID, string viewID)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeLevelContract>(new ChangeLevelContract(pageID, viewID));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.TopMove, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.TopMove, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewBotStep(int pageID, string viewID)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeLevelContract>(new ChangeLevelContract(pageID, viewID));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.BottomMove, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.BottomMove, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnViewRotated(int pageID, string viewID, RotateAngle angle)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<RotateContract>(new RotateContract(pageID, viewID, angle));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.Rotate, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.Rotate, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnPictureViewSetAsBackImage(int pageID, string viewID)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<BasicViewContract>(new BasicViewContract(pageID, viewID));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.PictureViewSetAsBackImage, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.PictureViewSetAsBackImage, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnLineWidthChanged(int pageID, string viewID, float lineWidth)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeLineWidthContract>(new ChangeLineWidthContract(pageID, viewID, lineWidth));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ChangeLineWidth, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ChangeLineWidth, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnLineDashChanged(int pageID, string viewID, bool isDash)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeLineDashContract>(new ChangeLineDashContract(pageID, viewID, isDash));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ChangeLineDash, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ChangeLineDash, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnLineColorChanged(int pageID, string viewID, Color color)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeColorContract>(new ChangeColorContract(pageID, viewID, color));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ChangeLineColor, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ChangeLineColor, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnFilledColorChanged(int pageID, string viewID, Color color)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeColorContract>(new ChangeColorContract(pageID, viewID, color));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ChangeFilledColor, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ChangeFilledColor, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnTextFontChanged(int pageID, string viewID, TextFont t2)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeFontContract>(new ChangeFontContract(pageID, viewID,t2));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ChangeTextFont, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ChangeTextFont, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnContentChanged(int pageID, string viewID, string content)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ChangeContentContract>(new ChangeContentContract(pageID, viewID, content));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ChangeContent, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ChangeContent, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void OnPageRemoved(int pageID, bool toNetwork)
@@ -277,7 +286,7 @@ namespace SOLTADEX.Paint
                 if (toNetwork)
                 {
                     byte[] data = CompactObjectSerializer.Instance().Serialize<RemovePageContract>(new RemovePageContract(pageID));
-                    this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.RemovePage, data, ActionTypeOnChannelIsBusy.Continue);
+                    this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.RemovePage, data, ActionTypeOnChannelIsBusy.Continue);
                 }
                 break;
                
@@ -293,7 +302,7 @@ namespace SOLTADEX.Paint
                     // Serializes a copy with its event handlers cleared, so handler delegates
                     // never enter the payload and the live page is left as it is.
                     byte[] data = CompactObjectSerializer.Instance().Serialize<AddPageContract>(new AddPageContract(page.CopyAndClearEventHandler()));
-                    this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.AddPage, data, ActionTypeOnChannelIsBusy.Continue);                    
+                    this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.AddPage, data, ActionTypeOnChannelIsBusy.Continue);                    
                     break;
                 }
 
@@ -306,13 +315,13 @@ namespace SOLTADEX.Paint
         {
             // Clearing the whole work needs no arguments, so the payload is null and only the
             // broadcast type carries the meaning.
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ClearWork, null, ActionTypeOnChannelIsBusy.Continue);        
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ClearWork, null, ActionTypeOnChannelIsBusy.Continue);        
         }
 
         public void OnPageCleared(int pageID)
         {
             byte[] data = CompactObjectSerializer.Instance().Serialize<ClearPageContract>(new ClearPageContract(pageID));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.ClearPage, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.ClearPage, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         /// <summary>
@@ -330,7 +339,7 @@ namespace SOLTADEX.Paint
                 break;                
             }
             byte[] data = CompactObjectSerializer.Instance().Serialize<CurrentPageIndexChangedContract>(new CurrentPageIndexChangedContract(index));
-            this.broadcastChannel.Broadcast(replyToUser, WBBroadcastTypes.CurrentPageIndexChanged, data, ActionTypeOnChannelIsBusy.Continue);
+            this.broadcastChannel.Broadcast(replyToUser, this.broadcastType.CurrentPageIndexChanged, data, ActionTypeOnChannelIsBusy.Continue);
         }
 
         #endregion
