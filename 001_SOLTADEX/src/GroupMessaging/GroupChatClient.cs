@@ -26,7 +26,7 @@ namespace GroupMessaging
 
 	using Resources;
 
-	internal class GroupChatClient : BroadcasterBase, InformationHandling.IInformationHandler
+	internal class GroupChatClient : BroadcasterBase, InformationHandling.IInformationHandler, Broadcasting2.Channel
 	{
 		private SafeDictionary<string, SortedArray<string>> groupMembers = new SafeDictionary<string, SortedArray<string>>();
 
@@ -51,6 +51,10 @@ namespace GroupMessaging
 		public event CbGeneric<string, string, int, byte[]> BroadcastReceived;
 
 		public event CbGeneric<string, string, byte[]> AudioBroadcastReceived;
+
+		public bool GroupNotifyEnabled { get; set; }
+
+		public bool UseGroupNotifyThread { get; set; }
 
 		public GroupInfoTypes GroupInfoTypes
 		{

@@ -33,6 +33,7 @@ namespace Signaling
         private ESBasic.CbGeneric<string, SOLTADEX.MultimediaDeviceType, int, byte[]> notifyReceived;
         private ESBasic.CbGeneric<SOLTADEX.Passive.ShortMessages.AudioMessage> audioMessageReceived;
         private ESBasic.CbGeneric<string, int, int> coursewareLoadedNotified;
+        private ESBasic.CbGeneric<string, int, byte[]> whiteBoardWorkReceived;
         private ESBasic.CbGeneric<MultimediaClient, string> friendOffline;
         private ESBasic.CbGeneric<MultimediaClient> connectionInterrupted;
         private ESBasic.CbGeneric<MultimediaClient> connectionRebuildSucceed;
@@ -1117,6 +1118,17 @@ namespace Signaling
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void HandleInformation(string sourceUserID, int informationType, byte[] info)
         {
+            // A whiteboard's whole work, the server's answer to a request for it.
+            if (informationType == this.infoTypes.GetWhiteboardWork)
+            {
+                if (this.whiteBoardWorkReceived != null)
+                {
+                    this.whiteBoardWorkReceived(sourceUserID, informationType, info);
+                }
+
+                return;
+            }
+
             // Kept in step with the VideoFrameData branch in OnP2PInformationReceived. Frames are
             // decoded only when a subscriber exists.
             if (informationType == this.infoTypes.VideoFrameData)
@@ -1195,6 +1207,16 @@ namespace Signaling
                 string message = System.Text.Encoding.UTF8.GetString(info);
                 this.deviceCommandRouter.RaiseChatMessage(sourceUserID, message);
             }
+        }
+
+        internal void AddWhiteBoardWorkHandler(ESBasic.CbGeneric<string, int, byte[]> handler)
+        {
+            this.whiteBoardWorkReceived += handler;
+        }
+
+        internal void RemoveWhiteBoardWorkHandler(ESBasic.CbGeneric<string, int, byte[]> handler)
+        {
+            this.whiteBoardWorkReceived -= handler;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -4,6 +4,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 
 namespace SOLTADEX.Passive.WhiteBoard
 {
@@ -20,9 +21,15 @@ namespace SOLTADEX.Passive.WhiteBoard
 
 		private Paint.WBOutter currentDisplayer;
 
-		private App.Multimedia.MultimediaManager multimediaManager;
+		private Multimedia.MultimediaSession multimediaManager;
 
-		private Connection.PassiveConnection connection;
+		private Signaling.MultimediaClient connection;
+
+		/// <summary>
+		/// Applies the group's edits that the other members broadcast, and hands the whole work the
+		/// server sends back to currentDisplayer.
+		/// </summary>
+		private PaintSync.PaintWorkBroadcaster broadcaster;
 
 		private IAgileLogger logger;
 
@@ -68,6 +75,11 @@ namespace SOLTADEX.Passive.WhiteBoard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DynamicWhiteBoardConnector(IWhiteBoardPanel panel)
 		{
+			this.panel = panel;
+			this.logger = new EmptyAgileLogger();
+			this.timeout4LoadContent = 30;
+			this.pageSize = new Size(800, 600);
+			this.lazyLoadCoursewareImage = true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -78,11 +90,19 @@ namespace SOLTADEX.Passive.WhiteBoard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void RefreshPanel()
 		{
+			if (!this.panel.IsDisposed)
+			{
+				this.panel.RefreshWhiteboard();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnConnectEnded(string peerUserID, ConnectResult res)
 		{
+			if (this.ConnectEnded != null)
+			{
+				this.ConnectEnded(peerUserID, res);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -98,6 +118,10 @@ namespace SOLTADEX.Passive.WhiteBoard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnDisconnected(string peerUserID, ConnectorDisconnectedType t)
 		{
+			if (this.Disconnected != null)
+			{
+				this.Disconnected(peerUserID, t);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -108,11 +132,34 @@ namespace SOLTADEX.Passive.WhiteBoard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnWorkChanged()
 		{
+			this.RefreshPanel();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnCoursewareReceived(string devID, CoursewareInfo frame)
 		{
+			// The courseware is an image in the group's folder under the coursewares root; it
+			// becomes the current page's background, and the server is told it is loaded.
+			string path = this.multimediaManager.CoursewaresRootPath + devID + ESBasic.Helpers.FileHelper.GetFilePathSeparatorChar().ToString() + frame.FileName;
+			if (!System.IO.File.Exists(path))
+			{
+				return;
+			}
+			Image image = Image.FromFile(path);
+			this.work.CurrentPage.BackImage = new SoltadexImage { Target = image, Size = image.Size };
+			this.connection.SendCoursewareLoaded(devID, frame.FileName);
+			this.OnWorkChanged();
+		}
+
+		/// <summary>
+		/// Tag 1 names the courseware the group's page shows, whoever opened it.
+		/// </summary>
+		private void OnTagChanged(Paint.IWork sender, int tagType, string tag, bool local)
+		{
+			if (tagType == 1)
+			{
+				this.OnCoursewareReceived(this.destUserId, new CoursewareInfo(new SOLTADEX.Contracts.CurrentCoursewareFileInfo(tag).FileNameOrUrl));
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -149,7 +196,7 @@ namespace SOLTADEX.Passive.WhiteBoard
 		public string OwnerID
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
+			get { return this.destUserId; }
 		}
 
 		[Category("SOLTADEX")]
@@ -157,7 +204,7 @@ namespace SOLTADEX.Passive.WhiteBoard
 		public MultimediaDeviceType MultimediaDeviceType
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
+			get { return MultimediaDeviceType.WhiteBoard; }
 		}
 
 		[Category("SOLTADEX")]
@@ -165,7 +212,7 @@ namespace SOLTADEX.Passive.WhiteBoard
 		public bool Connected
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
+			get { return this.loadState == LoadState.Loaded; }
 		}
 
 		[Description("是否实时统计接收到的来自Owner端的帧数据。")]
@@ -181,21 +228,90 @@ namespace SOLTADEX.Passive.WhiteBoard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetMultimediaManager(IMultimediaManager mgr)
 		{
+			this.multimediaManager = (Multimedia.MultimediaSession)mgr;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void BeginConnect(string destUserID)
 		{
+			if (this.multimediaManager == null)
+			{
+				this.multimediaManager = (Multimedia.MultimediaSession)MultimediaManagerFactory.GetSingleton();
+			}
+			// An attempt already in flight or a connected board is left as it is.
+			if (this.disposed || this.isLoading || this.Connected)
+			{
+				return;
+			}
+			this.isLoading = true;
+			this.destUserId = destUserID;
+			this.logger = this.multimediaManager.GetLogger() ?? this.logger;
+			Signaling.MultimediaClient client = this.multimediaManager.GetDeviceClient(MultimediaDeviceType.WhiteBoard);
+			Task.Run(() => this.OnConnectionCreated(client));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnConnectionCreated(Connection.PassiveConnection conn)
+		private void OnConnectionCreated(Signaling.MultimediaClient conn)
 		{
+			if (conn == null || !conn.GetChannelClient().Connected)
+			{
+				this.isLoading = false;
+				this.OnConnectEnded(this.destUserId, ConnectResult.ChannelUnavailable);
+				return;
+			}
+			this.connection = conn;
+			// The group's members get each other's edits: the board is the group named destUserId.
+			GroupMessaging.GroupChatClient group = (GroupMessaging.GroupChatClient)conn.GetBroadcaster();
+			Paint.WBBroadcastTypes types = new Paint.WBBroadcastTypes(Paint.WBBroadcastTypes.StartKey);
+			this.broadcaster = new PaintSync.PaintWorkBroadcaster(types, conn.GetInfoTypes().GetWhiteboardWork);
+			this.currentDisplayer = new Paint.WBOutter(types, conn.GetChannelClient().GetMessenger(), group, this.destUserId, this.broadcaster);
+			this.currentDisplayer.Timeout4LoadContent = this.timeout4LoadContent;
+			group.BroadcastReceived += this.OnBroadcastReceived;
+			conn.AddWhiteBoardWorkHandler(this.broadcaster.BroadcastWork);
+			group.JoinGroup(this.destUserId);
+			this.LoadContent();
+		}
+
+		private void OnBroadcastReceived(string broadcasterID, string groupID, int informationType, byte[] content)
+		{
+			if (groupID == this.destUserId)
+			{
+				this.broadcaster.BroadcastWork(broadcasterID, informationType, content);
+				this.OnWorkChanged();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void LoadContent()
 		{
+			this.loadState = LoadState.Loading;
+			try
+			{
+				// The whole work drawn so far, from the server; the group's later edits go to it.
+				this.work = this.currentDisplayer.LoadContent(this.connection.GetInfoTypes().GetWhiteboardWork);
+			}
+			catch (TimeoutException)
+			{
+				this.loadState = LoadState.None;
+				this.isLoading = false;
+				this.OnConnectEnded(this.destUserId, ConnectResult.Timeout);
+				return;
+			}
+			this.work.SubscribePageEvent();
+			this.work.SubscribeViewEventInPage();
+			this.broadcaster.SetWork(this.work, this.panel.WorkSpaceDevice);
+			this.currentDisplayer.InitializeEventBridge(this.work);
+			this.work.TagChanged += this.OnTagChanged;
+			this.loadState = LoadState.Loaded;
+			this.isLoading = false;
+			this.panel.SetWork4CoursewarePanel(this.destUserId, this.work);
+			this.panel.ChangeWhiteBoardState(this.work.CurrentPage, true);
+			this.OnConnectEnded(this.destUserId, ConnectResult.Succeed);
+			string courseware = this.work.GetTag(1);
+			if (courseware != null)
+			{
+				this.OnTagChanged(this.work, 1, courseware, false);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -215,18 +331,32 @@ namespace SOLTADEX.Passive.WhiteBoard
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void OnConnectionClosed(Connection.PassiveConnection conn)
+		private void OnConnectionClosed(Signaling.MultimediaClient conn)
 		{
+			GroupMessaging.GroupChatClient group = (GroupMessaging.GroupChatClient)conn.GetBroadcaster();
+			group.BroadcastReceived -= this.OnBroadcastReceived;
+			conn.RemoveWhiteBoardWorkHandler(this.broadcaster.BroadcastWork);
+			group.QuitGroup(this.destUserId);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Disconnect()
 		{
+			this.DoDisconnect(ConnectorDisconnectedType.GuestActiveDisconnect);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void DoDisconnect(ConnectorDisconnectedType t)
 		{
+			if (this.connection == null)
+			{
+				return;
+			}
+			this.OnConnectionClosed(this.connection);
+			this.connection = null;
+			this.loadState = LoadState.None;
+			this.panel.ChangeWhiteBoardState(null, false);
+			this.OnDisconnected(this.destUserId, t);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -278,7 +408,7 @@ namespace SOLTADEX.Passive.WhiteBoard
 		public SOLTADEX.Paint.IWork CurrentWork
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get;
+			get { return this.work; }
 		}
 
 		/// <summary>
@@ -310,8 +440,7 @@ namespace SOLTADEX.Passive.WhiteBoard
 		}
 
 		/// <summary>
-		/// The description states the default is true. The constructor body shown sets nothing, so
-		/// the field starts as false unless it is assigned elsewhere.
+		/// The description states the default is true, as the constructor sets it.
 		/// </summary>
 		[Category("SOLTADEX")]
 		[Description("是否启用延迟加载课件图片。默认：true.")]
@@ -326,12 +455,13 @@ namespace SOLTADEX.Passive.WhiteBoard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int GetPageCount()
 		{
-			return 0;
+			return this.work == null ? 0 : this.work.PageCount;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetBackVideoConnector(IVideoConnector connector)
 		{
+			this.backVideoConnector = connector;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -350,11 +480,21 @@ namespace SOLTADEX.Passive.WhiteBoard
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void DrawPage(ISysRender render, int? pageIndex)
 		{
+			if (this.work != null)
+			{
+				(pageIndex == null ? this.work.CurrentPage : this.work.GetPage(pageIndex.Value)).Draw(render);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Dispose()
 		{
+			if (this.disposed)
+			{
+				return;
+			}
+			this.disposed = true;
+			this.DoDisconnect(ConnectorDisconnectedType.GuestActiveDisconnect);
 		}
 	}
 }

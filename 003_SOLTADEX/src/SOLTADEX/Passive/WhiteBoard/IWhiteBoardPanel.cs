@@ -1,0 +1,26 @@
+namespace SOLTADEX.Passive.WhiteBoard
+{
+    /// <summary>
+    /// The front end that shows a DynamicWhiteBoardConnector's work.
+    /// </summary>
+    public interface IWhiteBoardPanel
+    {
+        /// <summary>
+        /// The device whose scroll position and laser pointer remote users move; null when there is none.
+        /// </summary>
+        SOLTADEX.Paint.WorkSpaceDevice WorkSpaceDevice { get; }
+
+        bool IsDisposed { get; }
+
+        /// <summary>
+        /// Shows page (null: keeps the current one) and lets the user draw while enabled.
+        /// </summary>
+        void ChangeWhiteBoardState(SOLTADEX.Paint.Page page, bool enabled);
+
+        void SetWork4CoursewarePanel(string roomID, SOLTADEX.Paint.Work work);
+
+        void RefreshWhiteboard();
+
+        void DisplayErrorMessage(string msg);
+    }
+}
