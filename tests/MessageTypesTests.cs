@@ -8,7 +8,7 @@ using SOLTADEX.Communication.Plus.Application.Group;
 using SOLTADEX.Communication.Plus.Application.P2PSession;
 using SOLTADEX.Communication.Plus.Core;
 using SOLTADEX.Contracts;
-using SOLTADEX.Paint.Messages;
+using SOLTADEX.Paint;
 using Xunit;
 
 namespace SOLTADEX.Tests
@@ -30,8 +30,8 @@ namespace SOLTADEX.Tests
             Assert.False(infoTypes.Contains(999));
 
             WBBroadcastTypes broadcastTypes = new WBBroadcastTypes(2000);
-            Assert.True(broadcastTypes.Contains(2000) && broadcastTypes.Contains(2021));
-            Assert.False(broadcastTypes.Contains(2022));
+            Assert.True(broadcastTypes.Contains(2000) && broadcastTypes.Contains(2023));
+            Assert.False(broadcastTypes.Contains(2024));
             Assert.False(broadcastTypes.Contains(infoTypes.AudioMessage));
         }
 

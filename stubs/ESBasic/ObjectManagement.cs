@@ -198,12 +198,15 @@ namespace ESBasic.ObjectManagement.Managers
     }
 
     /// <summary>A thread-safe map from keys to objects.</summary>
+    [Serializable]
     public class ObjectManager<TPKey, TObject> : IObjectManager<TPKey, TObject>
     {
         protected readonly object locker = new object();
         protected Dictionary<TPKey, TObject> objectDictionary = new Dictionary<TPKey, TObject>();
 
+        [field: NonSerialized]
         public event CbGeneric<TObject> ObjectRegistered;
+        [field: NonSerialized]
         public event CbGeneric<TObject> ObjectUnregistered;
 
         public int Count
@@ -340,6 +343,7 @@ namespace ESBasic.ObjectManagement.Managers
 namespace ESBasic.ObjectManagement.Managers
 {
     /// <summary>A thread-safe dictionary.</summary>
+    [Serializable]
     public class SafeDictionary<TKey, TValue> : ObjectManager<TKey, TValue>
     {
         public bool ContainsKey(TKey key)

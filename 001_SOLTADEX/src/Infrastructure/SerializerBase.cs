@@ -1,3 +1,4 @@
+using System.Reflection;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,9 +97,10 @@ namespace Infrastructure
                 return;
             }
 
-            // A view or action declared by its interface or abstract base can't be rebuilt property
-            // by property: it goes whole, as its own type.
-            if (type.IsInterface || type.IsAbstract)
+            // A view or action declared by its interface or abstract base, or a work or page kept
+            // in fields (written for the binary formatter: it marks fields NonSerialized), can't be
+            // rebuilt property by property: it goes whole, as its own type.
+            if (SerializerBase.GoesWhole(type))
             {
                 byte[] whole = null;
                 if (value != null)
@@ -175,7 +177,7 @@ namespace Infrastructure
                 return pairs;
             }
 
-            if (type.IsInterface || type.IsAbstract)
+            if (SerializerBase.GoesWhole(type))
             {
                 byte[] whole = (byte[])this.ReadValue(typeof(byte[]), buffer, ref startIndex);
                 return whole == null ? null : new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(new MemoryStream(whole));
@@ -187,6 +189,11 @@ namespace Infrastructure
         private void WriteLength(MemoryStream ms, int length)
         {
             ms.Write(ESBasic.ByteConverter.ToBytes(length), 0, 4);
+        }
+
+        private static bool GoesWhole(Type type)
+        {
+            return type.IsInterface || type.IsAbstract || (type.IsSerializable && !type.IsValueType && Array.Exists(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), f => f.IsNotSerialized));
         }
 
         /// <summary>

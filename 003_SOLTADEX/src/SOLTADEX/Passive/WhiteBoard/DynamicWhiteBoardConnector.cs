@@ -297,14 +297,19 @@ namespace SOLTADEX.Passive.WhiteBoard
 				this.OnConnectEnded(this.destUserId, ConnectResult.Timeout);
 				return;
 			}
+			// A work whose current page was never set shows its first.
+			if (this.work.CurrentPageIndex < 0)
+			{
+				this.work.SetCurrentPage(0, false);
+			}
 			this.work.SubscribePageEvent();
 			this.work.SubscribeViewEventInPage();
 			this.broadcaster.SetWork(this.work, this.panel.WorkSpaceDevice);
 			this.currentDisplayer.InitializeEventBridge(this.work);
-			this.work.TagChanged += this.OnTagChanged;
 			this.loadState = LoadState.Loaded;
 			this.isLoading = false;
 			this.panel.SetWork4CoursewarePanel(this.destUserId, this.work);
+			this.work.TagChanged += this.OnTagChanged;
 			this.panel.ChangeWhiteBoardState(this.work.CurrentPage, true);
 			this.OnConnectEnded(this.destUserId, ConnectResult.Succeed);
 			string courseware = this.work.GetTag(1);
