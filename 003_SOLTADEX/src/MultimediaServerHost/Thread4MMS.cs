@@ -27,8 +27,8 @@ namespace MultimediaServerHost
     /// RoomMessageHandler, which verifies a logon through PlatformUserVerifier and the application's
     /// verifier. A connection that has logged on is its user's: any other message it sends goes to
     /// the user its header names, or, when it names a group (a prefixed name), to the group handler.
-    /// Information and queries that name no user are the server's: its information handler takes
-    /// them, and a query is answered with the same message ID.
+    /// Information and queries that name no user are the server's: its information handler, or for
+    /// the whiteboard its whiteboard handler, takes them, and a query is answered with the same message ID.
     /// </summary>
     internal class Thread4MMS : IUserManager, IMessageSender, ChatService.ChatConnection, Broadcasting.ResponseSender
     {
