@@ -10,6 +10,15 @@ using Signaling;
 namespace SOLTADEX.Tests
 {
     /// <summary>
+    /// Server tests run apart from the others: a session's audio engine (AudioEngine) and its Speex
+    /// codec keep process-wide state that AudioTests and NativeMediaTests use too.
+    /// </summary>
+    [Xunit.CollectionDefinition("Server", DisableParallelization = true)]
+    public class ServerCollection
+    {
+    }
+
+    /// <summary>
     /// Starts the server engine and lets users log on behind the gate: the logon's client-ID
     /// prefix check (PlatformUserVerifier) is left where a passed check leaves it, with the
     /// application's verifier deciding.

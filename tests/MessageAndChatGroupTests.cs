@@ -1,0 +1,60 @@
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using Multimedia;
+using SOLTADEX.Contracts;
+using SOLTADEX.Passive.MultiChat;
+using SOLTADEX.Passive.ShortMessages;
+using SOLTADEX.Server;
+using Xunit;
+
+namespace SOLTADEX.Tests
+{
+    [Collection("Server")]
+    public class MessageAndChatGroupTests
+    {
+        [Fact]
+        public void AudioMessageReachesItsReceiver_AndAChatGroupKeepsItsMembersThroughJoinAndExit()
+        {
+            IMultimediaServer server = BehindTheGate.StartServer();
+            MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
+            MultimediaSession b = BehindTheGate.StartSession(server, "bb02", null);
+            try
+            {
+                BlockingCollection<AudioMessage> received = new BlockingCollection<AudioMessage>();
+                b.AudioMessageController.AudioMessageReceived += received.Add;
+                a.AudioMessageController.Initialize();
+                a.AudioMessageController.StartCapture();
+                Thread.Sleep(500);
+                AudioMessage sent = a.AudioMessageController.StopCapture();
+                Assert.NotEmpty(sent.AudioList);
+                a.AudioMessageController.Send(sent, "bb02");
+                AudioMessage message;
+                Assert.True(received.TryTake(out message, 5000));
+                Assert.Equal("aa01", message.CreatorID);
+                Assert.Equal(sent.AudioList, message.AudioList);
+
+                IChatGroup groupA = a.ChatGroupEntrance.Join(ChatType.Audio, "g1");
+                IChatGroup groupB = b.ChatGroupEntrance.Join(ChatType.Audio, "g1");
+                Assert.Equal(new[] { "aa01" }, groupB.GetOtherMembers().Select(m => m.MemberID));
+                Assert.True(SpinWait.SpinUntil(() => groupA.GetMember("bb02") != null, 5000));
+                // Joining again returns the group already joined, without asking the server.
+                Assert.Same(groupA, a.ChatGroupEntrance.Join(ChatType.Audio, "g1"));
+
+                BlockingCollection<string> exited = new BlockingCollection<string>();
+                groupA.SomeoneExit += exited.Add;
+                b.ChatGroupEntrance.Exit(ChatType.Audio, "g1");
+                string memberID;
+                Assert.True(exited.TryTake(out memberID, 5000));
+                Assert.Equal("bb02", memberID);
+                Assert.Empty(groupA.GetOtherMembers());
+            }
+            finally
+            {
+                a.Dispose();
+                b.Dispose();
+                server.Close();
+            }
+        }
+    }
+}
