@@ -11,6 +11,7 @@ using SOLTADEX.Passive.Audio;
 using SOLTADEX.Passive.Video;
 
 using SOLTADEX.Windows;
+using SOLTADEX.Tools;
 
 namespace SOLTADEX.DeviceTester.WPF
 {
@@ -47,9 +48,9 @@ namespace SOLTADEX.DeviceTester.WPF
                 multimediaManager.DeviceErrorOccurred += new ESBasic.CbGeneric<MultimediaDeviceType, int, string>(multimediaManager_DeviceErrorOccurred);
 
                 dynamicCameraConnector.SetViewer(cameraPanel1);
-                dynamicCameraConnector.ConnectEnded += new ESBasic.CbGeneric<string, ConnectResult>(cameraConnector1_ConnectEnded);
+                dynamicCameraConnector.ConnectEnded += new ESBasic.CbGeneric<ConnectResult>(cameraConnector1_ConnectEnded);
 
-                microphoneConnector.ConnectEnded += new ESBasic.CbGeneric<string, ConnectResult>(microphoneConnector1_ConnectEnded);
+                microphoneConnector.ConnectEnded += new ESBasic.CbGeneric<ConnectResult>(microphoneConnector1_ConnectEnded);
 
                 // Filling the lists here also selects the first camera, which fills the resolution
                 // list and sets the invalid-camera flag before Start is first pressed.
@@ -99,13 +100,13 @@ namespace SOLTADEX.DeviceTester.WPF
             MessageBox.Show(String.Format("Error : {0} - {1}", deviceType, error));
         }
 
-        void microphoneConnector1_ConnectEnded(string owner, ConnectResult res)
+        void microphoneConnector1_ConnectEnded(ConnectResult res)
         {
             // ConnectEnded may arrive on a worker thread; the call is re-posted to the UI thread
             // with the same arguments.
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.BeginInvoke(new ESBasic.CbGeneric<string, ConnectResult>(microphoneConnector1_ConnectEnded), owner, res);
+                this.Dispatcher.BeginInvoke(new ESBasic.CbGeneric<ConnectResult>(microphoneConnector1_ConnectEnded), res);
                 return;
             }
 
@@ -132,11 +133,11 @@ namespace SOLTADEX.DeviceTester.WPF
             }
         }
 
-        void cameraConnector1_ConnectEnded(string owner, ConnectResult res)
+        void cameraConnector1_ConnectEnded(ConnectResult res)
         {
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.BeginInvoke(new ESBasic.CbGeneric<string, ConnectResult>(cameraConnector1_ConnectEnded), owner, res);
+                this.Dispatcher.BeginInvoke(new ESBasic.CbGeneric<ConnectResult>(cameraConnector1_ConnectEnded), res);
                 return;
             }
 
@@ -217,7 +218,7 @@ namespace SOLTADEX.DeviceTester.WPF
                 multimediaManager.CameraDeviceIndex = this.ComboBox_camera.SelectedIndex;
                 multimediaManager.MicrophoneDeviceIndex = this.ComboBox_mic.SelectedIndex;
                 multimediaManager.SpeakerIndex = this.ComboBox_speaker.SelectedIndex;
-                multimediaManager.ChannelMode = ChannelMode.Both;
+                multimediaManager.ChannelMode = ChannelMode.P2PChannelFirst;
                 // With no resolution selected, for example when the camera reports no
                 // capabilities, the camera falls back to 320x240.
                 multimediaManager.CameraVideoSize = cc==null?new System.Drawing.Size(320,240):cc.VideoSize;

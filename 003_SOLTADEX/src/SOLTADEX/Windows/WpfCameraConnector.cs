@@ -49,10 +49,11 @@ namespace SOLTADEX.Windows
         {
             this.InitializeComponent();
 
-            this.cameraConnector = new DynamicCameraConnector(this.wpfCameraPanel);
+            this.cameraConnector = new DynamicCameraConnector();
+            this.cameraConnector.SetViewer(this.wpfCameraPanel);
             // Re-raised through OnCameraConnectorConnectEnded so callers subscribe on this control
             // rather than on Core.
-            this.cameraConnector.ConnectEnded += new CbGeneric<string, ConnectResult>(this.OnCameraConnectorConnectEnded);
+            this.cameraConnector.ConnectEnded += new CbGeneric<ConnectResult>(this.OnCameraConnectorConnectEnded);
         }
 
         /// <summary>
@@ -72,13 +73,13 @@ namespace SOLTADEX.Windows
 			this.cameraConnector.Disconnect();
 		}
 
-        private void OnCameraConnectorConnectEnded(string uid, ConnectResult result)
+        private void OnCameraConnectorConnectEnded(ConnectResult result)
         {
             // With no subscriber the result is dropped; the null check avoids a
             // NullReferenceException.
             if (null != this.ConnectEnded)
             {
-               this.ConnectEnded(uid, result);
+               this.ConnectEnded(this.cameraConnector.OwnerID, result);
             }
         }
 

@@ -28,8 +28,6 @@ namespace SOLTADEX.Linux
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Throws if the connector was never assigned, because the shown code never creates
-                // it.
                 return this.connector.Connected;
             }
         }
@@ -155,6 +153,7 @@ namespace SOLTADEX.Linux
             // Looks up the panel by the same localized name assigned in InitializeComponent. The
             // two lookups must stay in step or the search returns no panel.
             this.cameraPanel = base.FindPresenterByName<CameraPanel>(App.Localization.ResourceStringLoader.LoadResourceString(2688));
+            this.connector = new DynamicCameraConnector();
             // The viewer is set before subscribing to events, so the panel is already in place
             // when the first connect result arrives.
             this.connector.SetViewer(this.cameraPanel);
@@ -163,16 +162,16 @@ namespace SOLTADEX.Linux
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnDisconnected(string userID, ConnectorDisconnectedType disconnectedType)
+        private void OnDisconnected(ConnectorDisconnectedType disconnectedType)
         {
             if (this.disconnected != null)
             {
-                this.disconnected(userID, disconnectedType);
+                this.disconnected(this.connector.OwnerID, disconnectedType);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnConnectEnded(string userID, ConnectResult connectResult)
+        private void OnConnectEnded(ConnectResult connectResult)
         {
             // Mobile peers switch from Fill to Scale only after a successful connect. Any mode the
             // caller chose other than Fill is left untouched.
@@ -187,7 +186,7 @@ namespace SOLTADEX.Linux
             // VideoDrawMode.
             if (this.connectEnded != null)
             {
-                this.connectEnded(userID, connectResult);
+                this.connectEnded(this.connector.OwnerID, connectResult);
             }
         }
 

@@ -396,6 +396,56 @@ namespace SOLTADEX.Passive.Video
             }
         }
 
+        private ICameraPanel viewer;
+        private VideoDrawMode videoDrawMode = VideoDrawMode.Scale;
+
+        /// <summary>
+        /// 视频图像绘制模式。
+        /// </summary>
+        [Category("SOLTADEX"), Description("视频图像绘制模式。")]
+        public VideoDrawMode VideoDrawMode
+        {
+            get { return this.videoDrawMode; }
+            set { this.videoDrawMode = value; }
+        }
+
+        /// <summary>
+        /// 设置绘制视频的面板：此后收到的每一帧图像都按VideoDrawMode画在该面板上；为null则不再绘制。
+        /// </summary>
+        public void SetViewer(ICameraPanel panel)
+        {
+            this.framReceivedHandler -= this.DrawFrame;
+            this.viewer = panel;
+            if (panel != null)
+            {
+                this.framReceivedHandler += this.DrawFrame;
+            }
+        }
+
+        private void DrawFrame(byte[] frame)
+        {
+            ICameraPanel panel = this.viewer;
+            Size videoSize = this.ownerCameraVideoSize;
+            if (panel == null || videoSize.IsEmpty || panel.PanelSize.Width == 0 || panel.PanelSize.Height == 0)
+            {
+                return;
+            }
+            Size panelSize = panel.PanelSize;
+            Rectangle dest = new Rectangle(Point.Empty, this.videoDrawMode == VideoDrawMode.Origin ? videoSize : panelSize);
+            if (this.videoDrawMode == VideoDrawMode.Scale || this.videoDrawMode == VideoDrawMode.EnlargeToFillContainer)
+            {
+                // Scale fits the smaller multiplier, so the whole frame shows between bars;
+                // EnlargeToFillContainer takes the larger and centres a frame that overflows.
+                float xMultipler = panelSize.Width * 1.0f / videoSize.Width;
+                float yMultipler = panelSize.Height * 1.0f / videoSize.Height;
+                float multipler = (xMultipler < yMultipler) == (this.videoDrawMode == VideoDrawMode.Scale) ? xMultipler : yMultipler;
+                int width = (int)(multipler * videoSize.Width);
+                int height = (int)(multipler * videoSize.Height);
+                dest = new Rectangle((panelSize.Width - width) / 2, (panelSize.Height - height) / 2, width, height);
+            }
+            panel.DrawImage(frame, videoSize, dest, this.displayVideoParameters ? this.lastCaptureParameters : null);
+        }
+
         private ReorderCache<byte[]> videoQueue = new ReorderCache<byte[]>();
 
         private void OnPacketReceived(string ownerID, MultimediaDeviceType dt, short pktIndex, byte quality, byte[] pktContent)
