@@ -1,9 +1,14 @@
+using System.Reflection;
+using System.Threading;
 using CPF.Drawing;
 using IoLu2Ej3bGrqR1Ks2aG;
+using SOLTADEX.Passive;
+using SOLTADEX.Server;
 using Xunit;
 
 namespace SOLTADEX.Tests
 {
+    [Collection("Server")]
     public class CpfPanelTests
     {
         [Fact]
@@ -19,6 +24,58 @@ namespace SOLTADEX.Tests
                 bits.GetPixel(1, 0, out a, out r, out g, out b);
             }
             Assert.Equal(new byte[] { 128, 30, 20, 10 }, new[] { a, r, g, b });
+        }
+
+        [Fact]
+        public void CameraConnector_ShownInAWindow_DrawsTheFramesOfTheOwnersCameraOnItsPanel()
+        {
+            IMultimediaServer server = BehindTheGate.StartServer();
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", null);
+            Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
+            SOLTADEX.Linux.CameraConnector connector = new SOLTADEX.Linux.CameraConnector();
+            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
+            window.Children.Add(connector);
+            try
+            {
+                window.Show();
+                connector.Core.SetManager(a);
+                ConnectResult result = ConnectResult.Timeout;
+                byte[] frame = null;
+                Bitmap shown = null;
+                ManualResetEvent ended = new ManualResetEvent(false), got = new ManualResetEvent(false);
+                connector.ConnectEnded += (owner, r) => { result = r; ended.Set(); };
+                connector.Core.NewFrameReceived += data =>
+                {
+                    // The panel draws each frame before this handler sees it.
+                    if (frame == null)
+                    {
+                        shown = (Bitmap)typeof(SOLTADEX.Linux.CameraPanel).GetField("frame", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(connector.VideoPanel);
+                        frame = data;
+                        got.Set();
+                    }
+                };
+                connector.BeginConnect("bb02");
+
+                Assert.True(ended.WaitOne(10000));
+                Assert.Equal(ConnectResult.Succeed, result);
+                Assert.True(got.WaitOne(10000));
+                System.Drawing.Size size = connector.Core.VideoSize;
+                Assert.Equal(new[] { size.Width, size.Height }, new[] { shown.Width, shown.Height });
+                byte pa, pr, pg, pb;
+                int last = size.Width * size.Height - 1;
+                using (BitmapLock bits = shown.Lock())
+                {
+                    bits.GetPixel(last % size.Width, last / size.Width, out pa, out pr, out pg, out pb);
+                }
+                Assert.Equal(new[] { frame[last * 4 + 3], frame[last * 4 + 2], frame[last * 4 + 1], frame[last * 4] }, new[] { pa, pr, pg, pb });
+            }
+            finally
+            {
+                connector.Disconnect();
+                a.Dispose();
+                b.Dispose();
+                server.Close();
+            }
         }
     }
 }
