@@ -1,3 +1,4 @@
+using System.Reflection;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,6 +97,22 @@ namespace Infrastructure
                 return;
             }
 
+            // A view or action declared by its interface or abstract base, or a work or page kept
+            // in fields (written for the binary formatter: it marks fields NonSerialized), can't be
+            // rebuilt property by property: it goes whole, as its own type.
+            if (SerializerBase.GoesWhole(type))
+            {
+                byte[] whole = null;
+                if (value != null)
+                {
+                    MemoryStream stream = new MemoryStream();
+                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, value);
+                    whole = stream.ToArray();
+                }
+                this.WriteValue(ms, typeof(byte[]), whole);
+                return;
+            }
+
             this.WriteObject(type, value, ms);
         }
 
@@ -160,12 +177,23 @@ namespace Infrastructure
                 return pairs;
             }
 
+            if (SerializerBase.GoesWhole(type))
+            {
+                byte[] whole = (byte[])this.ReadValue(typeof(byte[]), buffer, ref startIndex);
+                return whole == null ? null : new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(new MemoryStream(whole));
+            }
+
             return this.ReadObject(type, buffer, ref startIndex);
         }
 
         private void WriteLength(MemoryStream ms, int length)
         {
             ms.Write(ESBasic.ByteConverter.ToBytes(length), 0, 4);
+        }
+
+        private static bool GoesWhole(Type type)
+        {
+            return type.IsInterface || type.IsAbstract || (type.IsSerializable && !type.IsValueType && Array.Exists(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), f => f.IsNotSerialized));
         }
 
         /// <summary>
