@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Threading;
 using Infrastructure;
 using SOLTADEX.Contracts;
 using SOLTADEX.Passive;
@@ -37,6 +38,30 @@ namespace SOLTADEX.Tests
             {
                 a.Close();
                 b.Close();
+                server.Close();
+            }
+        }
+
+        [Fact]
+        public void AClientThatReconnects_LogsOnAgainAfterItsConnectionBreaks()
+        {
+            IMultimediaServer server = BehindTheGate.StartServer();
+            MultimediaClient a = new MultimediaClient(true, "aa01", "pw", "127.0.0.1", server.Port, new BehindTheGate.Router(), ChannelMode.P2PDisabled, new ESBasic.Loggers.EmptyAgileLogger(), false, true, false, AdvancedOptions.GetInstance());
+            try
+            {
+                ManualResetEvent interrupted = new ManualResetEvent(false);
+                ManualResetEvent rebuilt = new ManualResetEvent(false);
+                a.ConnectionInterrupted += client => interrupted.Set();
+                a.ConnectionRebuildSucceed += client => rebuilt.Set();
+                a.CloseConnection(true);
+                Assert.True(interrupted.WaitOne(5000));
+                Assert.True(rebuilt.WaitOne(10000));
+                Assert.True(a.Connected);
+                Assert.True(server.IsUserOnLine("aa01"));
+            }
+            finally
+            {
+                a.Close();
                 server.Close();
             }
         }
