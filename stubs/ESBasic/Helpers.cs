@@ -93,6 +93,15 @@ namespace ESBasic.Helpers
         }
     }
 
+    public static class WebServiceHelper
+    {
+        /// <summary>Calls a web service method; no outside service is reached from here, so every call fails.</summary>
+        public static object InvokeWebService(string url, string methodName, object[] args)
+        {
+            throw new InvalidOperationException("No web service is reachable from this machine.");
+        }
+    }
+
     public static class StringHelper
     {
         /// <summary>The items' texts joined by the separator, e.g. "*.png;*.jpg".</summary>

@@ -28,7 +28,7 @@ namespace LicenseRules
         /// </summary>
         internal static bool IsRestrictedUser()
         {
-            return Authorization.LicenseManager.GetAuthToken() == ResourceStrings.ev("RgByAGUAZQBVAHMAZQByAA==") || Authorization.LicenseManager.GetAuthToken() == ResourceStrings.ev("TwBNAEMAUwBUAGUAcwB0AGUAcgA=");
+            return Licensing.Core.LicenseValidator.GetInstance().LicenseCode == ResourceStrings.ev("RgByAGUAZQBVAHMAZQByAA==") || Licensing.Core.LicenseValidator.GetInstance().LicenseCode == ResourceStrings.ev("TwBNAEMAUwBUAGUAcwB0AGUAcgA=");
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace LicenseRules
         {
             // This throws only when expiration checking is on, the user is restricted and the
             // local clock is past the limit.
-            if (Authorization.LicenseManager.expirationEnabled && IsRestrictedUser() && DateTime.Now > Authorization.LicenseManager.OddeerhGy)
+            if (Licensing.Core.LicenseValidator.GetInstance().HasExpiry && IsRestrictedUser() && DateTime.Now > Licensing.Core.LicenseValidator.GetInstance().ExpiryDate)
             {
                 throw (new Exception(ResourceStrings.ev("TwBNAEMAUwAgAEUAeABwAGkAcgBlAGQAIQA=")));
             }

@@ -1,0 +1,8 @@
+namespace HUiX7SqxlFXRFxcwiu
+{
+    internal enum LicenseStatus
+    {
+        Lj17K4lAZ,
+        JSDr4cCcT
+    }
+}
