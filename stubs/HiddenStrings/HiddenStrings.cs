@@ -116,3 +116,15 @@ public class TextCodec
         return this.EncodeString(text);
     }
 }
+
+namespace UueqWruxxfoAWUOLXqy
+{
+    public static class ef
+    {
+        /// <summary>A hidden string called by no number or text: none is returned.</summary>
+        public static string ahf()
+        {
+            return string.Empty;
+        }
+    }
+}

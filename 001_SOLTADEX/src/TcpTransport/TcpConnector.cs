@@ -20,6 +20,7 @@ namespace TcpTransport
         private string localAddress;
         private int sendBufferSize;
         private int receiveBufferSize;
+        private int connectTimeout = 15000;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TcpConnector(string strRemoteIPAddress, int int_RemotePort) : this(strRemoteIPAddress, int_RemotePort, 0, null)
@@ -88,6 +89,12 @@ namespace TcpTransport
             set { this.receiveBufferSize = value; }
         }
 
+        /// <summary>Caps the connect at the given milliseconds (15000 unless set).</summary>
+        public void TUwTBijaCr(int timeout)
+        {
+            this.connectTimeout = timeout;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NetworkStream OpenStream()
         {
@@ -145,8 +152,8 @@ namespace TcpTransport
                 this.tcpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, this.sendBufferSize);
                 this.tcpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, this.receiveBufferSize);
 
-                // The connect is capped at 15000 ms instead of waiting for the OS connect timeout.
-                ConnectWorker worker = new ConnectWorker(this.tcpClient, this.host, this.remotePort, 15000);
+                // The connect is capped (15000 ms unless set) instead of waiting for the OS connect timeout.
+                ConnectWorker worker = new ConnectWorker(this.tcpClient, this.host, this.remotePort, this.connectTimeout);
                 this.tcpClient = worker.Connect();
                 // The bound local port and address are stored back, so a later OpenStream binds
                 // the same endpoint again.
