@@ -1,6 +1,6 @@
 namespace App.Work;
 
-using PaintFramework.Application;
+using SOLTADEX.Paint;
 
 internal interface IWorkLookup
 {
