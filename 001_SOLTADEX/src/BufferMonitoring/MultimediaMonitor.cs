@@ -10,7 +10,16 @@ namespace BufferMonitoring
     /// </summary>
     internal class MultimediaMonitor : IMultimediaMonitor
     {
-        private MultimediaEngine _engine;
+        private AudioEngine _engine;
+
+        /// <summary>
+        /// Reports the jitter buffers of the engine's mixer; the mixer raises their depth changes.
+        /// </summary>
+        public MultimediaMonitor(AudioEngine engine)
+        {
+            this._engine = engine;
+            engine.GetPipeline().GetMixer().AddJitterBufferDepthChanged(new CbGeneric<string, int, int>(this.OnBufferDepthChanged));
+        }
 
         public event CbGeneric<string, int, int> BufferDepthChanged;
 
@@ -41,7 +50,7 @@ namespace BufferMonitoring
         /// </summary>
         public bool GetJitterBufferInfo(string ip, out int allBuffers, out int freshBuffers)
         {
-            return _engine.GetPipeline().GetUnderlying().GetJitterBufferInfo(ip, out allBuffers, out freshBuffers);
+            return _engine.GetPipeline().GetMixer().TryGetBufferCounts(ip, out allBuffers, out freshBuffers);
         }
     }
 }
