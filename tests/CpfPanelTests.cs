@@ -77,5 +77,52 @@ namespace SOLTADEX.Tests
                 server.Close();
             }
         }
+
+        [Fact]
+        public void DesktopConnector_ShownInAWindow_DrawsTheOwnersScreenOnItsInnerPanel()
+        {
+            IMultimediaServer server = BehindTheGate.StartServer();
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.DesktopZoomCoef = 0.25f);
+            Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
+            SOLTADEX.Linux.DesktopConnector connector = new SOLTADEX.Linux.DesktopConnector();
+            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
+            window.Children.Add(connector);
+            try
+            {
+                window.Show();
+                connector.Core.SetManager(a);
+                ConnectResult result = ConnectResult.Timeout;
+                ManualResetEvent ended = new ManualResetEvent(false);
+                connector.ConnectEnded += (owner, r) => { result = r; ended.Set(); };
+                connector.BeginConnect("bb02");
+                Assert.True(ended.WaitOne(10000));
+                Assert.Equal(ConnectResult.Succeed, result);
+
+                FieldInfo bmp = typeof(SOLTADEX.Linux.DesktopInnerPanel).GetField("bmp", BindingFlags.Instance | BindingFlags.NonPublic);
+                Bitmap shown = null;
+                for (int i = 0; i < 100 && shown == null; i++)
+                {
+                    Thread.Sleep(100);
+                    shown = (Bitmap)bmp.GetValue(connector.VideoPanel.GetInnerPanel());
+                }
+                System.Drawing.Size screen = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size;
+                Assert.NotNull(shown);
+                Assert.Equal(new[] { screen.Width / 4, screen.Height / 4 }, new[] { shown.Width, shown.Height });
+                byte pa, pr, pg, pb;
+                using (BitmapLock bits = shown.Lock())
+                {
+                    bits.GetPixel(shown.Width / 2, shown.Height / 2, out pa, out pr, out pg, out pb);
+                }
+                System.Drawing.Color pixel = connector.Core.GetCurrentImage().GetPixel(shown.Width / 2, shown.Height / 2);
+                Assert.Equal(new[] { pixel.A, pixel.R, pixel.G, pixel.B }, new[] { pa, pr, pg, pb });
+            }
+            finally
+            {
+                connector.Disconnect();
+                a.Dispose();
+                b.Dispose();
+                server.Close();
+            }
+        }
     }
 }

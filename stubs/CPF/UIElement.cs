@@ -12,12 +12,13 @@ namespace CPF
     /// events. There is no layout, rendering or input here: ActualSize comes from Width/Height
     /// (percentages and auto taken from the parent), and events fire only through RaiseEvent.
     /// An element is initialised (InitializeComponent, then its children, then OnInitialized)
-    /// when its window is shown, or when it is added to an element that already is.
+    /// when its window is shown, or when it is added to an element that already is or is being
+    /// initialised (so a control's InitializeComponent finds its children's parts made).
     /// </summary>
     public class UIElement : CpfObject
     {
         private static UIElement focused;
-        private bool initializing;
+        internal bool initializing;
 
         public UIElement()
         {
@@ -244,7 +245,7 @@ namespace CPF
         }
     }
 
-    /// <summary>An element's children; adding sets the child's Parent, and initialises it when the owner already is.</summary>
+    /// <summary>An element's children; adding sets the child's Parent, and initialises it when the owner already is or is being initialised.</summary>
     public class UIElementCollection : Collection<UIElement>
     {
         private readonly UIElement owner;
@@ -270,7 +271,7 @@ namespace CPF
         {
             base.InsertItem(index, item);
             item.Parent = owner;
-            if (owner.IsInitialized)
+            if (owner.IsInitialized || owner.initializing)
             {
                 item.Initialize();
             }
@@ -281,7 +282,7 @@ namespace CPF
             this[index].Parent = null;
             base.SetItem(index, item);
             item.Parent = owner;
-            if (owner.IsInitialized)
+            if (owner.IsInitialized || owner.initializing)
             {
                 item.Initialize();
             }
