@@ -63,20 +63,16 @@ namespace SOLTADEX.Tests
         }
 
         /// <summary>
-        /// A user's whiteboard connector on the board "room", with the manager's whiteboard client
-        /// where InitializeSession leaves it.
+        /// A user's whiteboard connector on the board "room", over a manager started behind the gates.
         /// </summary>
         private class Board : IWhiteBoardPanel
         {
             public Board(IMultimediaServer server, string userID, string root)
             {
-                this.Client = BehindTheGate.Connect(server, userID, new BehindTheGate.Router());
-                Multimedia.MultimediaSession session = (Multimedia.MultimediaSession)MultimediaManagerFactory.GetSingleton(true);
-                session.CoursewaresRootPath = root;
-                object clients = typeof(Multimedia.MultimediaSession).GetField("deviceClients", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(session);
-                clients.GetType().GetMethod("Add").Invoke(clients, new object[] { MultimediaDeviceType.WhiteBoard, this.Client });
+                this.session = BehindTheGate.StartSession(server, userID, s => s.CoursewaresRootPath = root);
+                this.Client = this.session.GetDeviceClient(MultimediaDeviceType.WhiteBoard);
                 this.Connector = new DynamicWhiteBoardConnector(this);
-                this.Connector.SetMultimediaManager(session);
+                this.Connector.SetMultimediaManager(this.session);
                 BlockingCollection<ConnectResult> ended = new BlockingCollection<ConnectResult>();
                 this.Connector.ConnectEnded += (owner, result) => ended.Add(result);
                 this.Connector.BeginConnect("room");
@@ -84,6 +80,8 @@ namespace SOLTADEX.Tests
                 Assert.True(ended.TryTake(out connected, 10000));
                 Assert.Equal(ConnectResult.Succeed, connected);
             }
+
+            private Multimedia.MultimediaSession session;
 
             public MultimediaClient Client { get; private set; }
 
@@ -103,7 +101,7 @@ namespace SOLTADEX.Tests
             public void Close()
             {
                 this.Connector.Dispose();
-                this.Client.Close();
+                this.session.Dispose();
             }
 
             /// <summary>
