@@ -139,7 +139,7 @@ namespace Networking3
             this.CloseConnection(false);
         }
 
-        internal int NextMessageID()
+        private int NextMessageID()
         {
             return Interlocked.Increment(ref this.lastMessageID);
         }
@@ -191,9 +191,12 @@ namespace Networking3
             }
         }
 
-        internal Message QueryServer<T>(int messageType, T contract)
+        /// <summary>
+        /// Queries the user named (null or empty: the server) with a message carrying the contract.
+        /// </summary>
+        internal Message Query<T>(string destUserID, int messageType, T contract)
         {
-            return this.Query(this.messageBuilder.BuildPacketWithContract<T>(new MessageHeader(messageType, this.NextMessageID(), this.CurrentUserID, ""), contract));
+            return this.Query(this.messageBuilder.BuildPacketWithContract<T>(new MessageHeader(messageType, this.NextMessageID(), this.CurrentUserID, destUserID ?? ""), contract));
         }
 
         internal T GetContract<T>(Message message) where T : new()
@@ -240,7 +243,7 @@ namespace Networking3
             ResLogonContract response;
             try
             {
-                response = this.GetContract<ResLogonContract>(this.QueryServer<ReqLogonContract>(this.basicTypes.Logon, logon));
+                response = this.GetContract<ResLogonContract>(this.Query<ReqLogonContract>(null, this.basicTypes.Logon, logon));
             }
             catch
             {

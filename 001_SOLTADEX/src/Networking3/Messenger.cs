@@ -45,9 +45,8 @@ namespace Networking3
             BinaryInformationContract query = new BinaryInformationContract();
             query.InformationType = informationType;
             query.Content = info;
-            int messageID = this.channelClient.NextMessageID();
-            ChannelRequests.Message request = new SOLTADEX.Packets.Sudp.Enterprise.MessageBuilder().BuildPacketWithContract<BinaryInformationContract>(new ChannelRequests.MessageHeader(this.channelClient.GetCustomizeTypes().Request, messageID, this.channelClient.CurrentUserID, destUserID ?? ""), query);
-            return this.channelClient.GetContract<BinaryInformationContract>(this.channelClient.Query(request)).Content;
+            ChannelRequests.Message answer = this.channelClient.Query<BinaryInformationContract>(destUserID, this.channelClient.GetCustomizeTypes().Request, query);
+            return this.channelClient.GetContract<BinaryInformationContract>(answer).Content;
         }
     }
 }

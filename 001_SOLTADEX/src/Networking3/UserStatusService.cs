@@ -16,7 +16,7 @@ namespace Networking3
 
         public bool IsUserOnline(string userID)
         {
-            ChannelRequests.Message answer = this.channelClient.QueryServer<QueryOnlineContract>(this.channelClient.GetBasicTypes().QueryOnline, new QueryOnlineContract(userID));
+            ChannelRequests.Message answer = this.channelClient.Query<QueryOnlineContract>(null, this.channelClient.GetBasicTypes().QueryOnline, new QueryOnlineContract(userID));
             return this.channelClient.GetContract<ResOnlineContract>(answer).Online;
         }
     }
