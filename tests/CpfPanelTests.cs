@@ -124,5 +124,42 @@ namespace SOLTADEX.Tests
                 server.Close();
             }
         }
+
+        [Fact]
+        public void WhiteBoardConnector_ShownInAWindow_ShowsTheShapeAnotherMemberDraws()
+        {
+            IMultimediaServer server = BehindTheGate.StartServer();
+            string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wb" + System.Guid.NewGuid().ToString("N")) + System.IO.Path.DirectorySeparatorChar;
+            WhiteBoardServerTests.Board a = new WhiteBoardServerTests.Board(server, "aa01", root);
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.CoursewaresRootPath = root);
+            SOLTADEX.Linux.WhiteBoardConnector connector = new SOLTADEX.Linux.WhiteBoardConnector();
+            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
+            window.Children.Add(connector);
+            try
+            {
+                window.Show();
+                connector.SetMultimediaManager(b);
+                ConnectResult result = ConnectResult.Timeout;
+                ManualResetEvent ended = new ManualResetEvent(false);
+                connector.ConnectEnded += (owner, r) => { result = r; ended.Set(); };
+                connector.BeginConnect("room");
+                Assert.True(ended.WaitOne(10000));
+                Assert.Equal(ConnectResult.Succeed, result);
+
+                string id = a.Page.NewView(new SOLTADEX.Paint.RectangleView(new System.Drawing.Rectangle(10, 20, 30, 40)));
+                SOLTADEX.Paint.ViewCanvas canvas = connector.whiteBoardPresenter.GetCanvas();
+                Assert.True(a.WaitFor(() => canvas.CurrentPage.GetView(id) != null));
+                Assert.Equal(new System.Drawing.Rectangle(10, 20, 30, 40), canvas.CurrentPage.GetView(id).Bounds);
+                Assert.True(connector.whiteBoardPresenter.IsEnabled);
+            }
+            finally
+            {
+                connector.Disconnect();
+                a.Close();
+                b.Dispose();
+                server.Close();
+                System.IO.Directory.Delete(root, true);
+            }
+        }
     }
 }

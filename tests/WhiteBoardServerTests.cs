@@ -65,7 +65,7 @@ namespace SOLTADEX.Tests
         /// <summary>
         /// A user's whiteboard connector on the board "room", over a manager started behind the gates.
         /// </summary>
-        private class Board : IWhiteBoardPanel
+        internal class Board : IWhiteBoardPanel
         {
             public Board(IMultimediaServer server, string userID, string root)
             {

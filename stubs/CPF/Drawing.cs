@@ -309,6 +309,11 @@ namespace CPF.Drawing
             return ((uint)a << 24) | ((uint)r << 16) | ((uint)g << 8) | b;
         }
 
+        public DrawingContext CreateDrawingContext()
+        {
+            return new DrawingContext();
+        }
+
         /// <summary>Gives write access to the pixels until disposed.</summary>
         public BitmapLock Lock()
         {
@@ -451,9 +456,13 @@ namespace CPF.Drawing
     }
 
     /// <summary>Where a control draws. Only the transform is kept; every drawing call does nothing.</summary>
-    public class DrawingContext
+    public class DrawingContext : IDisposable
     {
         public Matrix Transform { get; set; } = new Matrix();
+
+        public void Dispose()
+        {
+        }
 
         public void DrawImage(Image image, Rect destination, Rect source, float opacity = 1f)
         {

@@ -94,7 +94,10 @@ namespace Multimedia
             this.volumeAmplifyFactor = 1;
             this.desktopZoomCoef = 1f;
             this.videoFactory = new SOLTADEX.Linux.VideoFactory(this);
+            this.ImageConverterFactory = new ImageConversion.ImageConverterFactory();
         }
+
+        public SOLTADEX.Engine.WhiteBoard.IImageConverterFactory ImageConverterFactory { get; set; }
 
         public event CbGeneric<IPEndPoint> ConnectionInterrupted;
 
@@ -1661,7 +1664,7 @@ namespace Multimedia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal IAgileLogger GetLogger()
+        public IAgileLogger GetLogger()
         {
             return this.logger;
         }

@@ -129,6 +129,13 @@ namespace SOLTADEX.Passive
         /// </summary>
         IAgileLogger SoltadexLogger { set; }
 
+        IAgileLogger GetLogger();
+
+        /// <summary>
+        /// Turns courseware files into page images for the whiteboard.
+        /// </summary>
+        SOLTADEX.Engine.WhiteBoard.IImageConverterFactory ImageConverterFactory { get; set; }
+
         bool SecurityLogEnabled { get; set; }
 
 

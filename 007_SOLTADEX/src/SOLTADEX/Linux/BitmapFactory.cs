@@ -59,6 +59,21 @@ namespace IoLu2Ej3bGrqR1Ks2aG
         }
 
         /// <summary>
+        /// Draws a page (pageIndex null: the current one) through the panels' renderer onto a bitmap of pageSize.
+        /// </summary>
+        public static Bitmap CreatePageBitmap(System.Drawing.Size pageSize, ESBasic.CbGeneric<ISysRender, int?> drawPage, int? pageIndex)
+        {
+            Bitmap bitmap = new Bitmap(pageSize.Width, pageSize.Height);
+            using (DrawingContext context = bitmap.CreateDrawingContext())
+            {
+                Rendering.PassiveRenderer renderer = new Rendering.PassiveRenderer();
+                renderer.SetDrawingContext(context);
+                drawPage(renderer, pageIndex);
+            }
+            return bitmap;
+        }
+
+        /// <summary>
         /// Encodes the image as PNG; null for no image.
         /// </summary>
         public static byte[] SoltadexImageToBytes(SoltadexImage image)

@@ -13,16 +13,15 @@ using SOLTADEX.Contracts;
 using SOLTADEX.Paint;
 
 using App.Canvas;
-using App.Connection;
-using App.Courseware;
 using App.Imaging;
 using App.Localization;
 using MainThreadLaunchers;
+using IoLu2Ej3bGrqR1Ks2aG;
 
 using Color = CPF.Drawing.Color;
 using Font = CPF.Drawing.Font;
 using Window = CPF.Controls.Window;
-using RotateAngle = SOLTADEX.Paint.RotateAngle;
+using RotateAngle = SOLTADEX.RotateAngle;
 
 namespace SOLTADEX.Linux
 {
@@ -154,22 +153,27 @@ namespace SOLTADEX.Linux
         private void DynamicConnector_Disconnected(string ownerID, ConnectorDisconnectedType type)
         {
             Disconnected?.Invoke(ownerID, type);
+            disconnected?.Invoke(type);
         }
         private void DynamicConnector_AutoReconnectSucceed(string ownerID)
         {
             AutoReconnectSucceed?.Invoke(ownerID);
+            autoReconnectSucceed?.Invoke();
         }
         private void DynamicConnector_AutoReconnectStart(string ownerID)
         {
             AutoReconnectStart?.Invoke(ownerID);
+            autoReconnectStart?.Invoke();
         }
         private void DynamicConnector_AutoReconnectFailed(string ownerID, ConnectResult result)
         {
             AutoReconnectFailed?.Invoke(ownerID, result);
+            autoReconnectFailed?.Invoke(result);
         }
         private void DynamicConnector_ConnectEnded(string ownerID, ConnectResult result)
         {
             ConnectEnded?.Invoke(ownerID, result);
+            connectEnded?.Invoke(result);
         }
         private void Canvas_DrawFirst(ISysRender render)
         {
@@ -212,6 +216,18 @@ namespace SOLTADEX.Linux
         /// </summary>
         [System.ComponentModel.Category("SOLTADEX") , System.ComponentModel.Description("在AutoReconnect为true的情况下，当自动重连目标多媒体设备失败时，触发该事件。事件参数说明了连接失败的原因。")]
         public event ESBasic.CbGeneric<string, ConnectResult> AutoReconnectFailed;
+
+        // IMultimediaConnector's events carry no owner ID; they are raised with the ones above.
+        private CbGeneric<ConnectResult> connectEnded, autoReconnectFailed;
+        private CbGeneric<ConnectorDisconnectedType> disconnected;
+        private CbGeneric autoReconnectStart, autoReconnectSucceed;
+        event CbGeneric<ConnectResult> IMultimediaConnector.ConnectEnded { add { connectEnded += value; } remove { connectEnded -= value; } }
+        event CbGeneric<ConnectorDisconnectedType> IMultimediaConnector.Disconnected { add { disconnected += value; } remove { disconnected -= value; } }
+        event CbGeneric IMultimediaConnector.AutoReconnectStart { add { autoReconnectStart += value; } remove { autoReconnectStart -= value; } }
+        event CbGeneric IMultimediaConnector.AutoReconnectSucceed { add { autoReconnectSucceed += value; } remove { autoReconnectSucceed -= value; } }
+        event CbGeneric<ConnectResult> IMultimediaConnector.AutoReconnectFailed { add { autoReconnectFailed += value; } remove { autoReconnectFailed -= value; } }
+
+        public int WaitOwnerOnlineSpanInSecs { get; set; }
 
         /// <summary>
         /// 设备主人的UserID
