@@ -451,9 +451,19 @@ namespace CPF.Drawing
     }
 
     /// <summary>Where a control draws. Only the transform is kept; every drawing call does nothing.</summary>
-    public class DrawingContext
+    public class DrawingContext : IDisposable
     {
+        /// <summary>A context drawing on the bitmap (which, drawing doing nothing, stays as it is).</summary>
+        public static DrawingContext FromBitmap(Bitmap bitmap)
+        {
+            return new DrawingContext();
+        }
+
         public Matrix Transform { get; set; } = new Matrix();
+
+        public void Dispose()
+        {
+        }
 
         public void DrawImage(Image image, Rect destination, Rect source, float opacity = 1f)
         {

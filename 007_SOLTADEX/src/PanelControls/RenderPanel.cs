@@ -37,6 +37,23 @@ namespace PanelControls
         public new event CbGeneric<ISysRender> Paint;
         public SoltadexMatrix Matrix { get; set; }
 
+        /// <summary>
+        /// Creates the renderer and the unzoomed matrix and passes the control's mouse, key and
+        /// size events on to the panel's own events.
+        /// </summary>
+        protected override void InitializeComponent()
+        {
+            this.Matrix = new SoltadexMatrix { Scale = 1 };
+            this.passiveRenderer = new PassiveRenderer();
+            base.MouseDown += OnPanelMouseDown;
+            base.MouseUp += OnPanelMouseUp;
+            base.MouseMove += OnPanelMouseMove;
+            base.MouseWheel += OnPanelMouseWheel;
+            base.KeyDown += OnPanelKeyDown;
+            base.KeyUp += OnPanelKeyUp;
+            this.DesiredSizeChanged += (a, b) => RaiseSizeChanged();
+        }
+
         private void OnPanelMouseWheel(object a, CPF.Input.MouseWheelEventArgs b)
         {
             // Only the length of the wheel delta is passed on, so listeners cannot tell scrolling

@@ -31,6 +31,7 @@ namespace SOLTADEX.Passive
             this.maxInterval4DesktopKeyFrame = 10; //10s
 
             this.useOriginImage4Myself = false;
+            this.maxImageLengthInsertWhiteBoard = 1000;
 
             this.checkCameraStateEveryTime = true;
             this._frameDisardedMode = FrameDisardedMode.DiscardAll;           
@@ -216,6 +217,16 @@ namespace SOLTADEX.Passive
         {
             get { return useOriginImage4Myself; }
             set { useOriginImage4Myself = value; }
+        }
+
+        private int maxImageLengthInsertWhiteBoard;
+        /// <summary>
+        /// An image inserted into the whiteboard longer than this on a side is scaled down to it.
+        /// </summary>
+        public int MaxImageLengthInsertWhiteBoard
+        {
+            get { return maxImageLengthInsertWhiteBoard; }
+            set { maxImageLengthInsertWhiteBoard = value; }
         }
 
         private bool checkCameraStateEveryTime;

@@ -52,7 +52,7 @@ namespace App.Canvas
 
             // Rebuilds the tooltip from scratch on every pick, so the style suffixes below never
             // pile up across repeated changes.
-            fontButton.ToolTip = string.Format(
+            ToolButton14.ToolTip = string.Format(
                 ResourceStringLoader.LoadResourceString(57746),
                 isLocked ? ResourceStringLoader.LoadResourceString(57792) : ResourceStringLoader.LoadResourceString(57780),
                 fontPicker.CurrentFont.FontFamily,
@@ -63,26 +63,26 @@ namespace App.Canvas
             // the tooltip without one.
             if (fontPicker.CurrentFont.FontStyle == FontStyles.Regular)
             {
-                fontButton.ToolTip = fontButton.ToolTip?.ToString() + (isLocked ? ResourceStringLoader.LoadResourceString(57828) : ResourceStringLoader.LoadResourceString(57814));
+                ToolButton14.ToolTip = ToolButton14.ToolTip?.ToString() + (isLocked ? ResourceStringLoader.LoadResourceString(57828) : ResourceStringLoader.LoadResourceString(57814));
             }
             if (fontPicker.CurrentFont.FontStyle == FontStyles.Italic)
             {
-                fontButton.ToolTip = fontButton.ToolTip?.ToString() + (isLocked ? ResourceStringLoader.LoadResourceString(57858) : ResourceStringLoader.LoadResourceString(57848));
+                ToolButton14.ToolTip = ToolButton14.ToolTip?.ToString() + (isLocked ? ResourceStringLoader.LoadResourceString(57858) : ResourceStringLoader.LoadResourceString(57848));
             }
             if (fontPicker.CurrentFont.FontStyle == FontStyles.Bold)
             {
-                fontButton.ToolTip = fontButton.ToolTip?.ToString() + (isLocked ? ResourceStringLoader.LoadResourceString(57886) : ResourceStringLoader.LoadResourceString(57876));
+                ToolButton14.ToolTip = ToolButton14.ToolTip?.ToString() + (isLocked ? ResourceStringLoader.LoadResourceString(57886) : ResourceStringLoader.LoadResourceString(57876));
             }
 
-            canvasPanel.Refresh();
-            canvasPanel.Focus();
+            Host.Refresh();
+            Host.Focus();
         }
         #endregion
 
         private async void SaveCurrentPageImage()
         {
             Task<string> pickTask = FileDialogs.PickSaveFile(
-                GetOwnerWindow(),
+                GetParentWindow(),
                 ResourceStringLoader.LoadResourceString(57900),
                 DateTime.Now.Ticks.ToString() + ResourceStringLoader.LoadResourceString(20290));
             // ConfigureAwait(false) lets the rest of this method resume off the UI thread, so the

@@ -24,37 +24,37 @@ namespace App.Canvas
             Thickness itemMargin = (Thickness)ResourceStringLoader.LoadResourceString(10710);
 
             FirstItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10638)), Header = ResourceStringLoader.LoadResourceString(10654) };
-            FirstItem.Commands.Add(clickEvent, (_s, _e) => HOkH4QRaBG(_s, _e));
+            FirstItem.Commands.Add(clickEvent, (_s, _e) => OnCutClicked(_s, _e));
 
             SecondItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10662)), Header = ResourceStringLoader.LoadResourceString(10678) };
-            SecondItem.Commands.Add(clickEvent, (_s, _e) => Y9OHG6vrU5(_s, _e));
+            SecondItem.Commands.Add(clickEvent, (_s, _e) => OnCopyClicked(_s, _e));
 
             ThirdItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10686)), Header = ResourceStringLoader.LoadResourceString(10702) };
-            ThirdItem.Commands.Add(clickEvent, (_s, _e) => atdH23oXtr(_s, _e));
+            ThirdItem.Commands.Add(clickEvent, (_s, _e) => OnPasteClicked(_s, _e));
 
             // Unlike the first three entries, this one also receives the shared margin, so it is
             // built step by step instead of with an initializer.
-            K6ngoxMbo0 = new AppMenuItem();
-            K6ngoxMbo0.Y9uWULHfTu(itemMargin);
-            K6ngoxMbo0.Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10728));
-            K6ngoxMbo0.Header = ResourceStringLoader.LoadResourceString(10744);
-            K6ngoxMbo0.Commands.Add(clickEvent, (_s, _e) => qwUHzlQW2l(_s, _e));
+            FourthItem = new AppMenuItem();
+            FourthItem.Padding = itemMargin;
+            FourthItem.Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10728));
+            FourthItem.Header = ResourceStringLoader.LoadResourceString(10744);
+            FourthItem.Commands.Add(clickEvent, (_s, _e) => OnDeleteClicked(_s, _e));
 
             GroupFirstItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10764)), Header = ResourceStringLoader.LoadResourceString(10784) };
-            GroupFirstItem.Y9uWULHfTu(itemMargin);
-            GroupFirstItem.Commands.Add(clickEvent, (_s, _e) => LUoIK5Lj1k(_s, _e));
+            GroupFirstItem.Padding = itemMargin;
+            GroupFirstItem.Commands.Add(clickEvent, (_s, _e) => OnBringToFrontClicked(_s, _e));
 
             GroupSecondItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10796)), Header = ResourceStringLoader.LoadResourceString(10816) };
-            GroupSecondItem.Y9uWULHfTu(itemMargin);
-            GroupSecondItem.Commands.Add(clickEvent, (_s, _e) => DsmIODANRU(_s, _e));
+            GroupSecondItem.Padding = itemMargin;
+            GroupSecondItem.Commands.Add(clickEvent, (_s, _e) => OnSendToBackClicked(_s, _e));
 
             GroupThirdItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10828)), Header = ResourceStringLoader.LoadResourceString(10848) };
-            GroupThirdItem.Y9uWULHfTu(itemMargin);
-            GroupThirdItem.Commands.Add(clickEvent, (_s, _e) => h3AIZOMZE6(_s, _e));
+            GroupThirdItem.Padding = itemMargin;
+            GroupThirdItem.Commands.Add(clickEvent, (_s, _e) => OnRaiseOneStepClicked(_s, _e));
 
             GroupFourthItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10860)), Header = ResourceStringLoader.LoadResourceString(10880) };
-            GroupFourthItem.Y9uWULHfTu(itemMargin);
-            GroupFourthItem.Commands.Add(clickEvent, (_s, _e) => RTNIvP5Yir(_s, _e));
+            GroupFourthItem.Padding = itemMargin;
+            GroupFourthItem.Commands.Add(clickEvent, (_s, _e) => OnLowerOneStepClicked(_s, _e));
 
             // This group has no command of its own; its four children carry the actions. The
             // children must be created first because the array captures the instances that exist
@@ -66,16 +66,16 @@ namespace App.Canvas
             };
 
             SecondGroupFirstItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(10942) };
-            SecondGroupFirstItem.Y9uWULHfTu(itemMargin);
-            SecondGroupFirstItem.Commands.Add(clickEvent, (_s, _e) => HRhIlnVkmi(_s, _e));
+            SecondGroupFirstItem.Padding = itemMargin;
+            SecondGroupFirstItem.Commands.Add(clickEvent, (_s, _e) => OnRotateRightClicked(_s, _e));
 
             SecondGroupSecondItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(10950) };
-            SecondGroupSecondItem.Y9uWULHfTu(itemMargin);
-            SecondGroupSecondItem.Commands.Add(clickEvent, (_s, _e) => Dv4I74Qobp(_s, _e));
+            SecondGroupSecondItem.Padding = itemMargin;
+            SecondGroupSecondItem.Commands.Add(clickEvent, (_s, _e) => OnRotateHalfTurnClicked(_s, _e));
 
-            fuOg9MSNE1 = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(10960) };
-            fuOg9MSNE1.Y9uWULHfTu(itemMargin);
-            fuOg9MSNE1.Commands.Add(clickEvent, (_s, _e) => Ca0IRWsv9G(_s, _e));
+            SecondGroupThirdItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(10960) };
+            SecondGroupThirdItem.Padding = itemMargin;
+            SecondGroupThirdItem.Commands.Add(clickEvent, (_s, _e) => OnRotateLeftClicked(_s, _e));
 
             // PresenterFor ties this submenu to the page. It is the only item given a Name, so any
             // lookup by that name finds this submenu.
@@ -84,31 +84,31 @@ namespace App.Canvas
                 Name = ResourceStringLoader.LoadResourceString(10892),
                 PresenterFor = this,
                 Header = ResourceStringLoader.LoadResourceString(10934),
-                Items = new UIElement[] { SecondGroupFirstItem, SecondGroupSecondItem, fuOg9MSNE1 }
+                Items = new UIElement[] { SecondGroupFirstItem, SecondGroupSecondItem, SecondGroupThirdItem }
             };
 
             LastItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(10970) };
-            LastItem.Commands.Add(clickEvent, (_s, _e) => wMDILs7UeW(_s, _e));
+            LastItem.Commands.Add(clickEvent, (_s, _e) => OnSetBackImageClicked(_s, _e));
 
             // The order of this array is the order shown on screen. Every item here must already
             // be assigned, or a null reference lands in the menu.
             MainMenu = new ContextMenu()
             {
-                Items = new UIElement[] { FirstItem, SecondItem, ThirdItem, K6ngoxMbo0, GroupItem, SecondGroupItem, LastItem }
+                Items = new UIElement[] { FirstItem, SecondItem, ThirdItem, FourthItem, GroupItem, SecondGroupItem, LastItem }
             };
 
             // The Tag resource 7442 is also used by the last entry of the extra menu, so both
             // items share a tag value.
             StartItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(10982), Tag = ResourceStringLoader.LoadResourceString(7442) };
-            StartItem.Commands.Add(clickEvent, (_s, _e) => ShNIsfJj7l(_s, _e));
+            StartItem.Commands.Add(clickEvent, (_s, _e) => OnLineWidth1Clicked(_s, _e));
 
             // Icon resource 10988 is reused below, once in the secondary menu and once in the
             // extra menu.
             StartNextItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10988)), Header = ResourceStringLoader.LoadResourceString(11008), Tag = ResourceStringLoader.LoadResourceString(11014) };
-            StartNextItem.Commands.Add(clickEvent, (_s, _e) => DTtIqyvbCx(_s, _e));
+            StartNextItem.Commands.Add(clickEvent, (_s, _e) => OnLineWidth2Clicked(_s, _e));
 
             StartLastItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(11020), Tag = ResourceStringLoader.LoadResourceString(7448) };
-            StartLastItem.Commands.Add(clickEvent, (_s, _e) => BegIWV9TbU(_s, _e));
+            StartLastItem.Commands.Add(clickEvent, (_s, _e) => OnLineWidth3Clicked(_s, _e));
 
             // The three small menus all use the same fixed width of 90, so long localized captions
             // have to fit inside it.
@@ -119,30 +119,30 @@ namespace App.Canvas
             };
 
             ThirdMenuFirstItem = new AppMenuItem() { Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10988)), Header = ResourceStringLoader.LoadResourceString(11026) };
-            ThirdMenuFirstItem.Commands.Add(clickEvent, (_s, _e) => OySImU5lcX(_s, _e));
+            ThirdMenuFirstItem.Commands.Add(clickEvent, (_s, _e) => OnDashedLineClicked(_s, _e));
 
-            MaogQUo8x8 = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(11034) };
-            MaogQUo8x8.Commands.Add(clickEvent, (_s, _e) => WITIyt5Kdb(_s, _e));
+            ThirdMenuSecondItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(11034) };
+            ThirdMenuSecondItem.Commands.Add(clickEvent, (_s, _e) => OnSolidLineClicked(_s, _e));
 
             SecondaryMenu = new ContextMenu()
             {
                 Width = 90,
-                Items = new UIElement[] { ThirdMenuFirstItem, MaogQUo8x8 }
+                Items = new UIElement[] { ThirdMenuFirstItem, ThirdMenuSecondItem }
             };
 
             // These items exist only as locals. Once the method returns, they can be reached only
             // through ExtraMenu.Items, unlike the field-backed items above.
             var firstExtraItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(11042), Tag = ResourceStringLoader.LoadResourceString(11052) };
-            firstExtraItem.Commands.Add(clickEvent, (_s, _e) => WagIHKbtyV(_s, _e));
+            firstExtraItem.Commands.Add(clickEvent, (_s, _e) => OnZoomItem1Clicked(_s, _e));
 
             var secondExtraItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(11064), Tag = ResourceStringLoader.LoadResourceString(11074) };
-            secondExtraItem.Commands.Add(clickEvent, (_s, _e) => bx5IIulyOC(_s, _e));
+            secondExtraItem.Commands.Add(clickEvent, (_s, _e) => OnZoomItem2Clicked(_s, _e));
 
             var thirdExtraItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(11084), Tag = ResourceStringLoader.LoadResourceString(11094) };
-            thirdExtraItem.Commands.Add(clickEvent, (_s, _e) => XJvIggrRdF(_s, _e));
+            thirdExtraItem.Commands.Add(clickEvent, (_s, _e) => OnZoomItem3Clicked(_s, _e));
 
             var fourthExtraItem = new AppMenuItem() { Header = ResourceStringLoader.LoadResourceString(3046), Tag = ResourceStringLoader.LoadResourceString(7442), Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10988)) };
-            fourthExtraItem.Commands.Add(clickEvent, (_s, _e) => Qn7ISpdb35(_s, _e));
+            fourthExtraItem.Commands.Add(clickEvent, (_s, _e) => OnZoomItem4Clicked(_s, _e));
 
             ExtraMenu = new ContextMenu()
             {
@@ -151,7 +151,7 @@ namespace App.Canvas
             };
 
             // This call runs last, after all the menus and fields have been assigned.
-            uU3yNXXjcg();
+            InitializeContextMenu();
         }
     }
 }

@@ -82,7 +82,7 @@ namespace App.Canvas {
             set {
                 isExpanded = value;
                 headerPanel.Visibility = ControlExtensions.LUj70phxat(value);
-                CwagDCkMeX.Visibility = ControlExtensions.LUj70phxat(value);
+                Label19.Visibility = ControlExtensions.LUj70phxat(value);
             }
         }
 

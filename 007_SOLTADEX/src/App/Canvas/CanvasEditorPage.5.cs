@@ -27,8 +27,8 @@ namespace App.Canvas
             switch (b)
             {
                 // Some resource ids are reused on purpose within a branch. 11320 is shared by
-                // ThirdItem and SecondMenuSecondItem, and 11564 by SecondMenuThirdItem and
-                // toolButton9, so each pair shows the same text.
+                // ThirdItem and Label23, and 11564 by Label21 and
+                // ToolButton09, so each pair shows the same text.
                 case true:
                     FirstItem.Header = ResourceStringLoader.LoadResourceString(11298);
                     SecondItem.Header = ResourceStringLoader.LoadResourceString(11308);
@@ -41,38 +41,38 @@ namespace App.Canvas
                     GroupFourthItem.Header = ResourceStringLoader.LoadResourceString(11432);
                     SecondGroupItem.Header = ResourceStringLoader.LoadResourceString(11458);
                     LastItem.Header = ResourceStringLoader.LoadResourceString(11474);
-                    SecondMenuFirstItem.Header = ResourceStringLoader.LoadResourceString(11516);
-                    SecondMenuSecondItem.Header = ResourceStringLoader.LoadResourceString(11320);
-                    SecondMenuThirdItem.Header = ResourceStringLoader.LoadResourceString(11564);
-                    SecondMenuFourthItem.Header = ResourceStringLoader.LoadResourceString(11592);
-                    SecondMenuFifthItem.Header = ResourceStringLoader.LoadResourceString(11616);
-                    SecondMenuSixthItem.Header = ResourceStringLoader.LoadResourceString(11648);
+                    Label22.Header = ResourceStringLoader.LoadResourceString(11516);
+                    Label23.Header = ResourceStringLoader.LoadResourceString(11320);
+                    Label21.Header = ResourceStringLoader.LoadResourceString(11564);
+                    Label24.Header = ResourceStringLoader.LoadResourceString(11592);
+                    Label25.Header = ResourceStringLoader.LoadResourceString(11616);
+                    Label19.Header = ResourceStringLoader.LoadResourceString(11648);
                     headerPanel.Header = ResourceStringLoader.LoadResourceString(11668);
-                    toolButton1.ToolTip = ResourceStringLoader.LoadResourceString(11710);
-                    toolButton2.ToolTip = ResourceStringLoader.LoadResourceString(11722);
-                    toolButton3.ToolTip = ResourceStringLoader.LoadResourceString(11736);
-                    toolButton4.ToolTip = ResourceStringLoader.LoadResourceString(11764);
-                    toolButton5.ToolTip = ResourceStringLoader.LoadResourceString(11786);
-                    toolButton6.ToolTip = ResourceStringLoader.LoadResourceString(11804);
-                    toolButton7.ToolTip = ResourceStringLoader.LoadResourceString(11824);
-                    toolButton8.ToolTip = ResourceStringLoader.LoadResourceString(11836);
-                    toolButton9.ToolTip = ResourceStringLoader.LoadResourceString(11564);
-                    toolButton10.ToolTip = ResourceStringLoader.LoadResourceString(11850);
-                    toolButton11.ToolTip = ResourceStringLoader.LoadResourceString(11880);
+                    ToolButton01.ToolTip = ResourceStringLoader.LoadResourceString(11710);
+                    ToolButton02.ToolTip = ResourceStringLoader.LoadResourceString(11722);
+                    ToolButton03.ToolTip = ResourceStringLoader.LoadResourceString(11736);
+                    ToolButton04.ToolTip = ResourceStringLoader.LoadResourceString(11764);
+                    ToolButton05.ToolTip = ResourceStringLoader.LoadResourceString(11786);
+                    ToolButton06.ToolTip = ResourceStringLoader.LoadResourceString(11804);
+                    ToolButton07.ToolTip = ResourceStringLoader.LoadResourceString(11824);
+                    ToolButton08.ToolTip = ResourceStringLoader.LoadResourceString(11836);
+                    ToolButton09.ToolTip = ResourceStringLoader.LoadResourceString(11564);
+                    ToolButton10.ToolTip = ResourceStringLoader.LoadResourceString(11850);
+                    ToolButton11.ToolTip = ResourceStringLoader.LoadResourceString(11880);
                     primaryButton.ToolTip = ResourceStringLoader.LoadResourceString(11910);
                     secondaryButton.ToolTip = ResourceStringLoader.LoadResourceString(11944);
-                    toolButton12.ToolTip = ResourceStringLoader.LoadResourceString(11996);
-                    toolButton13.ToolTip = ResourceStringLoader.LoadResourceString(12048);
-                    toolButton14.ToolTip = ResourceStringLoader.LoadResourceString(12072);
+                    ToolButton14.ToolTip = ResourceStringLoader.LoadResourceString(11996);
+                    ToolButton15.ToolTip = ResourceStringLoader.LoadResourceString(12048);
+                    ToolButton16.ToolTip = ResourceStringLoader.LoadResourceString(12072);
                     ThirdMenuFirstItem.Header = ResourceStringLoader.LoadResourceString(12116);
                     ThirdMenuSecondItem.Header = ResourceStringLoader.LoadResourceString(12140);
-                    toolButton15.ToolTip = ResourceStringLoader.LoadResourceString(12166);
+                    ToolButton17.ToolTip = ResourceStringLoader.LoadResourceString(12166);
                     StartItem.Header = ResourceStringLoader.LoadResourceString(12190);
                     StartNextItem.Header = ResourceStringLoader.LoadResourceString(12210);
                     StartLastItem.Header = ResourceStringLoader.LoadResourceString(12226);
                     break;
                 // The unlocked branch reuses ids the same way: 10702 for ThirdItem and
-                // SecondMenuSecondItem, and 11230 for SecondMenuThirdItem and toolButton9. If one
+                // Label23, and 11230 for Label21 and ToolButton09. If one
                 // member of a pair changes, check whether the other should change with it.
                 default:
                     FirstItem.Header = ResourceStringLoader.LoadResourceString(10654);
@@ -85,36 +85,36 @@ namespace App.Canvas
                     GroupThirdItem.Header = ResourceStringLoader.LoadResourceString(10848);
                     GroupFourthItem.Header = ResourceStringLoader.LoadResourceString(10880);
                     SecondGroupItem.Header = ResourceStringLoader.LoadResourceString(10934);
-                    // The order differs from the locked branch, since SecondMenuSecondItem comes
+                    // The order differs from the locked branch, since Label23 comes
                     // before LastItem here. The order has no effect because each assignment is
                     // independent.
-                    SecondMenuSecondItem.Header = ResourceStringLoader.LoadResourceString(10702);
+                    Label23.Header = ResourceStringLoader.LoadResourceString(10702);
                     LastItem.Header = ResourceStringLoader.LoadResourceString(10970);
-                    SecondMenuFirstItem.Header = ResourceStringLoader.LoadResourceString(11242);
-                    SecondMenuThirdItem.Header = ResourceStringLoader.LoadResourceString(11230);
-                    SecondMenuFourthItem.Header = ResourceStringLoader.LoadResourceString(11254);
-                    SecondMenuFifthItem.Header = ResourceStringLoader.LoadResourceString(11286);
-                    SecondMenuSixthItem.Header = ResourceStringLoader.LoadResourceString(11166);
+                    Label22.Header = ResourceStringLoader.LoadResourceString(11242);
+                    Label21.Header = ResourceStringLoader.LoadResourceString(11230);
+                    Label24.Header = ResourceStringLoader.LoadResourceString(11254);
+                    Label25.Header = ResourceStringLoader.LoadResourceString(11286);
+                    Label19.Header = ResourceStringLoader.LoadResourceString(11166);
                     headerPanel.Header = ResourceStringLoader.LoadResourceString(11198);
-                    toolButton1.ToolTip = ResourceStringLoader.LoadResourceString(12246);
-                    toolButton2.ToolTip = ResourceStringLoader.LoadResourceString(12254);
-                    toolButton3.ToolTip = ResourceStringLoader.LoadResourceString(12262);
-                    toolButton4.ToolTip = ResourceStringLoader.LoadResourceString(12272);
-                    toolButton5.ToolTip = ResourceStringLoader.LoadResourceString(12280);
-                    toolButton6.ToolTip = ResourceStringLoader.LoadResourceString(12288);
-                    toolButton7.ToolTip = ResourceStringLoader.LoadResourceString(12298);
-                    toolButton8.ToolTip = ResourceStringLoader.LoadResourceString(12308);
-                    toolButton9.ToolTip = ResourceStringLoader.LoadResourceString(11230);
-                    toolButton10.ToolTip = ResourceStringLoader.LoadResourceString(12320);
-                    toolButton11.ToolTip = ResourceStringLoader.LoadResourceString(12330);
+                    ToolButton01.ToolTip = ResourceStringLoader.LoadResourceString(12246);
+                    ToolButton02.ToolTip = ResourceStringLoader.LoadResourceString(12254);
+                    ToolButton03.ToolTip = ResourceStringLoader.LoadResourceString(12262);
+                    ToolButton04.ToolTip = ResourceStringLoader.LoadResourceString(12272);
+                    ToolButton05.ToolTip = ResourceStringLoader.LoadResourceString(12280);
+                    ToolButton06.ToolTip = ResourceStringLoader.LoadResourceString(12288);
+                    ToolButton07.ToolTip = ResourceStringLoader.LoadResourceString(12298);
+                    ToolButton08.ToolTip = ResourceStringLoader.LoadResourceString(12308);
+                    ToolButton09.ToolTip = ResourceStringLoader.LoadResourceString(11230);
+                    ToolButton10.ToolTip = ResourceStringLoader.LoadResourceString(12320);
+                    ToolButton11.ToolTip = ResourceStringLoader.LoadResourceString(12330);
                     primaryButton.ToolTip = ResourceStringLoader.LoadResourceString(12338);
                     secondaryButton.ToolTip = ResourceStringLoader.LoadResourceString(12354);
-                    toolButton12.ToolTip = ResourceStringLoader.LoadResourceString(12372);
-                    toolButton13.ToolTip = ResourceStringLoader.LoadResourceString(12414);
-                    toolButton14.ToolTip = ResourceStringLoader.LoadResourceString(12426);
+                    ToolButton14.ToolTip = ResourceStringLoader.LoadResourceString(12372);
+                    ToolButton15.ToolTip = ResourceStringLoader.LoadResourceString(12414);
+                    ToolButton16.ToolTip = ResourceStringLoader.LoadResourceString(12426);
                     ThirdMenuFirstItem.Header = ResourceStringLoader.LoadResourceString(11026);
                     ThirdMenuSecondItem.Header = ResourceStringLoader.LoadResourceString(11034);
-                    toolButton15.ToolTip = ResourceStringLoader.LoadResourceString(12438);
+                    ToolButton17.ToolTip = ResourceStringLoader.LoadResourceString(12438);
                     StartItem.Header = ResourceStringLoader.LoadResourceString(10982);
                     StartNextItem.Header = ResourceStringLoader.LoadResourceString(11008);
                     StartLastItem.Header = ResourceStringLoader.LoadResourceString(11020);
@@ -128,7 +128,7 @@ namespace App.Canvas
         /// <returns>右键菜单</returns>
         public CPF.Controls.ContextMenu GetContextMenu()
         {
-            return contextMenu;
+            return ContextMenu02;
         }
 
         /// <summary>
@@ -154,12 +154,12 @@ namespace App.Canvas
             // The canvas must be built before the handlers below are attached. Every tool,
             // alignment and laser method on this page dereferences canvas, so they must not run
             // before this line.
-            canvas = new SOLTADEX.Paint.ViewCanvas(drawingPanel);
+            canvas = new SOLTADEX.Paint.ViewCanvas(Host);
             // A right-click on a shape routes to OnViewContextMenuRequested, which opens MainMenu.
             canvas.CallViewContextMenu +=
                 new ESBasic.CbGeneric<System.Drawing.Point, SOLTADEX.Paint.IView>(OnViewContextMenuRequested);
             // A right-click on empty space routes to OnBlankContextMenuRequested, which opens
-            // contextMenu. The two handlers are attached separately so each case gets its own
+            // ContextMenu02. The two handlers are attached separately so each case gets its own
             // menu.
             canvas.CallBlankContextMenu +=
                 new ESBasic.CbGeneric<System.Drawing.Point>(OnBlankContextMenuRequested);
@@ -186,7 +186,7 @@ namespace App.Canvas
         private void OnBlankContextMenuRequested(System.Drawing.Point point)
         {
             // The click point is not used, so placement is left to the menu itself.
-            contextMenu.IsOpen = true;
+            ContextMenu02.IsOpen = true;
         }
 
         #region 点击事件函数
@@ -260,9 +260,9 @@ namespace App.Canvas
         /// </summary>
         private void ClearPendingPoint()
         {            
-            // A null position is passed on to PickPointAsync as is. Its result is not awaited, so
+            // A null position is passed on to InsertImage as is. Its result is not awaited, so
             // this method returns before that call finishes.
-            PickPointAsync(null);
+            InsertImage(null);
         }
 
         /// <summary>

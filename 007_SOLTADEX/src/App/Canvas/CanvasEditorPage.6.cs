@@ -107,7 +107,7 @@ SetLineDashMode(true);
 		{
 // The two dash entries are set to opposite states, so exactly one of them stays checked.
 ThirdMenuFirstItem.IsChecked = !flag;
-MaogQUo8x8.IsChecked = flag;
+ThirdMenuSecondItem.IsChecked = flag;
 
 canvas.SetLineDash(flag);
 		}
@@ -213,7 +213,7 @@ canvas.SetScacle(scale);
 
 		private void ShowPointPicker()
 		{
-var bmp = PickPointAsync(null);
+var bmp = InsertImage(null);
         }
 
 		private void SetBackImageFromSelection()
@@ -263,7 +263,7 @@ this.SelectCurveTool();
 
 		private void HandleTenthCommand(CPF.CpfObject sender, object e)
 		{
-this.SelectPolygonTool();
+this.SelectElbowTool();
 		}
 
 		private void HandleNinthCommand(CPF.CpfObject sender, object e)
@@ -300,6 +300,12 @@ if (readOnlyChangedCallback != null)
     readOnlyChangedCallback();
 		}
 
+		private void RunToolCommand()
+		{
+if (dismissedHandlers != null)
+    dismissedHandlers();
+		}
+
 		private void HandleFirstCommand(CPF.CpfObject sender, object e)
 		{
 this.SelectLineTool();
@@ -307,12 +313,12 @@ this.SelectLineTool();
 
 		private void OnProcessQueueRequested(CPF.CpfObject sender, object e)
 		{
-this.ProcessQueuedEditsAsync();
+this.SelectLineColor(sender, null);
 		}
 
 		private void OnReloadSettingsRequested(CPF.CpfObject sender, object e)
 		{
-this.ReloadSettings();
+this.UpdateFillColor();
 		}
 
 	#pragma warning restore CS1591

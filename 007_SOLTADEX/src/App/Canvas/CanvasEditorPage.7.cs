@@ -10,6 +10,7 @@ using App.Localization;
 using Dialogs;
 using Extensions;
 using ColorPalette;
+using IoLu2Ej3bGrqR1Ks2aG;
 
 
 namespace App.Canvas
@@ -19,7 +20,7 @@ namespace App.Canvas
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnRefreshRequested(CpfObject A_0, object A_1)
         {
-            RunPendingOperations();
+            ChangeTextFont();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -193,7 +194,7 @@ namespace App.Canvas
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnContentChanged(CpfObject A_0, object A_1)
         {
-            RaiseContentChanged();
+            RaiseReadOnlyChanged();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -236,7 +237,7 @@ namespace App.Canvas
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnBackgroundRefreshClicked(CpfObject A_0, object A_1)
         {
-            StartBackgroundRefresh();
+            SaveCurrentPageImage();
         }
 
         /// <summary>

@@ -133,6 +133,39 @@ namespace IoLu2Ej3bGrqR1Ks2aG
         }
 
         /// <summary>
+        /// Draws the page (its background and shapes) into a bitmap the size of its boundary.
+        /// </summary>
+        public static Bitmap CreateFromPage(SOLTADEX.Paint.Page page)
+        {
+            System.Drawing.Rectangle bounds = page.GetBoundary();
+            Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height);
+            using (DrawingContext context = DrawingContext.FromBitmap(bitmap))
+            {
+                context.Transform = new Matrix { OffsetX = -bounds.X, OffsetY = -bounds.Y };
+                Rendering.PassiveRenderer renderer = new Rendering.PassiveRenderer();
+                renderer.SetDrawingContext(context);
+                page.Draw(renderer);
+            }
+            return bitmap;
+        }
+
+        /// <summary>
+        /// Returns a copy scaled so that its longer side is maxLength, keeping the aspect ratio.
+        /// </summary>
+        public static Image ScaleToMaxLength(Image image, int maxLength)
+        {
+            float scale = (float)maxLength / Math.Max(image.Width, image.Height);
+            int width = Math.Max(1, (int)(image.Width * scale));
+            int height = Math.Max(1, (int)(image.Height * scale));
+            Bitmap result = new Bitmap(width, height);
+            using (DrawingContext context = DrawingContext.FromBitmap(result))
+            {
+                context.DrawImage(image, new Rect(0, 0, width, height), new Rect(0, 0, image.Width, image.Height));
+            }
+            return result;
+        }
+
+        /// <summary>
         /// The CPF pointer shape for the cursor; diagonal sizing uses the corner shapes.
         /// </summary>
         public static CPF.Cursor ToCursor(SoltadexCursor cursor)
