@@ -313,21 +313,21 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
         m_imgFactory = converterFactory ?? new EmptyImageConverterFactory();
         m_logger = logger;
 
-        m_canvas.OnZI1ylgb6(new CbGeneric(AddPage));
-        m_canvas.wdgINuPoj5(new CbGeneric(RemoveCurrentPage));
-        m_canvas.eGhIdowyji(new CbGeneric(OnUploadRequested));
-        m_canvas.ssZIh13NLh(new CbGeneric(OnCanvasNotification));
-        m_canvas.lQGItJvgdO(new CbGeneric(OnCanvasRequest));
+        m_canvas.AddHandler(new CbGeneric(AddPage));
+        m_canvas.AddWatcher(new CbGeneric(RemoveCurrentPage));
+        m_canvas.AddObserver(new CbGeneric(OnUploadRequested));
+        m_canvas.AddSubscriber(new CbGeneric(OnCanvasNotification));
+        m_canvas.AddListener(new CbGeneric(OnCanvasRequest));
         m_canvas.Toggled += new CbGeneric(OnCanvasToggled);
 
-        m_uploadMenuItem = m_canvas.OiPgcDfW3P;
-        m_coursewareMenuItem = m_canvas.IpggnwsKg0;
-        m_deleteMenuItem = m_canvas.e17gan83sF;
-        m_closeMenuItem = m_canvas.V6NgXrHLcD;
+        m_uploadMenuItem = m_canvas.Label15;
+        m_coursewareMenuItem = m_canvas.Label16;
+        m_deleteMenuItem = m_canvas.Label17;
+        m_closeMenuItem = m_canvas.Label18;
 
-        m_canvas.OiPgcDfW3P.Visibility = Visibility.Visible;
-        m_canvas.IpggnwsKg0.Visibility = Visibility.Visible;
-        m_canvas.e17gan83sF.Visibility = Visibility.Visible;
+        m_canvas.Label15.Visibility = Visibility.Visible;
+        m_canvas.Label16.Visibility = Visibility.Visible;
+        m_canvas.Label17.Visibility = Visibility.Visible;
         m_closeMenuItem.Visibility = Visibility.Collapsed;
 
         m_transferManager.BeforInitialize();
@@ -824,7 +824,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     private void DoRefreshCoursewareMenu()
     {
-        m_canvas.uU3yNXXjcg();
+        m_canvas.InitializeContextMenu();
         ContextMenu contextMenu = m_canvas.GetContextMenu();
         // Items 1 and 2 of the canvas menu must be the show and delete submenus. The "none" entry
         // is added before the early returns, so it is always offered.

@@ -647,7 +647,7 @@ namespace SOLTADEX.Linux
         {
             // This blocks the calling thread on the async picker until it completes. It returns
             // null while disconnected.
-            return dynamicConnector.Connected ? this.whiteBoardPresenter.PickPointAsync(null).Result : null;
+            return dynamicConnector.Connected ? this.whiteBoardPresenter.InsertImage(null).Result : null;
         }
        
         /// <summary>
