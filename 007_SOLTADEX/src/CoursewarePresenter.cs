@@ -11,6 +11,7 @@ using SOLTADEX.Contracts;
 using SOLTADEX.CoursewareTransfer.Passive;
 using SOLTADEX.Passive;
 using SOLTADEX.Passive.WhiteBoard;
+using SOLTADEX.Engine.WhiteBoard;
 using App.Canvas;
 using App.Localization;
 using CoursewareTransferPresentation;
@@ -58,6 +59,12 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
     bool m_editorVisible;
     bool m_manageEnabled;
     bool m_initialized;
+
+    public CoursewarePresenter()
+    {
+        m_transferManager = new CoursewareTransferManager();
+        m_imageConvertManager = new ImageConvertManager();
+    }
 
     protected override void InitializeComponent()
     {
@@ -333,6 +340,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
         m_transferManager.BeforInitialize();
         m_transferManager.SynchronizeCompleted += new CbGeneric<string, bool, bool>(OnSynchronizeCompleted);
         m_imageConvertManager.Initialzie(m_progressOverlay, m_imgFactory, m_logger);
+        m_imageConvertManager.ConvertCompleted += new CbGeneric<string, bool>(OnTransferCompleted);
 
         // Setting these again now that the canvas and menu items exist applies any values that
         // were set before Initialize.
@@ -469,7 +477,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
         UploadFile(fileName);
     }
 
-    private async void DeleteCourseware(object sender, EventArgs e)
+    public async void DeleteCourseware(string fileName)
     {
         try
         {
@@ -477,11 +485,9 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             {
                 return;
             }
-            MenuItem menuItem = (MenuItem)sender;
-            CoursewareItem file = (CoursewareItem)menuItem.Tag;
             CurrentCoursewareFileInfo current = new CurrentCoursewareFileInfo(m_work.GetTag(1));
             // The file being shown cannot be deleted.
-            if (current.FileNameOrUrl == file.FileName)
+            if (current.FileNameOrUrl == fileName)
             {
                 string inUse = m_isEnglish ? ResourceStringLoader.LoadResourceString(56970) : ResourceStringLoader.LoadResourceString(56940);
                 MessageBox.Show(inUse, null, null);
@@ -489,8 +495,8 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             }
 
             string question = m_isEnglish
-                ? string.Format(ResourceStringLoader.LoadResourceString(57066), file.FileName)
-                : string.Format(ResourceStringLoader.LoadResourceString(57030), file.FileName);
+                ? string.Format(ResourceStringLoader.LoadResourceString(57066), fileName)
+                : string.Format(ResourceStringLoader.LoadResourceString(57030), fileName);
             object result = await MessageBox.Show(question, null, null).ConfigureAwait(true);
             if (result == null)
             {
@@ -499,7 +505,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
             // The local copy is deleted before tag 0 is checked, so it is removed even if there is
             // no shared list to update.
-            DeleteLocalFile(file.FileName);
+            DeleteLocalFile(fileName);
             string tag = m_work.GetTag(0);
             if (tag == null)
             {
@@ -509,7 +515,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             List<CoursewareItem> list = new List<CoursewareItem>();
             for (int i = 0; i < cs.Items.Count; i++)
             {
-                if (cs.Items[i].FileName != file.FileName)
+                if (cs.Items[i].FileName != fileName)
                 {
                     list.Add(cs.Items[i]);
                 }
@@ -519,8 +525,8 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             m_work.SetTag(0, remaining.Serialize());
 
             string done = m_isEnglish
-                ? string.Format(ResourceStringLoader.LoadResourceString(25558), file.FileName)
-                : string.Format(ResourceStringLoader.LoadResourceString(25530), file.FileName);
+                ? string.Format(ResourceStringLoader.LoadResourceString(25558), fileName)
+                : string.Format(ResourceStringLoader.LoadResourceString(25530), fileName);
             MessageBox.Show(done, null, null);
         }
         catch (Exception exception)
@@ -725,6 +731,12 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
         }
     }
 
+    public bool IsLoadingCoursewareImage()
+    {
+        // ShowInServer is set while the page images of the shown file are being loaded.
+        return m_status == ConnectionStatus.ShowInServer;
+    }
+
     public void DetachWork()
     {
         m_work = null;
@@ -880,7 +892,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     private void OnDeleteMenuItemMouseDown(object sender, CPF.Input.MouseButtonEventArgs e)
     {
-        DeleteCourseware(sender, null);
+        DeleteCourseware(((CoursewareItem)((MenuItem)sender).Tag).FileName);
     }
 
     private void OnNoneMenuItemMouseDown(object sender, CPF.RoutedEventArgs e)
@@ -905,7 +917,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             return null;
         }
         Coursewares coursewares = Coursewares.Deserialize(tagString);
-        return coursewares.Items;
+        return new List<CoursewareItem>(coursewares.Items);
     }
 
     private string GetFileStorePath()

@@ -111,6 +111,23 @@ namespace ESBasic.Helpers
         }
     }
 
+    public static class PublicHelper
+    {
+        /// <summary>A byte count for people: 512B, 1.5K, 2.25M, 1G...</summary>
+        public static string GetSizeString(ulong size)
+        {
+            string[] units = { "B", "K", "M", "G", "T" };
+            double value = size;
+            int unit = 0;
+            while (value >= 1024 && unit < units.Length - 1)
+            {
+                value /= 1024;
+                unit++;
+            }
+            return value.ToString("0.##", CultureInfo.InvariantCulture) + units[unit];
+        }
+    }
+
     public static class TypeHelper
     {
         /// <summary>The type's name without its namespace, with its generic arguments.</summary>

@@ -44,7 +44,7 @@ namespace SOLTADEX.Linux
             set 
             {
                 this.whiteBoardPresenter.SetParentWindow(value);
-                this.coursewarePresenter.SetParentWindow(value);
+                this.coursewarePresenter.OwnerWindow = value;
                 if (value != null)
                 {
                     ((View)value).LoadStyleFile(ResourceStringLoader.LoadResourceString(4030), false);
@@ -141,7 +141,7 @@ namespace SOLTADEX.Linux
             // The dynamic connector is disposed when the hosting window starts closing. The
             // Dispose method of this control leaves it alone.
             window.Closing += this.ParentWindow_Closing;
-            this.coursewarePresenter.AddConnectionStatusChangedHandler(new CbGeneric<string, ConnectionStatus>(this.CoursewarePresenter_ConnectionStatusChanged));
+            this.coursewarePresenter.StatusChanged += new CbGeneric<string, ConnectionStatus>(this.CoursewarePresenter_ConnectionStatusChanged);
             // The canvas starts disabled. It is enabled only through ChangeWhiteBoardState, which
             // runs once a page is loaded or the connection status changes.
             this.whiteBoardPresenter.IsEnabled = false;
@@ -177,10 +177,10 @@ namespace SOLTADEX.Linux
         }
         private void CoursewarePresenter_ConnectionStatusChanged(string id, ConnectionStatus status)
         {
-            // The canvas is enabled only while the courseware channel is Disconnected or
-            // Reconnecting and the whiteboard connector itself is connected. Passing a null page
-            // keeps the current page and only recomputes the page boundary.
-            ChangeWhiteBoardState(null, (status == ConnectionStatus.Disconnected || status == ConnectionStatus.Reconnecting) && dynamicConnector.Connected);
+            // The canvas is enabled only while the courseware bar is at rest (a file shown or none,
+            // or an upload ended) and the whiteboard connector itself is connected. Passing a null
+            // page keeps the current page and only recomputes the page boundary.
+            ChangeWhiteBoardState(null, (status == ConnectionStatus.ShowInLocal || status == ConnectionStatus.Uploaded) && dynamicConnector.Connected);
         }
         /// <summary>
         /// 当连接目标多媒体设备的尝试（由BeginConnect发起）结束时，触发此事件。事件参数说明了连接的结果。
@@ -367,8 +367,8 @@ namespace SOLTADEX.Linux
         [System.ComponentModel.Category("SOLTADEX") , System.ComponentModel.Description("是否为管理员身份。管理员的特殊权限：上传课件、打开课件、删除课件、翻页等。")]
         public bool IsManager
         {
-            get { return this.coursewarePresenter.IsManager; }
-            set { this.coursewarePresenter.IsManager = value; }
+            get { return this.coursewarePresenter.ManageEnabled; }
+            set { this.coursewarePresenter.ManageEnabled = value; }
         }
 
         /// <summary>
@@ -377,8 +377,8 @@ namespace SOLTADEX.Linux
         [System.ComponentModel.Category("SOLTADEX") , System.ComponentModel.Description("是否需要开启课件功能（前提当IsManager为true时该属性才有效。）？如果不开启课件功能，则Manager只有新建页/删除页 的功能。")]
         public bool CoursewareEnabled
         {
-            get { return this.coursewarePresenter.CoursewareEnabled; }
-            set { this.coursewarePresenter.CoursewareEnabled = value; }
+            get { return this.coursewarePresenter.EditorVisible; }
+            set { this.coursewarePresenter.EditorVisible = value; }
         }
         
         /// <summary>
@@ -411,8 +411,8 @@ namespace SOLTADEX.Linux
         [System.ComponentModel.Category("SOLTADEX") , System.ComponentModel.Description("加载课件时，是否将白板页的尺寸自动设定为课件图的尺寸。")]
         public bool AutoAdaptiveCoursewareImageSize
         {
-            get { return this.coursewarePresenter.AutoAdaptiveCoursewareImageSize; }
-            set { this.coursewarePresenter.AutoAdaptiveCoursewareImageSize = value; }
+            get { return this.coursewarePresenter.FitBoundaryToImage; }
+            set { this.coursewarePresenter.FitBoundaryToImage = value; }
         }
 
         /// <summary>
@@ -429,7 +429,7 @@ namespace SOLTADEX.Linux
             set
             {
                 this.whiteBoardPresenter.ApplyLocalization(value);
-                this.coursewarePresenter.SetMenuEn(value);
+                this.coursewarePresenter.IsEnglish = value;
             }
         }
 
@@ -532,7 +532,7 @@ namespace SOLTADEX.Linux
                 lazyLoadCoursewareImage = value;
                 // The local field and the presenter are written together, so the getter reflects
                 // what the presenter was given.
-                this.coursewarePresenter.LazyLoadCoursewareImage = value;
+                this.coursewarePresenter.LazyLoading = value;
             }
         }
 
@@ -731,35 +731,35 @@ namespace SOLTADEX.Linux
 
         public void UploadCourseware()
         {
-            this.coursewarePresenter.UploadCourseware();
+            this.coursewarePresenter.SelectAndUploadFile();
         }
 
         /// <param name="coursewareFilePath"></param>
         public void UploadCourseware(string coursewareFilePath)
         {
-            this.coursewarePresenter.UploadCourseware(coursewareFilePath);
+            this.coursewarePresenter.UploadFile(coursewareFilePath);
         }
         
         public List<CoursewareItem> GetCoursewares()
         {
-            return this.coursewarePresenter.GetCoursewares();
+            return this.coursewarePresenter.GetCurCoursewareItem();
         }
 
         /// <param name="coursewareFileName"></param>
         public void OpenCourseware(string coursewareFileName)
         {
-            this.coursewarePresenter.OpenCourseware(coursewareFileName);
+            this.coursewarePresenter.ShowCourseware(coursewareFileName);
         }
 
         /// <param name="coursewareUrl"></param>
         public void OpenCoursewareFromUrl(string coursewareUrl)
         {
-            this.coursewarePresenter.OpenCoursewareFromUrl(coursewareUrl);
+            this.coursewarePresenter.ShowUrlCourseware(coursewareUrl);
         }
 
         public void CloseCurrentCourseware()
         {
-            this.coursewarePresenter.CloseCurrentCourseware();
+            this.coursewarePresenter.CloseCourseware();
         }
 
         /// <param name="coursewareFileName"></param>
@@ -780,11 +780,11 @@ namespace SOLTADEX.Linux
         {
             add
             {
-                this.coursewarePresenter.CoursewareOpened += value;
+                this.coursewarePresenter.ImplementStatusEvent += value;
             }
             remove
             {
-                this.coursewarePresenter.CoursewareOpened -= value;
+                this.coursewarePresenter.ImplementStatusEvent -= value;
             }
         }
 
@@ -858,7 +858,7 @@ namespace SOLTADEX.Linux
             this.whiteBoardPresenter.Invalidate();
         }
 
-        public bool CoursewareUsed => this.coursewarePresenter.IsCoursewareUsed;
+        public bool CoursewareUsed => this.coursewarePresenter.HasCourseware;
 
         public WorkSpaceDevice WorkSpaceDevice => this.whiteBoardPresenter.GetCanvas().WorkSpaceDevice;
 
@@ -867,12 +867,12 @@ namespace SOLTADEX.Linux
         /// <param name="msg"></param>
         public void DisplayErrorMessage(string msg)
         {
-            this.coursewarePresenter.DisplayErrorMessage(msg);
+            this.coursewarePresenter.ShowError(msg);
         }
 
         public void ClearWork()
         {
-            this.coursewarePresenter.ClearWork();
+            this.coursewarePresenter.DetachWork();
         }
 
         public void Initialize4CoursewarePanel()
@@ -889,7 +889,7 @@ namespace SOLTADEX.Linux
         {
             // The current user ID comes from the shared manager, not from OwnerID, which is the
             // whiteboard owner's ID.
-            this.coursewarePresenter.SetWork(MultimediaManagerFactory.GetSingleton().CurrentUserID, roomID, work);
+            this.coursewarePresenter.Attach(MultimediaManagerFactory.GetSingleton().CurrentUserID, roomID, work);
         }
 
         public void Dispose()

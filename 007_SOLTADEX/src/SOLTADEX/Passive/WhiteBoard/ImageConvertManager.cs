@@ -7,6 +7,7 @@ using ESBasic.Helpers;
 using ESBasic.Loggers;
 using SOLTADEX.Contracts;
 using SOLTADEX.Passive;
+using SOLTADEX.Engine.WhiteBoard;
 using SOLTADEX.Config;
 
 namespace SOLTADEX.Passive.WhiteBoard
