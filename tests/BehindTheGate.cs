@@ -64,6 +64,15 @@ namespace SOLTADEX.Tests
         }
 
         /// <summary>
+        /// Makes the session the process's manager (MultimediaManagerFactory.GetSingleton()), as the
+        /// program's Initialize on that manager leaves it.
+        /// </summary>
+        public static void Share(Multimedia.MultimediaSession session)
+        {
+            typeof(MultimediaManagerFactory).GetField("multimediaManager", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, session);
+        }
+
+        /// <summary>
         /// The web bridge as Initialize(port) leaves it once its listener's licence check has passed:
         /// the listener accepting (TcpConnectionBase.Initialize), the sender and the page's session made.
         /// </summary>

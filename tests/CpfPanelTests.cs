@@ -132,12 +132,14 @@ namespace SOLTADEX.Tests
             string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wb" + System.Guid.NewGuid().ToString("N")) + System.IO.Path.DirectorySeparatorChar;
             WhiteBoardServerTests.Board a = new WhiteBoardServerTests.Board(server, "aa01", root);
             Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.CoursewaresRootPath = root);
+            BehindTheGate.Share(b);
             SOLTADEX.Linux.WhiteBoardConnector connector = new SOLTADEX.Linux.WhiteBoardConnector();
             CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
             window.Children.Add(connector);
             try
             {
                 window.Show();
+                connector.ParentWindow = window;
                 connector.SetMultimediaManager(b);
                 ConnectResult result = ConnectResult.Timeout;
                 ManualResetEvent ended = new ManualResetEvent(false);

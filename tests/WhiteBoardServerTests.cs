@@ -120,6 +120,7 @@ namespace SOLTADEX.Tests
             public bool IsDisposed { get { return false; } }
             public void ChangeWhiteBoardState(Page page, bool enabled) { }
             public void RefreshWhiteboard() { }
+            public void Initialize4CoursewarePanel() { }
             public void DisplayErrorMessage(string msg) { }
         }
     }

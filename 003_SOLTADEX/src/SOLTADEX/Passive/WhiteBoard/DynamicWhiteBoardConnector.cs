@@ -308,6 +308,7 @@ namespace SOLTADEX.Passive.WhiteBoard
 			this.currentDisplayer.InitializeEventBridge(this.work);
 			this.loadState = LoadState.Loaded;
 			this.isLoading = false;
+			this.panel.Initialize4CoursewarePanel();
 			this.panel.SetWork4CoursewarePanel(this.destUserId, this.work);
 			this.work.TagChanged += this.OnTagChanged;
 			this.panel.ChangeWhiteBoardState(this.work.CurrentPage, true);

@@ -17,6 +17,8 @@ namespace SOLTADEX.Passive.WhiteBoard
         /// </summary>
         void ChangeWhiteBoardState(SOLTADEX.Paint.Page page, bool enabled);
 
+        void Initialize4CoursewarePanel();
+
         void SetWork4CoursewarePanel(string roomID, SOLTADEX.Paint.Work work);
 
         void RefreshWhiteboard();
