@@ -309,11 +309,6 @@ namespace CPF.Drawing
             return ((uint)a << 24) | ((uint)r << 16) | ((uint)g << 8) | b;
         }
 
-        public DrawingContext CreateDrawingContext()
-        {
-            return new DrawingContext();
-        }
-
         /// <summary>Gives write access to the pixels until disposed.</summary>
         public BitmapLock Lock()
         {

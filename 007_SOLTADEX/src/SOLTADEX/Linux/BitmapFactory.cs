@@ -64,7 +64,7 @@ namespace IoLu2Ej3bGrqR1Ks2aG
         public static Bitmap CreatePageBitmap(System.Drawing.Size pageSize, ESBasic.CbGeneric<ISysRender, int?> drawPage, int? pageIndex)
         {
             Bitmap bitmap = new Bitmap(pageSize.Width, pageSize.Height);
-            using (DrawingContext context = bitmap.CreateDrawingContext())
+            using (DrawingContext context = DrawingContext.FromBitmap(bitmap))
             {
                 Rendering.PassiveRenderer renderer = new Rendering.PassiveRenderer();
                 renderer.SetDrawingContext(context);
