@@ -664,7 +664,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
         m_mangerID = userID;
         m_groupID = groupID;
         m_work = work;
-        string encodedGroup = GroupNameEncoder.W11Of2iMHNp(m_groupID);
+        string encodedGroup = PrefixHelpers.PrefixHelper.AddPrefix(m_groupID);
         m_transferManager.Initialize(m_groupID, encodedGroup, m_transferView);
         m_work.PageAdded += OnPageAdded;
         m_work.PageRemoved += OnPageRemoved;

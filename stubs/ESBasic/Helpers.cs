@@ -39,8 +39,10 @@ namespace ESBasic.Helpers
             return string.IsNullOrEmpty(extension) ? string.Empty : extension.Substring(1);
         }
 
-        public static void EnsureDirectoryExist(string dirPath)
+        /// <summary>Creates the folder the file goes in, if it is missing.</summary>
+        public static void EnsureDirectoryExist(string filePath)
         {
+            string dirPath = Path.GetDirectoryName(filePath);
             if (!string.IsNullOrEmpty(dirPath) && !Directory.Exists(dirPath))
             {
                 Directory.CreateDirectory(dirPath);

@@ -44,6 +44,7 @@ namespace Networking3
         private volatile bool connected;
         private volatile bool closed;
         private Messenger messenger;
+        private FileTransceiver.FileController fileTransceiver;
         private UserStatusService userStatusService;
         private P2PController p2pController = new P2PController();
 
@@ -65,6 +66,7 @@ namespace Networking3
             this.customizeTypes.Initialize();
             this.friendsTypes.Initialize();
             this.messenger = new Messenger(this);
+            this.fileTransceiver = new FileTransceiver.FileController(userID, this.Post);
             this.userStatusService = new UserStatusService(this);
             this.QueryTimeoutInSecs = 30;
         }
@@ -103,6 +105,14 @@ namespace Networking3
         public Messenger GetMessenger()
         {
             return this.messenger;
+        }
+
+        /// <summary>
+        /// Sends and receives files over this channel (FileMessageTypeRoom messages).
+        /// </summary>
+        public FileTransceiver.FileController GetFileTransceiver()
+        {
+            return this.fileTransceiver;
         }
 
         public UserStatusService GetUserStatusService()
@@ -361,6 +371,12 @@ namespace Networking3
             if (type == this.basicTypes.BeingPushedOutNotify || type == this.basicTypes.BeingKickedOutNotify)
             {
                 this.Close();
+                return;
+            }
+
+            if (this.fileTransceiver.CanProcess(type))
+            {
+                this.fileTransceiver.HandleMessage(message);
                 return;
             }
 

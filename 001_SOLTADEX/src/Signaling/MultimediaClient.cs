@@ -41,6 +41,7 @@ namespace Signaling
         private SOLTADEX.Passive.ChannelMode channelMode;
         private bool initialized;
         private GroupMessaging.GroupChatClient groupChatClient;
+        private CoursewareTransferListeners.CoursewareTransferListener channelContext;
         private ESBasic.Collections.SortedArray<SOLTADEX.MultimediaDeviceType, ESBasic.Collections.SortedArray<System.String>> deviceUsers;
 
         /// <summary>
@@ -66,6 +67,8 @@ namespace Signaling
             this.groupChatClient.ChannelClient = this.channelClient;
             this.groupChatClient.GroupInfoTypes = new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes(SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupInfoTypes.StartKey);
             this.channelClient.GroupInformationHandler = this.groupChatClient;
+            this.channelContext = new CoursewareTransferListeners.CoursewareTransferListener();
+            this.channelContext.SetTypes(new SOLTADEX.CoursewareTransfer.CoursewareTransferTypes());
             this.groupChatClient.BroadcastReceived += this.OnP2PInformationReceived;
             this.groupChatClient.AudioBroadcastReceived += this.OnAudioFrameReceived;
             this.channelClient.Initialize();
@@ -446,6 +449,22 @@ namespace Signaling
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialName]
+        /// <summary>
+        /// The channel to the server, which also carries files (GetFileTransceiver).
+        /// </summary>
+        internal Networking3.ChannelClient GetConnection()
+        {
+            return this.channelClient;
+        }
+
+        /// <summary>
+        /// Hears the courseware transfer information the server sends (a file it does not have).
+        /// </summary>
+        internal CoursewareTransferListeners.CoursewareTransferListener GetChannelContext()
+        {
+            return this.channelContext;
+        }
+
         internal ClientFramework.BroadcasterBase GetBroadcaster()
         {
             return this.groupChatClient;
@@ -1118,6 +1137,12 @@ namespace Signaling
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void HandleInformation(string sourceUserID, int informationType, byte[] info)
         {
+            if (this.channelContext.CanHandle(informationType))
+            {
+                this.channelContext.HandleInformation(sourceUserID, informationType, info);
+                return;
+            }
+
             // A whiteboard's whole work, the server's answer to a request for it.
             if (informationType == this.infoTypes.GetWhiteboardWork)
             {

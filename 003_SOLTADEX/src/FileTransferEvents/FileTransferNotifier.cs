@@ -1,9 +1,5 @@
-using System.Net.Sockets;
 using ESBasic;
-using ESBasic.Network;
-using ESBasic.Network.Tcp;
-using ESBasic.Security.Cipher;
-using ESBasic.Security.Cipher.AES;
+using FileEvents;
 using SOLTADEX.Communication.Plus.FileTransceiver;
 
 namespace FileTransferEvents
@@ -11,27 +7,50 @@ namespace FileTransferEvents
     /// <summary>
     /// 文件传输的监视器。
     /// </summary>
-    class FileTransferNotifier : FileEventSource
+    class FileTransferNotifier
     {
         /// <summary>
-        /// Raised when a transfer begins, after the per-task timer has been reset.
+        /// Raised when a transfer begins.
         /// </summary>
-        public event CbGeneric<ConnectionArgs> FileTransStarted;
-        public event CbGeneric<ConnectionArgs> FileTransPaused;   //暂停文件传输
-        public event CbGeneric<ConnectionArgs> FileResumedTransStarted;
+        public event CbGeneric<FileTransCompletedArgs> FileTransStarted;
+        public event CbGeneric<FileTransCompletedArgs> FileTransPaused;   //暂停文件传输
+        public event CbGeneric<FileTransCompletedArgs> FileResumedTransStarted;
         public event CbFileSendedProgress FileTransProgress;
-        public event CbGeneric<ConnectionArgs, FileTransDisrupttedType> FileTransDisruptted;
-        public event CbGeneric<ConnectionArgs> FileTransCompleted;
+        public event CbGeneric<FileTransCompletedArgs, FileTransDisrupttedType> FileTransDisruptted;
+        public event CbGeneric<FileTransCompletedArgs> FileTransCompleted;
 
-        public FileTransferNotifier(FileEventSource sender, FileEventSource receiver)
+        public void AddFileTransStartedHandler(CbGeneric<FileTransCompletedArgs> handler)
         {
+            this.FileTransStarted += handler;
         }
 
-        private void OnFileTransStarted(ConnectionArgs ownerTask)
+        public void RemoveFileTransStartedHandler(CbGeneric<FileTransCompletedArgs> handler)
         {
-            // Tag must hold a boxed int for this cast; any other value throws before the event
-            // fires.
-            TimeCounter.ResetCounter((int)ownerTask.Tag);
+            this.FileTransStarted -= handler;
+        }
+
+        public void AddFileTransDisruptedHandler(CbGeneric<FileTransCompletedArgs, FileTransDisrupttedType> handler)
+        {
+            this.FileTransDisruptted += handler;
+        }
+
+        public void RemoveFileTransDisruptedHandler(CbGeneric<FileTransCompletedArgs, FileTransDisrupttedType> handler)
+        {
+            this.FileTransDisruptted -= handler;
+        }
+
+        public void AddProgressChangedHandler(CbFileSendedProgress handler)
+        {
+            this.FileTransProgress += handler;
+        }
+
+        public void RemoveProgressChangedHandler(CbFileSendedProgress handler)
+        {
+            this.FileTransProgress -= handler;
+        }
+
+        internal void OnFileTransStarted(FileTransCompletedArgs ownerTask)
+        {
             if (this.FileTransStarted != null)
             {
                 this.FileTransStarted(ownerTask);
@@ -41,7 +60,7 @@ namespace FileTransferEvents
         /// Progress is reported per file name rather than per task; both counts are byte totals as
         /// unsigned longs.
         /// </summary>
-        private void OnFileTransProgress(string fileName, ulong total, ulong transfered)
+        internal void OnFileTransProgress(string fileName, ulong total, ulong transfered)
         {
             if (this.FileTransProgress != null)
             {
@@ -49,7 +68,7 @@ namespace FileTransferEvents
             }
         }
 
-        private void OnFileResumedTransStarted(ConnectionArgs ownerTask)
+        internal void OnFileResumedTransStarted(FileTransCompletedArgs ownerTask)
         {
             if (this.FileResumedTransStarted != null)
             {
@@ -60,7 +79,7 @@ namespace FileTransferEvents
         /// <summary>
         /// Carries the reason for the interruption so that handlers can tell its causes apart.
         /// </summary>
-        private void OnFileTransDisruptted(ConnectionArgs ownerTask, FileTransDisrupttedType type)
+        internal void OnFileTransDisruptted(FileTransCompletedArgs ownerTask, FileTransDisrupttedType type)
         {
             // Each On method checks for null so that raising an event with no subscribers does
             // nothing.
@@ -70,7 +89,7 @@ namespace FileTransferEvents
             }
         }
 
-        private void OnFileTransCompleted(ConnectionArgs ownerTask)
+        internal void OnFileTransCompleted(FileTransCompletedArgs ownerTask)
         {
             if (this.FileTransCompleted != null)
             {
@@ -78,7 +97,7 @@ namespace FileTransferEvents
             }
         }
 
-        private void OnFileTransPaused(ConnectionArgs ownerTask)
+        internal void OnFileTransPaused(FileTransCompletedArgs ownerTask)
         {
             if (this.FileTransPaused != null)
             {

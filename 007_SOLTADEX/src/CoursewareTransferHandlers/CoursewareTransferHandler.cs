@@ -6,7 +6,6 @@ using SOLTADEX.CoursewareTransfer;
 
 using App.Localization;
 using CompactSerialization;
-using Contracts3;
 using Events;
 using FileEvents;
 using Handling;
@@ -15,6 +14,7 @@ using Protocol2;
 using Receiving;
 using Sending;
 using Transport2;
+using FileTransferEvents;
 using ESBasic.Helpers;
 using System.IO;
 using ESBasic;
@@ -23,7 +23,7 @@ namespace CoursewareTransferHandlers
     /// <summary>
     /// 处理自定义信息
     /// </summary>
-    internal class CoursewareTransferHandler : BroadcastHandlerBase, IInformationHandler
+    internal class CoursewareTransferHandler : ClientBase
     {
         #region  字段
 

@@ -3,7 +3,6 @@ using System.Text;
 
 using SOLTADEX.CoursewareTransfer;
 
-using Contracts3;
 using ESBasic;
 using Handling;
 namespace CoursewareTransferListeners
@@ -11,7 +10,7 @@ namespace CoursewareTransferListeners
     /// <summary>
     /// 接收服务端发来的文件不存在通知，并通知回调
     /// </summary>
-    internal class CoursewareTransferListener : BroadcastHandlerBase, IInformationHandler
+    internal class CoursewareTransferListener : ClientBase
     {
         #region  字段
 

@@ -7,7 +7,7 @@ namespace SOLTADEX.CoursewareTransfer
     /// </summary>
     public class CoursewareTransferTypes : BaseInformationTypes
     {
-        public CoursewareTransferTypes() { }
+        public CoursewareTransferTypes() : this(-300) { }
 
         /// <summary>
         /// Start customized inforamtion type id

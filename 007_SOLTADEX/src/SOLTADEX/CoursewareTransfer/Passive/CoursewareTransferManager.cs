@@ -8,8 +8,6 @@ using SOLTADEX.Passive;
 using SOLTADEX.Communication.Plus.FileTransceiver;
 using FileTransceiver;
 using Downloads;
-using Multimedia.Client;
-using MultimediaConference;
 using App.Localization;
 using CoursewareTransferListeners;
 using CompactSerialization;
@@ -29,10 +27,10 @@ namespace SOLTADEX.CoursewareTransfer.Passive
         //2：上传自己的课件到教师机。（支持取消）；
         ICoursewareTransferView view;
         string serverToken;
-        FileTransceiverClient fileTransceiverClient;
-        internal MultimediaManager multimediaManager;
+        Networking3.ChannelClient fileTransceiverClient;
+        internal Multimedia.MultimediaSession multimediaManager;
         private CoursewareTransferListener coursewareTransferListener;
-        private UrlDownloader urlDownloader;
+        private HttpDownloader urlDownloader;
         private bool syncFlag;
         private string clientDirPath;
         private string serverRelativeDir;
@@ -71,10 +69,11 @@ namespace SOLTADEX.CoursewareTransfer.Passive
         }
         public void BeforInitialize()
         {
-            this.multimediaManager = (MultimediaManager)MultimediaManagerFactory.GetSingleton();
-            ConferenceClient conferenceClient = this.multimediaManager.GetClient(MultimediaDeviceType.WhiteBoard);
+            this.multimediaManager = (Multimedia.MultimediaSession)MultimediaManagerFactory.GetSingleton();
+            Signaling.MultimediaClient conferenceClient = this.multimediaManager.GetDeviceClient(MultimediaDeviceType.WhiteBoard);
             this.fileTransceiverClient = conferenceClient.GetConnection();
             this.coursewareTransferListener = conferenceClient.GetChannelContext();
+            this.FolderSyncInfoTypes = this.coursewareTransferListener.GetTypes();
             // The failure callback added here is removed only in view_Disposed.
             this.coursewareTransferListener.AddCallback(new CbGeneric<string>(this.coursewareTransferListener_DownloadFailed));
         }
@@ -189,38 +188,38 @@ namespace SOLTADEX.CoursewareTransfer.Passive
             }
             // The local path is the folder and the name joined with no separator, so currentDir
             // has to end with one.
-            this.urlDownloader = new UrlDownloader(fileUrl, currentDir + fileName);
-            this.urlDownloader.AddCompletedHandler(new CbGeneric<UrlDownloader>(this.urlDownloader_Completed));
-            this.urlDownloader.AddFailedHandler(new CbGeneric<UrlDownloader, string>(this.urlDownloader_Failed));
-            this.urlDownloader.AddProgressHandler(new CbGeneric<UrlDownloader, ulong, ulong>(this.urlDownloader_ProgressChanged));
+            this.urlDownloader = new HttpDownloader(fileUrl, currentDir + fileName);
+            this.urlDownloader.Completed += new CbGeneric<HttpDownloader>(this.urlDownloader_Completed);
+            this.urlDownloader.Failed += new CbGeneric<HttpDownloader, string>(this.urlDownloader_Failed);
+            this.urlDownloader.ProgressChanged += new CbGeneric<HttpDownloader, ulong, ulong>(this.urlDownloader_ProgressChanged);
             this.urlDownloader.Start();
             this.view.SetState4Downloading("0%", true);
             if (this.multimediaManager.SecurityLogEnabled)
             {
-                this.multimediaManager.GetLogger().LogWithTime(string.Format(ResourceStringLoader.LoadResourceString(28910), this.urlDownloader.GetSourceUrl()));
+                this.multimediaManager.GetLogger().LogWithTime(string.Format(ResourceStringLoader.LoadResourceString(28910), this.urlDownloader.GetUrl()));
             }
         }
 
-        private void urlDownloader_ProgressChanged(UrlDownloader downloader, ulong downloadedLen, ulong fileLen)
+        private void urlDownloader_ProgressChanged(HttpDownloader downloader, ulong downloadedLen, ulong fileLen)
         {
             this.view.ShowFileTransProgress(downloader.GetFileName(), downloadedLen, fileLen);
         }
 
-        private void urlDownloader_Failed(UrlDownloader downloader, string error)
+        private void urlDownloader_Failed(HttpDownloader downloader, string error)
         {
             this.DisplayMessage(downloader.GetFileName(), error);
             if (this.multimediaManager.SecurityLogEnabled)
             {
-                this.multimediaManager.GetLogger().LogWithTime(string.Format(ResourceStringLoader.LoadResourceString(28936), downloader.GetSourceUrl()));
+                this.multimediaManager.GetLogger().LogWithTime(string.Format(ResourceStringLoader.LoadResourceString(28936), downloader.GetUrl()));
             }
         }
 
-        private void urlDownloader_Completed(UrlDownloader downloader)
+        private void urlDownloader_Completed(HttpDownloader downloader)
         {
             this.OnSynchronizeCompleted(downloader.GetFileName());
             if (this.multimediaManager.SecurityLogEnabled)
             {
-                this.multimediaManager.GetLogger().LogWithTime(string.Format("下载文件{0}完成！", downloader.GetSourceUrl()));
+                this.multimediaManager.GetLogger().LogWithTime(string.Format("下载文件{0}完成！", downloader.GetUrl()));
             }
             // Closing the panel forcibly after a web download happens only after this pause.
             System.Threading.Thread.Sleep(500);//让底层先结束。
@@ -272,7 +271,7 @@ namespace SOLTADEX.CoursewareTransfer.Passive
                 if (this.fileNames == null)
                 {
                     byte[] bytes = Encoding.UTF8.GetBytes(this.serverRelativeDir);
-                    byte[] bytes2 = this.fileTransceiverClient.GetMessageSender().Query(this.serverToken, this.FolderSyncInfoTypes.ReqDirectoryInfo, bytes);
+                    byte[] bytes2 = this.fileTransceiverClient.GetMessenger().Query(this.serverToken, this.FolderSyncInfoTypes.ReqDirectoryInfo, bytes);
                     ResDirectoryContract res = CompactObjectSerializer.Instance().Deserialize<ResDirectoryContract>(bytes2, 0);
                     this.fileNames = res.Files;
                 }
@@ -308,7 +307,7 @@ namespace SOLTADEX.CoursewareTransfer.Passive
                 // FileTransCompleted.
                 DownloadFileContract contract = new DownloadFileContract(this.serverRelativeDir, this.fileNames[0]);
                 byte[] dirBytes = CompactObjectSerializer.Instance().Serialize<DownloadFileContract>(contract);//请求下载第一个文件。
-                this.fileTransceiverClient.GetMessageSender().Send(this.serverToken, this.FolderSyncInfoTypes.DownloadFiles, dirBytes);
+                this.fileTransceiverClient.GetMessenger().Send(this.serverToken, this.FolderSyncInfoTypes.DownloadFiles, dirBytes);
                 this.view.ShowNewTotalProgress(this.fileNames, 0, this.syncFlag);
             }
             catch (System.Exception ex)
@@ -460,7 +459,7 @@ namespace SOLTADEX.CoursewareTransfer.Passive
                 if (this.syncFlag)
                 {
                     DownloadFileContract contract = new DownloadFileContract(this.serverRelativeDir, this.fileNames[this.currentFileIndex]);
-                    this.fileTransceiverClient.GetMessageSender().Send(this.serverToken, this.FolderSyncInfoTypes.DownloadFiles, CompactObjectSerializer.Instance().Serialize<DownloadFileContract>(contract));
+                    this.fileTransceiverClient.GetMessenger().Send(this.serverToken, this.FolderSyncInfoTypes.DownloadFiles, CompactObjectSerializer.Instance().Serialize<DownloadFileContract>(contract));
                     this.view.ShowNewTotalProgress(this.fileNames, this.currentFileIndex, this.syncFlag);
                 }
                 else
@@ -478,7 +477,7 @@ namespace SOLTADEX.CoursewareTransfer.Passive
         }
 
         #region 当前文件传输进度改变。
-        private void FileEvents_ProgressChanged(string projectID, ulong transferedLen, ulong totalLen)
+        private void FileEvents_ProgressChanged(string projectID, ulong totalLen, ulong transferedLen)
         {
             FileTaskInfo fileInfo = this.fileTransceiverClient.GetFileTransceiver().GetTransferingProject(projectID);
             // The same comment filter applies to progress, so progress from other transfers does
