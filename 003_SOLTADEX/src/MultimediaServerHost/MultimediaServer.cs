@@ -12,6 +12,9 @@ namespace MultimediaServerHost
 		private Classroom.Relay.ChatMessageHandler chatMessageHandler = new Classroom.Relay.ChatMessageHandler();
 		private SOLTADEX.Paint.WBBroadcastTypes broadcastTypes = new SOLTADEX.Paint.WBBroadcastTypes(SOLTADEX.Paint.WBBroadcastTypes.StartKey);
 		private PaintBridge.PaintInformationHandler whiteBoardHandler = new PaintBridge.PaintInformationHandler();
+		private CoursewareTransferHandlers.CoursewareTransferHandler coursewareHandler = new CoursewareTransferHandlers.CoursewareTransferHandler();
+		private Transport2.ClientSession coursewareSession;
+		private string coursewaresRootPath;
 		private ESBasic.Loggers.LogPool customDebugger;
 		private string specialRoomSystemSN;
 
@@ -58,6 +61,11 @@ namespace MultimediaServerHost
 			this.engine.InformationHandler = this.chatMessageHandler;
 			this.engine.WhiteBoardHandler = this.whiteBoardHandler;
 			this.engine.GroupHandler = groupHandler;
+			// The groups' coursewares are moved as the server's files; the handler takes them once
+			// the server has a courseware folder (CoursewaresRootPath).
+			this.coursewareSession = new Transport2.ClientSession(this.engine);
+			this.coursewareHandler.SetTypes(new SOLTADEX.CoursewareTransfer.CoursewareTransferTypes());
+			this.engine.FileController = this.coursewareSession.GetFileController();
 		}
 
 		private void SetSpecialRoomSystemSN(string sn)
@@ -163,7 +171,24 @@ namespace MultimediaServerHost
 			}
 		}
 
-		public string CoursewaresRootPath { get; set; }
+		/// <summary>
+		/// The folder of the groups' coursewares, one subfolder each: uploads land there and
+		/// downloads are read from there.
+		/// </summary>
+		public string CoursewaresRootPath
+		{
+			get { return this.coursewaresRootPath; }
+			set
+			{
+				this.coursewaresRootPath = value;
+				this.coursewareHandler.SetDirectory(value);
+				if (this.engine.CoursewareHandler == null)
+				{
+					this.coursewareHandler.Initialize(this.coursewareSession);
+					this.engine.CoursewareHandler = this.coursewareHandler;
+				}
+			}
+		}
 
 		public string GetCoursewaresRootPath()
 		{

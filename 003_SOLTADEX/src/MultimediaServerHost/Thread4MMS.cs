@@ -29,6 +29,7 @@ namespace MultimediaServerHost
     /// the user its header names, or, when it names a group (a prefixed name), to the group handler.
     /// Information and queries that name no user are the server's: its information handler, or for
     /// the whiteboard its whiteboard handler, takes them, and a query is answered with the same message ID.
+    /// File messages to the server or to a group go to the server's file controller.
     /// </summary>
     internal class Thread4MMS : IUserManager, IMessageSender, ChatService.ChatConnection, Broadcasting.ResponseSender
     {
@@ -93,6 +94,16 @@ namespace MultimediaServerHost
         /// Takes the information and queries sent to a group (a prefixed name).
         /// </summary>
         public Handling.ClientBase GroupHandler { get; set; }
+
+        /// <summary>
+        /// Takes the courseware transfer information sent to a group, which GroupHandler leaves.
+        /// </summary>
+        public Handling.ClientBase CoursewareHandler { get; set; }
+
+        /// <summary>
+        /// Takes the file messages sent to the server or to a group: the server's files.
+        /// </summary>
+        public FileTransceiver.FileController FileController { get; set; }
 
         public event CbGeneric<string> UserConnected;
 
@@ -287,10 +298,16 @@ namespace MultimediaServerHost
                 return;
             }
 
+            if (this.FileController != null && this.FileController.CanProcess(type) && PrefixHelper.IsEmptyOrPrefixed(message.Header.DestUserID))
+            {
+                this.FileController.HandleMessage(message);
+                return;
+            }
+
             bool isInformation = type == this.customizeTypes.InformationBySend || type == this.customizeTypes.Request;
             if (isInformation && this.GroupHandler != null && PrefixHelper.StripPrefix(message.Header.DestUserID) != null)
             {
-                this.HandleInformation(connection, message, this.GroupHandler);
+                this.HandleInformation(connection, message, this.GroupHandler, this.CoursewareHandler);
                 return;
             }
 

@@ -14,7 +14,6 @@ using Protocol2;
 using Receiving;
 using Sending;
 using Transport2;
-using FileTransferEvents;
 using ESBasic.Helpers;
 using System.IO;
 using ESBasic;
