@@ -6,7 +6,6 @@ using SOLTADEX.CoursewareTransfer;
 
 using App.Localization;
 using CompactSerialization;
-using Contracts3;
 using Events;
 using FileEvents;
 using Handling;
@@ -23,7 +22,7 @@ namespace CoursewareTransferHandlers
     /// <summary>
     /// 处理自定义信息
     /// </summary>
-    internal class CoursewareTransferHandler : BroadcastHandlerBase, IInformationHandler
+    internal class CoursewareTransferHandler : ClientBase
     {
         #region  字段
 
