@@ -29,12 +29,10 @@ namespace SOLTADEX.Tests
             server.CoursewaresRootPath = serverDir;
             Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", s => s.CoursewaresRootPath = dirA);
             // The downloader is the program's shared manager, which BeforInitialize takes.
-            Multimedia.MultimediaSession b = (Multimedia.MultimediaSession)MultimediaManagerFactory.GetSingleton();
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.CoursewaresRootPath = dirB);
+            BehindTheGate.Share(b);
             try
             {
-                b.CoursewaresRootPath = dirB;
-                b.InitializeSession("bb02", "pw", "127.0.0.1", server.Port, null);
-
                 // The uploader runs in this process too, so it cannot be the shared manager: its
                 // transfer manager gets a's session and channel where BeforInitialize puts them.
                 CoursewareTransferManager upload = new CoursewareTransferManager();
