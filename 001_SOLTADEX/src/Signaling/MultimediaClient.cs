@@ -447,8 +447,6 @@ namespace Signaling
             this.initialized = value;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        [System.Runtime.CompilerServices.SpecialName]
         /// <summary>
         /// The channel to the server, which also carries files (GetFileTransceiver).
         /// </summary>
@@ -465,6 +463,8 @@ namespace Signaling
             return this.channelContext;
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Runtime.CompilerServices.SpecialName]
         internal ClientFramework.BroadcasterBase GetBroadcaster()
         {
             return this.groupChatClient;
