@@ -182,9 +182,14 @@ namespace DesktopCapture.Bridge
                 return;
             }
 
+            string userID = manager.Available ? manager.CurrentUserID : null;
             DeviceHub.GetInstance().Reset();
             ChatGroupManager.GetInstance().ClearGroups();
             manager.Dispose();
+            if (userID != null)
+            {
+                this.RaiseLogoutSoltadexServer(userID);
+            }
         }
 
         private void OnClientConnected(IPEndPoint endPoint)

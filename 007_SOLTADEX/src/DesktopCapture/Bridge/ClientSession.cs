@@ -78,11 +78,11 @@ namespace ttKsEndnomj2v84PPtO
             {
                 case LogonRequest:
                     LogonSOLTADEXContract logon = Read<LogonSOLTADEXContract>(message);
-                    this.Answer(requestIndex, logon.UserID, () => this.Logon(manager, logon));
+                    this.Answer(requestIndex, () => logon.UserID, () => this.Logon(manager, logon));
                     break;
                 case SetParametersRequest:
                     SetMultimediaManagerParametersContract parameters = Read<SetMultimediaManagerParametersContract>(message);
-                    this.Answer(requestIndex, manager.CurrentUserID, () =>
+                    this.Answer(requestIndex, () => manager.CurrentUserID, () =>
                     {
                         manager.CameraDeviceIndex = parameters.CameraDeviceIndex;
                         manager.CameraVideoSize = new Size(parameters.CameraVideoWidth, parameters.CameraVideoHight);
@@ -94,7 +94,7 @@ namespace ttKsEndnomj2v84PPtO
                     break;
                 case DisconnectGuestRequest:
                     DisconnectGuestContract guest = Read<DisconnectGuestContract>(message);
-                    this.Answer(requestIndex, guest.GuestID, () => manager.DisconnectGuest(guest.GuestID, guest.MultimediaDeviceType, guest.NotifyGuest));
+                    this.Answer(requestIndex, () => guest.GuestID, () => manager.DisconnectGuest(guest.GuestID, guest.MultimediaDeviceType, guest.NotifyGuest));
                     break;
                 default:
                     this.host.RaiseJsMessage(requestIndex, message);
@@ -116,13 +116,15 @@ namespace ttKsEndnomj2v84PPtO
         }
 
         /// <summary>
-        /// Runs the request and answers it: ResultCode 0, or 1 with what made it fail.
+        /// Runs the request and answers it: ResultCode 0, or 1 with what made it fail. The owner is
+        /// read as part of the request (a manager not logged on has no user).
         /// </summary>
-        private void Answer(int requestIndex, string ownerID, Action request)
+        private void Answer(int requestIndex, Func<string> ownerID, Action request)
         {
-            BaseResult result = new BaseResult() { OwnerID = ownerID };
+            BaseResult result = new BaseResult();
             try
             {
+                result.OwnerID = ownerID();
                 request();
             }
             catch (Exception ex)
