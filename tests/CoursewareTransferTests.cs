@@ -15,15 +15,18 @@ namespace SOLTADEX.Tests
     public class CoursewareTransferTests
     {
         [Fact]
-        public void CoursewareUploadedByOneUser_LandsInTheGroupsServerFolder_AndAnotherUsersDownloadOfAFileItLacksFails()
+        public void CoursewareUploadedByOneUser_LandsInTheGroupsServerFolder_AndInTheListOfTheBoardsMembers_AndAnotherUsersDownloadOfAFileItLacksFails()
         {
             string root = Path.Combine(Path.GetTempPath(), "cw" + Guid.NewGuid().ToString("N"));
-            string serverDir = Path.Combine(root, "server"), dirA = Path.Combine(root, "aa01"), dirB = Path.Combine(root, "bb02");
+            string serverDir = Path.Combine(root, "server") + Path.DirectorySeparatorChar, dirA = Path.Combine(root, "aa01"), dirB = Path.Combine(root, "bb02");
             byte[] content = new byte[100000];
             new Random(7).NextBytes(content);
             Directory.CreateDirectory(dirA);
             File.WriteAllBytes(Path.Combine(dirA, "lesson.pdf"), content);
-            string token = PrefixHelpers.PrefixHelper.AddPrefix("g1");
+            // The group's board: RefreshCoursewares("g1") names it by a hidden prefix (1272) and the
+            // ID, which the stand-in gives as its number.
+            string group = Resources.ResourceDecoder.ReadEmbeddedString(1272) + "g1";
+            string token = PrefixHelpers.PrefixHelper.AddPrefix(group);
 
             IMultimediaServer server = BehindTheGate.StartServer();
             server.CoursewaresRootPath = serverDir;
@@ -31,32 +34,60 @@ namespace SOLTADEX.Tests
             // The downloader is the program's shared manager, which BeforInitialize takes.
             Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.CoursewaresRootPath = dirB);
             BehindTheGate.Share(b);
+            // b shows the group's whiteboard with its courseware bar, as the program does.
+            SOLTADEX.Linux.WhiteBoardConnector connector = new SOLTADEX.Linux.WhiteBoardConnector();
+            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
+            window.Children.Add(connector);
             try
             {
+                window.Show();
+                connector.ParentWindow = window;
+                connector.SetMultimediaManager(b);
+                ManualResetEvent connected = new ManualResetEvent(false);
+                connector.ConnectEnded += (owner, result) => connected.Set();
+                connector.BeginConnect(group);
+                Assert.True(connected.WaitOne(10000));
+                CoursewarePresenter bar = (CoursewarePresenter)typeof(SOLTADEX.Linux.WhiteBoardConnector).GetField("coursewarePresenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(connector);
+
                 // The uploader runs in this process too, so it cannot be the shared manager: its
                 // transfer manager gets a's session and channel where BeforInitialize puts them.
                 CoursewareTransferManager upload = new CoursewareTransferManager();
                 upload.multimediaManager = a;
                 typeof(CoursewareTransferManager).GetField("fileTransceiverClient", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(upload, a.GetDeviceClient(MultimediaDeviceType.WhiteBoard).GetConnection());
-                upload.Initialize("g1", token, new View());
+                upload.Initialize(group, token, new View());
                 Assert.True(Run(upload, () => upload.StartUpload(Path.Combine(dirA, "lesson.pdf"))));
-                Assert.Equal(content, File.ReadAllBytes(Path.Combine(serverDir, "g1", "lesson.pdf")));
+                Assert.Equal(content, File.ReadAllBytes(Path.Combine(serverDir, group, "lesson.pdf")));
+                Assert.True(Lists(bar, "lesson.pdf"));
 
                 CoursewareTransferManager download = new CoursewareTransferManager();
                 download.BeforInitialize();
-                download.Initialize("g1", token, new View());
+                download.Initialize(group, token, new View());
                 // The server finds a file through a hidden format string (28610), which the stand-in
                 // cannot give, so only a file the group's folder lacks is asked for: the server says so.
                 Assert.False(Run(download, () => download.StartDownload(b.CoursewaresRootPath, "missing.pdf")));
                 Assert.False(File.Exists(Path.Combine(dirB, "missing.pdf")));
+
+                // The server sends the board's list again, as its folder now holds it.
+                File.WriteAllText(Path.Combine(serverDir, group, "notes.txt"), "notes");
+                server.RefreshCoursewares("g1");
+                Assert.True(Lists(bar, "notes.txt"));
             }
             finally
             {
+                connector.Disconnect();
                 a.Dispose();
                 b.Dispose();
                 server.Close();
                 Directory.Delete(root, true);
             }
+        }
+
+        /// <summary>
+        /// Waits up to five seconds for the board's courseware list, as the bar reads it, to name the file.
+        /// </summary>
+        private static bool Lists(CoursewarePresenter bar, string fileName)
+        {
+            return SpinWait.SpinUntil(() => { List<SOLTADEX.Contracts.CoursewareItem> items = bar.GetCurCoursewareItem(); return items != null && items.Exists(item => item.FileName == fileName); }, 5000);
         }
 
         /// <summary>

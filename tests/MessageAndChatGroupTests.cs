@@ -14,7 +14,7 @@ namespace SOLTADEX.Tests
     public class MessageAndChatGroupTests
     {
         [Fact]
-        public void AudioMessageReachesItsReceiver_AndAChatGroupKeepsItsMembersThroughJoinAndExit()
+        public void AudioMessageFromAUserOrTheServerReachesItsReceiver_OneToAUserNotOnlineIsReported_AndAChatGroupKeepsItsMembersThroughJoinAndExit()
         {
             IMultimediaServer server = BehindTheGate.StartServer();
             MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
@@ -33,6 +33,17 @@ namespace SOLTADEX.Tests
                 Assert.True(received.TryTake(out message, 5000));
                 Assert.Equal("aa01", message.CreatorID);
                 Assert.Equal(sent.AudioList, message.AudioList);
+
+                // The server sends one too; one sent to a user who is not online is told to the server's program.
+                server.SendAudioMessage("bb02", sent);
+                Assert.True(received.TryTake(out message, 5000));
+                Assert.Equal(sent.AudioList, message.AudioList);
+                BlockingCollection<string> failed = new BlockingCollection<string>();
+                server.AudioMessagePostFailed += (sender, target, undelivered) => failed.Add(sender + " " + target + " " + undelivered.ID);
+                a.AudioMessageController.Send(sent, "zz09");
+                string failure;
+                Assert.True(failed.TryTake(out failure, 5000));
+                Assert.Equal("aa01 zz09 " + sent.ID, failure);
 
                 IChatGroup groupA = a.ChatGroupEntrance.Join(ChatType.Audio, "g1");
                 IChatGroup groupB = b.ChatGroupEntrance.Join(ChatType.Audio, "g1");

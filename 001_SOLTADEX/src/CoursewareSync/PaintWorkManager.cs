@@ -44,7 +44,7 @@ namespace CoursewareSync
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnCoursewareFileChanged(string filePath)
+        public void OnCoursewareFileChanged(string filePath)
         {
             // The board name is the name of the directory holding the changed file. For example,
             // "root/board1/a.ppt" gives "root/board1/", which is trimmed to "root/board1" and then

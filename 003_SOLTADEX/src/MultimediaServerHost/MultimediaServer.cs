@@ -14,6 +14,7 @@ namespace MultimediaServerHost
 		private PaintBridge.PaintInformationHandler whiteBoardHandler = new PaintBridge.PaintInformationHandler();
 		private CoursewareTransferHandlers.CoursewareTransferHandler coursewareHandler = new CoursewareTransferHandlers.CoursewareTransferHandler();
 		private Transport2.ClientSession coursewareSession;
+		private CoursewareSync.PaintWorkManager paintWorkManager;
 		private string coursewaresRootPath;
 		private ESBasic.Loggers.LogPool customDebugger;
 		private string specialRoomSystemSN;
@@ -52,19 +53,23 @@ namespace MultimediaServerHost
 			this.engine.UserDisconnected += delegate(string userID) { this.engine.NotifyFriendOffline(userID, contactIndex.GetContactList(userID, null)); contactIndex.RemoveUser(userID); };
 			// The whiteboards of the groups: a group's work keeps its members' edits and is handed to a
 			// member who asks for it (800x600 pages).
-			CoursewareSync.PaintWorkManager paintWorkManager = new CoursewareSync.PaintWorkManager(this.infoTypes, this.broadcastTypes, new System.Drawing.Size(800, 600), groupHandler, groupHandler, this);
-			this.chatMessageHandler.Initialize(this.engine, this.infoTypes, config, contactIndex, paintWorkManager, groupHandler);
-			this.whiteBoardHandler.Initialize(this.infoTypes.GetWhiteboardWork, this.broadcastTypes, paintWorkManager, groupHandler, this.engine);
+			this.paintWorkManager = new CoursewareSync.PaintWorkManager(this.infoTypes, this.broadcastTypes, new System.Drawing.Size(800, 600), groupHandler, groupHandler, this);
+			this.chatMessageHandler.Initialize(this.engine, this.infoTypes, config, contactIndex, this.paintWorkManager, groupHandler);
+			this.whiteBoardHandler.Initialize(this.infoTypes.GetWhiteboardWork, this.broadcastTypes, this.paintWorkManager, groupHandler, this.engine);
 			this.chatMessageHandler.AddChatGroupJoined(delegate(SOLTADEX.Contracts.ChatType chatType, string groupID, string userID) { if (this.SomeoneJoinChatGroup != null) { this.SomeoneJoinChatGroup(chatType, groupID, userID); } });
 			this.chatMessageHandler.AddChatGroupExited(delegate(SOLTADEX.Contracts.ChatType chatType, string groupID, string userID) { if (this.SomeoneQuitChatGroup != null) { this.SomeoneQuitChatGroup(chatType, groupID, userID); } });
 			this.chatMessageHandler.AddFrameSent(delegate(MultimediaDeviceType deviceType, string sourceUserID, string destUserID) { if (this.FrameDiscarded != null) { this.FrameDiscarded(deviceType, sourceUserID, destUserID); } });
+			// An audio message to a user who is not online is told to the program.
+			this.engine.InformationPostFailed += delegate(string sourceUserID, string destUserID, int informationType, byte[] content) { if (informationType == this.infoTypes.AudioMessage && this.AudioMessagePostFailed != null) { this.AudioMessagePostFailed(sourceUserID, destUserID, Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<SOLTADEX.Passive.ShortMessages.AudioMessage>(content, 0)); } };
 			this.engine.InformationHandler = this.chatMessageHandler;
 			this.engine.WhiteBoardHandler = this.whiteBoardHandler;
 			this.engine.GroupHandler = groupHandler;
 			// The groups' coursewares are moved as the server's files; the handler takes them once
-			// the server has a courseware folder (CoursewaresRootPath).
+			// the server has a courseware folder (CoursewaresRootPath), and a file received there
+			// sends its board's courseware list again.
 			this.coursewareSession = new Transport2.ClientSession(this.engine);
 			this.coursewareHandler.SetTypes(new SOLTADEX.CoursewareTransfer.CoursewareTransferTypes());
+			this.coursewareHandler.AddCallback(this.paintWorkManager.OnCoursewareFileChanged);
 			this.engine.FileController = this.coursewareSession.GetFileController();
 		}
 
@@ -201,17 +206,20 @@ namespace MultimediaServerHost
 		public event ESBasic.CbGeneric<MultimediaDeviceType, string, string> FrameDiscarded;
 
 		/// <summary>
-		/// The server sends no audio message and refreshes no courseware of its own yet (nothing in
-		/// its information handler does either).
+		/// The audio message goes to the user as the server's information, which the user's audio
+		/// message controller reads as one from a user.
 		/// </summary>
 		public void SendAudioMessage(string destUserID, SOLTADEX.Passive.ShortMessages.AudioMessage msg)
 		{
-			throw new System.NotSupportedException();
+			this.engine.Send(destUserID, this.infoTypes.AudioMessage, Infrastructure.ObjectSerializer.DefaultSerializer().Serialize<SOLTADEX.Passive.ShortMessages.AudioMessage>(msg), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 		}
 
+		/// <summary>
+		/// Sends the board's courseware list, read from its folder, to its members again.
+		/// </summary>
 		public void RefreshCoursewares(string whiteBoardID)
 		{
-			throw new System.NotSupportedException();
+			this.paintWorkManager.NotifyChanged(whiteBoardID);
 		}
 
 

@@ -113,6 +113,11 @@ namespace MultimediaServerHost
 
         public event CbGeneric<UserModel.UserInfo, DisconnectedType> SomeOneDisconnected;
 
+        /// <summary>
+        /// Information a user sent to a user who is not online: the sender, the target, its type and content.
+        /// </summary>
+        public event CbGeneric<string, string, int, byte[]> InformationPostFailed;
+
         public IPEndPoint GetUserIpe(string userID)
         {
             return this.users.GetEndPoint(userID);
@@ -313,6 +318,11 @@ namespace MultimediaServerHost
 
             if (!string.IsNullOrEmpty(message.Header.DestUserID))
             {
+                if (type == this.customizeTypes.InformationBySend && this.InformationPostFailed != null && !this.IsUserOnLine(message.Header.DestUserID))
+                {
+                    BinaryInformationContract info = this.messageBuilder.GetContractFromPacket<BinaryInformationContract>(message);
+                    this.InformationPostFailed(message.Header.UserID, message.Header.DestUserID, info.InformationType, info.Content);
+                }
                 this.PostMessage(message, ActionTypeOnChannelIsBusy.Continue);
                 return;
             }

@@ -107,9 +107,9 @@ namespace CoursewareTransferHandlers
         {
             if (this.filesReceived != null)
             {
-                // The completion args are cast to FileTaskInfo to get the message ID that
+                // The completion args are cast to FileTaskInfo to get the received file's path that
                 // subscribers receive.
-                this.filesReceived(((FileTaskInfo)(object)e).GetMessageID());
+                this.filesReceived(((FileTaskInfo)(object)e).GetFilePath());
             }
         }   
        
