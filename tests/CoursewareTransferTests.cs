@@ -15,14 +15,17 @@ namespace SOLTADEX.Tests
     public class CoursewareTransferTests
     {
         [Fact]
-        public void CoursewareUploadedByOneUser_LandsInTheGroupsServerFolder_AndInTheListOfTheBoardsMembers_AndAnotherUsersDownloadOfAFileItLacksFails()
+        public void CoursewareUploadedByOneUser_LandsInTheGroupsServerFolder_AndInTheListOfTheBoardsMembers_AndAnotherUsersDownloadOfAFileItLacksFailsForItsManagerAlone()
         {
             string root = Path.Combine(Path.GetTempPath(), "cw" + Guid.NewGuid().ToString("N"));
             string serverDir = Path.Combine(root, "server") + Path.DirectorySeparatorChar, dirA = Path.Combine(root, "aa01"), dirB = Path.Combine(root, "bb02");
             byte[] content = new byte[100000];
             new Random(7).NextBytes(content);
             Directory.CreateDirectory(dirA);
-            File.WriteAllBytes(Path.Combine(dirA, "lesson.pdf"), content);
+            foreach (string name in new[] { "lesson.pdf", "page.pdf", "board.pdf" })
+            {
+                File.WriteAllBytes(Path.Combine(dirA, name), content);
+            }
             // The group's board: RefreshCoursewares("g1") names it by a hidden prefix (1272) and the
             // ID, which the stand-in gives as its number.
             string group = Resources.ResourceDecoder.ReadEmbeddedString(1272) + "g1";
@@ -58,6 +61,9 @@ namespace SOLTADEX.Tests
                 Assert.True(Run(upload, () => upload.StartUpload(Path.Combine(dirA, "lesson.pdf"))));
                 Assert.Equal(content, File.ReadAllBytes(Path.Combine(serverDir, group, "lesson.pdf")));
                 Assert.True(Lists(bar, "lesson.pdf"));
+                // b's courseware bar uploads a file: its status is then the uploaded one.
+                bar.UploadFile(Path.Combine(dirA, "page.pdf"));
+                Assert.True(SpinWait.SpinUntil(() => bar.Status == ConnectionStatus.Uploaded, 5000));
 
                 CoursewareTransferManager download = new CoursewareTransferManager();
                 download.BeforInitialize();
@@ -66,6 +72,9 @@ namespace SOLTADEX.Tests
                 // cannot give, so only a file the group's folder lacks is asked for: the server says so.
                 Assert.False(Run(download, () => download.StartDownload(b.CoursewaresRootPath, "missing.pdf")));
                 Assert.False(File.Exists(Path.Combine(dirB, "missing.pdf")));
+                // The failure is the asking manager's alone: the bar's manager and b's connection still work.
+                bar.UploadFile(Path.Combine(dirA, "board.pdf"));
+                Assert.True(Lists(bar, "board.pdf"));
 
                 // The server sends the board's list again, as its folder now holds it.
                 File.WriteAllText(Path.Combine(serverDir, group, "notes.txt"), "notes");

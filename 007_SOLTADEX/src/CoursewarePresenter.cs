@@ -643,7 +643,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
         DownloadCourseware(fileInfo.FileNameOrUrl);
     }
 
-    private void OnSynchronizeCompleted(string fileName, bool succeed, bool downloaded)
+    private void OnSynchronizeCompleted(string fileName, bool downloaded, bool succeed)
     {
         // A failed transfer does nothing here, and the status keeps its last value.
         if (!succeed)

@@ -223,9 +223,11 @@ namespace FileTransceiver
                         package.Index = index++;
                         package.Data = data;
                         package.PackageType = PackageType.FileTransferingPackage;
-                        this.SendFilePackage(task.PeerID, package);
                         task.TransferedSize += (ulong)count;
+                        // Raised before the package goes: once the receiver has the last one, the
+                        // project is forgotten.
                         this.FileSendingEvents.OnFileTransProgress(task.GetMessageID(), task.TotalSize, task.TransferedSize);
+                        this.SendFilePackage(task.PeerID, package);
                     }
                 }
             }

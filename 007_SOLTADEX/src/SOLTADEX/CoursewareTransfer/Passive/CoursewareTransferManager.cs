@@ -113,6 +113,12 @@ namespace SOLTADEX.CoursewareTransfer.Passive
 
         private void coursewareTransferListener_DownloadFailed(string path)
         {
+            // The listener hands its notice to every manager on the channel: only a downloading one
+            // asked for it.
+            if (this.synState != SynchronizePanelState.Downloading)
+            {
+                return;
+            }
             this.DisplayMessage(path, string.Format("接收文件{0}失败，在下载的过程中发生异常。", path));
         }
 
