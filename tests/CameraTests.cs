@@ -8,25 +8,63 @@ using Xunit;
 
 namespace SOLTADEX.Tests
 {
-    // B's camera is the native stand-in's (stubs/NativeMedia): frames with a white bar, 8 pixels wide, sweeping over a gradient.
+    // B's camera is the native stand-in's (stubs/NativeMedia), the machine's only one: it offers 640x480,
+    // 320x240 and 1280x720, and its frames have a white bar, 8 pixels wide, sweeping over a gradient
+    // whose red at (x, y) is (x + y) / 2.
     [Collection("Server")]
     public class CameraTests
     {
+        // A panel with no size yet, as 005's WpfCameraPanel before its first picture; it counts the frames drawn.
+        private class UnsizedPanel : ICameraPanel
+        {
+            public int Drawn;
+            public event ESBasic.CbGeneric PanelSizeChanged { add { } remove { } }
+            public Size PanelSize { get { return Size.Empty; } }
+            public System.IntPtr GetWindowHandle() { return System.IntPtr.Zero; }
+            public void PrepairRendering(bool useGpu) { }
+            public Rectangle Translate4GpuRender(Rectangle rect) { return rect; }
+            public void DrawImage(byte[] rgba, Size imgSize, Rectangle dest, VideoParameters para) { Interlocked.Increment(ref this.Drawn); }
+        }
+
         [Fact]
         public void DynamicCameraConnector_ShowsTheOwnersCameraThroughTheServer_AndAConnectToAnOfflineUserFails()
         {
             IMultimediaServer server = BehindTheGate.StartServer();
-            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => { s.MaxCameraFrameRate = 5; s.CameraVideoSize = new Size(640, 480); });
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => { s.MaxCameraFrameRate = 5; s.CameraVideoSize = new Size(480, 360); });
             Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
             DynamicCameraConnector connector = new DynamicCameraConnector();
             DynamicCameraConnector offline = new DynamicCameraConnector() { WaitOwnerOnlineSpanInSecs = 1 };
+            UnsizedPanel panel = new UnsizedPanel();
             try
             {
+                connector.SetViewer(panel);
                 List<byte[]> frames = ReceiveFrames(connector, a, "bb02", 2, false);
-                Assert.Equal(new Size(640, 480), connector.VideoSize);
+                // 480x360 is not offered: the camera gives the nearest size, the smaller on a tie.
+                Assert.Equal(new Size(320, 240), connector.VideoSize);
+                Assert.Equal(new Size(320, 240), b.CameraVideoSize);
                 int bar = BarOf(frames[0], connector.VideoSize), nextBar = BarOf(frames[1], connector.VideoSize);
                 Assert.True(bar >= 0 && nextBar >= 0 && nextBar != bar);
+                for (int x = 0; x < 320; x += 50)
+                {
+                    if (x < bar || x >= bar + 8) Assert.InRange(frames[0][(100 * 320 + x) * 4 + 2] - (x + 100) / 2, -4, 4);
+                }
+                Assert.True(panel.Drawn > 0);
                 Assert.Equal(new[] { "aa01" }, b.GetGuests(MultimediaDeviceType.Camera));
+
+                // B's video off stops the frames at A; on again, they come again.
+                b.OutputVideo = false;
+                Assert.True(SpinWait.SpinUntil(() => !connector.OwnerOutput, 5000));
+                Thread.Sleep(500);
+                int drawn = panel.Drawn;
+                Thread.Sleep(1000);
+                Assert.Equal(drawn, panel.Drawn);
+                b.OutputVideo = true;
+                Assert.True(SpinWait.SpinUntil(() => panel.Drawn > drawn, 5000));
+
+                ManualResetEvent failed = new ManualResetEvent(false);
+                b.DeviceErrorOccurred += (type, index, message) => { if (type == MultimediaDeviceType.Camera && index == 1) failed.Set(); };
+                b.ChangeCameraDeviceAsyn(1);
+                Assert.True(failed.WaitOne(10000));
 
                 connector.Disconnect();
                 Assert.True(SpinWait.SpinUntil(() => b.GetGuests(MultimediaDeviceType.Camera).Count == 0, 5000));

@@ -422,10 +422,9 @@ static void *camera_loop(void *arg) {
     return NULL;
 }
 
-/* error: 0 when the camera opened, -1 for an unusable size. */
+/* error: 0 when the camera opened, -1 for a camera the machine lacks (all but index 0) or an unusable size. */
 API void *VideoCapInit(int index, int fps, int w, int h, frame_cb cb, int *error) {
-    (void)index;
-    if (w <= 0 || h <= 0) { if (error) *error = -1; return NULL; }
+    if (index != 0 || w <= 0 || h <= 0) { if (error) *error = -1; return NULL; }
     camera *c = calloc(1, sizeof *c);
     pthread_mutex_init(&c->mu, NULL);
     c->w = w; c->h = h; c->fps = fps; c->cb = cb;

@@ -361,6 +361,11 @@ namespace CameraCapture
                 this.capturedCount = 0;
                 this.discardedCount = 0;
             }
+            // As the microphone: while the output is off nothing is sent.
+            if (!this.outputVideo)
+            {
+                return;
+            }
             if (this.capturer.IsEncodedVideoData)
             {
                 this.OnImageEncoded(frame, isKeyFrame);
@@ -616,12 +621,15 @@ namespace CameraCapture
 
         /// <summary>
         /// The hardware ID is derived from the owner and the device type. It must be set before any
-        /// notify or guest notice, since those all carry it.
+        /// notify or guest notice, since those all carry it. The manager, and the guests of a camera
+        /// switched from, then learn the size this camera gives.
         /// </summary>
         public void RegisterSession()
         {
             this.hardwareID = DeviceKeys.DeviceKeyHelper.BuildDeviceKey(this.ownerID, MultimediaDeviceType);
             this.messenger.GetBroadcaster().JoinGroup(this.hardwareID);
+            this.VideoSizeChanged?.Invoke(this.capturer.VideoSizeRevised);
+            this.SendCameraInfo();
         }
     }
 }

@@ -8,7 +8,8 @@ namespace Video.Decoding
 {
 	/// <summary>
 	/// Wraps a native video decoder handle, the counterpart of NativeVideoEncoder: one encoded frame
-	/// in, one 32-bit frame out (B,G,R,A in memory, or R,G,B,A when swapRGB_BGR is set).
+	/// in, one 32-bit frame out (R,G,B,A in memory, or B,G,R,A, the native decoder's and a Windows
+	/// bitmap's order, when swapRGB_BGR is set).
 	/// </summary>
 	internal class NativeVideoDecoder : SOLTADEX.Passive.OSPlatform.IVideoDecoder
 	{
@@ -49,7 +50,7 @@ namespace Video.Decoding
 					return null;
 				}
 			}
-			if (this.swapRGB_BGR)
+			if (!this.swapRGB_BGR)
 			{
 				for (int i = 0; i + 2 < output.Length; i += 4)
 				{

@@ -426,7 +426,7 @@ namespace SOLTADEX.Passive.Video
         {
             ICameraPanel panel = this.viewer;
             Size videoSize = this.ownerCameraVideoSize;
-            if (panel == null || videoSize.IsEmpty || panel.PanelSize.Width == 0 || panel.PanelSize.Height == 0)
+            if (panel == null || videoSize.IsEmpty)
             {
                 return;
             }
