@@ -34,8 +34,14 @@ namespace SOLTADEX.Tests
             Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "B", s => { s.AccessController = access; s.DesktopZoomCoef = 0.25f; s.MaxDesktopFrameRate = 10; });
             Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "A", null);
             DynamicDesktopConnector connector = new DynamicDesktopConnector();
+            // A form of a known colour on B's screen, at (200, 100) and 400x300.
+            System.Windows.Forms.Form form = new System.Windows.Forms.Form { BackColor = Color.FromArgb(220, 40, 160), FormBorderStyle = System.Windows.Forms.FormBorderStyle.None, StartPosition = System.Windows.Forms.FormStartPosition.Manual, Bounds = new Rectangle(200, 100, 400, 300) };
+            ManualResetEvent shown = new ManualResetEvent(false);
+            form.Shown += (s, e) => shown.Set();
+            new Thread(() => System.Windows.Forms.Application.Run(form)) { IsBackground = true }.Start();
             try
             {
+                Assert.True(shown.WaitOne(5000));
                 b.AllowControlDesktop = true;
                 ConnectResult result = ConnectResult.ExceptionOccured;
                 ManualResetEvent ended = new ManualResetEvent(false);
@@ -69,9 +75,23 @@ namespace SOLTADEX.Tests
                 Assert.True(access.Asked.WaitOne(5000));
                 Thread.Sleep(200);
                 Assert.Equal(new Point(40, 80), System.Windows.Forms.Cursor.Position);
+
+                // A's zoom change: A's image takes B's new size, with B's form where it stands and in its colour.
+                access.Allow = true;
+                connector.ChangeOwnerDesktopZoomCoef(0.5f);
+                Size half = new Size(screen.Width / 2, screen.Height / 2);
+                System.Func<Color, bool> formColour = c => System.Math.Abs(c.R - 220) + System.Math.Abs(c.G - 40) + System.Math.Abs(c.B - 160) <= 8;
+                for (int i = 0; i < 100 && (image == null || image.Size != half || !formColour(image.GetPixel(200, 125))); i++)
+                {
+                    Thread.Sleep(100);
+                    image = connector.GetCurrentImage();
+                }
+                Assert.Equal(half, image.Size);
+                Assert.True(formColour(image.GetPixel(200, 125)), image.GetPixel(200, 125).ToString());
             }
             finally
             {
+                form.Invoke((System.Action)form.Close);
                 connector.Dispose();
                 a.Dispose();
                 b.Dispose();

@@ -54,6 +54,7 @@ namespace SOLTADEX.Passive.RemoteDesktop
         protected override void Prepair(Size vSize)
         {
             base.Prepair(vSize);
+            this.sourceRect = this.GetCurrentVidoeSourceRect(this.videoDrawMode);
         }
 
         protected override IntPtr GetWindowHandle(ref Rectangle rect)
@@ -69,7 +70,8 @@ namespace SOLTADEX.Passive.RemoteDesktop
         }
           
         /// <summary>
-        /// The owner's desktop info (notify 0) tells whether it allows control now.
+        /// The owner's desktop info (notify 0) tells its video size (a zoom changes it) and whether it
+        /// allows control now.
         /// </summary>
         protected override void OnNotifyReceived(string ownerID, MultimediaDeviceType deviceType, int notifyType, byte[] content)
         {
@@ -78,6 +80,10 @@ namespace SOLTADEX.Passive.RemoteDesktop
                 return;
             }
             DesktopInfoContract info = DesktopInfoContract.DeserializeCompatitable(content);
+            if (info.SrceenSize != this.VideoSize)
+            {
+                this.Prepair(info.SrceenSize);
+            }
             if (info.AllowControl != this.ownerAllowControl)
             {
                 this.ownerAllowControl = info.AllowControl;
