@@ -48,14 +48,15 @@ namespace SOLTADEX.Tests
                 c = BehindTheGate.Connect(server, "cc03", new MicrophoneOwner());
                 a.Advanced.AudioMixedStrategy = AudioMixedStrategy.DecibelTop1;
                 string louder = null;
-                ManualResetEvent heard = new ManualResetEvent(false), played = new ManualResetEvent(false), named = new ManualResetEvent(false);
+                ManualResetEvent heard = new ManualResetEvent(false), played = new ManualResetEvent(false), named = new ManualResetEvent(false), captured = new ManualResetEvent(false);
                 new VideoChatRoom.WPF.MaxVioceSpeaker(a).MaxVoiceUserChanged += id => { louder = id; named.Set(); };
                 a.AudioPlayed += pcm => { if (BitConverter.ToInt16(pcm, 2) != 0) played.Set(); };
+                b.AudioCaptured += pcm => captured.Set();
 
-                // B's tone (the native stand-in's microphone) reaches A's connector and A's speaker.
+                // B's tone (the native stand-in's microphone) is captured by B and reaches A's connector and A's speaker.
                 MicrophoneConnector fromB = Connect(a, "bb02", null);
                 fromB.AudioDataReceived += pcm => heard.Set();
-                Assert.True(heard.WaitOne(5000) && played.WaitOne(5000));
+                Assert.True(heard.WaitOne(5000) && played.WaitOne(5000) && captured.WaitOne(5000));
                 Assert.Contains("aa01", b.GetGuests(MultimediaDeviceType.Microphone));
 
                 // C speaks three times as loud as B, and A's mix names C.

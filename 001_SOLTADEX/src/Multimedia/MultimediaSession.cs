@@ -1067,6 +1067,7 @@ namespace Multimedia
                 this.audioEngine.GetPipeline().GetMixer().AddJitterBufferDepthChanged(new CbGeneric<string, int, int>(this.OnJitterBufferDepthChanged));
                 this.audioEngine.GetPipeline().GetMixer().MaxVoiceSpeakerNotified += this.OnMaxVoiceSpeakerNotified;
                 this.audioEngine.GetPipeline().AudioPlayed += this.OnAudioPlayed;
+                this.audioEngine.GetPipeline().AudioCaptured += this.OnAudioCaptured;
                 // The devices are built from whichever client is mapped to their type, so a device
                 // type routed to a separate server is driven through that server's connection.
                 this.microphone = new MicrophoneGuestManager(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Microphone), this.audioEngine);
