@@ -361,11 +361,6 @@ namespace CameraCapture
                 this.capturedCount = 0;
                 this.discardedCount = 0;
             }
-            // As the microphone: while the output is off nothing is sent.
-            if (!this.outputVideo)
-            {
-                return;
-            }
             if (this.capturer.IsEncodedVideoData)
             {
                 this.OnImageEncoded(frame, isKeyFrame);
@@ -517,7 +512,9 @@ namespace CameraCapture
                 this.messenger.SendVideoFrame(this.MultimediaDeviceType, this.ownerID, this.packageIndex, (byte)this.encoder.QuantCoef, data);
             }
 
-            if (this.GetRemoteGuestCount() == 0)
+            // As the microphone: frames are still encoded while the output is off, and no guest
+            // is sent one.
+            if (this.GetRemoteGuestCount() == 0 || !this.outputVideo)
             {
                 return;
             }
