@@ -512,7 +512,9 @@ namespace CameraCapture
                 this.messenger.SendVideoFrame(this.MultimediaDeviceType, this.ownerID, this.packageIndex, (byte)this.encoder.QuantCoef, data);
             }
 
-            if (this.GetRemoteGuestCount() == 0)
+            // As the microphone: frames are still encoded while the output is off, and no guest
+            // is sent one.
+            if (this.GetRemoteGuestCount() == 0 || !this.outputVideo)
             {
                 return;
             }
@@ -616,12 +618,15 @@ namespace CameraCapture
 
         /// <summary>
         /// The hardware ID is derived from the owner and the device type. It must be set before any
-        /// notify or guest notice, since those all carry it.
+        /// notify or guest notice, since those all carry it. The manager, and the guests of a camera
+        /// switched from, then learn the size this camera gives.
         /// </summary>
         public void RegisterSession()
         {
             this.hardwareID = DeviceKeys.DeviceKeyHelper.BuildDeviceKey(this.ownerID, MultimediaDeviceType);
             this.messenger.GetBroadcaster().JoinGroup(this.hardwareID);
+            this.VideoSizeChanged?.Invoke(this.capturer.VideoSizeRevised);
+            this.SendCameraInfo();
         }
     }
 }
