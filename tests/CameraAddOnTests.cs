@@ -1,14 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using SOLTADEX.Extension.Hikvision;
 using SOLTADEX.Extension.PullStream;
 using SOLTADEX.Passive;
-using SOLTADEX.Passive.OSPlatform;
 using SOLTADEX.Passive.Video;
 using SOLTADEX.Server;
 using Xunit;
@@ -20,23 +19,28 @@ namespace SOLTADEX.Tests
     public class CameraAddOnTests
     {
         [Fact]
-        public void DynamicCameraConnector_ReceivesTheOwnersCameraFedByAHikvisionOrAPullStreamSource()
+        public void CameraConnector_ShowsTheOwnersCameraFedByAHikvisionOrAPullStreamSourceHandedToTheManager()
         {
             IMultimediaServer server = BehindTheGate.StartServer();
             TcpListener source = new TcpListener(IPAddress.Loopback, 0);
             source.Start();
             CapturerFactory hikvision = new CapturerFactory("127.0.0.1", 8000, "admin", "12345");
             PullStreamCaptureFactory pullStream = new PullStreamCaptureFactory("127.0.0.1", ((IPEndPoint)source.LocalEndpoint).Port, "room1");
-            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.VideoFactory = new AddOnVideoFactory(s.VideoFactory, hikvision));
-            Multimedia.MultimediaSession c = BehindTheGate.StartSession(server, "cc03", s => s.VideoFactory = new AddOnVideoFactory(s.VideoFactory, pullStream));
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.VideoCapturerFactory = hikvision);
+            Multimedia.MultimediaSession c = BehindTheGate.StartSession(server, "cc03", s => s.VideoCapturerFactory = pullStream);
             Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
-            DynamicCameraConnector toB = new DynamicCameraConnector(), toC = new DynamicCameraConnector();
+            SOLTADEX.Linux.CameraConnector toB = new SOLTADEX.Linux.CameraConnector();
+            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
+            window.Children.Add(toB);
+            DynamicCameraConnector toC = new DynamicCameraConnector();
             using (TcpClient stream = source.AcceptTcpClient())
             {
                 try
                 {
-                    List<byte[]> fromB = CameraTests.ReceiveFrames(toB, a, "bb02", 1, true);
-                    Assert.True(Utils.IsIFrame(fromB[0]));
+                    window.Show();
+                    CameraTests.ReceiveFrames(toB.Core, a, "bb02", 1, false);
+                    CPF.Drawing.Bitmap shown = (CPF.Drawing.Bitmap)typeof(SOLTADEX.Linux.CameraPanel).GetField("frame", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(toB.VideoPanel);
+                    Assert.Equal(new[] { 640, 360 }, new[] { shown.Width, shown.Height });
 
                     BinaryWriter writer = new BinaryWriter(stream.GetStream());
                     System.Threading.Tasks.Task.Run(() =>
@@ -50,7 +54,7 @@ namespace SOLTADEX.Tests
                 }
                 finally
                 {
-                    toB.Dispose();
+                    toB.Core.Dispose();
                     toC.Dispose();
                     a.Dispose();
                     b.Dispose();
@@ -59,29 +63,6 @@ namespace SOLTADEX.Tests
                     source.Stop();
                 }
             }
-        }
-
-        /// <summary>
-        /// What a program hands the manager as its video factory to feed the camera from an add-on:
-        /// the platform's video factory that is also the add-on's capturer factory.
-        /// </summary>
-        private class AddOnVideoFactory : IVideoFactory, SOLTADEX.Passive.Core.IVideoCapturerFactory
-        {
-            private IVideoFactory platform;
-            private SOLTADEX.Passive.Core.IVideoCapturerFactory addOn;
-
-            public AddOnVideoFactory(IVideoFactory platform, SOLTADEX.Passive.Core.IVideoCapturerFactory addOn)
-            {
-                this.platform = platform;
-                this.addOn = addOn;
-            }
-
-            SOLTADEX.Passive.Core.IVideoCapturer SOLTADEX.Passive.Core.IVideoCapturerFactory.CreateVideoCapturer(int deviceIndex) { return this.addOn.CreateVideoCapturer(deviceIndex); }
-            public IVideoCapturer CreateVideoCapturer(int deviceIndex) { return this.platform.CreateVideoCapturer(deviceIndex); }
-            public int GetCameraCount() { return this.platform.GetCameraCount(); }
-            public DeviceState GetCameraState(int cameraDeviceIndex) { return this.platform.GetCameraState(cameraDeviceIndex); }
-            public IVideoEncoder CreateVideoEncoder(Size videoSize) { return this.platform.CreateVideoEncoder(videoSize); }
-            public IVideoDecoder CreateVideoDecoder(Size videoSize, bool swapRGB_BGR) { return this.platform.CreateVideoDecoder(videoSize, swapRGB_BGR); }
         }
 
         [Fact]
@@ -147,7 +128,6 @@ namespace SOLTADEX.Tests
             ((IDisposable)video).Dispose();
 
             Assert.True(firstIsKey);
-            Assert.True(Utils.IsIFrame(firstFrame));
             Assert.Equal(320, block.Length);
         }
 

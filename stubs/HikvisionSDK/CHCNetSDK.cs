@@ -1,12 +1,14 @@
 // A plain stand-in for the IP camera's device SDK (CHCNetSDK and its player PlayCtrl) that 006's
 // Hikvision source uses; the camera is a device and is not rebuilt. Only the members that the
 // source calls. A login succeeds only when the address points at this machine. Live view then
-// delivers, through the callback set with NET_DVR_SetESRealPlayCallBack, one H.264-shaped video
-// packet (type 1 for a key frame, every 25th frame or when asked for, else type 3) and one G.711
-// audio block of 320 bytes (type 10) every 40 ms, made from a pattern that changes with time. The
-// player decodes nothing. The SDK's wrappers are source files that an application keeps in its own
-// namespace, so they stand in the add-on's namespace; the add-on also imports a namespace
-// CHCNetSDK, which holds nothing it calls.
+// delivers, through the callback set with NET_DVR_SetESRealPlayCallBack, one video packet (type 1
+// for a key frame, every 25th frame or when asked for, else type 3) and one G.711 audio block of
+// 320 bytes (type 10) every 40 ms, made from a pattern that changes with time. A video packet is a
+// frame of the native media stand-in's own format (stubs/NativeMedia: the 16-byte header 0,0,1,0x65,
+// width, height, 1,0,0,0, then the I420 planes), so its decoder reads it, at the size the stream
+// type names (0, main: 1280x720; else sub: 640x360). The player decodes nothing. The SDK's
+// wrappers are source files that an application keeps in its own namespace, so they stand in the
+// add-on's namespace; the add-on also imports a namespace CHCNetSDK, which holds nothing it calls.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -117,6 +119,8 @@ namespace SOLTADEX.Extension.Hikvision
         private class Preview
         {
             public int UserID;
+            public int Width;
+            public int Height;
             public volatile bool Running = true;
             public volatile bool KeyFrameAsked = true;
             public FPlayESCallBack Callback;
@@ -238,7 +242,8 @@ namespace SOLTADEX.Extension.Hikvision
                     return Fail(NET_DVR_PARAMETER_ERROR);
                 }
                 int handle = nextID++;
-                Preview preview = new Preview { UserID = iUserID };
+                bool main = lpPreviewInfo.dwStreamType == 0;
+                Preview preview = new Preview { UserID = iUserID, Width = main ? 1280 : 640, Height = main ? 720 : 360 };
                 previews[handle] = preview;
                 new Thread(() => Deliver(handle, preview)) { IsBackground = true }.Start();
                 return handle;
@@ -320,12 +325,20 @@ namespace SOLTADEX.Extension.Hikvision
                 {
                     bool key = preview.KeyFrameAsked || n % 25 == 0;
                     preview.KeyFrameAsked = false;
-                    byte[] video = new byte[64];
-                    video[3] = 1;
-                    video[4] = (byte)(key ? 0x65 : 0x41);
-                    for (int i = 5; i < video.Length; i++)
+                    int pixels = preview.Width * preview.Height;
+                    byte[] video = new byte[16 + pixels * 3 / 2];
+                    video[2] = 1;
+                    video[3] = 0x65;
+                    BitConverter.GetBytes(preview.Width).CopyTo(video, 4);
+                    BitConverter.GetBytes(preview.Height).CopyTo(video, 8);
+                    video[12] = 1;
+                    for (int i = 0; i < pixels; i++)
                     {
-                        video[i] = (byte)(n + i);
+                        video[16 + i] = (byte)(i % preview.Width + 4 * n);
+                    }
+                    for (int i = 16 + pixels; i < video.Length; i++)
+                    {
+                        video[i] = 128;
                     }
                     Send(handle, callback, key ? 1u : 3u, video);
 

@@ -99,6 +99,8 @@ namespace Multimedia
 
         public SOLTADEX.Engine.WhiteBoard.IImageConverterFactory ImageConverterFactory { get; set; }
 
+        public SOLTADEX.Passive.Core.IVideoCapturerFactory VideoCapturerFactory { get; set; }
+
         public event CbGeneric<IPEndPoint> ConnectionInterrupted;
 
         public event CbGeneric<IPEndPoint> ConnectionRebuildSucceed;
@@ -1070,7 +1072,7 @@ namespace Multimedia
                 // The devices are built from whichever client is mapped to their type, so a device
                 // type routed to a separate server is driven through that server's connection.
                 this.microphone = new MicrophoneGuestManager(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Microphone), this.audioEngine);
-                this.camera = new CameraDevice(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Camera), this.videoFactory, this.cameraDeviceIndex, this.cameraVideoSize, this.maxCameraFrameRate, this.cameraEncodeQuality, this.logger);
+                this.camera = new CameraDevice(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Camera), this.videoFactory, this.VideoCapturerFactory, this.cameraDeviceIndex, this.cameraVideoSize, this.maxCameraFrameRate, this.cameraEncodeQuality, this.logger);
                 this.microphone.DeviceErrorOccurred += new CbGeneric<MultimediaDeviceType, int, string>(this.OnDeviceErrorOccurred);
                 this.camera.DeviceErrorOccurred += new CbGeneric<MultimediaDeviceType, int, string>(this.OnDeviceErrorOccurred);
                 this.camera.AddVideoSizeChanged(new CbGeneric<Size>(this.OnVideoSizeChanged));
@@ -1135,7 +1137,7 @@ namespace Multimedia
             {
                 this.logger.LogWithTime(string.Format(ResourceDecoder.ReadEmbeddedString(6726), cameraIndex));
             }
-            CameraDevice newDevice = new CameraDevice(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Camera), this.videoFactory, cameraIndex, this.cameraVideoSize, this.maxCameraFrameRate, this.cameraEncodeQuality, this.logger);
+            CameraDevice newDevice = new CameraDevice(this.CurrentUserID, this.deviceClients.Get(MultimediaDeviceType.Camera), this.videoFactory, this.VideoCapturerFactory, cameraIndex, this.cameraVideoSize, this.maxCameraFrameRate, this.cameraEncodeQuality, this.logger);
             List<string> guests = this.camera.GetGuests();
             this.camera.Dispose();
             this.camera = newDevice;

@@ -43,12 +43,12 @@ namespace CameraCapture
         #endregion
 
         /// <summary>
-        /// Captures through the manager's video factory, or through the capturer factory of a
-        /// source the program hands in as that factory (006's add-ons), and encodes with an encoder
+        /// Captures through the manager's video factory, or through the capturer factory that the
+        /// program hands the manager (006's add-ons), and encodes with an encoder
         /// the video factory makes for the capturer's size. The camera counts as present when the
         /// factory lists its index.
         /// </summary>
-        public CameraDevice(string currentUserID, MultimediaClient client, IVideoFactory videoFactory, int cameraIndex, Size videoSize, int maxFrameRate, int encodeQuality, ESBasic.Loggers.IAgileLogger logger)
+        public CameraDevice(string currentUserID, MultimediaClient client, IVideoFactory videoFactory, SOLTADEX.Passive.Core.IVideoCapturerFactory capturerFactory, int cameraIndex, Size videoSize, int maxFrameRate, int encodeQuality, ESBasic.Loggers.IAgileLogger logger)
         {
             this.ownerID = currentUserID;
             this.messenger = client;
@@ -60,7 +60,7 @@ namespace CameraCapture
             this.outputVideo = true;
             this.guestRegistry = new ESBasic.Collections.SortedArray<string>();
             this.sizeSupported = cameraIndex >= 0 && cameraIndex < videoFactory.GetCameraCount();
-            this.capturerFactory = videoFactory as SOLTADEX.Passive.Core.IVideoCapturerFactory;
+            this.capturerFactory = capturerFactory;
             this.capturer = this.capturerFactory != null ? this.capturerFactory.CreateVideoCapturer(cameraIndex) : videoFactory.CreateVideoCapturer(cameraIndex);
             this.capturer.ChangeVideoSize(videoSize);
             this.CreateEncoder(this.capturer.VideoSizeRevised);

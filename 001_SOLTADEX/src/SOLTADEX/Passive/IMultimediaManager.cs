@@ -76,6 +76,12 @@ namespace SOLTADEX.Passive
         // 视频接口。
         IVideoFactory VideoFactory { get; set; }
 
+        /// <summary>
+        /// A source that stands in for the local camera (006's add-ons), set before Initialize;
+        /// null: the camera of VideoFactory. VideoFactory still encodes and decodes.
+        /// </summary>
+        SOLTADEX.Passive.Core.IVideoCapturerFactory VideoCapturerFactory { get; set; }
+
         int CameraDeviceIndex { get; set; }
 
         Size CameraVideoSize { get; set; }
