@@ -39,17 +39,9 @@ namespace SOLTADEX.Tests
             BehindTheGate.Share(b);
             // b shows the group's whiteboard with its courseware bar, as the program does.
             SOLTADEX.Linux.WhiteBoardConnector connector = new SOLTADEX.Linux.WhiteBoardConnector();
-            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
-            window.Children.Add(connector);
             try
             {
-                window.Show();
-                connector.ParentWindow = window;
-                connector.SetMultimediaManager(b);
-                ManualResetEvent connected = new ManualResetEvent(false);
-                connector.ConnectEnded += (owner, result) => connected.Set();
-                connector.BeginConnect(group);
-                Assert.True(connected.WaitOne(10000));
+                CpfPanelTests.ShowAndConnect(connector, b, group);
                 CoursewarePresenter bar = (CoursewarePresenter)typeof(SOLTADEX.Linux.WhiteBoardConnector).GetField("coursewarePresenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(connector);
 
                 // The uploader runs in this process too, so it cannot be the shared manager: its

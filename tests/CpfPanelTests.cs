@@ -134,19 +134,9 @@ namespace SOLTADEX.Tests
             Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.CoursewaresRootPath = root);
             BehindTheGate.Share(b);
             SOLTADEX.Linux.WhiteBoardConnector connector = new SOLTADEX.Linux.WhiteBoardConnector();
-            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
-            window.Children.Add(connector);
             try
             {
-                window.Show();
-                connector.ParentWindow = window;
-                connector.SetMultimediaManager(b);
-                ConnectResult result = ConnectResult.Timeout;
-                ManualResetEvent ended = new ManualResetEvent(false);
-                connector.ConnectEnded += (owner, r) => { result = r; ended.Set(); };
-                connector.BeginConnect("room");
-                Assert.True(ended.WaitOne(10000));
-                Assert.Equal(ConnectResult.Succeed, result);
+                ShowAndConnect(connector, b, "room");
 
                 string id = a.Page.NewView(new SOLTADEX.Paint.RectangleView(new System.Drawing.Rectangle(10, 20, 30, 40)));
                 SOLTADEX.Paint.ViewCanvas canvas = connector.whiteBoardPresenter.GetCanvas();
@@ -162,6 +152,24 @@ namespace SOLTADEX.Tests
                 server.Close();
                 System.IO.Directory.Delete(root, true);
             }
+        }
+
+        /// <summary>
+        /// Shows the whiteboard connector in a CPF window on the manager and connects it to the board.
+        /// </summary>
+        internal static void ShowAndConnect(SOLTADEX.Linux.WhiteBoardConnector connector, Multimedia.MultimediaSession manager, string boardID)
+        {
+            CPF.Controls.Window window = new CPF.Controls.Window { Width = 320, Height = 240 };
+            window.Children.Add(connector);
+            window.Show();
+            connector.ParentWindow = window;
+            connector.SetMultimediaManager(manager);
+            ConnectResult result = ConnectResult.Timeout;
+            ManualResetEvent ended = new ManualResetEvent(false);
+            connector.ConnectEnded += (owner, r) => { result = r; ended.Set(); };
+            connector.BeginConnect(boardID);
+            Assert.True(ended.WaitOne(10000));
+            Assert.Equal(ConnectResult.Succeed, result);
         }
     }
 }
