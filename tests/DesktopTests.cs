@@ -76,18 +76,18 @@ namespace SOLTADEX.Tests
                 Thread.Sleep(200);
                 Assert.Equal(new Point(40, 80), System.Windows.Forms.Cursor.Position);
 
-                // A's zoom change: A's image takes B's new size, with B's form where it stands and in its colour.
+                // A's zoom change to the whole screen, whose frames pass 1 MB: A's image takes B's new size, with B's form where it stands and in its colour.
                 access.Allow = true;
-                connector.ChangeOwnerDesktopZoomCoef(0.5f);
-                Size half = new Size(screen.Width / 2, screen.Height / 2);
+                connector.ChangeOwnerDesktopZoomCoef(1);
                 System.Func<Color, bool> formColour = c => System.Math.Abs(c.R - 220) + System.Math.Abs(c.G - 40) + System.Math.Abs(c.B - 160) <= 8;
-                for (int i = 0; i < 100 && (image == null || image.Size != half || !formColour(image.GetPixel(200, 125))); i++)
+                for (int i = 0; i < 100 && (image == null || image.Size != screen || !formColour(image.GetPixel(400, 250))); i++)
                 {
                     Thread.Sleep(100);
                     image = connector.GetCurrentImage();
                 }
-                Assert.Equal(half, image.Size);
-                Assert.True(formColour(image.GetPixel(200, 125)), image.GetPixel(200, 125).ToString());
+                Assert.Equal(screen, image.Size);
+                Assert.True(formColour(image.GetPixel(400, 250)), image.GetPixel(400, 250).ToString());
+                Assert.True(server.IsUserOnLine("B"));
             }
             finally
             {

@@ -9,7 +9,7 @@ namespace SOLTADEX
         private static string authorizedUser = null;
         private static string authorizedPassword = null;
         private static byte maxLengthOfUserID = 20;
-        private static int maxLengthOfMessage = 1024 * 1024;
+        private static int maxLengthOfMessage = 1024 * 1024 * 10;
 
         public static string AuthorizedUser
         {
