@@ -30,7 +30,7 @@ namespace SOLTADEX.Tests
         public void DynamicCameraConnector_ShowsTheOwnersCameraThroughTheServer_AndAConnectToAnOfflineUserFails()
         {
             IMultimediaServer server = BehindTheGate.StartServer();
-            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => { s.MaxCameraFrameRate = 5; s.CameraVideoSize = new Size(480, 360); });
+            Multimedia.MultimediaSession b = BehindTheGate.StartSession(server, "bb02", s => s.CameraVideoSize = new Size(480, 360));
             Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
             DynamicCameraConnector connector = new DynamicCameraConnector();
             DynamicCameraConnector offline = new DynamicCameraConnector() { WaitOwnerOnlineSpanInSecs = 1 };
@@ -48,7 +48,10 @@ namespace SOLTADEX.Tests
                 {
                     if (x < bar || x >= bar + 8) Assert.InRange(frames[0][(100 * 320 + x) * 4 + 2] - (x + 100) / 2, -4, 4);
                 }
-                Assert.True(panel.Drawn > 0);
+                // B sets no frame rate: its camera still sends several frames a second.
+                int before = panel.Drawn;
+                Thread.Sleep(2000);
+                Assert.True(panel.Drawn - before >= 5, "frames in 2 s: " + (panel.Drawn - before));
                 Assert.Equal(new[] { "aa01" }, b.GetGuests(MultimediaDeviceType.Camera));
 
                 // B's video off stops the frames at A; on again, they come again.

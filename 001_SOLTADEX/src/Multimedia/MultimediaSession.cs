@@ -93,6 +93,8 @@ namespace Multimedia
             this.qualityGate = new MeetingAudioGate();
             this.volumeAmplifyFactor = 1;
             this.desktopZoomCoef = 1f;
+            this.maxCameraFrameRate = 15;
+            this.maxDesktopFrameRate = 10;
             this.videoFactory = new SOLTADEX.Linux.VideoFactory(this);
             this.ImageConverterFactory = new ImageConversion.ImageConverterFactory();
         }
