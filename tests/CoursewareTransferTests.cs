@@ -48,7 +48,7 @@ namespace SOLTADEX.Tests
                 // transfer manager gets a's session and channel where BeforInitialize puts them.
                 CoursewareTransferManager upload = new CoursewareTransferManager();
                 upload.multimediaManager = a;
-                typeof(CoursewareTransferManager).GetField("fileTransceiverClient", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(upload, a.GetDeviceClient(MultimediaDeviceType.WhiteBoard).GetConnection());
+                typeof(CoursewareTransferManager).GetField("fileTransceiverClient", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(upload, a.GetDeviceClient(MultimediaDeviceType.WhiteBoard).GetChannelClient());
                 upload.Initialize(group, token, new View());
                 Assert.True(Run(upload, () => upload.StartUpload(Path.Combine(dirA, "lesson.pdf"))));
                 Assert.Equal(content, File.ReadAllBytes(Path.Combine(serverDir, group, "lesson.pdf")));

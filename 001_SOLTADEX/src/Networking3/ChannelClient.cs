@@ -125,11 +125,6 @@ namespace Networking3
             return this.p2pController;
         }
 
-        public bool IsServerConnected()
-        {
-            return this.connected;
-        }
-
         /// <summary>
         /// Breaks the connection; with autoReconnect the channel then logs on again.
         /// </summary>

@@ -448,14 +448,6 @@ namespace Signaling
         }
 
         /// <summary>
-        /// The channel to the server, which also carries files (GetFileTransceiver).
-        /// </summary>
-        internal Networking3.ChannelClient GetConnection()
-        {
-            return this.channelClient;
-        }
-
-        /// <summary>
         /// Hears the courseware transfer information the server sends (a file it does not have).
         /// </summary>
         internal CoursewareTransferListeners.CoursewareTransferListener GetChannelContext()
@@ -642,7 +634,7 @@ namespace Signaling
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public System.Boolean IsServerConnected()
         {
-            return this.channelClient.IsServerConnected();
+            return this.channelClient.Connected;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

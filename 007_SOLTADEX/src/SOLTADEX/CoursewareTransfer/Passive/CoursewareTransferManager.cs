@@ -71,7 +71,7 @@ namespace SOLTADEX.CoursewareTransfer.Passive
         {
             this.multimediaManager = (Multimedia.MultimediaSession)MultimediaManagerFactory.GetSingleton();
             Signaling.MultimediaClient conferenceClient = this.multimediaManager.GetDeviceClient(MultimediaDeviceType.WhiteBoard);
-            this.fileTransceiverClient = conferenceClient.GetConnection();
+            this.fileTransceiverClient = conferenceClient.GetChannelClient();
             this.coursewareTransferListener = conferenceClient.GetChannelContext();
             this.FolderSyncInfoTypes = this.coursewareTransferListener.GetTypes();
             // The failure callback added here is removed only in view_Disposed.
