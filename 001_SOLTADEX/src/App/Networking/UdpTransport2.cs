@@ -321,8 +321,8 @@ namespace App.Networking
                 {
                     receiveBytes = c.EndReceive(ar, ref remote);
                     // The next receive is posted before subscribers run, so a slow or throwing
-                    // handler does not stop the receive loop. If EndReceive throws, this line is
-                    // skipped and no further receive is posted on that socket.
+                    // handler does not stop the receive loop. If EndReceive or this call throws,
+                    // the next receive is posted from the catch block instead.
                     c.BeginReceive(new AsyncCallback(ReceiveCallback), c);//只要接收到，就立刻发出后续的接收请求。
                 }
                 catch (Exception ex)
@@ -337,6 +337,17 @@ namespace App.Networking
                     if (OnReceivedException != null)
                     {
                         OnReceivedException(ex);
+                    }
+                    try
+                    {
+                        c.BeginReceive(new AsyncCallback(ReceiveCallback), c);
+                    }
+                    catch (Exception ex2)
+                    {
+                        if (!(ex2 is ObjectDisposedException) && OnReceivedException != null)
+                        {
+                            OnReceivedException(ex2);
+                        }
                     }
                 }
                 // A null buffer means EndReceive failed, so there is nothing to hand to data
