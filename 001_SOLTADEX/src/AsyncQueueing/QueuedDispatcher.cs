@@ -103,15 +103,20 @@ namespace AsyncQueueing
 
             // Items are handed to dispatchHandler one at a time on the calling thread, so Enqueue
             // can block for as long as the queue takes to drain.
-            while (this.queue.Count > 0)
+            try
             {
-                TItem data = this.queue.Dequeue();
-                this.dispatchHandler(data);
+                while (this.queue.Count > 0)
+                {
+                    TItem data = this.queue.Dequeue();
+                    this.dispatchHandler(data);
+                }
             }
-
-            // A producer may enqueue after the loop ends but before the flag clears and then
-            // leave; the recursive call picks up that item.
-            this.isSending = false;
+            finally
+            {
+                // A producer may enqueue after the loop ends but before the flag clears and then
+                // leave; the recursive call picks up that item.
+                this.isSending = false;
+            }
             SendFromQueue();
         }
     }
