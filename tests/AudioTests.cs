@@ -157,7 +157,6 @@ namespace SOLTADEX.Tests
             // Steady arrivals: the capacity steps down toward the smallest, at most a fifth at a time.
             int status = 0;
             buffer.BufferStatus += (name, size, count) => status = size;
-            buffer.IsMuted = true;
             for (int i = 0; i < 10; i++)
             {
                 buffer.RecordArrival();

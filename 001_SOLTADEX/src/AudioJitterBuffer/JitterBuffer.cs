@@ -209,7 +209,7 @@ internal class JitterBuffer
 		{
 			return;
 		}
-		if (!isMuted)
+		if (isMuted)
 		{
 			return;
 		}
