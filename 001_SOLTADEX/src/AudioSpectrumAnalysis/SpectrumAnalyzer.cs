@@ -41,9 +41,15 @@ namespace AudioSpectrumAnalysis
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static double[] ComputeMagnitudeSpectrumDb(Double[] input)
         {
-            int n = input.Length;
+            // The sample count is zero-padded up to the next power of two.
+            int n = 1;
             // The number of butterfly stages is log2 of n. For example, 8 samples give 3 stages.
-            int stages = (int)(Math.Log(n) / Math.Log(2));
+            int stages = 0;
+            while (n < input.Length)
+            {
+                n *= 2;
+                stages++;
+            }
             int half = n / 2;
             int shift = stages - 1;
 
@@ -53,7 +59,7 @@ namespace AudioSpectrumAnalysis
 
             for (int i = 0; i < n; i++)
             {
-                real[i] = input[i];
+                real[i] = i < input.Length ? input[i] : 0;
                 imag[i] = 0;
             }
 
