@@ -191,9 +191,10 @@ namespace ChatService
                 // the caller matches the state just after this change.
                 list = array.GetAllReadonly();
             }
-            if (!flag)
+            CbGeneric<string, string, List<string>, ChatType> joinedHandler = this.userJoinedHandler;
+            if (!flag && (joinedHandler != null))
             {
-                this.userJoinedHandler(ownerID, userID, list, chatType);
+                joinedHandler(ownerID, userID, list, chatType);
             }
             return list;
         }
