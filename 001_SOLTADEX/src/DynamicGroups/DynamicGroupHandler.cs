@@ -748,7 +748,7 @@ namespace DynamicGroups
 
         public List<string> GetUserGroups(string userID)
         {
-            return this._groupDataStore.GetGroupmates(userID);
+            return this._groupDataStore.GetGroupsOfUser(userID);
         }
 
         public List<string> GetAllGroups()
