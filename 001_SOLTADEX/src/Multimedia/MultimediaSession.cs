@@ -689,8 +689,12 @@ namespace Multimedia
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // The getter, not the setter, throws after Initialize. Reading this property from
-                // an initialized session fails.
+                return this.audioFactory;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                // The setter throws after Initialize, because the factory is only read there.
                 while (true)
                 {
                     if (!this.initialized)
@@ -699,11 +703,6 @@ namespace Multimedia
                     }
                     throw new Exception(ResourceDecoder.ReadEmbeddedString(5426));
                 }
-                return this.audioFactory;
-            }
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            set
-            {
                 this.audioFactory = value;
             }
         }
@@ -1155,7 +1154,7 @@ namespace Multimedia
                 newDevice.RequestConnect(guest);
             }
             this.cameraDeviceIndex = cameraIndex;
-            this.camera.SendQualityLevel(cameraIndex);
+            this.camera.SendQualityLevel(this.maxCameraFrameRate);
             // The old index is captured at entry, so handlers receive the previous index and the
             // new one.
             if (this.CameraIndexChanged != null)
