@@ -85,9 +85,9 @@ namespace Networking4
         public bool TrySend(Message entity, 
             bool needWaitOnBusy, ActionTypeOnChannelIsBusy action)
         {
-            // Returns false without sending only when the channel is connected and the busy action
+            // Returns false without sending only when the channel is not connected and the busy action
             // is Discard.
-            if (this.IsConnected() && action == ActionTypeOnChannelIsBusy.Discard)
+            if (!this.IsConnected() && action == ActionTypeOnChannelIsBusy.Discard)
             {
                 return false;
             }
