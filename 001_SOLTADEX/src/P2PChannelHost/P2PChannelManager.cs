@@ -22,6 +22,8 @@ namespace P2PChannelHost
 
         private bool isSameServer;
 
+        private int sessionPort;
+
         private P2PSessionMessageTypeRoom messageTypeRoom;
 
         /// <summary>
@@ -35,6 +37,7 @@ namespace P2PChannelHost
         public void StartSession(string serverAddress, int port, Configuration.ChannelSettings config, P2PSessionMessageTypeRoom roomNumber)
         {
             settings = config;
+            sessionPort = port;
             isSameServer = (settings.GetServerIPAddress() == serverAddress);
             messageTypeRoom = roomNumber;
             Initialize();
@@ -43,7 +46,7 @@ namespace P2PChannelHost
         private void Initialize()
         {
             channelClient = SessionFactories.SessionFactory.CreateChannelClient(settings.GetContractHelper(), false, null, SslProtocols.None, false);
-            channelClient.SetPort(settings.Port);
+            channelClient.SetPort(sessionPort);
             channelClient.SetCustomizeHandler(null);
             channelClient.SetP2PEnabled(true);
             channelClient.SetChannelStateListener(this);
@@ -94,7 +97,11 @@ namespace P2PChannelHost
         public void Restart()
         {
             // Builds a new channel client and peer and re-registers the handlers; the earlier
-            // instances are replaced, not reused.
+            // instances are shut down and replaced, not reused.
+            clientPeer.SomeOneConnected -= OnSomeOneConnected;
+            clientPeer.SomeOneDisconnected -= OnSomeOneDisconnected;
+            channelClient.Shutdown();
+            channelClient.Dispose();
             Initialize();
         }
 
