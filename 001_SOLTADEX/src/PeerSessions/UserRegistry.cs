@@ -25,8 +25,17 @@ namespace PeerSessions
             {
                 // The endpoint is added first, so a duplicate endpoint throws before the user map
                 // is touched and leaves both maps unchanged.
-                this.endPointToUserId.Add(user.GetEndPoint(), user.UserID);
-                this.users.Add(user.UserID, user);
+                IPEndPoint endPoint = user.GetEndPoint();
+                this.endPointToUserId.Add(endPoint, user.UserID);
+                try
+                {
+                    this.users.Add(user.UserID, user);
+                }
+                catch
+                {
+                    this.endPointToUserId.Remove(endPoint);
+                    throw;
+                }
             }
         }
 
@@ -127,14 +136,19 @@ namespace PeerSessions
         
         public bool ContainsUser(string userId)
         {
-            // Reads the map without taking the lock.
-            return this.users.ContainsKey(userId);
+            lock (syncLock)
+            {
+                return this.users.ContainsKey(userId);
+            }
         }
 
         
         public bool ContainsEndPoint(IPEndPoint endPoint)
         {
-            return this.endPointToUserId.ContainsKey(endPoint);
+            lock (syncLock)
+            {
+                return this.endPointToUserId.ContainsKey(endPoint);
+            }
         }
 
         /// <summary>
