@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
@@ -68,12 +69,15 @@ namespace Processes
                 p.StartInfo.Arguments = GetArguments();
                 p.StartInfo.WorkingDirectory = GetWorkingDirectory();
                 p.Start();
-                // The wait is bounded, so the call returns even if the process has not exited.
-                // Output read afterwards is whatever has been written so far through to end of
-                // stream.
-                p.WaitForExit(waitTime);
+                // The wait is bounded; output is read while waiting, and a process still
+                // running after the wait is killed so that end of stream is reached.
+                var outTask = p.StandardOutput.ReadToEndAsync();
+                if (!p.WaitForExit(waitTime))
+                {
+                    try { p.Kill(); } catch (InvalidOperationException) { }
+                }
 
-                outStr = p.StandardOutput.ReadToEnd();
+                outStr = outTask.Result;
             }
             return outStr;
         }
