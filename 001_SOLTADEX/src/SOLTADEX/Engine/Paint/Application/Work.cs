@@ -496,9 +496,13 @@ namespace SOLTADEX.Engine.Paint.Application
             this.viewPages.RemoveAt(index);
             this.viewPagesInDic.Remove(pageID);
             bool isCurrentPageIndexChanged = false;
-            if (this.currentPageIndex >= this.viewPages.Count)
+            if (index < this.currentPageIndex || this.currentPageIndex >= this.viewPages.Count)
             {
                 this.currentPageIndex--;
+                isCurrentPageIndexChanged = true;
+            }
+            else if (index == this.currentPageIndex)
+            {
                 isCurrentPageIndexChanged = true;
             }
             if (this.PageRemoved != null)
@@ -910,9 +914,13 @@ namespace SOLTADEX.Engine.Paint.Application
             this.viewPages.RemoveAt(index);
             this.viewPagesInDic.Remove(pageID);
             bool isCurrentPageIndexChanged = false;
-            if (this.currentPageIndex >= viewPages.Count)
+            if (index < this.currentPageIndex || this.currentPageIndex >= viewPages.Count)
             {
                 this.currentPageIndex--;
+                isCurrentPageIndexChanged = true;
+            }
+            else if (index == this.currentPageIndex)
+            {
                 isCurrentPageIndexChanged = true;
             }
 
