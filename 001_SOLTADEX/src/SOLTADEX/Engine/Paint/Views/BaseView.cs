@@ -523,8 +523,11 @@ namespace SOLTADEX.Engine.Paint.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void ResetEventHandler()
         {
-            // Only these four notices are cleared. Handlers for selection, font, rotation and
-            // content are left in place.
+            // Every change notice is cleared, including selection, font, rotation and content.
+            this.selectedChanged = null;
+            this.textFontChanged = null;
+            this.rotated = null;
+            this.contentChanged = null;
             this.filledColorChanged = null;
             this.lineColorChanged = null;
             this.lineDashChanged = null;
@@ -537,10 +540,10 @@ namespace SOLTADEX.Engine.Paint.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Clone()
         {
-            // This runs on the original before the copy is made, so the original also loses its
-            // fill and line handlers and must be subscribed again if it stays in use.
-            this.ResetEventHandler();
-            return this.MemberwiseClone();
+            // This runs on the copy after it is made, so the original keeps its handlers.
+            BaseView copy = (BaseView)this.MemberwiseClone();
+            copy.ResetEventHandler();
+            return copy;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
