@@ -100,6 +100,7 @@ namespace SOLTADEX.Engine.Paint.Views
         /// </summary>
         [NonSerialized]
         private CbView viewClickedAction;
+        [NonSerialized]
         private CbView viewAddedByOtherAction;
 
         private Point backImageLocation;
@@ -1086,9 +1087,10 @@ namespace SOLTADEX.Engine.Paint.Views
             Page page = (Page)MemberwiseClone();
 
             page.ClearEventHandler();
-            // Cleared separately because this click handler lives in this class, not in the base
+            // Cleared separately because these handlers live in this class, not in the base
             // event fields.
             page.viewClickedAction = null;
+            page.viewAddedByOtherAction = null;
 
             return page;
         }
