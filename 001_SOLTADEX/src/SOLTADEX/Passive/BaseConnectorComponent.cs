@@ -259,6 +259,7 @@ namespace SOLTADEX.Passive
             try
             {
                 System.Threading.Monitor.Enter(this.locker, ref c);
+                bool deviceConnected = false;
                 try
                 {
                     if (this.isDisposed)
@@ -283,8 +284,9 @@ namespace SOLTADEX.Passive
                     bool s = r == ConnectResult.Succeed;
                     if (s)
                     {
+                        deviceConnected = true;
                         // Handlers are attached only after a successful connect; DisconnectCore
-                        // detaches FriendOffline again, so a later reconnect does not fire it
+                        // detaches them again, so a later reconnect does not fire them
                         // twice for one event.
                         friendManager.FriendOffline += this.OnFriendOffline;
                         friendManager.ConnectionInterrupted += this.OnConnectionInterrupted;
@@ -335,6 +337,13 @@ namespace SOLTADEX.Passive
                     else
                     {
                         soltadexLogger.Log(ex, string.Format(ResourceDecoder.ReadEmbeddedString(2278), ownerUserId, MultimediaDeviceType), ErrorLevel.Standard);
+                    }
+                    if (deviceConnected && this.connectState != ConnectState.Connected)
+                    {
+                        friendManager.FriendOffline -= this.OnFriendOffline;
+                        friendManager.ConnectionInterrupted -= this.OnConnectionInterrupted;
+                        friendManager.DisconnectNotified -= this.OnDisconnectNotified;
+                        friendManager.DisconnectDevice(ownerUserId, MultimediaDeviceType);
                     }
                     // Disconnect runs while this thread already holds the lock, which Monitor
                     // allows because it is re-entrant; it only does cleanup if the state had
@@ -439,6 +448,8 @@ namespace SOLTADEX.Passive
 
                     friendManager.RemoveDeviceUser(MultimediaDeviceType, this.ownerUserId);
                     friendManager.FriendOffline -= this.OnFriendOffline;
+                    friendManager.ConnectionInterrupted -= this.OnConnectionInterrupted;
+                    friendManager.DisconnectNotified -= this.OnDisconnectNotified;
                     friendManager.DisconnectDevice(ownerUserId, MultimediaDeviceType);
 
                     this.OnDisconnecting();
@@ -507,6 +518,7 @@ namespace SOLTADEX.Passive
             }
             catch (Exception ex)
             {
+                this.isAutoReconnecting = false;
                 this.soltadexLogger.Log(ex, string.Format(ResourceDecoder.ReadEmbeddedString(2752), ownerUserId, MultimediaDeviceType), ErrorLevel.Standard);
                 if (this.autoReconnectFailed != null)
                 {
