@@ -488,14 +488,14 @@ namespace SOLTADEX.Passive.Video
             // loop drains them in order until none is ready.
             while (originRGBData != null)
             {
-                // Encoded data goes to FrameEncodedReceived only on the decoding path. When
-                // decoding is off, the raw data goes to NewFrameReceived instead.
-                if (this.frameEncodedReceivedHandler != null && this.needDecode)
+                // Encoded data goes to FrameEncodedReceived on the decoding path and in listen-only
+                // mode. When decoding is off otherwise, the raw data goes to NewFrameReceived instead.
+                if (this.frameEncodedReceivedHandler != null && (this.needDecode || this.justListen))
                 {
                     this.frameEncodedReceivedHandler(originRGBData);
                 }
 
-                if (!this.needDecode && this.framReceivedHandler != null)
+                if (!this.needDecode && !this.justListen && this.framReceivedHandler != null)
                 {
                     this.framReceivedHandler(originRGBData);
                 }
