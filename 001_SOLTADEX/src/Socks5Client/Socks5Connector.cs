@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using Resources;
 using TcpTransport;
 
@@ -55,7 +56,7 @@ namespace Socks5Client
             connector.TUwTBijaCr(timeout);
             connector.SendBufferSize = sendBufferSize;
             var networkStream = connector.OpenStream();
-            byte[] buffer = {5, 1, 0};
+            byte[] buffer = string.IsNullOrEmpty(UserName) ? new byte[] {5, 1, 0} : new byte[] {5, 2, 0, 2};
             networkStream.Write(buffer, 0, buffer.Length);
             var byteBuffer = new byte[2];
             int readCount = networkStream.Read(byteBuffer, 0, byteBuffer.Length);
@@ -63,7 +64,24 @@ namespace Socks5Client
             {
                 throw new Exception(ResourceDecoder.ReadEmbeddedString(32876));
             }
-            if (byteBuffer[1] != 0)
+            if (byteBuffer[1] == 2 && !string.IsNullOrEmpty(UserName))
+            {
+                var user = Encoding.UTF8.GetBytes(UserName);
+                var pass = Encoding.UTF8.GetBytes(Password ?? string.Empty);
+                var auth = new byte[3 + user.Length + pass.Length];
+                auth[0] = 1;
+                auth[1] = (byte)user.Length;
+                Array.Copy(user, 0, auth, 2, user.Length);
+                auth[2 + user.Length] = (byte)pass.Length;
+                Array.Copy(pass, 0, auth, 3 + user.Length, pass.Length);
+                networkStream.Write(auth, 0, auth.Length);
+                readCount = networkStream.Read(byteBuffer, 0, byteBuffer.Length);
+                if (readCount < 2 || byteBuffer[1] != 0)
+                {
+                    throw new Exception(ResourceDecoder.ReadEmbeddedString(32876));
+                }
+            }
+            else if (byteBuffer[1] != 0)
             {
                 throw new Exception(ResourceDecoder.ReadEmbeddedString(32876));
             }
