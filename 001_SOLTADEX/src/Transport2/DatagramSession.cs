@@ -311,7 +311,14 @@ namespace Transport2
 		private void ResendMissing(ulong head, ulong tail, ulong[] missing)
 		{
 			if (missing.Length == 0)
+			{
+				// With nothing missing, every id up to the tail was received, so all of them are confirmed.
+				lock (ackLock)
+				{
+					receipts.Pq4zq4sNN2(tail);
+				}
 				return;
+			}
 			lock (ackLock)
 			{
 				for (int i = 0; i < missing.Length; i++)
