@@ -173,14 +173,16 @@ namespace App.Rendering.Wpf
         {
             #region 
 
-            // Edges are drawn between consecutive points only, so the figure is left open. The
-            // last point is not joined back to the first, unlike FillPolygon.
+            // Edges are drawn between consecutive points. With three or more points, the
+            // last point is joined back to the first, like FillPolygon.
             for (int i = 0; i < points.Length; i++)
             {
                 if (i == 0)
                     continue;
                 this.drawingContext.DrawLine(this.GetPen(color, width, dash), new System.Windows.Point(points[i - 1].X, points[i - 1].Y), new System.Windows.Point(points[i].X, points[i].Y));
             }
+            if (points.Length > 2)
+                this.drawingContext.DrawLine(this.GetPen(color, width, dash), new System.Windows.Point(points[points.Length - 1].X, points[points.Length - 1].Y), new System.Windows.Point(points[0].X, points[0].Y));
             #endregion
         }
 
