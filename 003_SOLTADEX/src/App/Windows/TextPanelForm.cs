@@ -17,7 +17,14 @@ namespace App.Windows
         private object closeButton;
         private bool textChanged;
 
-        protected override void Dispose(bool disposing) { }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components is IDisposable)
+            {
+                ((IDisposable)components).Dispose();
+            }
+            base.Dispose(disposing);
+        }
 
         private void InitializeComponent() { }
 
