@@ -44,7 +44,14 @@ namespace Async.Dispatch
                             {
                                 this.receiveCallback = new AsyncCallback(this.OnReceived);
                             }
-                            package.GetSocket().BeginReceive((byte[])package.Buffer, package.Offset, package.Length - package.Offset, SocketFlags.None, (AsyncCallback)this.receiveCallback, package);
+                            try
+                            {
+                                package.GetSocket().BeginReceive((byte[])package.Buffer, package.Offset, package.Length - package.Offset, SocketFlags.None, (AsyncCallback)this.receiveCallback, package);
+                            }
+                            catch (Exception ex)
+                            {
+                                this.logger.Log(this, ex);
+                            }
                         }
                         else
                         {
@@ -70,6 +77,11 @@ namespace Async.Dispatch
                 if (num == 0)
                 {
                     asyncState.GetSocket().Close(); //关闭，当前这个Socket应该能够接收的		
+                    lock (this.socketQueue.Lock)
+                    {
+                        this.socketQueue.Remove(asyncState.ID);
+                        Monitor.Pulse(this.socketQueue.Lock);
+                    }
                     return;
                 }
                 // Offset counts bytes received so far: Length 100, Offset 40 asks for 60 more.
