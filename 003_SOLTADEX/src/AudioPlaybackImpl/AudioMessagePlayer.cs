@@ -55,7 +55,11 @@ namespace AudioPlaybackImpl
                 try
                 {
                     // Created under the lock so Stop always sees either the old controller or the
-                    // new one. The old controller is replaced without being stopped.
+                    // new one. The old controller is stopped before it is replaced.
+                    if (this.currentController != null)
+                    {
+                        this.currentController.Stop();
+                    }
                     controller = new PlayController(this.captureSession);
                     this.currentController = controller;
                 }
