@@ -47,7 +47,7 @@ namespace Messaging
 
         public bool CanHandle(int informationType)
         {
-            return true;
+            return this.informationType == informationType;
         }
 
         public void HandleInformation(string sourceUserID, int informationType, byte[] info)
