@@ -111,6 +111,10 @@ namespace PeerConnections
             }
             catch (Exception )
             {
+                if (this.sessionManager.Get(userID) == bClient)
+                {
+                    this.sessionManager.Remove(userID);
+                }
                 bClient.Dispose();
             }
         }
