@@ -53,9 +53,9 @@ namespace SOLTADEX.Communication.Plus.Serialization
             }
             else if (type.IsEnum)
             {
-                // Enums are always written as a 4-byte int through a cast, which assumes an
-                // int-compatible underlying type.
-                Common.ToBytes(stream, (int)obj);
+                // Enums are always written as a 4-byte int through a conversion, which assumes the
+                // value fits in an int.
+                Common.ToBytes(stream, Convert.ToInt32(obj));
             }
             else
             {
@@ -120,11 +120,11 @@ namespace SOLTADEX.Communication.Plus.Serialization
             {
                 int value = Common.ToInt(buff, ref offset);
                 Array enumValues = Enum.GetValues(type);
-                // Values at or past the count of defined members are clamped to the last index,
-                // e.g. 7 with 3 members becomes 2. The clamp goes by count, not by defined value.
-                if (value >= enumValues.Length)
+                // Values at or past the count of members that are not defined members are clamped
+                // to the last defined member's value.
+                if (enumValues.Length > 0 && value >= enumValues.Length && !Enum.IsDefined(type, Enum.ToObject(type, value)))
                 {
-                    value = enumValues.Length - 1;
+                    value = Convert.ToInt32(enumValues.GetValue(enumValues.Length - 1));
                 }
 
                 // The value is returned as a boxed int and not an enum instance.
