@@ -166,6 +166,7 @@ namespace SOLTADEX.Communication.Plus.Serialization
 
             //将复杂类型的名称写入formats
             int beginFormatPos = formats.Length; //复杂类型格式化信息开始位置。
+            int beginOffset = startOffet; //复杂类型自身的开始偏移量。
             formats.Append(typeName + "{");
             if (offsetBuilder.Length <= 0)
             {
@@ -238,9 +239,9 @@ namespace SOLTADEX.Communication.Plus.Serialization
                 offsetBuilder.Insert(offsetSepChild, "^4").Append("^4").Append(")");
             }
 
-            // Parses the first number in offsetBuilder as the base offset and inserts the byte
+            // Uses this type's own starting offset as the base and inserts the byte
             // count from it to here, e.g. a base of 16 and a final startOffet of 40 gives "^24".
-            offsetBuilder.Insert(offsetSep, "^" + (startOffet - Int32.Parse(offsetBuilder.ToString().Replace("(", "").Split(',')[0])));
+            offsetBuilder.Insert(offsetSep, "^" + (startOffet - beginOffset));
             formats.Append("}" + "(" + beginFormatPos + ")");
         }
     }
