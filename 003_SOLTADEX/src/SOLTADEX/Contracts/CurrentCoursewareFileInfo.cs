@@ -9,6 +9,10 @@ namespace SOLTADEX.Contracts
         public string FileNameOrUrl;
         public string ManagerUserID;
     
+        public CurrentCoursewareFileInfo()
+        {
+        }
+
         public CurrentCoursewareFileInfo(string fileNameOrUrl,string managerUserID)
         {
             this.FileNameOrUrl = fileNameOrUrl;
