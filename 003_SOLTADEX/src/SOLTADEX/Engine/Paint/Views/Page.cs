@@ -61,8 +61,8 @@ namespace SOLTADEX.Engine.Paint.Views
             }
         }
         /// <summary>
-        /// This field is not marked NonSerialized, so BinaryFormatter will try to serialize every
-        /// subscriber when the page is copied.
+        /// This field is not marked NonSerialized, so CopyAndClearEventHandler detaches its
+        /// subscribers while the page is serialized.
         /// </summary>
         private CbView viewAddedByOther;
 
@@ -573,7 +573,7 @@ namespace SOLTADEX.Engine.Paint.Views
             // 0.625. Boundary must have a value with non-zero size.
             float scale = Math.Min(g.VisibleClipBounds.Width / this.Boundary.Value.Width, g.VisibleClipBounds.Height / this.Boundary.Value.Height);
             g.ScaleTransform(scale, scale);
-            g.TranslateTransform(-this.Boundary.Value.X * scale, -this.Boundary.Value.Y * scale);
+            g.TranslateTransform(-this.Boundary.Value.X, -this.Boundary.Value.Y);
             this.Draw(g);
             g.Restore(gs);
         }
@@ -1036,7 +1036,16 @@ namespace SOLTADEX.Engine.Paint.Views
                 // This is a deep copy through BinaryFormatter. NonSerialized fields come back null
                 // or default, including viewIDCreator, the pen, the reference view and the click
                 // event, so ViewIDCreator must be set again before views are added.
-                formatter.Serialize(stream, this);
+                CbView addedHandlers = this.viewAddedByOther;
+                this.viewAddedByOther = null;
+                try
+                {
+                    formatter.Serialize(stream, this);
+                }
+                finally
+                {
+                    this.viewAddedByOther = addedHandlers;
+                }
                 stream.Position = 0;
 
                 Page obj = (Page)formatter.Deserialize(stream);
