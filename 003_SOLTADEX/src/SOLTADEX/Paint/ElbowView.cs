@@ -168,17 +168,30 @@ namespace SOLTADEX.Paint
         public override bool Contains(Point pt)
         {
             Rectangle rectangle = Soltadex_Maths.Normalize(this._Start, this._End);
-            // Hit testing checks only the horizontal middle segment and the diagonal from
-            // start-row to end-row across the box, not the drawn legs.
-            Point pt1 = new Point(rectangle.X, this._Start.Y + ((this._End.Y - this._Start.Y) / 2));
-            Point pt2 = new Point(rectangle.X + rectangle.Width, this._Start.Y + ((this._End.Y - this._Start.Y) / 2));
-            Point point = new Point(rectangle.X, this._Start.Y);
-            Point point2 = new Point(rectangle.X + rectangle.Width, this._End.Y);
+            // Hit testing checks the three drawn legs: start to pt1, pt1 to pt2 and pt2 to end.
+            Point pt1 = new Point(this._Start.X, this._Start.Y + ((this._End.Y - this._Start.Y) / 2));
+            Point pt2 = new Point(this._End.X, this._Start.Y + ((this._End.Y - this._Start.Y) / 2));
+            if (this.ElbowType == ElbowType.Flexible)
+            {
+                int b = this._TurningPointCoordinate ?? (rectangle.X + (rectangle.Width / 2));
+                pt1 = new Point(b, this._Start.Y);
+                pt2 = new Point(b, this._End.Y);
+            }
+            else if (this.ElbowType == ElbowType.RollOut)
+            {
+                int y = Math.Min(this._Start.Y, this._End.Y) - 0x14;
+                pt1 = new Point(this._Start.X, y);
+                pt2 = new Point(this._End.X, y);
+            }
+            if (Soltadex_Maths.IsPointOnSegment(this._Start, pt1, pt))
+            {
+                return true;
+            }
             if (Soltadex_Maths.IsPointOnSegment(pt1, pt2, pt))
             {
                 return true;
             }
-            if (Soltadex_Maths.IsPointOnSegment(point, point2, pt))
+            if (Soltadex_Maths.IsPointOnSegment(pt2, this._End, pt))
             {
                 return true;
             }
@@ -256,6 +269,10 @@ namespace SOLTADEX.Paint
         {
             this._Start.Offset(deltX, deltY);
             this._End.Offset(deltX, deltY);
+            if (this._TurningPointCoordinate.HasValue)
+            {
+                this._TurningPointCoordinate = new int?(this._TurningPointCoordinate.Value + deltX);
+            }
         }
     }
 }
