@@ -520,7 +520,7 @@ namespace SOLTADEX.Paint
         {
             // Drawing order matters: background image, then framed area, then views in list order,
             // then the highlight frame, so later items cover earlier ones.
-            if (this.BackImage != null && !this.BackImagePictureView4GC.IsNew)//图片最底层
+            if (this.BackImage != null && (this.BackImagePictureView4GC == null || !this.BackImagePictureView4GC.IsNew))//图片最底层
             {
                 //计算图片的起始坐标，按居中显示
                 int backImageWidth = this.BackImage.Width;
@@ -1073,8 +1073,11 @@ namespace SOLTADEX.Paint
 
             this.viewList.Remove(view);
             this.viewList.Add(view);
-            DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.TopMost);
-            this.OnActionDone(para);
+            if (springEvent)
+            {
+                DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.TopMost);
+                this.OnActionDone(para);
+            }
         }
         /// <summary>
         /// 将指定的视图至底
@@ -1090,8 +1093,11 @@ namespace SOLTADEX.Paint
             this.viewList.Remove(view);
             // Index 0 is the bottom of the stack.
             this.viewList.Insert(0, view);
-            DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.BottomMost);
-            this.OnActionDone(para);
+            if (springEvent)
+            {
+                DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.BottomMost);
+                this.OnActionDone(para);
+            }
         }
 
         public void TopStep(string viewID, bool springEvent)
@@ -1103,8 +1109,11 @@ namespace SOLTADEX.Paint
             }
             // The view adjusts its own stacking here; the page list order is not changed.
             view.TopStep();
-            DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.TopStep);
-            this.OnActionDone(para);
+            if (springEvent)
+            {
+                DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.TopStep);
+                this.OnActionDone(para);
+            }
         }
 
         public void BottomStep(string viewID, bool springEvent)
@@ -1115,8 +1124,11 @@ namespace SOLTADEX.Paint
                 return;
             }
             view.BottomStep();
-            DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.BottomStep);
-            this.OnActionDone(para);
+            if (springEvent)
+            {
+                DoActionEventArgs para = new DoActionEventArgs(viewID, ActionType.BottomStep);
+                this.OnActionDone(para);
+            }
         }
 
 
