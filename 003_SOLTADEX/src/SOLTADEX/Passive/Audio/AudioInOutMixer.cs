@@ -42,6 +42,7 @@ namespace SOLTADEX.Passive.Audio
             // The quota is two buffer lengths, so at most two frames can wait in the queue for the
             // wave-out device.
             ByteBufferQuota bufferQuota = new ByteBufferQuota(SignalProcesser.bufferBytesLength * 2);
+            this.circleQueue = new CircleQueue<byte[]>();
             this.circleQueue.AddDataReceiver(this.multimediaManager.DriverManager.WaveOutManager);
             this.circleQueue.AddBufferQuota(bufferQuota);
         }
