@@ -164,8 +164,12 @@ namespace SOLTADEX.Passive
                         this.Connection.GetLogger().Log(exception, string.Format(TextCodec.DecodeText("TwBNAEMAUwAuAFAAYQBzAHMAaQB2AGUALgBCAGEAcwBlAEMAbwBuAG4AZQBjAHQAbwByAEMAbwBtAHAAbwBuAGUAbgB0AC4ARABvAEMAbwBuAG4AZQBjAHQAIAB3AGgAZQBuACAAYwBvAG4AbgBlAGMAdAAgAHQAbwAgAHsAMAB9ACcAcwAgAHsAMQB9AC4A"), this.ConnectedOwnerId, this.MultimediaDeviceType), ErrorLevel.Standard);
                     }
                 }
-                // State is still Connecting here, so this only sets the deferred flag and does not
-                // tear anything down.
+                // An attempt still Connecting returns to Idle here, so this tears down only a
+                // connection that had already been made.
+                if (this.state == ConnectorState.Connecting)
+                {
+                    this.state = ConnectorState.Idle;
+                }
                 this.Disconnect();
                 if (this.connectEnded != null)
                 {
@@ -255,9 +259,10 @@ namespace SOLTADEX.Passive
                 // do.
                 this.state = ConnectorState.Idle;
                 this.Connection.RemoveConnection(this.MultimediaDeviceType, this.ConnectedOwnerId);
-                // Only UserOffline is unsubscribed here, while Offline and
-                // DeviceDisconnectedByOwner stay subscribed.
+                // UserOffline, Offline and DeviceDisconnectedByOwner are all unsubscribed here.
                 this.Connection.UserOffline -= new CbGeneric<MultimediaGuest, string>(this.OnOwnerOffline);
+                this.Connection.Offline -= new CbGeneric<MultimediaGuest>(this.OnGuestOffline);
+                this.Connection.DeviceDisconnectedByOwner -= new CbGeneric<string, MultimediaDeviceType>(this.OnOwnerDisconnectedDevice);
                 this.Connection.DisconnectDevice(this.ConnectedOwnerId, this.MultimediaDeviceType);
                 this.OnDisconnect();
                 ((MultimediaManager) MultimediaManagerFactory.GetSingleton()).OnConnectorDisconnected(this, disconnectReason);
