@@ -10,8 +10,8 @@ using ESBasic.Logger;
 namespace SOLTADEX.Server
 {
 	/// <summary>
-	/// A tray-backed status and log window. Closing it hides it, and the Exit menu item removes the
-	/// tray icon.
+	/// A tray-backed status and log window. A user's close hides it, and the Exit menu item removes
+	/// the tray icon and ends the application.
 	/// </summary>
 	public class ServerForm : Form
 	{
@@ -114,8 +114,11 @@ namespace SOLTADEX.Server
 		void LoggerForm_FormClosing(object sender, FormClosingEventArgs e)
 		{
             // Cancelling the close keeps the form and its handle alive; the form is only hidden.
-            base.Hide();
-            e.Cancel = true;
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                base.Hide();
+                e.Cancel = true;
+            }
 		}
 
 		void ServerForm_MouseDoubleClick(object sender, MouseEventArgs e)
@@ -137,6 +140,7 @@ namespace SOLTADEX.Server
             // notification area.
             this.notifyIcon.Visible = false;
             this.notifyIcon.Dispose();
+            Application.Exit();
 		}
 
 		#region Windows 窗体设计器生成的代码
