@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SOLTADEX.Passive;
 using SOLTADEX.Passive.WhiteBoard;
 using ESBasic.Threading;
 using ESBasic;
@@ -26,6 +27,18 @@ namespace SOLTADEX.Service4Web
         {
             this.OwnerID = ownerID;
             this.DynamicWhiteBoardConnector = dynamicWhiteBoardConnector;
+            this.DynamicWhiteBoardConnector.ConnectEnded += new ESBasic.CbGeneric<string, ConnectResult>(this.OnConnectEnded);
+        }
+
+        private void OnConnectEnded(string destUserID, ConnectResult result)
+        {
+            // Each connect loads a new work, so its passive view events are hooked once it is loaded.
+            SOLTADEX.Paint.Work work = this.DynamicWhiteBoardConnector.CurrentWork as SOLTADEX.Paint.Work;
+            if (result == ConnectResult.Succeed && work != null)
+            {
+                work.ViewChangedPassive += new ESBasic.CbGeneric<int, System.Collections.Generic.List<string>>(this.OnViewChanged);
+                work.ViewRemovedPassive += new ESBasic.CbGeneric<int, string>(this.OnViewRemoved);
+            }
         }
 
         private void OnViewRemoved(int annotationID, string viewID)
