@@ -266,7 +266,10 @@ namespace SOLTADEX.Windows
                             g.DrawImage(this.YUV420Bitmap, new Rectangle(0, 0, bmpWb.Width, bmpWb.Height));
                             // Flips the back buffer itself horizontally; together with the FlipY
                             // above, the GPU path ends up matching the FlipXY of the GDI path.
-                            bmpWb.RotateFlip(RotateFlipType.RotateNoneFlipX);
+                            if (this.flipY180)
+                            {
+                                bmpWb.RotateFlip(RotateFlipType.RotateNoneFlipX);
+                            }
                         }
 
                         System.Windows.Int32Rect rect = new Int32Rect(0, 0, wb.PixelWidth, wb.PixelHeight);
