@@ -194,18 +194,18 @@ namespace SOLTADEX.Windows
 
 
         /// <summary>
-        /// Hides Window.ShowDialog. It blocks until the window closes and always returns true,
-        /// whichever button or Escape closed it.
+        /// Hides Window.ShowDialog. It blocks until the window closes and returns true only when
+        /// DialogResult was set to true; Escape or closing the window returns false.
         /// </summary>
         public new bool ShowDialog()
 
         {
 
-            base.ShowDialog();
+            bool? result = base.ShowDialog();
 
 
 
-            return true;
+            return result == true;
 
         }
 
