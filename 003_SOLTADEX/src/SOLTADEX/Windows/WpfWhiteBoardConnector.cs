@@ -725,11 +725,12 @@ namespace SOLTADEX.Windows
         {
             get
             {
-                // Always true, even right after construction. The setter discards its value.
-                return true;
+                // Reports the value last set, false right after construction.
+                return this.isDisposed;
             }
-            set { }
+            set { this.isDisposed = value; }
         }
+        private bool isDisposed;
         /// <summary>
         /// The message is neither shown nor logged.
         /// </summary>
