@@ -89,6 +89,12 @@ internal class ServerRegistryEngine : ServerManagerBase, IEngineActor
 	public void RegisterServer(ApplicationServerInfo serverInfo)
 	{
 		ServerInfoHelper.Register(serverInfo);
+		this.Servers.Add(serverInfo.Name, serverInfo);
+		CbGeneric<ApplicationServerInfo> handler = this.ServerRegistered;
+		if (handler != null)
+		{
+			handler(serverInfo);
+		}
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
