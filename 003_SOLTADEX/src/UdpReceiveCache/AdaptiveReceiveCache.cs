@@ -27,6 +27,7 @@ namespace UdpReceiveCache
         private int rttLostCount;
         private SortedArray<ulong> loseIDArr = new SortedArray<ulong>();
         private int loseIDCount = 0;
+        private int loseBatchCount = 0;
 
         private bool isLoseMark = true;
 
@@ -214,6 +215,7 @@ namespace UdpReceiveCache
                         this.client.SendPublicControlCommand(vacantHeadID, vacantTailID, vacancy.ToArray(), true);
                         this.loseIDArr.Add(vacancy);
                         this.loseIDCount += vacancy.Count;
+                        this.loseBatchCount++;
                         // delTimes is reset only on the resend branch. After a discard round the
                         // count carries over, so the next call triggers the resend round straight
                         // away.
@@ -239,6 +241,7 @@ namespace UdpReceiveCache
                     this.OptimizeMtuSize();
                     this.accTimes = 0;
                     this.loseIDCount = 0;
+                    this.loseBatchCount = 0;
 
                     this.loseIDArr.Clear();
                 }
@@ -248,12 +251,12 @@ namespace UdpReceiveCache
         private void OptimizeMtuSize()
         {
             // At least two recorded resend batches are needed before a rate means anything.
-            if(this.loseIDArr.Count <= 1)
+            if(this.loseBatchCount <= 1)
                 return;
             // The rate is average gaps per resend batch divided by 2.5, then clamped to 0.9–1.2.
             // For example, 30 IDs over 4 batches gives 7.5/2.5 = 3, clamped to 1.2, so 80 becomes
             // 96.
-            float changeRate = (float)this.loseIDCount / ((float)this.loseIDArr.Count * (float)2.5);
+            float changeRate = (float)this.loseIDCount / ((float)this.loseBatchCount * (float)2.5);
             if (changeRate < 0.9f)
             {
                 changeRate = 0.9f;
