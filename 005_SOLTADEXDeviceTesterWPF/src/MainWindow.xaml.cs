@@ -56,7 +56,7 @@ namespace SOLTADEX.DeviceTester.WPF
                 // list and sets the invalid-camera flag before Start is first pressed.
                 this.button_refresh_Click(button_refresh, new RoutedEventArgs());
 
-                // Stop stays disabled until a connector reports success.
+                // Stop stays disabled until a connector reports its result.
                 this.button_stop.IsEnabled = false;
             }
             catch (Exception ee)
@@ -117,6 +117,8 @@ namespace SOLTADEX.DeviceTester.WPF
 
                 this.Cursor = Cursors.Arrow;
 
+                this.button_stop.IsEnabled = true;
+
               
 
             }
@@ -127,8 +129,8 @@ namespace SOLTADEX.DeviceTester.WPF
 
                 this.Cursor = Cursors.Arrow;
 
-                // Stop becomes available as soon as either the microphone or the camera connects
-                // successfully.
+                // Stop becomes available as soon as either the microphone or the camera reports
+                // a result.
                 this.button_stop.IsEnabled = true;
             }
         }
@@ -151,6 +153,8 @@ namespace SOLTADEX.DeviceTester.WPF
                 // On camera failure the status text is hidden rather than changed, so the red
                 // error label carries the message.
                 this.label_info.Visibility = System.Windows.Visibility.Hidden;
+
+                this.button_stop.IsEnabled = true;
 
 
             }
