@@ -620,7 +620,21 @@ namespace SOLTADEX.Extension.Hikvision
 
         private void CaptureThread()
         {
-            this.StartPreview();
+            try
+            {
+                this.StartPreview();
+            }
+            catch (Exception ee)
+            {
+                lock (locker)
+                {
+                    this.isCapturing = false;
+                }
+                if (this.VideoError != null)
+                {
+                    this.VideoError(ee);
+                }
+            }
         }
 
         public byte[] GetBitmapCoreData(System.Drawing.Bitmap bm)
