@@ -316,9 +316,9 @@ namespace App.AudioCapture
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProcessCapturedFrames()
         {
-            try
+            while (!disposed)
             {
-                while (!disposed)
+                try
                 {
                     byte[] frame = capturedQueue.Dequeue();
                     if (frame == null)
@@ -332,7 +332,7 @@ namespace App.AudioCapture
                         }
 
                         // Polls every 20 ms when the queue is empty. The loop ends only once
-                        // disposed is set, or when an exception is logged and the method exits.
+                        // disposed is set.
                         Thread.Sleep(20);
                         continue;
                     }
@@ -378,10 +378,10 @@ namespace App.AudioCapture
                         }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                logger.Log(ex, ResourceStringLoader.LoadResourceString(23686), ESBasic.Loggers.ErrorLevel.High);
+                catch (Exception ex)
+                {
+                    logger.Log(ex, ResourceStringLoader.LoadResourceString(23686), ESBasic.Loggers.ErrorLevel.High);
+                }
             }
         }
 
@@ -764,6 +764,8 @@ namespace App.AudioCapture
                         // started.
                         if (extendCapturer.IsEncodedAudioData)
                         {
+                            extendCapturer.Dispose();
+                            AbortStart();
                             throw new Exception(ResourceStringLoader.LoadResourceString(24212));
                         }
 
@@ -774,7 +776,15 @@ namespace App.AudioCapture
                 if (audioCapturer != null)
                 {
                     audioCapturer.AudioCaptured += OnAudioCaptured;
-                    audioCapturer.StartAudio();
+                    try
+                    {
+                        audioCapturer.StartAudio();
+                    }
+                    catch
+                    {
+                        AbortStart();
+                        throw;
+                    }
                 }
 
                 // Read on every start so that a changed option applies to the next session's
@@ -783,6 +793,19 @@ namespace App.AudioCapture
                 // Set last, so an exception above leaves the object in the not-capturing state.
                 isCapturing = true;
             }
+        }
+
+        private void AbortStart()
+        {
+            MyAudioAECStop();
+            speakerValid = false;
+            if (audioCapturer != null)
+            {
+                audioCapturer.Dispose();
+                audioCapturer = null;
+            }
+
+            SetMicrophoneReady(false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
