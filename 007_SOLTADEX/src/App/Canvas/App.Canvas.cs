@@ -85,9 +85,9 @@ namespace App.Canvas
                 GetParentWindow(),
                 ResourceStringLoader.LoadResourceString(57900),
                 DateTime.Now.Ticks.ToString() + ResourceStringLoader.LoadResourceString(20290));
-            // ConfigureAwait(false) lets the rest of this method resume off the UI thread, so the
-            // bitmap capture, file write and message box below may run on a pool thread.
-            await pickTask.ConfigureAwait(false);
+            // ConfigureAwait(true) resumes the rest of this method on the UI thread, so the
+            // bitmap capture, file write and message box below run on the UI thread.
+            await pickTask.ConfigureAwait(true);
             // A null or empty path means no file was chosen, and nothing is captured or written.
             if (string.IsNullOrEmpty(pickTask.Result))
             {
