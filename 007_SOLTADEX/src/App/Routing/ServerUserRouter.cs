@@ -40,7 +40,7 @@ namespace App.Routing
 
         private void OnServerDisconnected(UserData a, DisconnectReason reason)
         {
-            this.serverRegistry.UnregisterServer(a.UserID);
+            this.UnregisterServer(a.UserID);
         }
 
         private void UpdateServerAddress(UserData a)
@@ -341,9 +341,11 @@ namespace App.Routing
         {
             foreach (UserData user in users)
             {
+                bool existed = this.userManager.Contains(user.UserID);
                 this.userManager.Add(user.UserID, user);
+                user.YmrOjnxq6Zw(new ESBasic.CbGeneric<UserData>(this.NotifyUserTagChanged));
                 ApplicationServerInfo server = this.serverRegistry.GetServer(user.AppServerID);
-                if (server != null)
+                if (server != null && !existed)
                 {
                     server.OnlineUserCount += 1;
                 }
@@ -480,6 +482,7 @@ namespace App.Routing
         public void UnregisterServer(string serverID)
         {
             this.serverRegistry.UnregisterServer(serverID);
+            this.RemoveUsersOfServer(serverID);
         }
 
         public bool IsServerOnline(string serverID)
