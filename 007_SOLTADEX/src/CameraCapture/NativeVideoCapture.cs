@@ -107,6 +107,7 @@ namespace CameraCapture
                 return;
             }
             NativeVideoCapture.VideoCapRelease(this.handle);
+            this.handle = IntPtr.Zero;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
