@@ -13,8 +13,8 @@ namespace ChannelBusyHandling
         /// </summary>
         public bool IsEndPointAvailable(IPEndPoint endPoint)
         {
-            // Returns false when no inner sender is present, so both send paths then go ahead and
-            // send or queue.
+            // Returns false when no inner sender is present, so under the Discard rule both send
+            // paths then drop the message.
             if (GetInnerSender() == null)
             {
                 return false;
@@ -36,9 +36,9 @@ namespace ChannelBusyHandling
 
         public bool TrySend(IPEndPoint endPoint, Message message, ActionTypeOnChannelIsBusy busyAction)
         {
-            // The message is dropped only when the endpoint is available and the rule is Discard;
-            // an unavailable endpoint is always sent to.
-            if (IsEndPointAvailable(endPoint) && busyAction == ActionTypeOnChannelIsBusy.Discard)
+            // The message is dropped only when the endpoint is unavailable and the rule is Discard;
+            // an available endpoint is always sent to.
+            if (!IsEndPointAvailable(endPoint) && busyAction == ActionTypeOnChannelIsBusy.Discard)
             {
                 return false;
             }
@@ -49,7 +49,7 @@ namespace ChannelBusyHandling
 
         public bool SendOrQueue(IPEndPoint endPoint, Message message, ActionTypeOnChannelIsBusy busyAction)
         {
-            if (IsEndPointAvailable(endPoint) && busyAction == ActionTypeOnChannelIsBusy.Discard)
+            if (!IsEndPointAvailable(endPoint) && busyAction == ActionTypeOnChannelIsBusy.Discard)
             {
                 return false;
             }
