@@ -633,13 +633,21 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
         {
             return;
         }
+        // A URL is stored locally under its last path segment, as in ShowCurrentCourseware.
+        bool isUrl = fileInfo.FileNameOrUrl.ToLower().StartsWith("http://");
+        string localName = isUrl ? ESBasic.Helpers.FileHelper.GetFileNameNoPath(fileInfo.FileNameOrUrl) : fileInfo.FileNameOrUrl;
         // Only a file that maps inside the store is deleted and downloaded again.
-        if (!IsInFileStore(GetFileStorePath() + fileInfo.FileNameOrUrl))
+        if (!IsInFileStore(GetFileStorePath() + localName))
         {
             return;
         }
         ResetIndicators();
-        DeleteLocalFile(fileInfo.FileNameOrUrl);
+        DeleteLocalFile(localName);
+        if (isUrl)
+        {
+            ShowCurrentCourseware();
+            return;
+        }
         DownloadCourseware(fileInfo.FileNameOrUrl);
     }
 
@@ -739,6 +747,13 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     public void DetachWork()
     {
+        if (m_work != null)
+        {
+            m_work.PageAdded -= OnPageAdded;
+            m_work.PageRemoved -= OnPageRemoved;
+            m_work.CurrentPageIndexChanged -= OnCurrentPageIndexChanged;
+            m_work.TagChanged -= OnTagChanged;
+        }
         m_work = null;
     }
 
