@@ -147,7 +147,7 @@ namespace CoursewareSync
             try
             {
                 // A new list in slot 0 means every file in the board folder that is not named in
-                // it is deleted from disk.
+                // it, other than one with the skipped suffix, is deleted from disk.
                 if (tagIndex == 0)
                 {
                     string name = work.Name;
@@ -162,7 +162,7 @@ namespace CoursewareSync
                     List<string> files = ESBasic.Helpers.FileHelper.GetOffspringFiles(dir);
                     foreach (string file in files)
                     {
-                        if (!coursewares.Contains(file))
+                        if (!coursewares.Contains(file) && !file.EndsWith(App.Localization.ResourceStringLoader.LoadResourceString(28016)))
                         {
                             ESBasic.Helpers.FileHelper.DeleteFile(dir + file);
                         }
