@@ -91,9 +91,6 @@ namespace Downloads
         {
             try
             {
-                // The worker clears the flag, so Start calls that come after this point return
-                // early instead of starting a second thread.
-                _cancel = false;
                 // Each run overwrites the local file from byte zero. There is no resume from an
                 // existing partial file.
                 if (File.Exists(LocalFile))
@@ -139,7 +136,7 @@ namespace Downloads
 
                 // For example, with a total of 3000, reads of 1024, 1024 and 952 give curPos 3000,
                 // which counts as complete.
-                if (curPos >= totalLength)
+                if (curPos >= totalLength || (response.ContentLength < 0 && !_cancel))
                 {
                     _state = HttpDownloaderState.Completed;
                     FinishDownloading();
@@ -180,6 +177,7 @@ namespace Downloads
 
             // Progress and completion events are raised on this worker thread, not on the caller's
             // thread.
+            _cancel = false;
             _thd = new Thread(DownloadThdFunc);
             _thd.Start();
             _state = HttpDownloaderState.Running;
@@ -201,7 +199,7 @@ namespace Downloads
         /// </summary>
         public void CancelDownload()
         {
-            // This only acts once a worker has cleared the flag. The worker notices it at its next
+            // This only acts once Start has cleared the flag. The worker notices it at its next
             // loop check.
             if (!_cancel)
             {
