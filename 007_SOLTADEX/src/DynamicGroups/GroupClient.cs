@@ -240,9 +240,15 @@ namespace DynamicGroups
 
             if(groupInfo!=null)
             {
-                // The list from the server is appended as is; any entry already present is kept
-                // twice.
-                groupInfo.Members.AddRange(members);
+                // Only names not already in the cached list are appended, so a name added locally
+                // before the report is kept once.
+                foreach (var user in members)
+                {
+                    if (!groupInfo.Members.Contains(user))
+                    {
+                        groupInfo.Members.Add(user);
+                    }
+                }
             }
 
             if(membersAdded!=null)
@@ -376,8 +382,8 @@ namespace DynamicGroups
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
 
             // The local member list is updated right after the send without waiting for the
-            // server; the server's membersAdded report will later run AddRange again on the same
-            // cached list, and List allows duplicate entries.
+            // server; the server's membersAdded report later skips names already in the cached
+            // list.
             GroupInformation groupInfo = localGroupDict.Get(cid);
             if (groupInfo != null)
             {
