@@ -8,7 +8,7 @@ namespace Filtering
     /// </summary>
     internal sealed class CompositeFilter : IFilter
     {
-        private IList<IFilter> filters;
+        private IList<IFilter> filters = new List<IFilter>();
         private bool bypass;
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Filtering
         /// </summary>
         public bool AcceptsAll(Message a)
         {
-            if (!bypass)
+            if (bypass)
                 return true;
             // All returns true for an empty list, so with no children every message is accepted.
             return filters.All(p => p.AcceptsAll(a));
@@ -45,7 +45,7 @@ namespace Filtering
         /// </summary>
         public bool AcceptsAny(Message a)
         {
-            if (!bypass)
+            if (bypass)
                 return true;
             foreach (var p in filters)
             {
