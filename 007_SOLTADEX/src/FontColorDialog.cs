@@ -10,8 +10,8 @@ using CPF.Input;
 /// </summary>
 internal class FontColorDialog : Window
 {
-    private Font selectedFont;
-    private System.Drawing.Color selectedColor;
+    private Font selectedFont = new Font(Res(812), 12f, FontStyles.Regular);
+    private System.Drawing.Color selectedColor = System.Drawing.Color.Red;
     private ComboBox colorComboBox;
     private Border colorPreviewBorder;
     private Border colorSwatch;
@@ -19,8 +19,8 @@ internal class FontColorDialog : Window
 
     internal Font GetSelectedFont()
     {
-        // This returns the value set by the last size or style handler, or the field's default if
-        // neither has run.
+        // This returns the value set by the last size or style handler, or the initially shown
+        // size and style if neither has run.
         return selectedFont;
     }
 
@@ -558,9 +558,9 @@ internal class FontColorDialog : Window
         {
             size = 63;
         }
-        // Every size change resets the style to Regular. The style list's own selection is not
+        // Every size change keeps the style last chosen. The style list's own selection is not
         // reread here.
-        selectedFont = new Font(Res(812), (float)size, FontStyles.Regular);
+        selectedFont = new Font(Res(812), (float)size, selectedFont.FontStyle);
     }
 
     private void ColorComboBox_ValueChanged(object sender, EventArgs e)
@@ -591,7 +591,7 @@ internal class FontColorDialog : Window
             style = FontStyles.Bold;
         }
         // Family and size come from the last size choice, so the style applies on top of that
-        // size. Choosing a size later rebuilds the font as Regular and drops this style.
+        // size. Choosing a size later rebuilds the font and keeps this style.
         selectedFont = new Font(selectedFont.FontFamily, selectedFont.FontSize, style);
     }
 
