@@ -63,8 +63,8 @@ namespace FontPicker
                 size = 54;
             else if (selText == ResourceStringLoader.LoadResourceString(7056))
                 size = 63;
-            // A size change always resets the style to regular and the family to Microsoft YaHei.
-            currentFont = new Font("Microsoft YaHei", (float)size, FontStyles.Regular);
+            // A size change keeps the current style; the family is always Microsoft YaHei.
+            currentFont = new Font("Microsoft YaHei", (float)size, currentFont.FontStyle);
         }
         /// <summary>
         /// Reads the colour from the swatch's Background rather than its Tag, unlike the selection
