@@ -325,12 +325,13 @@ namespace Messaging2
         /// </summary>
         public Message ProcessMessage(Message msg)
         {
-            // Observers see every custom message except acks and data-only blobs, whose bodies are
+            // Observers see every custom message except acks and blob fragments, whose bodies are
             // not a BinaryInformationContract.
             if (this.InformationReceived != null
                 && msg.Header.MessageType != this.CMTRoom.Ack
                 && msg.Header.MessageType != this.CMTRoom.BlobInformation
-                && msg.Header.MessageType != this.CMTRoom.BlobByRapidEngine)
+                && msg.Header.MessageType != this.CMTRoom.BlobByRapidEngine
+                && msg.Header.MessageType != this.CMTRoom.BlobQuery)
             {
                 BinaryInformationContract contract = this.serializer.UnpackContent<BinaryInformationContract>(msg);
                 QueuedBroadcast information = new QueuedBroadcast(msg.Header.UserID, msg.Header.DestUserID, contract.InformationType, contract.Content);
@@ -465,7 +466,7 @@ namespace Messaging2
 
             // Blob fragments to an offline user are dropped; their bodies are fragment contracts
             // and are not posted as information.
-            if (msg.Header.MessageType == this.CMTRoom.BlobByRapidEngine || msg.Header.MessageType == this.CMTRoom.BlobInformation)
+            if (msg.Header.MessageType == this.CMTRoom.BlobByRapidEngine || msg.Header.MessageType == this.CMTRoom.BlobInformation || msg.Header.MessageType == this.CMTRoom.BlobQuery)
             {
                 return;
             }
