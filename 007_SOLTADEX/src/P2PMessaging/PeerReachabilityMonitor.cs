@@ -11,7 +11,7 @@ namespace P2PMessaging
     class PeerReachabilityMonitor : IEngineActor
     {
         //值：是否在线
-        private ObjectManager<string, bool> omUserOnline;
+        private ObjectManager<string, bool> omUserOnline = new ObjectManager<string, bool>();
         private P2PMessageSender p2pMessageModule;
         private P2PChannelManager channelManagerModule;
         private ChannelSpeedMonitor channelSpeedMonitor;
