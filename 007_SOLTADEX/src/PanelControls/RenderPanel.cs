@@ -56,9 +56,9 @@ namespace PanelControls
 
         private void OnPanelMouseWheel(object a, CPF.Input.MouseWheelEventArgs b)
         {
-            // Only the length of the wheel delta is passed on, so listeners cannot tell scrolling
+            // The vertical wheel delta is passed on with its sign, so listeners can tell scrolling
             // up from scrolling down. The value is truncated to an int.
-            MouseWheel?.Invoke((int)b.Delta.Length);
+            MouseWheel?.Invoke((int)b.Delta.Y);
         }
 
         protected override void OnCaptureMouse()
