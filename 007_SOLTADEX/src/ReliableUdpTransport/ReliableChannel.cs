@@ -440,10 +440,14 @@ namespace ReliableUdpTransport
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandleLossReport(ulong first, ulong second, ulong[] lostSequences)
         {
-            // An empty loss list leaves the pending queue untouched, even when the first value has
-            // advanced.
+            // An empty loss list only removes everything up to the first value from the pending
+            // queue.
             if (lostSequences.Length == 0)
             {
+                lock (this.ackLocker)
+                {
+                    this.pendingQueue.RemoveUpTo(first);
+                }
                 return;
             }
             lock (this.ackLocker)
