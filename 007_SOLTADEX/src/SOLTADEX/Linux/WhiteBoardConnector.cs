@@ -403,9 +403,9 @@ namespace SOLTADEX.Linux
         [System.ComponentModel.Category("SOLTADEX") , System.ComponentModel.Description("白板页的背景图片（在不使用课件功能的前提下才有效）。")]
         public CPF.Drawing.Image BackImageOfPage
         {
-            // The getter dereferences the stored wrapper directly. It throws when no background
+            // The getter reads the stored wrapper. It returns null when no background
             // image has been set, or after it was set to null.
-            get { return (CPF.Drawing.Image)this.dynamicConnector.BackImageOfPage.Target; }
+            get { return (CPF.Drawing.Image)this.dynamicConnector.BackImageOfPage?.Target; }
             // A null image clears the background. Otherwise the image is wrapped together with its
             // pixel size, for example a 800x600 image becomes an SoltadexImage of Size 800x600.
             set { this.dynamicConnector.BackImageOfPage = value == null ? null : new SoltadexImage { Target = value, Size = new System.Drawing.Size(value.Width, value.Height) }; }
