@@ -470,8 +470,11 @@ namespace SOLTADEX.Paint
         /// </summary>
         public void ResetEventHandler()
         {             
-            // Only these four handlers are cleared. selectedChanged, textFontChanged, rotated and
-            // contentChanged keep their subscribers.
+            // All event handler lists are cleared.
+            this.selectedChanged = null;
+            this.textFontChanged = null;
+            this.rotated = null;
+            this.contentChanged = null;
             this.filledColorChanged = null;
             this.lineColorChanged = null;
             this.lineDashChanged = null;
@@ -480,12 +483,13 @@ namespace SOLTADEX.Paint
 
         public object Clone()
         {
-            // Clearing happens on this instance before copying, so the original loses these
-            // handlers as well and the clone starts without them.
-            this.ResetEventHandler();
+            // Clearing happens on the copy only, so the original keeps its handlers and the clone
+            // starts without them.
             // Shallow copy: reference fields such as textFont and canvasBoundary's boxed value are
             // shared with the original.
-            return this.MemberwiseClone();           
+            BaseView clone = (BaseView)this.MemberwiseClone();
+            clone.ResetEventHandler();
+            return clone;
         }
 
         public virtual void Dispose()
