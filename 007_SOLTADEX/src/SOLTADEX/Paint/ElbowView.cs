@@ -322,9 +322,8 @@ namespace SOLTADEX.Paint
 			if (canvasBoundary.HasValue)
 			{
 				Rectangle rectangle = canvasBoundary.Value;
-				// CheckBoundary gates only the start test; end is tested whenever a canvas
-				// boundary exists.
-				bool isOutside = (CheckBoundary && !rectangle.Contains(point)) || !rectangle.Contains(point2);
+				// CheckBoundary gates both the start and the end test.
+				bool isOutside = CheckBoundary && (!rectangle.Contains(point) || !rectangle.Contains(point2));
 				if (isOutside)
 				{
 					return;
