@@ -91,6 +91,7 @@ namespace SOLTADEX.Paint
             Page result = (Page)this.MemberwiseClone();
             result.ClearEventHandler();
             result.clickDelegate = null;
+            result.viewAddedByOther = null;
             return result;
         }
         #endregion
@@ -108,6 +109,7 @@ namespace SOLTADEX.Paint
             remove { this.clickDelegate -= value; }
         }
 
+        [NonSerialized]
         CbView viewAddedByOther;
         /// <summary>
         /// 其它的图形被该页面添加（而不是从这个view被添加）。激发的原因：Undo之后，执行被Undo的操作，被Undo且添加的图形，将原来的返回。这时候viewPage收到事件；
