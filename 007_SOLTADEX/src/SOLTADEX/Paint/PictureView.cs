@@ -37,6 +37,7 @@ namespace SOLTADEX.Paint
             set
             {                
                 imageData = value;
+                this.image = null;
             }
         }
 
