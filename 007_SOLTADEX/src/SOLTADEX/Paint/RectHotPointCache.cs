@@ -191,7 +191,7 @@ namespace SOLTADEX.Paint
                 if (endPt.Y >= this.nR.Bottom)
                 {
                     //说明向左上角变形了，生成的矩形左侧为鼠标坐标X(endPt.X),右侧为原右边(保持不变)
-                    return new Rectangle(new Point(endPt.X, nR.Top), new Size(nR.Right - endPt.X, nR.Bottom - endPt.Y));
+                    return new Rectangle(new Point(endPt.X, nR.Bottom), new Size(nR.Right - endPt.X, endPt.Y - nR.Bottom));
                 }
                 // This is the normal case with the pointer still up and to the left of the fixed
                 // bottom-right corner. For nR = (100,100,60,40) and endPt = (90,95), the result is
@@ -216,13 +216,13 @@ namespace SOLTADEX.Paint
                 if (endPt.Y <= this.nR.Top)
                 {
                     //向上扩张
-                    return new Rectangle(new Point(nR.Left, endPt.Y), new Size(endPt.X - nR.Left, nR.Top - endPt.Y));
+                    return new Rectangle(new Point(nR.Left, endPt.Y), new Size(endPt.X - nR.Left, nR.Bottom - endPt.Y));
                 }
                 else
                 {
                     // This also covers endPt.X left of nR.Left, which gives a negative width. Only
                     // the vertical mirror is normalised for this handle.
-                    return new Rectangle(new Point(nR.Left, nR.Top), new Size(endPt.X - nR.Left, endPt.Y - nR.Top));
+                    return new Rectangle(new Point(nR.Left, Math.Min(endPt.Y, nR.Bottom)), new Size(endPt.X - nR.Left, Math.Abs(nR.Bottom - endPt.Y)));
                 }
             }
 
@@ -270,15 +270,15 @@ namespace SOLTADEX.Paint
                 //这里不能简单的取终点和右下角，需要考虑鼠标拖到镜像侧的情况
                 if (endPt.X > this.nR.Right)
                 {
-                    //说明向右下角变形了，生成的矩形左边为原右边(保持不变),上方为鼠标的Y(endPt.Y)
-                    return new Rectangle(new Point(nR.Right, endPt.Y), new Size(endPt.X - nR.Right, nR.Bottom - endPt.Y));
+                    //说明向右下角变形了，生成的矩形左边为原右边(保持不变),上方为原上边(保持不变)
+                    return new Rectangle(new Point(nR.Right, nR.Top), new Size(endPt.X - nR.Right, endPt.Y - nR.Top));
                 }
-                // Both this branch and the fallback below build the same rectangle. Once the
+                // This branch flips the rectangle upward, so the old top becomes its bottom. Once the
                 // pointer is above the top, endPt.Y - nR.Top is negative.
                 if (endPt.Y < this.nR.Top)
                 {
                     //说明向左上角变形了，生成的矩形左侧为鼠标坐标X(endPt.X),右侧为原右边(保持不变)
-                    return new Rectangle(new Point(endPt.X, nR.Top), new Size(nR.Right - endPt.X, endPt.Y - nR.Top));
+                    return new Rectangle(new Point(endPt.X, endPt.Y), new Size(nR.Right - endPt.X, nR.Top - endPt.Y));
                 }
                 // The top edge and the right edge stay fixed. The left edge follows the pointer's
                 // X and the bottom edge follows its Y.
