@@ -54,7 +54,7 @@ namespace SOLTADEX.Paint
 
                     // The position is given back as a positive offset, and the current vertical
                     // offset is kept.
-                    this.canvas.paintPanel.AutoScrollPosition = new Point(-left, -this.canvas.paintPanel.AutoScrollPosition.Y);
+                    this.canvas.paintPanel.AutoScrollPosition = new Point(left, -this.canvas.paintPanel.AutoScrollPosition.Y);
                 }
 
                 // when the view is out of the availableArea y < 0
@@ -67,7 +67,7 @@ namespace SOLTADEX.Paint
                         top = 0;
                     }
 
-                    this.canvas.paintPanel.AutoScrollPosition = new Point(-this.canvas.paintPanel.AutoScrollPosition.X, -top);
+                    this.canvas.paintPanel.AutoScrollPosition = new Point(-this.canvas.paintPanel.AutoScrollPosition.X, top);
                 }
 
                 // How far the view's right edge, plus a 100 unit margin, runs past the visible
