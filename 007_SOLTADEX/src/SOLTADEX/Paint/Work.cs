@@ -638,6 +638,11 @@ namespace SOLTADEX.Paint
             this.pageIndice.Remove(pageID);
           
             bool delegateCurrentIndex = index == this.currentPageIndex;
+            if (index < this.currentPageIndex)
+            {
+                this.currentPageIndex--;
+                delegateCurrentIndex = true;
+            }
             if (this.currentPageIndex >= this.pages.Count)
             {
                 this.currentPageIndex--;
@@ -1202,7 +1207,12 @@ namespace SOLTADEX.Paint
             this.pages.RemoveAt(index);
             this.pageIndice.Remove(pageID);
 
-            bool delegateCurrentIndex = false;
+            bool delegateCurrentIndex = index == this.currentPageIndex;
+            if (index < this.currentPageIndex)
+            {
+                this.currentPageIndex--;
+                delegateCurrentIndex = true;
+            }
             if (this.currentPageIndex >= this.pages.Count)
             {
                 this.currentPageIndex--;
