@@ -335,7 +335,7 @@ namespace SOLTADEX.Paint
                 var p = this.paintPanel.PointToClient(this.paintPanel.GetCursorPosition());
                 // The local pointer is drawn and reported only while the cursor is inside the
                 // panel bounds.
-                if (this.paintPanel.Bounds.Contains(p))
+                if (new Rectangle(Point.Empty, this.paintPanel.Bounds.Size).Contains(p))
                 {
                     // Converted to workspace coordinates so remote participants get positions
                     // independent of local scroll and scale.
