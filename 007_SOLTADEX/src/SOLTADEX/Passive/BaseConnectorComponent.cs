@@ -356,10 +356,11 @@ namespace SOLTADEX.Passive
                 }
 
                 // Set by DisconnectWithOptionalPack while the state was Connecting. Returning here
-                // leaves the state at Connecting, and no ConnectEnded is raised for the canceled
+                // resets the state to Unallocated, and no ConnectEnded is raised for the canceled
                 // attempt.
                 if (this.m_connectCanceled)
                 {
+                    this.state = ConnectionState.Unallocated;
                     return;
                 }
 
@@ -399,15 +400,19 @@ namespace SOLTADEX.Passive
                     // Connected sees the final value.
                     this.state = succesfullyConnectedDest ? ConnectionState.Connected : ConnectionState.Unallocated;
                     // During auto reconnect a success raises AutoReconnectSucceed instead of
-                    // ConnectEnded. A non-success result that comes back without an exception also
-                    // raises AutoReconnectSucceed.
+                    // ConnectEnded. A non-success result that comes back without an exception
+                    // raises AutoReconnectFailed.
                     if (!this.m_autoReconnecting)
                     {
                         EventHelper.SpringEventSafelyAsyn(soltadexLogger, ResourceStringLoader.LoadResourceString(14276), this.ConnectEnded, this.OwnerID, responseContract.Result);
                     }
-                    else
+                    else if (succesfullyConnectedDest)
                     {
                         EventHelper.SpringEventSafelyAsyn(soltadexLogger, ResourceStringLoader.LoadResourceString(14550), this.AutoReconnectSucceed, this.OwnerID);
+                    }
+                    else
+                    {
+                        EventHelper.SpringEventSafelyAsyn(soltadexLogger, ResourceStringLoader.LoadResourceString(14788), this.AutoReconnectFailed, this.OwnerID, responseContract.Result);
                     }
 
                     if (this.Connected && AccessGate.IsActive && AccessGate.CheckSessionStatus())
@@ -440,6 +445,10 @@ namespace SOLTADEX.Passive
                     // The state is still Connecting at this point, so this call only sets the
                     // cancel flag; it does not tear anything down.
                     this.Disconnect();
+                    if (this.state == ConnectionState.Connecting)
+                    {
+                        this.state = ConnectionState.Unallocated;
+                    }
 
                     if (!this.m_autoReconnecting)
                     {
@@ -636,8 +645,8 @@ namespace SOLTADEX.Passive
                 this.m_autoReconnecting = true;
 
                 // Polling continues until both sides are back online, the connector is disposed,
-                // or AutoReconnect is turned off. Turning it off mid-wait leaves
-                // m_autoReconnecting set to true.
+                // or AutoReconnect is turned off. Turning it off mid-wait clears
+                // m_autoReconnecting after the loop.
                 while (!this.m_isDisposed && this.m_autoReconnect)
                 {
                     // 自己尚未重新上线，继续等待
@@ -660,13 +669,16 @@ namespace SOLTADEX.Passive
                     this.state = ConnectionState.Connecting;
                     this.ConnectMain();
                     // Cleared only after ConnectMain has raised its reconnect event, so that event
-                    // is chosen correctly. Exceptions above skip this reset.
+                    // is chosen correctly. Exceptions above are reset in the catch.
                     this.m_autoReconnecting = false;
                     break;
                 }
+
+                this.m_autoReconnecting = false;
             }
             catch (System.Exception ex)
             {
+                this.m_autoReconnecting = false;
                 soltadexLogger.Log(ex, "BaseConnectorComponent.Reconnect错误， 目标ID：" + this.ownerId + "目标多媒体类型：" + this.MultimediaDeviceType, ErrorLevel.Standard);
 
                 // Raised synchronously on the reconnect thread, unlike the other events, so a
