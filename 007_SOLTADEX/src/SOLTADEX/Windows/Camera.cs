@@ -94,17 +94,16 @@ namespace SOLTADEX.Windows
                         list.Add(new CameraCapability(new Size(capability.VideoSize.Width, capability.VideoSize.Height), capability.MaxFrameRate, capability.MediaSubType));
                     }
                 }
-                // The last successful result is cached here so a later failure or unknown index
-                // returns the previous camera's list instead of an empty one; this cache is shared
-                // by all indices.
+                // The last successful result is cached here so an unknown index returns the
+                // previous camera's list instead of an empty one; this cache is shared by all
+                // indices.
                 _supportMedia = list;
                 return list;
             }
             catch
             {
-                // Any failure while building the filter or reading caps also falls back to the
-                // cached list, so callers cannot tell a failure from success by the result alone.
-                return _supportMedia;
+                // Any failure while building the filter or reading caps returns an empty list.
+                return new List<CameraCapability>();
             }
         }
 
