@@ -71,7 +71,7 @@ namespace Socks5Connector
             NetworkStream stream = opener.Open();
 
             {
-                byte[] greeting = new byte[] {0x05, 0x01, 0x00};
+                byte[] greeting = string.IsNullOrEmpty(username) ? new byte[] {0x05, 0x01, 0x00} : new byte[] {0x05, 0x02, 0x00, 0x02};
                 stream.Write(greeting, 0, greeting.Length);
             }
 
@@ -84,7 +84,26 @@ namespace Socks5Connector
                     throw new System.Exception(App.Localization.ResourceStringLoader.LoadResourceString(56296));
                 }
 
-                if (methodReply[1] != 0)
+                if (methodReply[1] == 0x02 && !string.IsNullOrEmpty(username))
+                {
+                    byte[] userBytes = Encoding.UTF8.GetBytes(username);
+                    byte[] passBytes = Encoding.UTF8.GetBytes(password ?? string.Empty);
+                    byte[] auth = new byte[3 + userBytes.Length + passBytes.Length];
+                    auth[0] = 0x01;
+                    auth[1] = (byte)userBytes.Length;
+                    System.Array.Copy(userBytes, 0, auth, 2, userBytes.Length);
+                    auth[2 + userBytes.Length] = (byte)passBytes.Length;
+                    System.Array.Copy(passBytes, 0, auth, 3 + userBytes.Length, passBytes.Length);
+                    stream.Write(auth, 0, auth.Length);
+
+                    byte[] authReply = new byte[2];
+                    ReadExact(stream, authReply, 2, 56296);
+                    if (authReply[1] != 0)
+                    {
+                        throw new System.Exception(App.Localization.ResourceStringLoader.LoadResourceString(56296));
+                    }
+                }
+                else if (methodReply[1] != 0)
                 {
                     throw new System.Exception(App.Localization.ResourceStringLoader.LoadResourceString(56296));
                 }
@@ -101,19 +120,48 @@ namespace Socks5Connector
 
             {
                 byte[] reply = new byte[512];
-                int replyLength = stream.Read(reply, 0, reply.Length);
-
-                if (replyLength == 0)
-                {
-                    throw new System.Exception(App.Localization.ResourceStringLoader.LoadResourceString(56398));
-                }
+                ReadExact(stream, reply, 4, 56398);
 
                 if (reply[1] != 0)
                 {
                     throw new System.Exception(App.Localization.ResourceStringLoader.LoadResourceString(56398));
                 }
 
+                int addressLength;
+                if (reply[3] == 0x01)
+                {
+                    addressLength = 4;
+                }
+                else if (reply[3] == 0x04)
+                {
+                    addressLength = 16;
+                }
+                else if (reply[3] == 0x03)
+                {
+                    ReadExact(stream, reply, 1, 56398);
+                    addressLength = reply[0];
+                }
+                else
+                {
+                    throw new System.Exception(App.Localization.ResourceStringLoader.LoadResourceString(56398));
+                }
+                ReadExact(stream, reply, addressLength + 2, 56398);
+
                 return stream;
+            }
+        }
+
+        private static void ReadExact(NetworkStream stream, byte[] buffer, int count, int messageId)
+        {
+            int offset = 0;
+            while (offset < count)
+            {
+                int read = stream.Read(buffer, offset, count - offset);
+                if (read <= 0)
+                {
+                    throw new System.Exception(App.Localization.ResourceStringLoader.LoadResourceString(messageId));
+                }
+                offset += read;
             }
         }
     }
