@@ -34,7 +34,7 @@ namespace Transport.Messaging
                 return new Session { Endpoint = endpoint, State = ConnectionState.TokenMismatch };
             }
             //消息头正确
-            int totalLength = framer.MessageHeaderLength + header.GetBodyLength();
+            long totalLength = (long)framer.MessageHeaderLength + header.GetBodyLength();
             // A negative body length is reported as a header fault rather than an incomplete
             // message.
             if (header.GetBodyLength() < 0) {
