@@ -145,9 +145,9 @@ namespace hQDma6QV23yrd9MeF8X
         /// <returns></returns>
         public static bool MatchesPattern(string strIp)
         {
-            string regex = @"^((10|127)\.)|(192\.168)|(172\.((1[6-9])|(2[0-9])|(3[01])))";
-            // The pattern is tested anywhere in the string, with only the first alternative
-            // anchored to the start.
+            string regex = @"^(((10|127)\.)|(192\.168)|(172\.((1[6-9])|(2[0-9])|(3[01]))))";
+            // The pattern is tested against the start of the string, with every alternative
+            // anchored there.
             return Regex.IsMatch(strIp, regex);
         }
     }
