@@ -49,12 +49,12 @@ namespace VideoChatRoom.WPF
         /// </summary>
         bool GetMaxVioceSpeaker(string _speakerId, out string userID)
         {
-            // Counts every report, null or not, and is never reset, so a null report yields a true
-            // result only when it is the fifth call overall.
-            nullCount++;
+            // Counts consecutive null reports, so a null report yields a true result when it is
+            // the fifth in a row.
             userID = null;
             if (_speakerId == null)
             {
+                nullCount++;
                 if (nullCount == 5)
                 {
                     return true;
@@ -65,6 +65,7 @@ namespace VideoChatRoom.WPF
                 }
             }
 
+            nullCount = 0;
             speakerCount++;
             countManager.Add(_speakerId, countManager.Get(_speakerId) + 1);
 
