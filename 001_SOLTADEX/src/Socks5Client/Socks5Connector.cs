@@ -96,16 +96,45 @@ namespace Socks5Client
 
             var buffer11 = new byte[512];
             //为通过代理服务器与远程目标主机连接而回复的字节数
-            var num = networkStream.Read(buffer11, 0, buffer11.Length);
-            if (num == 0)
-            {
-                throw new Exception(ResourceDecoder.ReadEmbeddedString(32978));
-            }
+            ReadExact(networkStream, buffer11, 4);
             if (buffer11[1] != 0)
             {
                 throw new Exception(ResourceDecoder.ReadEmbeddedString(32978));
             }
+            int addressLength;
+            if (buffer11[3] == 1)
+            {
+                addressLength = 4;
+            }
+            else if (buffer11[3] == 4)
+            {
+                addressLength = 16;
+            }
+            else if (buffer11[3] == 3)
+            {
+                ReadExact(networkStream, buffer11, 1);
+                addressLength = buffer11[0];
+            }
+            else
+            {
+                throw new Exception(ResourceDecoder.ReadEmbeddedString(32978));
+            }
+            ReadExact(networkStream, buffer11, addressLength + 2);
             return networkStream;
+        }
+
+        private static void ReadExact(NetworkStream networkStream, byte[] buffer, int count)
+        {
+            int offset = 0;
+            while (offset < count)
+            {
+                int num = networkStream.Read(buffer, offset, count - offset);
+                if (num <= 0)
+                {
+                    throw new Exception(ResourceDecoder.ReadEmbeddedString(32978));
+                }
+                offset += num;
+            }
         }
     }
 }
