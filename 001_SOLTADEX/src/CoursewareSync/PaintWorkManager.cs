@@ -197,7 +197,7 @@ namespace CoursewareSync
             try
             {
                 // Tag 0 is the courseware list. Any file in the board directory that is not in the
-                // list is deleted from disk.
+                // list, other than one with the embedded suffix, is deleted from disk.
                 if (key == 0)
                 {
                     string tagValue = value;
@@ -209,7 +209,7 @@ namespace CoursewareSync
                         List<string> offspringFiles = FileHelper.GetOffspringFiles(path);
                         foreach (string fileName in offspringFiles)
                         {
-                            if (!coursewares.Contains(fileName))
+                            if (!coursewares.Contains(fileName) && !fileName.EndsWith(Resources.ResourceDecoder.ReadEmbeddedString(1282)))
                             {
                                 FileHelper.DeleteFile(path + fileName);
                             }
