@@ -11,11 +11,11 @@ namespace FontPicker
     internal partial class FontPickerWindow : Window
     {
         /// <summary>
-        /// Stays null until a size or style is chosen; the style handler reads its family and size,
-        /// so it expects a size to have been picked first.
+        /// Starts as the initially shown size and style; the style handler reads its family and
+        /// size, so a style picked before any size keeps them.
         /// </summary>
-        Font currentFont;
-        Color selectedColor;
+        Font currentFont = new Font("Microsoft YaHei", 12f, FontStyles.Regular);
+        Color selectedColor = Color.Red;
         ComboBox colorComboBox;
         Border colorPickerBorder;
         Border colorSwatch;
