@@ -19,7 +19,7 @@ namespace App.Messaging
     /// </summary>
     internal class ChannelStateActor : IEngineActor
     {
-        ObjectManager<string, bool> userStateManager;
+        ObjectManager<string, bool> userStateManager = new ObjectManager<string, bool>();
 
         private int detectSpanInSecs;
         public int DetectSpanInSecs
@@ -35,10 +35,6 @@ namespace App.Messaging
         ChannelTrafficMonitor trafficMonitor;
         AgileCycleEngine cycleEngine;
 
-        /// <summary>
-        /// The state manager is used here without being created in this class, so it must be
-        /// assigned before Initialize runs.
-        /// </summary>
         public void Initialize(P2PMessageSender udpClient, EndpointResolver agent, ChannelTrafficMonitor sdpClient)
         {
             messageSender = udpClient;
