@@ -10,7 +10,7 @@ namespace P2PChannelMonitoring
     /// </summary>
     internal class P2PChannelMonitor : ESBasic.Threading.Engines.IEngineActor
     {
-        private ESBasic.ObjectManagement.Managers.ObjectManager<string, bool> busyStates;
+        private ESBasic.ObjectManagement.Managers.ObjectManager<string, bool> busyStates = new ESBasic.ObjectManagement.Managers.ObjectManager<string, bool>();
 
         private ChannelBase channel;
 
