@@ -216,10 +216,10 @@ namespace SOLTADEX.Engine.Paint.Views
             endCopy.Offset(deltX, deltY);
 
             // Both moved points are checked before anything changes, so a rejected move leaves the
-            // shape intact; the end point is checked even when CheckBoundary is off.
+            // shape intact; CheckBoundary gates both the start and the end test.
             if (canvasBoundary.HasValue)
             {
-                if ((CheckBoundary && !canvasBoundary.Value.Contains(startCopy)) || !canvasBoundary.Value.Contains(endCopy))
+                if (CheckBoundary && (!canvasBoundary.Value.Contains(startCopy) || !canvasBoundary.Value.Contains(endCopy)))
                 {
                     return;
                 }
