@@ -515,6 +515,8 @@ namespace SOLTADEX.Passive
                     this.isAutoReconnecting = false;
                     break;
                 }
+
+                this.isAutoReconnecting = false;
             }
             catch (Exception ex)
             {
