@@ -386,6 +386,17 @@ namespace UdpTransport
 				{
 					this.errorOccurred(ex);
 				}
+				try
+				{
+					client.BeginReceive(new AsyncCallback(this.ReceiveCallback), client);
+				}
+				catch (Exception ex2)
+				{
+					if (!(ex2 is ObjectDisposedException) && this.errorOccurred != null)
+					{
+						this.errorOccurred(ex2);
+					}
+				}
 			}
 			if (array != null && this.dataReceived != null)
 			{
