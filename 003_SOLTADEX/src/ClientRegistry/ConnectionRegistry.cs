@@ -127,7 +127,10 @@ namespace ClientRegistry
         /// <returns>是否已经登陆</returns>
         public bool ContainsKey(string loginName)
         {
-            return allUserInfo.ContainsKey(loginName);
+            lock (syncRoot)
+            {
+                return allUserInfo.ContainsKey(loginName);
+            }
         }
 
         /// <summary>
@@ -137,7 +140,10 @@ namespace ClientRegistry
         /// <returns>是否已经登陆</returns>
         public bool ContainsEndPoint(IPEndPoint endpoint)
         {
-            return endpointLoginNameDict.ContainsKey(endpoint);
+            lock (syncRoot)
+            {
+                return endpointLoginNameDict.ContainsKey(endpoint);
+            }
         }
 
         /// <summary>
