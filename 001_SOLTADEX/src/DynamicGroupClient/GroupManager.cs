@@ -266,8 +266,15 @@ namespace DynamicGroupClient
             GroupInformation group = groups.Get(groupId);
             if (null != group)
             {
-                // The handler receives the same list that was appended, not a copy.
-                group.Members.AddRange(userIds);
+                // Only IDs not yet cached are appended, so one that RecruitMembers already added
+                // is kept once. The handler receives the server's list itself, not a copy.
+                foreach (string userId in userIds)
+                {
+                    if (!group.Members.Contains(userId))
+                    {
+                        group.Members.Add(userId);
+                    }
+                }
             }
             if (null != membersAddedHandler)
             {
