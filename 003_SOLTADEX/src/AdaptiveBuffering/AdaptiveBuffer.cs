@@ -9,7 +9,7 @@ namespace AdaptiveBuffering
     /// Frame buffer whose capacity follows how steady frame arrival is: steady arrival shrinks it
     /// toward minBufferSize, jittery or sparse arrival grows it toward maxBufferSize.
     /// </summary>
-    class AdaptiveBuffer : G9UfGHsNAUgdfooA4iO.IBufferDepthSource
+    class AdaptiveBuffer : BufferDepth.IBufferDepthSource
     {
         private string ownerId;
         private int frameCountInPackage = 20;       //frames in one message package

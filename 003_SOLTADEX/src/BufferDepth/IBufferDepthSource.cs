@@ -1,4 +1,4 @@
-namespace G9UfGHsNAUgdfooA4iO
+namespace BufferDepth
 {
     /// <summary>
     /// What AdaptiveBuffer implements; nothing calls it through this interface.
