@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace IBC6RhGo7QKPG7GdSp
+namespace KeyLookup
 {
     /// <summary>
     /// Looks up names or IDs for a key. Both results are lists of strings.
