@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Rrjad91aMaWaaPtBBHv
+namespace FilterCategories
 {
     /// <summary>
     /// Hidden from COM, so these identifiers are reachable only from managed code.
