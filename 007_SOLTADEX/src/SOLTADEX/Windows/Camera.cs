@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using SOLTADEX.Engine.DShow.Core;
-using cvLToYooChwvLB7iF72;
+using MediaTypes;
 using SOLTADEX.Passive;
 using SOLTADEX.Tools;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace cvLToYooChwvLB7iF72
+namespace MediaTypes
 {
     /// <summary>
     /// Fixed media-type identifiers exposed as shared read-only values.
