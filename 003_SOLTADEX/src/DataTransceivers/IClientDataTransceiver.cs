@@ -1,4 +1,4 @@
-namespace lkrGIcFjhu07io0LTjl
+namespace DataTransceivers
 {
     /// <summary>
     /// ClientDataTransceiver 对象是每个程序集共享的通讯对象；它同时操作
