@@ -1,4 +1,4 @@
-namespace qUpUgouX1pAy7NqvQxT;
+namespace PacketCiphers;
 
 using App.Networking;
 
