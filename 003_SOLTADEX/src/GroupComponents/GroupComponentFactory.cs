@@ -1,4 +1,4 @@
-namespace sRTbQG7orWJBSqwyg0B
+namespace GroupComponents
 {
     using CompactChannels;
     using CompactReceivers;
