@@ -1,4 +1,4 @@
-namespace uRvVAAr4r6y0SSnQv2V
+namespace GroupMessageBodies
 {
     using MessageBodies;
     using System;
