@@ -10,7 +10,6 @@ namespace Video.Capturing
     using System.Windows.Forms;
     using Newtonsoft.Json;
     using ESBasic;
-    using zgm5gqowedtHmYwthIs;
 
     /// <summary>
     /// 截屏方法：CopyFromScreen。

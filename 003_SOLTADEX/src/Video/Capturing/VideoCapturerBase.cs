@@ -1,4 +1,4 @@
-namespace zgm5gqowedtHmYwthIs
+namespace Video.Capturing
 {
     /// <summary>
     /// A capturer that stops its capture when disposed.
