@@ -228,32 +228,32 @@ namespace VideoCodec
 		public static extern int XvidGlobal(IntPtr handle, int opt, IntPtr param1, IntPtr param2);
 
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_global")]
-		public static extern int XvidGlobalWithParam(IntPtr handle, int opt, ref bl.XvidGlobalParam param1, IntPtr param2);
+		public static extern int XvidGlobalWithParam(IntPtr handle, int opt, ref XvidGlobalParam param1, IntPtr param2);
 
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_global")]
-		public static extern int XvidGlobalWithStats(IntPtr handle, int opt, ref TBbTfMYuEaxhMCtj1ZO.XvidGlobalStats param1, IntPtr param2);
+		public static extern int XvidGlobalWithStats(IntPtr handle, int opt, ref XvidGlobalStats param1, IntPtr param2);
 
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_decore")]
 		public static extern int XvidDecore(IntPtr handle, int opt, IntPtr param1, IntPtr param2);
 
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_decore")]
-		public static extern int XvidDecoreWithFrame(IntPtr handle, int opt, ref hZoL0qYqYSQqUoDXT4P.XvidDecoreFrameParam param1, IntPtr param2);
+		public static extern int XvidDecoreWithFrame(IntPtr handle, int opt, ref XvidDecoreFrameParam param1, IntPtr param2);
 
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_decore")]
-		public static extern int XvidDecoreWithInfo(IntPtr handle, int opt, ref QAwZOIYFrfOTmLVKIia.XvidDecoreInfo param1, IntPtr param2);
+		public static extern int XvidDecoreWithInfo(IntPtr handle, int opt, ref XvidDecoreInfo param1, IntPtr param2);
 
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_encore")]
 		public static extern int XvidEncore(IntPtr handle, int opt, IntPtr param1, IntPtr param2);
 
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_encore")]
-		public static extern int XvidEncoreWithParam(IntPtr handle, int opt, ref J9ZuY1YeBTxxDFZWq80.XvidEncoreParam param1, IntPtr param2);
+		public static extern int XvidEncoreWithParam(IntPtr handle, int opt, ref XvidEncoreParam param1, IntPtr param2);
 
 		/// <summary>
 		/// The last argument here goes by ref, so the native side can write results back into the
 		/// caller's counter set.
 		/// </summary>
 		[DllImport("VideoEngineCore.dll", EntryPoint = "xvid_encore")]
-		public static extern int XvidEncoreWithStats(IntPtr handle, int opt, ref JjDSwMY520sS9UZsTy8.XvidEncoreFrameParam param1, ref Counters.CounterSet param2);
+		public static extern int XvidEncoreWithStats(IntPtr handle, int opt, ref XvidEncoreFrameParam param1, ref Counters.CounterSet param2);
 
 		/// <summary>
 		/// Runs before any member is first used, so PackedVersion is always set before it can be

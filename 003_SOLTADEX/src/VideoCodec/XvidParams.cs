@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 // The parameter blocks that XvidNative hands to the MPEG-4 codec library; each follows the
 // layout of the codec's own structure (xvid.h, API 1.x), field for field.
 
-namespace bl
+namespace VideoCodec
 {
 	/// <summary>xvid_gbl_init: global initialisation (opt 0 of xvid_global).</summary>
 	[StructLayout(LayoutKind.Sequential)]
@@ -16,7 +16,7 @@ namespace bl
 	}
 }
 
-namespace TBbTfMYuEaxhMCtj1ZO
+namespace VideoCodec
 {
 	/// <summary>xvid_gbl_info: what the codec library reports about itself (opt 1 of xvid_global).</summary>
 	[StructLayout(LayoutKind.Sequential)]
@@ -30,7 +30,7 @@ namespace TBbTfMYuEaxhMCtj1ZO
 	}
 }
 
-namespace QAwZOIYFrfOTmLVKIia
+namespace VideoCodec
 {
 	/// <summary>xvid_dec_create: opens a decoder, whose handle the library writes back.</summary>
 	[StructLayout(LayoutKind.Sequential)]
@@ -45,7 +45,7 @@ namespace QAwZOIYFrfOTmLVKIia
 	}
 }
 
-namespace hZoL0qYqYSQqUoDXT4P
+namespace VideoCodec
 {
 	/// <summary>xvid_dec_frame: one encoded frame in, the picture out.</summary>
 	[StructLayout(LayoutKind.Sequential)]
@@ -64,7 +64,7 @@ namespace hZoL0qYqYSQqUoDXT4P
 	}
 }
 
-namespace J9ZuY1YeBTxxDFZWq80
+namespace VideoCodec
 {
 	/// <summary>xvid_enc_create: opens an encoder, whose handle the library writes back.</summary>
 	[StructLayout(LayoutKind.Sequential)]
@@ -95,7 +95,7 @@ namespace J9ZuY1YeBTxxDFZWq80
 	}
 }
 
-namespace JjDSwMY520sS9UZsTy8
+namespace VideoCodec
 {
 	/// <summary>xvid_enc_frame: one picture in, the encoded frame out.</summary>
 	[StructLayout(LayoutKind.Sequential)]
