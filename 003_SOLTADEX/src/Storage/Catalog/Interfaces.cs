@@ -35,7 +35,7 @@ internal interface IAudioCaptureSource{void Deserialize(byte[] p0);byte[] Serial
 namespace Imaging.Capture{using System;using System.Drawing;
 internal interface IScreenCapture : System.IDisposable{void ProcessFrame(byte[] p0);System.Drawing.Rectangle Bounds();
 System.Drawing.Size Dimensions();}}
-namespace MOJK89MLiEWE3sjTIPR{using System;using System.Net;using System.Net.Sockets;
+namespace SocketConnections{using System;using System.Net;using System.Net.Sockets;
 internal interface ConnectionKey{
 System.DateTime LastActive();bool IsOpen();void SetBlocking(bool p0);
 /// <summary>
