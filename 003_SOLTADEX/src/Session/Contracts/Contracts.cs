@@ -22,7 +22,7 @@ namespace Interop.Filters{using System.Runtime.InteropServices;
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)][ComVisible(false)]
 internal struct FilterInfo{[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)] public string Name;public SOLTADEX.Engine.DShow.Core.IFilterGraph Graph;}}
-namespace Gcr1qBhqRdhM5JtFn3T{using System.Runtime.InteropServices;
+namespace Interop.Frames{using System.Runtime.InteropServices;
 /// <summary>
 /// With Pack = 2 the two shorts sit side by side: Width is at offset 12, Height at 14 and Left at
 /// 16, for 40 bytes in total. Field order and types must match the native layout exactly, because
