@@ -36,7 +36,7 @@ internal interface ClientOptions{SOLTADEX.Contracts.ConnectResponseContract Conn
 void SendData(string p0, SOLTADEX.MultimediaDeviceType p1, int p2, byte[] p3);byte[] ReceiveData(string p0, SOLTADEX.MultimediaDeviceType p1, int p2, byte[] p3);
 bool DeviceIsWorking(SOLTADEX.MultimediaDeviceType p0);System.Collections.Generic.List<string> GetGuests(SOLTADEX.MultimediaDeviceType p0);bool HasGuest(string p0);
 void SendChatMessage(string p0, string p1, SOLTADEX.Contracts.ChatType p2);void SendWhisper(string p0, string p1, SOLTADEX.Contracts.ChatType p2);void SendNotice(string p0, string p1);}}
-namespace Dab5Tdop2sCxIKagKpm{
+namespace Devices.States{
 /// <summary>
 /// ClientOptions names the device type on each call, but a DeviceState2 carries one fixed type in
 /// its property, so its methods drop that parameter.
