@@ -11,7 +11,7 @@ namespace UserModel
         /// <summary>
         /// The user's ID.
         /// </summary>
-        public string nn()
+        public string GetUserID()
         {
             return this.UserID;
         }

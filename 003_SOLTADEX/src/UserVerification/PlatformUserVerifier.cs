@@ -46,7 +46,7 @@ namespace UserVerification
                 // Clients that were pushed out stay registered with the platform service.
                 if (DisconnectedType.BeingPushedOut != disconnectedType)
                 {
-                    this.platformService.Unregister(client.nn());
+                    this.platformService.Unregister(client.GetUserID());
                 }
             }
         }
