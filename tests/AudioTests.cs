@@ -4,7 +4,7 @@ using System.Threading;
 using AdaptiveBuffering;
 using Audio.Encoding;
 using AudioJitterBuffer;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 using ESBasic;
 using Infrastructure;
 using Queues;

@@ -1,5 +1,5 @@
 using ESBasic.Collections;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 using GuestBase;
 using SOLTADEX;
 using SOLTADEX.Engine;

@@ -1,6 +1,6 @@
 using ESBasic;
 using SOLTADEX.Passive;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 
 namespace BufferMonitoring
 {

@@ -2,7 +2,7 @@ using FramePolicies;
 using SOLTADEX;
 using SOLTADEX.Passive;
 using SOLTADEX.Passive.Audio;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 using Multimedia;
 using Signaling;
 

@@ -4,7 +4,7 @@ namespace Multimedia
     using AudioGuests;
     using CameraCapture;
     using DeviceAccess;
-    using Df3xIwCVRJmLPIP15Yb;
+    using AudioEngineHost;
     using DeviceRouting;
     using ESBasic;
     using ESBasic.Helpers;

@@ -10,7 +10,7 @@ using SOLTADEX;
 
 using SOLTADEX.Passive.ShortMessages;
 using AudioPlaybackImpl;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 using Identifiers;
 using Signaling;
 

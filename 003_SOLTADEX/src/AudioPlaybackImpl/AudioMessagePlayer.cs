@@ -9,7 +9,7 @@ using SOLTADEX;
 using SOLTADEX.Passive.File;
 using SOLTADEX.Helpers;
 using SOLTADEX.Passive.ShortMessages;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 
 namespace AudioPlaybackImpl
 {

@@ -1,6 +1,6 @@
 using System.Threading;
 using App.Audio;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 using SOLTADEX.Passive.ShortMessages;
 
 namespace AudioPlaybackImpl

@@ -6,7 +6,7 @@ using System.ComponentModel;
 
 using ESBasic;
 using ESBasic.ObjectManagement.Managers;
-using Df3xIwCVRJmLPIP15Yb;
+using AudioEngineHost;
 using Infrastructure;
 
 namespace SOLTADEX.Passive.Audio

@@ -2,7 +2,7 @@ using System;
 using ESBasic.Loggers;
 using SOLTADEX.Passive.OSPlatform;
 
-namespace Df3xIwCVRJmLPIP15Yb
+namespace AudioEngineHost
 {
     partial class AudioEngine : IDisposable
     {
