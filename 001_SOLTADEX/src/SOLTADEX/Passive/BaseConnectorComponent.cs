@@ -11,7 +11,7 @@ using System.Diagnostics;
 using DeviceAccess;
 using Resources;
 using Multimedia;
-using U1XhMqkjEsDPNXQhUZ;
+using ConnectorStates;
 using Signaling;
 using System.Runtime.CompilerServices;
 

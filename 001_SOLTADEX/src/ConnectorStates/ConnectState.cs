@@ -1,4 +1,4 @@
-namespace U1XhMqkjEsDPNXQhUZ
+namespace ConnectorStates
 {
     /// <summary>
     /// Where a connector stands with its owner's device.
