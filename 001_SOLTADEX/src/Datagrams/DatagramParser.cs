@@ -1,6 +1,6 @@
 using System.Net;
 using U2VT0kQt47CiQtIrIwN;
-using KMoPO2vtjTNdhVmapS6;
+using MessageTypeProviders;
 using pWf6iKQpNY6BGKKX0mm;
 using HpyivmhMOd3SQ75oisi;
 using uaquOnvZtINPCylYyIw;

@@ -1,6 +1,6 @@
 using NqOHajvzyb5AGggNJln;
 using aVngQGhCEZ8nH0HnGt4;
-using KMoPO2vtjTNdhVmapS6;
+using MessageTypeProviders;
 using NSRwXFv604UX2lwQ7XT;
 using U2VT0kQt47CiQtIrIwN;
 using zuenJJQUpdZrSHZlnQe;

@@ -7,7 +7,7 @@ namespace ProxyRelay
 {
     internal class ProxyRelayHandler : yAR4Y9vHHqaW79O3O1l.FlagStore
     {
-        private KMoPO2vtjTNdhVmapS6.IMessageTypeProvider messageTypeProvider;
+        private MessageTypeProviders.IMessageTypeProvider messageTypeProvider;
         private Readers.PacketReader packetReader;
         
         public ProxyRelayHandler()
@@ -21,7 +21,7 @@ namespace ProxyRelay
 
         protected override void Run()
         {
-            messageTypeProvider = (KMoPO2vtjTNdhVmapS6.IMessageTypeProvider)lbZxQbSgWWv();
+            messageTypeProvider = (MessageTypeProviders.IMessageTypeProvider)lbZxQbSgWWv();
             
             packetReader = new Readers.PacketReader(
                 new Connections.ConnectionState(BSOxHlRZgmg, k4axQgFDorY(),

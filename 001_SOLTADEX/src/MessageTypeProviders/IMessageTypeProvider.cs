@@ -1,4 +1,4 @@
-namespace KMoPO2vtjTNdhVmapS6
+namespace MessageTypeProviders
 {
     using aVngQGhCEZ8nH0HnGt4;
     using tQCVklhRuOA4MgukYkr;
