@@ -7,10 +7,10 @@ using h5Of7qhGqMkglH4f2GD;
 using jjFuQZh0JULxPM7I7W8;
 using Routing2;
 using Rules;
-using lEsIVch6Mys7a2r3HgX;
+using PassThroughRules;
 using Filtering;
-using SBsCpjhir6qe0MQQQUZ;
-using LWhItBhu4odPwvdb6vJ;
+using FilterChains;
+using PassThroughFilters;
 namespace Routing2
 {
     /// <summary>
@@ -150,7 +150,7 @@ namespace Rules
         }
     }
 }
-namespace lEsIVch6Mys7a2r3HgX
+namespace PassThroughRules
 {
     /// <summary>
     /// 什么都不处理，始终返回 true
@@ -304,7 +304,7 @@ namespace Filtering
         }
     }
 }
-namespace SBsCpjhir6qe0MQQQUZ
+namespace FilterChains
 {
     /// <summary>
     /// 消息处理管道。如果处理器2引用了处理器1在消息管道的处理结果，则必须确保 处理器1的优先级先于处理器2
@@ -369,7 +369,7 @@ namespace SBsCpjhir6qe0MQQQUZ
         #endregion
     }
 }
-namespace LWhItBhu4odPwvdb6vJ
+namespace PassThroughFilters
 {
     /// <summary>
     /// 直接返回原消息，不做任何处理
