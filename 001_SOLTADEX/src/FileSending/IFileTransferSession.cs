@@ -2,7 +2,7 @@ namespace FileSending
 {
     using System.IO;
 
-    internal interface IFileTransferSession : ahjV6DT3meDtWkDGXMg.ITransferNotifier, Tm8sCiEFC45dOoRJ754.TreiJ7Tz2LqwfIRtc9N
+    internal interface IFileTransferSession : ahjV6DT3meDtWkDGXMg.ITransferNotifier, FileTransferManagement.TreiJ7Tz2LqwfIRtc9N
     {
         bool IsSending { get; set; }
 

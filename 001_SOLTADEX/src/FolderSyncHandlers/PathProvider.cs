@@ -14,7 +14,7 @@ using Infrastructure;
 using o6CYgFWjuDDVMxsrD09;
 using SOLTADEX.Communication.Plus.Raid.FolderSynchronize;
 using Resources;
-using Tm8sCiEFC45dOoRJ754;
+using FileTransferManagement;
 using vA8D8Pf3qp91pvUuhoh;
 using X3y7FQoPTycJ7Awpj5T;
 

@@ -397,7 +397,7 @@ namespace ResponseDelegates
 	internal delegate void CompletionHandler(Exception ee, ResponseModels.Message response, object state);
 }
 
-namespace Tm8sCiEFC45dOoRJ754
+namespace FileTransferManagement
 {
 	internal interface IFileTransferManager
 	{
