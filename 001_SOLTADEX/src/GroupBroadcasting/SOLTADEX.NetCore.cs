@@ -256,7 +256,7 @@ namespace KeyPools
 	}
 }
 
-namespace S4TOmaRtRqnpOOernGp
+namespace MessageWriting
 {
 	internal interface MessageBase
 	{
