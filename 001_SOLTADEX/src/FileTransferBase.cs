@@ -105,7 +105,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         }
 
         SingleFileNotifyContract content = new SingleFileNotifyContract(fileGuid);
-        Message message = this.messageSender.nwjx6cenapT<SingleFileNotifyContract>(this.localId, this.messageTypes.SingleFileRevFinishedNotify, content, project.O44eQOhuNC());
+        Message message = this.messageSender.CreateMessage<SingleFileNotifyContract>(this.localId, this.messageTypes.SingleFileRevFinishedNotify, content, project.O44eQOhuNC());
         this.SendMessage(message, false);
     }
 
@@ -121,7 +121,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         if (disrupttedType == FileTransDisrupttedType.InnerError)
         {
             CancelFileContract content = new CancelFileContract(project.J4JxiRXLpVd(), true, project.SCyyYnCFFE());
-            Message message = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
+            Message message = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
             this.SendMessage(message, false);
             return;
         }
@@ -129,7 +129,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         if (disrupttedType == FileTransDisrupttedType.ReliableP2PChannelClosed)
         {
             CancelFileContract content = new CancelFileContract(project.J4JxiRXLpVd(), false, ResourceDecoder.ReadEmbeddedString(17170));
-            Message message = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
+            Message message = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
             this.SendMessage(message, false);
             return;
         }
@@ -137,7 +137,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         if (disrupttedType == FileTransDisrupttedType.NetworkSpeedSlow)
         {
             CancelFileContract content = new CancelFileContract(project.J4JxiRXLpVd(), false, ResourceDecoder.ReadEmbeddedString(14328));
-            Message message = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
+            Message message = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
             this.SendMessage(message, true);
         }
     }
@@ -152,7 +152,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         if (disrupttedType == FileTransDisrupttedType.InnerError)
         {
             CancelFileContract content = new CancelFileContract(project.J4JxiRXLpVd(), true, project.SCyyYnCFFE());
-            Message message = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, content, project.O44eQOhuNC());
+            Message message = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, content, project.O44eQOhuNC());
             this.SendMessage(message, false);
             return;
         }
@@ -160,7 +160,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         if (disrupttedType == FileTransDisrupttedType.ReliableP2PChannelClosed)
         {
             CancelFileContract content = new CancelFileContract(project.J4JxiRXLpVd(), false, ResourceDecoder.ReadEmbeddedString(17170));
-            Message message = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, content, project.O44eQOhuNC());
+            Message message = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, content, project.O44eQOhuNC());
             this.SendMessage(message, false);
             return;
         }
@@ -168,7 +168,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         if (disrupttedType == FileTransDisrupttedType.NetworkSpeedSlow)
         {
             CancelFileContract content = new CancelFileContract(project.J4JxiRXLpVd(), false, ResourceDecoder.ReadEmbeddedString(14328));
-            Message message = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, content, project.O44eQOhuNC());
+            Message message = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, content, project.O44eQOhuNC());
             this.SendMessage(message, true);
         }
     }
@@ -332,7 +332,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         this.sendingEvents.m7nxfopm018(remoteEndPoint, fullName, isFolder, fileSize, info.LastWriteTime, fileGuid, continueTaskPara, description);
 
         BeginSendFileContract content = new BeginSendFileContract(fullName, isFolder, fileSize, info.LastWriteTime, description, fileGuid);
-        Message message = this.messageSender.nwjx6cenapT<BeginSendFileContract>(this.localId, this.messageTypes.BeginSendFile, content, remoteEndPoint);
+        Message message = this.messageSender.CreateMessage<BeginSendFileContract>(this.localId, this.messageTypes.BeginSendFile, content, remoteEndPoint);
         this.SendMessage(message, false);
 
         // FileRequestSent is raised only after the request message has been handed to SendMessage.
@@ -357,7 +357,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         // A stream has no file timestamp, so the current local time goes in its place. It is never
         // sent as a folder.
         BeginSendFileContract content = new BeginSendFileContract(fileName, false, fileSize, DateTime.Now, description, fileGuid);
-        Message message = this.messageSender.nwjx6cenapT<BeginSendFileContract>(this.localId, this.messageTypes.BeginSendFile, content, remoteEndPoint);
+        Message message = this.messageSender.CreateMessage<BeginSendFileContract>(this.localId, this.messageTypes.BeginSendFile, content, remoteEndPoint);
         this.SendMessage(message, false);
 
         if (null != this.FileRequestSent)
@@ -426,7 +426,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
 
         //发送消息告诉发送端已经开始接收了.
         string s = receiveFileMessageID ?? project.O44eQOhuNC();
-        Message message = this.messageSender.nwjx6cenapT<RejectOrAcceptFileContract>(this.localId, this.messageTypes.RejectOrAcceptFile, content, s);
+        Message message = this.messageSender.CreateMessage<RejectOrAcceptFileContract>(this.localId, this.messageTypes.RejectOrAcceptFile, content, s);
         this.SendMessage(message, false);
     }
 
@@ -460,7 +460,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
 
         //发送消息告诉发送端已经开始接收了.
         string s = receiveFileMessageID ?? project.O44eQOhuNC();
-        Message message = this.messageSender.nwjx6cenapT<RejectOrAcceptFileContract>(this.localId, this.messageTypes.RejectOrAcceptFile, content, s);
+        Message message = this.messageSender.CreateMessage<RejectOrAcceptFileContract>(this.localId, this.messageTypes.RejectOrAcceptFile, content, s);
         this.SendMessage(message, false);
     }
 
@@ -484,7 +484,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         this.receivingEvents.FHixiM5AjIK(fileGuid);
 
         RejectOrAcceptFileContract content = new RejectOrAcceptFileContract(fileGuid, false, 0, notifyMsg);
-        Message message = this.messageSender.nwjx6cenapT<RejectOrAcceptFileContract>(this.localId, this.messageTypes.RejectOrAcceptFile, content, project.O44eQOhuNC());
+        Message message = this.messageSender.CreateMessage<RejectOrAcceptFileContract>(this.localId, this.messageTypes.RejectOrAcceptFile, content, project.O44eQOhuNC());
         this.SendMessage(message, false);
     }
 
@@ -515,7 +515,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
         {
             this.sendingEvents.VJPxfPahqH0(fileGuid, FileTransDisrupttedType.ActiveCancel, notifyMsg);
             CancelFileContract content = new CancelFileContract(fileGuid, false, notifyMsg);
-            Message message = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
+            Message message = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileSending, content, project.VXme8kkm3C());
             this.SendMessage(message, false);
             return;
         }
@@ -530,7 +530,7 @@ internal abstract class FileTransferBase : ITransferNotifier, ITransRecever, IEn
 
         // 取消下载.
         CancelFileContract cancelContent = new CancelFileContract(fileGuid, false, notifyMsg);
-        Message cancelMessage = this.messageSender.nwjx6cenapT<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, cancelContent, project.O44eQOhuNC());
+        Message cancelMessage = this.messageSender.CreateMessage<CancelFileContract>(this.localId, this.messageTypes.CancelFileReceiving, cancelContent, project.O44eQOhuNC());
         this.SendMessage(cancelMessage, false);
         this.receivingEvents.OKSxikliBPL(fileGuid, FileTransDisrupttedType.ActiveCancel, notifyMsg);
     }

@@ -26,7 +26,7 @@ namespace FileSendHandlers
 		{
 			// The message carries senderID, informationType and the package, addressed to
 			// destUserID.
-			Message message = contractDispatcher.nwjx6cenapT<FilePackage>(senderID, informationType, package, destUserID);
+			Message message = contractDispatcher.CreateMessage<FilePackage>(senderID, informationType, package, destUserID);
 			messageChannel.SendMessage(false, message, destUserID, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 		}
 

@@ -68,7 +68,7 @@ namespace Plus.Client
       // 12.9 ms returns 12.
       DateTime now1 = DateTime.Now;
       Message testMsg;
-      testMsg = this.transport.nwjx6cenapT<EmptyBody>(this.sessionId, this.messageTypes.PingByServer, null);
+      testMsg = this.transport.CreateMessage<EmptyBody>(this.sessionId, this.messageTypes.PingByServer, null);
       this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.PingAck));
       return (int) (DateTime.Now - now1).TotalMilliseconds;
     }
@@ -79,7 +79,7 @@ namespace Plus.Client
       Message testMsg;
       // The target user id goes in the message, but the ping travels over the same server path as
       // PingServer, so the time covers both hops.
-      testMsg = this.transport.nwjx6cenapT<EmptyBody>(this.sessionId, this.messageTypes.PingByServer, null, userId);
+      testMsg = this.transport.CreateMessage<EmptyBody>(this.sessionId, this.messageTypes.PingByServer, null, userId);
       this.channel.CG0xQh7jolo(testMsg, new int?(this.messageTypes.PingAck));
       return (int) (DateTime.Now - now).TotalMilliseconds;
     }
@@ -92,7 +92,7 @@ namespace Plus.Client
         throw new InvalidOperationException(string.Format(ResourceDecoder.ReadEmbeddedString(17102), userId));
       DateTime now = DateTime.Now;
       Message testMsg;
-      testMsg = this.transport.nwjx6cenapT<EmptyBody>(this.sessionId, this.messageTypes.PingByP2PChannel, null, userId);
+      testMsg = this.transport.CreateMessage<EmptyBody>(this.sessionId, this.messageTypes.PingByP2PChannel, null, userId);
       // The send does not wait here; the timer stops only after PickupResponse returns the PingAck
       // matched by this message's id.
       this.channel.HMpxGb73Bd3(testMsg, ChannelPriority.P2PFirst, false, userId, ActionTypeOnChannelIsBusy.Continue);
@@ -104,7 +104,7 @@ namespace Plus.Client
     public IPEndPoint GetMyIpEndPoint()
     {
       Message testMsg;
-      testMsg = this.transport.nwjx6cenapT(this.sessionId, this.messageTypes.GetMyIPE);
+      testMsg = this.transport.CreateMessage(this.sessionId, this.messageTypes.GetMyIPE);
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.GetMyIPE));
       UserIpeResContract ipeResContract = this.transport.OnEx6HjYJWj<UserIpeResContract>(msgRetrun);
       // Trim before parsing, because IPAddress.Parse throws on surrounding whitespace.
@@ -114,7 +114,7 @@ namespace Plus.Client
     public IPEndPoint GetUserIpEndPoint(string userId)
     {
       Message testMsg;
-      testMsg = this.transport.nwjx6cenapT<QueryIPEContract>(this.sessionId, this.messageTypes.GetUserIPE, new QueryIPEContract(userId));
+      testMsg = this.transport.CreateMessage<QueryIPEContract>(this.sessionId, this.messageTypes.GetUserIPE, new QueryIPEContract(userId));
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.GetUserIPE));
       UserIpeResContract ipeResContract = this.transport.OnEx6HjYJWj<UserIpeResContract>(msgRetrun);
       // A null IP in the reply means the server has no endpoint for that user, and the caller gets
@@ -127,7 +127,7 @@ namespace Plus.Client
     public List<string> GetAllOnlineUsers()
     {
       Message testMsg;
-      testMsg = this.transport.nwjx6cenapT(this.sessionId, this.messageTypes.GetAllOnlineUsers);
+      testMsg = this.transport.CreateMessage(this.sessionId, this.messageTypes.GetAllOnlineUsers);
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.GetAllOnlineUsers));
       ResUsersContract resUsersContract = this.transport.OnEx6HjYJWj<ResUsersContract>(msgRetrun);
       return resUsersContract.UserList;
@@ -136,7 +136,7 @@ namespace Plus.Client
     public bool IsUserOnline(string str)
     {
       Message testMsg;
-      testMsg = this.transport.nwjx6cenapT<QueryOnlineContract>(this.sessionId, this.messageTypes.QueryOnline, new QueryOnlineContract(str));
+      testMsg = this.transport.CreateMessage<QueryOnlineContract>(this.sessionId, this.messageTypes.QueryOnline, new QueryOnlineContract(str));
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.QueryOnline));
       return this.transport.OnEx6HjYJWj<ResOnlineContract>(msgRetrun).Online;
     }
@@ -146,7 +146,7 @@ namespace Plus.Client
       // An empty or null list returns an empty dictionary without contacting the server.
       if (userIds == null || userIds.Count == 0)
         return new Dictionary<string, bool>();
-      Message msgOut = this.transport.nwjx6cenapT<List<string>>(this.sessionId, this.messageTypes.QueryOnlines, userIds);
+      Message msgOut = this.transport.CreateMessage<List<string>>(this.sessionId, this.messageTypes.QueryOnlines, userIds);
       Message msgRetrun = this.channel.OvqxQL4lM4H(msgOut, new int?(this.messageTypes.QueryOnlines));
       return this.transport.OnEx6HjYJWj<Dictionary<string, bool>>(msgRetrun);
     }
@@ -155,7 +155,7 @@ namespace Plus.Client
     {
       Message testMsg;
       // The license code from the validator is sent along with the credentials on every logon.
-      testMsg = this.transport.nwjx6cenapT<ReqLogonContract>(this.sessionId, this.messageTypes.Logon, new ReqLogonContract(password, userId, LicenseValidator.GetInstance().LicenseCode));
+      testMsg = this.transport.CreateMessage<ReqLogonContract>(this.sessionId, this.messageTypes.Logon, new ReqLogonContract(password, userId, LicenseValidator.GetInstance().LicenseCode));
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.Logon));
       ResLogonContract resLogonContract = this.transport.OnEx6HjYJWj<ResLogonContract>(msgRetrun);
       return resLogonContract;
@@ -166,7 +166,7 @@ namespace Plus.Client
       string content)
     {
       Message testMsg;
-      testMsg = this.transport.nwjx6cenapT<QueryBeforeLoginContract>(this.sessionId, this.messageTypes.QueryBeforeLogin, new QueryBeforeLoginContract()
+      testMsg = this.transport.CreateMessage<QueryBeforeLoginContract>(this.sessionId, this.messageTypes.QueryBeforeLogin, new QueryBeforeLoginContract()
       {
         Content = content,
         QueryType = queryType
@@ -181,7 +181,7 @@ namespace Plus.Client
       Message testMsg;
       // Heartbeats are fire-and-forget with no reply awaited, and the send continues even when the
       // channel is busy.
-      testMsg = this.transport.nwjx6cenapT<EmptyBody>(this.sessionId, this.messageTypes.HeartBeat, null, ResourceDecoder.ReadEmbeddedString(10772), 0);
+      testMsg = this.transport.CreateMessage<EmptyBody>(this.sessionId, this.messageTypes.HeartBeat, null, ResourceDecoder.ReadEmbeddedString(10772), 0);
       this.channel.Send(testMsg, false, ActionTypeOnChannelIsBusy.Continue);
     }
 
@@ -190,7 +190,7 @@ namespace Plus.Client
       Message testMsg;
       // KickOut is also fire-and-forget, so the caller gets no confirmation that the user was
       // removed.
-      testMsg = this.transport.nwjx6cenapT<KickOutContract>(this.sessionId, this.messageTypes.KickOut, new KickOutContract(userId), ResourceDecoder.ReadEmbeddedString(10772));
+      testMsg = this.transport.CreateMessage<KickOutContract>(this.sessionId, this.messageTypes.KickOut, new KickOutContract(userId), ResourceDecoder.ReadEmbeddedString(10772));
       this.channel.Send(testMsg, false, ActionTypeOnChannelIsBusy.Continue);
     }
 
