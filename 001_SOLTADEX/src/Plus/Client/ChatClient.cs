@@ -106,7 +106,7 @@ namespace Plus.Client
       Message testMsg;
       testMsg = this.transport.CreateMessage(this.sessionId, this.messageTypes.GetMyIPE);
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.GetMyIPE));
-      UserIpeResContract ipeResContract = this.transport.OnEx6HjYJWj<UserIpeResContract>(msgRetrun);
+      UserIpeResContract ipeResContract = this.transport.ParseBody<UserIpeResContract>(msgRetrun);
       // Trim before parsing, because IPAddress.Parse throws on surrounding whitespace.
       return new IPEndPoint(IPAddress.Parse(ipeResContract.IP.Trim()), ipeResContract.Port);
     }
@@ -116,7 +116,7 @@ namespace Plus.Client
       Message testMsg;
       testMsg = this.transport.CreateMessage<QueryIPEContract>(this.sessionId, this.messageTypes.GetUserIPE, new QueryIPEContract(userId));
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.GetUserIPE));
-      UserIpeResContract ipeResContract = this.transport.OnEx6HjYJWj<UserIpeResContract>(msgRetrun);
+      UserIpeResContract ipeResContract = this.transport.ParseBody<UserIpeResContract>(msgRetrun);
       // A null IP in the reply means the server has no endpoint for that user, and the caller gets
       // null rather than an exception.
       if (ipeResContract.IP == null)
@@ -129,7 +129,7 @@ namespace Plus.Client
       Message testMsg;
       testMsg = this.transport.CreateMessage(this.sessionId, this.messageTypes.GetAllOnlineUsers);
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.GetAllOnlineUsers));
-      ResUsersContract resUsersContract = this.transport.OnEx6HjYJWj<ResUsersContract>(msgRetrun);
+      ResUsersContract resUsersContract = this.transport.ParseBody<ResUsersContract>(msgRetrun);
       return resUsersContract.UserList;
     }
 
@@ -138,7 +138,7 @@ namespace Plus.Client
       Message testMsg;
       testMsg = this.transport.CreateMessage<QueryOnlineContract>(this.sessionId, this.messageTypes.QueryOnline, new QueryOnlineContract(str));
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.QueryOnline));
-      return this.transport.OnEx6HjYJWj<ResOnlineContract>(msgRetrun).Online;
+      return this.transport.ParseBody<ResOnlineContract>(msgRetrun).Online;
     }
 
     public Dictionary<string, bool> IsUserOnline(List<string> userIds)
@@ -148,7 +148,7 @@ namespace Plus.Client
         return new Dictionary<string, bool>();
       Message msgOut = this.transport.CreateMessage<List<string>>(this.sessionId, this.messageTypes.QueryOnlines, userIds);
       Message msgRetrun = this.channel.OvqxQL4lM4H(msgOut, new int?(this.messageTypes.QueryOnlines));
-      return this.transport.OnEx6HjYJWj<Dictionary<string, bool>>(msgRetrun);
+      return this.transport.ParseBody<Dictionary<string, bool>>(msgRetrun);
     }
 
     public LogonFullResponse Logon(string userId, string password)
@@ -157,7 +157,7 @@ namespace Plus.Client
       // The license code from the validator is sent along with the credentials on every logon.
       testMsg = this.transport.CreateMessage<ReqLogonContract>(this.sessionId, this.messageTypes.Logon, new ReqLogonContract(password, userId, LicenseValidator.GetInstance().LicenseCode));
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.Logon));
-      ResLogonContract resLogonContract = this.transport.OnEx6HjYJWj<ResLogonContract>(msgRetrun);
+      ResLogonContract resLogonContract = this.transport.ParseBody<ResLogonContract>(msgRetrun);
       return resLogonContract;
     }
 
@@ -172,7 +172,7 @@ namespace Plus.Client
         QueryType = queryType
       });
       Message msgRetrun = this.channel.OvqxQL4lM4H(testMsg, new int?(this.messageTypes.QueryBeforeLogin));
-      ResQueryBeforeLoginContract queryBeforeLoginContract = this.transport.OnEx6HjYJWj<ResQueryBeforeLoginContract>(msgRetrun);
+      ResQueryBeforeLoginContract queryBeforeLoginContract = this.transport.ParseBody<ResQueryBeforeLoginContract>(msgRetrun);
       return queryBeforeLoginContract.Response;
     }
 
