@@ -53,7 +53,7 @@ namespace Socks5Client
         internal NetworkStream Connect(string destAddress, int port, int timeout, int sendBufferSize, out TcpConnector connector)
         {
             connector = new TcpConnector(Host, Port);
-            connector.TUwTBijaCr(timeout);
+            connector.SetConnectTimeout(timeout);
             connector.SendBufferSize = sendBufferSize;
             var networkStream = connector.OpenStream();
             byte[] buffer = string.IsNullOrEmpty(UserName) ? new byte[] {5, 1, 0} : new byte[] {5, 2, 0, 2};

@@ -90,7 +90,7 @@ namespace TcpTransport
         }
 
         /// <summary>Caps the connect at the given milliseconds (15000 unless set).</summary>
-        public void TUwTBijaCr(int timeout)
+        public void SetConnectTimeout(int timeout)
         {
             this.connectTimeout = timeout;
         }
