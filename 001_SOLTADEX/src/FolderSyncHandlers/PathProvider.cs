@@ -130,7 +130,7 @@ namespace FolderSyncHandlers
 			{
 				return;
 			}
-			DownloadFileContract downloadFileContract = ObjectSerializer.DefaultSerializer().ywXxYZprI0E<DownloadFileContract>(info, 0);
+			DownloadFileContract downloadFileContract = ObjectSerializer.DefaultSerializer().Deserialize<DownloadFileContract>(info, 0);
 			string text = string.Format(ResourceDecoder.ReadEmbeddedString(14390), localDirectory, downloadFileContract.ServerRelativeDir, downloadFileContract.FileRelativePath, FileHelper.GetFilePathSeparatorChar());
 			if (!IsWithinLocalDirectory(text))
 			{
@@ -165,7 +165,7 @@ namespace FolderSyncHandlers
 			ulong directorySize = FileHelper.GetDirectorySize(directoryPath);
 			List<string> offspringFiles = FileHelper.GetOffspringFiles(directoryPath);
 			ResDirectoryContract resDirectoryContract = new ResDirectoryContract(offspringFiles, (int)directorySize);
-			return ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<ResDirectoryContract>(resDirectoryContract);
+			return ObjectSerializer.DefaultSerializer().Serialize<ResDirectoryContract>(resDirectoryContract);
 		}
 
 		/// <summary>

@@ -32,16 +32,6 @@ namespace Infrastructure
             return (T)this.ReadValue(typeof(T), buffer, ref offset);
         }
 
-        public byte[] e9QxYN5di1Y<T>(T obj)
-        {
-            return this.Serialize<T>(obj);
-        }
-
-        public T ywXxYZprI0E<T>(byte[] buffer, int offset) where T : new()
-        {
-            return this.Deserialize<T>(buffer, offset);
-        }
-
         protected abstract void WriteObject(Type type, object obj, MemoryStream ms);
 
         protected abstract object ReadObject(Type type, byte[] buffer, ref int startIndex);

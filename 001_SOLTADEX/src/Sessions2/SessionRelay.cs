@@ -20,7 +20,7 @@ namespace Sessions2
             {
                 // The payload is read from offset 0 of info, so the whole array must hold the
                 // contract.
-                SessionBuiltContract2 sessionBuiltContract = Infrastructure.ObjectSerializer.DefaultSerializer().ywXxYZprI0E<SessionBuiltContract2>(info, 0);
+                SessionBuiltContract2 sessionBuiltContract = Infrastructure.ObjectSerializer.DefaultSerializer().Deserialize<SessionBuiltContract2>(info, 0);
                 // Records the owner and the guest of the newly built session as contacts.
                 this.contactIndex.AddContact(sessionBuiltContract.OwnerUserID, sessionBuiltContract.GuestUserID);
             }

@@ -52,7 +52,7 @@ namespace SOLTADEX.Communication.Plus.Raid.FolderSynchronize
 		public string Serialize()
 		{
 			// Base64 lets the binary serializer output travel inside a text comment.
-			byte[] inArray = ObjectSerializer.DefaultSerializer().e9QxYN5di1Y<FolderSyncParameters>(this);
+			byte[] inArray = ObjectSerializer.DefaultSerializer().Serialize<FolderSyncParameters>(this);
 			return Convert.ToBase64String(inArray);
 		}
 
@@ -61,7 +61,7 @@ namespace SOLTADEX.Communication.Plus.Raid.FolderSynchronize
 		{
 			// Throws FormatException when the text after the prefix is not valid Base64.
 			byte[] array = Convert.FromBase64String(base64);
-			return ObjectSerializer.DefaultSerializer().ywXxYZprI0E<FolderSyncParameters>(array, 0);
+			return ObjectSerializer.DefaultSerializer().Deserialize<FolderSyncParameters>(array, 0);
 		}
 	}
 }
