@@ -95,8 +95,8 @@ namespace Plus.Client
       testMsg = this.transport.CreateMessage<EmptyBody>(this.sessionId, this.messageTypes.PingByP2PChannel, null, userId);
       // The send does not wait here; the timer stops only after PickupResponse returns the PingAck
       // matched by this message's id.
-      this.channel.HMpxGb73Bd3(testMsg, ChannelPriority.P2PFirst, false, userId, ActionTypeOnChannelIsBusy.Continue);
-      this.channel.rEnxQ372WeX().PickupResponse(this.messageTypes.PingAck, testMsg.Header.MessageID);
+      this.channel.SendWithContext(testMsg, ChannelPriority.P2PFirst, false, userId, ActionTypeOnChannelIsBusy.Continue);
+      this.channel.GetNotifier().PickupResponse(this.messageTypes.PingAck, testMsg.Header.MessageID);
       TimeSpan timeSpan = DateTime.Now - now;
       return (int) timeSpan.TotalMilliseconds;
     }
