@@ -21,8 +21,8 @@ namespace TriangleOutline
         /// <param name="render"></param>
         public override void Draw(SOLTADEX.Passive.ISysRender render)
         {
-            // Unlike the square, the outline is drawn only after the drag has finished, not while
-            // dragging.
+            // Unlike the square, the outline is previewed from press to release (isFinished is
+            // true while the button is held), not only once the cursor has moved.
             if (!isFinished)
             {
                 return;
