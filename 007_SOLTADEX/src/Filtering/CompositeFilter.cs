@@ -21,7 +21,7 @@ namespace Filtering
         }
 
         /// <summary>
-        /// Gets/sets whether the child filters are consulted.
+        /// Gets/sets whether the child filters are bypassed, so that every message is accepted.
         /// </summary>
         public bool Bypass
         {
