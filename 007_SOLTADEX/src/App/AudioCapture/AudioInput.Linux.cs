@@ -761,7 +761,7 @@ namespace App.AudioCapture
                     {
                         // Mixing requires raw PCM, so an extended capturer that yields encoded
                         // data is rejected. At that point the native device has already been
-                        // started.
+                        // started, so the start is undone before the throw.
                         if (extendCapturer.IsEncodedAudioData)
                         {
                             extendCapturer.Dispose();
