@@ -144,14 +144,12 @@ namespace CoursewareSync
                 string coursewareItemName = workTags.GetWorkName();
                 // A member is counted only when the loaded file is the board's current file.
                 // Reports for any other file are ignored.
-                bool flag = coursewareItemName == fileName;
-                if (flag)
+                if (coursewareItemName == fileName)
                 {
                     workTags.AddTag(memberID);
                     List<string> list = this.coursewareIndex.GetMembersInChatGroup(workName);
                     // With no index entries the member is still tagged, but nothing is broadcast.
-                    bool flag2 = list == null || list.Count == 0;
-                    if (flag2)
+                    if (list == null || list.Count == 0)
                     {
                         return;
                     }

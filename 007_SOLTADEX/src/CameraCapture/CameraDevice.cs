@@ -169,8 +169,7 @@ namespace CameraCapture
         /// </summary>
         void RunCaptureStart(string guest)
         {
-            bool flag = guest != this.ownerID;
-            if (flag)
+            if (guest != this.ownerID)
             {
                 this.messenger.GetBroadcaster().Recruit(this.hardwareID, guest);
             }

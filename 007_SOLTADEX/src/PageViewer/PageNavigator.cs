@@ -180,8 +180,7 @@ namespace PageViewer
                 // Requires BindPresenters to have run. In design mode the fields stay null and
                 // this setter would throw.
                 this.useCompactLabels = value;
-                bool flag = this.useCompactLabels;
-                if (flag)
+                if (this.useCompactLabels)
                 {
                     this.lblTotal.Text = ResourceStringLoader.LoadResourceString(8508);
                     this.btnFull.ToolTip = ResourceStringLoader.LoadResourceString(8528);

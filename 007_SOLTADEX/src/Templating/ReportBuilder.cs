@@ -45,8 +45,7 @@ namespace Templating
             string str;
             while (true)
             {
-                bool flag = this.handshakeInfos.ContainsKey(key);
-                if (flag)
+                if (this.handshakeInfos.ContainsKey(key))
                 {
                     // A missing key gives an empty string instead of throwing, so the values built
                     // from it still format without error.

@@ -273,15 +273,13 @@ namespace App.Canvas
                     // Only the first picked file is used, even when several are returned.
                     string text2 = array[0];
                     // A null first entry is treated like a cancel.
-                    bool flag = text2 != null;
-                    if (flag)
+                    if (text2 != null)
                     {
                         CPF.Drawing.Image image = Image.FromFile(text2);
                         // Scales only when a side is strictly over the limit. With a limit of
                         // 1000, a 1000x1000 picture is kept as is, while a 1001x10 picture is
                         // scaled.
-                        bool flag2 = image.Width > SOLTADEX.Passive.AdvancedOptions.GetInstance().MaxImageLengthInsertWhiteBoard || image.Height > SOLTADEX.Passive.AdvancedOptions.GetInstance().MaxImageLengthInsertWhiteBoard;
-                        if (flag2)
+                        if (image.Width > SOLTADEX.Passive.AdvancedOptions.GetInstance().MaxImageLengthInsertWhiteBoard || image.Height > SOLTADEX.Passive.AdvancedOptions.GetInstance().MaxImageLengthInsertWhiteBoard)
                         {
                             image = BitmapFactory.ScaleToMaxLength(image, SOLTADEX.Passive.AdvancedOptions.GetInstance().MaxImageLengthInsertWhiteBoard);
                         }
@@ -319,8 +317,7 @@ namespace App.Canvas
             // A null result converts to false and counts as cancel. A result of a type that cannot
             // convert to bool throws here, and since this method is async void the caller never
             // sees that exception.
-            bool flag = System.Convert.ToBoolean(result);
-            if (flag)
+            if (System.Convert.ToBoolean(result))
             {
                 // The canvas fill colour is set first, then the tooltip is updated to the name of
                 // the same chosen colour, so the two stay in step.

@@ -19,12 +19,11 @@ namespace App.Canvas
             // The lock state is stored before any text is loaded, so it holds the new value even
             // if a resource lookup below throws partway through.
             isLocked = locked;
-            bool b = isLocked;
             // The switch has only two outcomes: true selects the locked texts, and false falls to
             // the default branch with the unlocked texts. Each branch must assign every caption
             // and tooltip the other branch does, or a control keeps the text of the previous state
             // after a toggle.
-            switch (b)
+            switch (isLocked)
             {
                 // Some resource ids are reused on purpose within a branch. 11320 is shared by
                 // ThirdItem and Label23, and 11564 by Label21 and
