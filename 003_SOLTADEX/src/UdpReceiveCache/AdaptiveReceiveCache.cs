@@ -256,7 +256,7 @@ namespace UdpReceiveCache
             // The rate is average gaps per resend batch divided by 2.5, then clamped to 0.9–1.2.
             // For example, 30 IDs over 4 batches gives 7.5/2.5 = 3, clamped to 1.2, so 80 becomes
             // 96.
-            float changeRate = (float)this.loseIDCount / ((float)this.loseBatchCount * (float)2.5);
+            float changeRate = (float)this.loseIDCount / ((float)this.loseBatchCount * 2.5f);
             if (changeRate < 0.9f)
             {
                 changeRate = 0.9f;
