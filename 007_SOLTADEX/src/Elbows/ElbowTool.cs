@@ -43,7 +43,7 @@ namespace Elbows
 
         public override void Draw(SOLTADEX.Passive.ISysRender curGraphic)
         {
-            while (isFinished)
+            while (isPressed)
             {
                 // The vertical run sits halfway across; from (0,0) to (10,20) it is drawn at x =
                 // 5.

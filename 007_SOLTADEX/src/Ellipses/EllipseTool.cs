@@ -56,7 +56,7 @@ namespace Ellipses
         public override void Draw(SOLTADEX.Passive.ISysRender curGraphic)
         {
             // Runs at most once because of the break; it previews only between press and release.
-            while (isFinished)
+            while (isPressed)
             {
                 curGraphic.DrawEllipse(this.LineColor, ESBasic.Geometry.GeometryHelper.CreateRectangle(startPoint, endPoint), LineWidth, LineDash);
 

@@ -18,7 +18,7 @@ namespace Tools
         /// <summary>
         /// True from press to release, when subclasses show their preview.
         /// </summary>
-        protected bool isFinished = false;
+        protected bool isPressed = false;
         /// <summary>
         /// True only while the cursor moves with the button held; the base rectangle preview
         /// depends on it.
@@ -109,7 +109,7 @@ namespace Tools
         {
             isDragging = false;
             startPoint = p;
-            isFinished = true;
+            isPressed = true;
             endPoint = p;
         }
 
@@ -129,7 +129,7 @@ namespace Tools
         public virtual void OnMouseUp(Point p)
         {
             isDragging = false;
-            isFinished = false;
+            isPressed = false;
         }
 
         public virtual void Draw(ISysRender curGraphic)

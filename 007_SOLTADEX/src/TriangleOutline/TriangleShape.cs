@@ -21,9 +21,9 @@ namespace TriangleOutline
         /// <param name="render"></param>
         public override void Draw(SOLTADEX.Passive.ISysRender render)
         {
-            // Unlike the square, the outline is previewed from press to release (isFinished is
+            // Unlike the square, the outline is previewed from press to release (isPressed is
             // true while the button is held), not only once the cursor has moved.
-            if (!isFinished)
+            if (!isPressed)
             {
                 return;
             }

@@ -45,7 +45,7 @@ namespace App.Drawing.Arrows
         public override void Draw(ISysRender render)
         {
             // The preview is drawn only while a drag is in progress, as the base tool tracks it.
-            if (!this.isFinished)
+            if (!this.isPressed)
             {
                 return;
             }
@@ -116,7 +116,7 @@ namespace App.Drawing.Selection
 
         public override void OnMouseMove(Point point)
         {
-            if (!this.isFinished)
+            if (!this.isPressed)
             {
                 return;
             }
@@ -147,7 +147,7 @@ namespace App.Drawing.Selection
 
         public override void OnMouseUp(Point point)
         {
-            if (!this.isFinished)
+            if (!this.isPressed)
             {
                 return;
             }
