@@ -1598,12 +1598,12 @@ namespace Multimedia
                     {
                         if (client != this.mainClient)
                         {
-                            client.SetInitialized(true);
+                            client.SetDisposed(true);
                         }
                     }
                     if (this.mainClient != null)
                     {
-                        this.mainClient.SetInitialized(true);
+                        this.mainClient.SetDisposed(true);
                     }
                     if (this.camera != null)
                     {

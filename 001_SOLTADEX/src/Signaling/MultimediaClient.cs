@@ -39,7 +39,7 @@ namespace Signaling
         private ESBasic.CbGeneric<MultimediaClient> connectionRebuildSucceed;
         private SOLTADEX.Authorization authorization;
         private SOLTADEX.Passive.ChannelMode channelMode;
-        private bool initialized;
+        private bool disposed;
         private GroupMessaging.GroupChatClient groupChatClient;
         private CoursewareTransferListeners.CoursewareTransferListener channelContext;
         private ESBasic.Collections.SortedArray<SOLTADEX.MultimediaDeviceType, ESBasic.Collections.SortedArray<System.String>> deviceUsers;
@@ -435,16 +435,16 @@ namespace Signaling
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialName]
-        public System.Boolean IsInitialized()
+        public System.Boolean IsDisposed()
         {
-            return this.initialized;
+            return this.disposed;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [System.Runtime.CompilerServices.SpecialName]
-        public void SetInitialized(bool value)
+        public void SetDisposed(bool value)
         {
-            this.initialized = value;
+            this.disposed = value;
         }
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace SOLTADEX.Passive
         /// </summary>
         private void OnPacketReceived(string ownerID, MultimediaDeviceType deviceType, short pktIndex, byte quality, byte[] pktContent)
         {
-            if (deviceType != this.MultimediaDeviceType || ownerID != this.ownerUserId || !this.Connected || this.friendManager.IsInitialized())
+            if (deviceType != this.MultimediaDeviceType || ownerID != this.ownerUserId || !this.Connected || this.friendManager.IsDisposed())
             {
                 return;
             }

@@ -219,7 +219,7 @@ namespace SOLTADEX.Passive.Audio
         private void OnEncodedAudioDataReceived(string owner, byte[] data)
         {
             // Frames are dropped while disconnected or when P2P hole punching has halted.
-            if (!this.Connected || this.friendManager.IsInitialized())
+            if (!this.Connected || this.friendManager.IsDisposed())
             {
                 return;
             }

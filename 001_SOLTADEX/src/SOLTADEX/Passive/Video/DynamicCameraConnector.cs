@@ -454,7 +454,7 @@ namespace SOLTADEX.Passive.Video
             {
                 return;
             }
-            if (!this.Connected || this.friendManager.IsInitialized())
+            if (!this.Connected || this.friendManager.IsDisposed())
             {
                 return;
             }
