@@ -168,6 +168,15 @@ namespace SOLTADEX.Tests
         }
 
         [Fact]
+        public void SpectrumAnalyzer_GivesA20msImpulseTheLevelOfItsFlatSpectrum()
+        {
+            // 320 samples, not a power of two: the mixer's loudest-speaker strategies rank such frames.
+            byte[] frame = new byte[640];
+            frame[0] = 1;
+            Assert.Equal(0, AudioSpectrumAnalysis.SpectrumAnalyzer.AverageSpectrumLevel(frame));
+        }
+
+        [Fact]
         public void AdaptiveBuffer_GrowsByHalfWhenTooFewFramesArriveAndKeepsItsSizeWhenNoneDo()
         {
             // 20 frames a package over a 10 s span: fewer than 30 arrivals is a poor link.

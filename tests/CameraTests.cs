@@ -34,9 +34,13 @@ namespace SOLTADEX.Tests
             Multimedia.MultimediaSession a = BehindTheGate.StartSession(server, "aa01", null);
             DynamicCameraConnector connector = new DynamicCameraConnector();
             DynamicCameraConnector offline = new DynamicCameraConnector() { WaitOwnerOnlineSpanInSecs = 1 };
+            DynamicCameraConnector listener = new DynamicCameraConnector() { JustListen = true };
             UnsizedPanel panel = new UnsizedPanel();
             try
             {
+                // A listen-only connector hands on the frames as they came, undecoded.
+                Assert.NotEmpty(ReceiveFrames(listener, a, "bb02", 1, true)[0]);
+                listener.Disconnect();
                 connector.SetViewer(panel);
                 List<byte[]> frames = ReceiveFrames(connector, a, "bb02", 2, false);
                 // 480x360 is not offered: the camera gives the nearest size, the smaller on a tie.
@@ -84,6 +88,7 @@ namespace SOLTADEX.Tests
             {
                 connector.Dispose();
                 offline.Dispose();
+                listener.Dispose();
                 a.Dispose();
                 b.Dispose();
                 server.Close();

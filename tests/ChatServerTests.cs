@@ -38,6 +38,13 @@ namespace SOLTADEX.Tests
         }
 
         [Fact]
+        public void ChatSessionManager_SubscribesAListenerBeforeAnyJoinHandlerIsAdded()
+        {
+            ChatService.ChatSessionManager manager = new ChatService.ChatSessionManager();
+            Assert.Equal(new List<string> { "aa01" }, manager.SubscribeUser("aa01", "bb02", ChatType.Audio));
+        }
+
+        [Fact]
         public void Server_RelaysAGroupBroadcastToTheGroupsOtherMembers()
         {
             IMultimediaServer server = BehindTheGate.StartServer();

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using ESBasic;
@@ -80,6 +82,34 @@ namespace SOLTADEX.Tests
                 b.Dispose();
                 server.Close();
                 Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void HttpDownloader_CompletesAFileServedWithoutALength()
+        {
+            int port = WebBridgeTests.FreePort();
+            HttpListener web = new HttpListener();
+            web.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            web.Start();
+            string file = Path.GetTempFileName();
+            try
+            {
+                web.BeginGetContext(ar => { HttpListenerResponse response = web.EndGetContext(ar).Response; response.SendChunked = true; response.OutputStream.Write(new byte[3000], 0, 3000); response.Close(); }, null);
+                Downloads.HttpDownloader downloader = new Downloads.HttpDownloader("http://127.0.0.1:" + port + "/lesson.pdf", file);
+                BlockingCollection<string> ended = new BlockingCollection<string>();
+                downloader.Completed += d => ended.Add("completed");
+                downloader.Failed += (d, error) => ended.Add(error);
+                downloader.Start();
+                string end;
+                Assert.True(ended.TryTake(out end, 10000));
+                Assert.Equal("completed", end);
+                Assert.Equal(3000, new FileInfo(file).Length);
+            }
+            finally
+            {
+                web.Close();
+                File.Delete(file);
             }
         }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using ChannelRequests;
 using SOLTADEX.Communication.Plus.Application.Basic;
@@ -33,6 +34,20 @@ namespace SOLTADEX.Tests
                 GlobalUtil.SetAuthorizedUser(null, null);
                 GlobalUtil.SetMaxLengthOfUserID(20);
             }
+        }
+
+        [Fact]
+        public void UserRegistry_RefusesAUserIDAlreadyOnline_AndKeepsNoMappingForTheRefusedEndPoint()
+        {
+            PeerSessions.UserRegistry registry = new PeerSessions.UserRegistry();
+            PeerModels.PeerInfo first = new PeerModels.PeerInfo { UserID = "aa01" }, again = new PeerModels.PeerInfo { UserID = "aa01" };
+            first.SetEndPoint(new IPEndPoint(IPAddress.Loopback, 5000));
+            again.SetEndPoint(new IPEndPoint(IPAddress.Loopback, 5001));
+            registry.AddUser(first);
+            Assert.ThrowsAny<System.ArgumentException>(() => registry.AddUser(again));
+            Assert.False(registry.ContainsEndPoint(again.GetEndPoint()));
+            Assert.Null(registry.GetUserByEndPoint(again.GetEndPoint()));
+            Assert.Same(first, registry.GetUser("aa01"));
         }
 
         [Fact]

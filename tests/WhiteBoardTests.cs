@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -54,6 +55,24 @@ namespace SOLTADEX.Tests
         }
 
         [Fact]
+        public void Work_RemovingAPageBeforeTheCurrentOne_HereOrFromAnotherUser_KeepsTheCurrentPageAndTellsItsNewIndex()
+        {
+            Work work = new Work();
+            Page first = work.NewPage(), second = work.NewPage(), current = work.NewPage();
+            work.NewPage();
+            work.SetCurrentPage(2);
+            List<int> changed = new List<int>();
+            work.CurrentPageIndexChanged += (index, spring) => changed.Add(index);
+
+            work.RemovePage(first.PageID);
+            Assert.Same(current, work.CurrentPage);
+            Assert.Equal(new[] { 1 }, changed);
+            work.OnPageRemoved(second.PageID);
+            Assert.Same(current, work.CurrentPage);
+            Assert.Equal(new[] { 1, 0 }, changed);
+        }
+
+        [Fact]
         public void ViewCanvas_DragWithTheRectangleTool_AddsARectangleToThePage()
         {
             DragPanel panel = new DragPanel();
@@ -67,6 +86,21 @@ namespace SOLTADEX.Tests
             IView view = Assert.Single(page.GetAllViews());
             Assert.IsType<RectangleView>(view);
             Assert.Equal(new Rectangle(10, 10, 50, 30), view.Bounds);
+        }
+
+        [Fact]
+        public void Page_ShownOnACanvas_CanStillBeCopiedForSending()
+        {
+            Page page = new Work().NewPage();
+            new ViewCanvas(new DragPanel()).SetPage(page);
+            page.NewView(new RectangleView(new Rectangle(10, 20, 30, 40)));
+
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, page.CopyAndClearEventHandler());
+                stream.Position = 0;
+                Assert.Equal(1, ((Page)new BinaryFormatter().Deserialize(stream)).ViewCount);
+            }
         }
 
         /// <summary>A paint panel that only passes a mouse drag on and keeps what is set.</summary>
