@@ -36,8 +36,8 @@ namespace SOLTADEX.Tests
         public void TcpConnector_TakesOnlyAnAddressThatStartsWithAPrivateRangeForAPrivateOne()
         {
             // A private address is connected to as it is; any other host is looked up first.
-            Assert.True(hQDma6QV23yrd9MeF8X.Win32NetTool.MatchesPattern("192.168.1.5"));
-            Assert.False(hQDma6QV23yrd9MeF8X.Win32NetTool.MatchesPattern("8.8.192.168"));
+            Assert.True(NetworkUtilities.Win32NetTool.MatchesPattern("192.168.1.5"));
+            Assert.False(NetworkUtilities.Win32NetTool.MatchesPattern("8.8.192.168"));
         }
     }
 }

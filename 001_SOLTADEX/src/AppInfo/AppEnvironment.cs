@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using hQDma6QV23yrd9MeF8X;
+using NetworkUtilities;
 
 
 namespace AppInfo

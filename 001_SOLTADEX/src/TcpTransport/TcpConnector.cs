@@ -6,7 +6,7 @@ namespace TcpTransport
     using System.Net.Sockets;
     using System.Runtime.CompilerServices;
     using TimedConnect;
-    using NetworkHelper = hQDma6QV23yrd9MeF8X.Win32NetTool;
+    using NetworkHelper = NetworkUtilities.Win32NetTool;
 
     /// <summary>
     /// 是TcpClient的封装。用于解决初始化时远程Server无法访问的情形。

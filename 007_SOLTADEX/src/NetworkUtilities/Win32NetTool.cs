@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using System.Net.NetworkInformation;
 using System.Linq;
 
-namespace hQDma6QV23yrd9MeF8X
+namespace NetworkUtilities
 {
     internal static class Win32NetTool
     {
