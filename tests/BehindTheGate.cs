@@ -96,7 +96,7 @@ namespace SOLTADEX.Tests
             listen.Invoke(null, new object[] { handler });
             Messaging.MessageSender sender = new Messaging.MessageSender(handler, host.Logger);
             typeof(DesktopCapture.Bridge.CaptureHost).GetField("messageSender", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(host, sender);
-            typeof(DesktopCapture.Bridge.CaptureHost).GetField("clientSession", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(host, new ttKsEndnomj2v84PPtO.ClientSession(sender, host.Logger, host));
+            typeof(DesktopCapture.Bridge.CaptureHost).GetField("clientSession", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(host, new ClientSessions.ClientSession(sender, host.Logger, host));
             return host;
         }
 

@@ -13,12 +13,12 @@ using App.Localization;
 using AccessControl;
 using MultiChatGroups;
 using Messaging;
-using cB1crGd6DEi5L9nLIVO;
-using ttKsEndnomj2v84PPtO;
+using DeviceHubs;
+using ClientSessions;
 
 namespace DesktopCapture.Bridge
 {
-    class CaptureHost : ISoltadexService4Web, IDisposable, ww1wtMdQxIV4YbQsHoF.ICaptureHost
+    class CaptureHost : ISoltadexService4Web, IDisposable, CaptureHosts.ICaptureHost
     {                 
         #region 属性和事件
 

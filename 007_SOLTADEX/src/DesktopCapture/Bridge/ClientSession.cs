@@ -10,9 +10,9 @@ using Newtonsoft.Json;
 using SOLTADEX;
 using SOLTADEX.Passive;
 using SOLTADEX.Service4Web;
-using ww1wtMdQxIV4YbQsHoF;
+using CaptureHosts;
 
-namespace ttKsEndnomj2v84PPtO
+namespace ClientSessions
 {
     /// <summary>
     /// The page's requests. A packet's requestIndex names the request, its JSON is the request's

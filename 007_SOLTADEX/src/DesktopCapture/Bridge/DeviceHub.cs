@@ -3,7 +3,7 @@ using ESBasic;
 using SOLTADEX;
 using SOLTADEX.Passive;
 
-namespace cB1crGd6DEi5L9nLIVO
+namespace DeviceHubs
 {
     /// <summary>
     /// The connectors a page has opened through the bridge, which go when the page goes.

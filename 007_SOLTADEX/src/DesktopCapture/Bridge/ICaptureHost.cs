@@ -1,4 +1,4 @@
-namespace ww1wtMdQxIV4YbQsHoF
+namespace CaptureHosts
 {
     /// <summary>
     /// What the page's session tells the bridge: a logon to the server, and a message of the
