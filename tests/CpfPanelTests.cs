@@ -1,7 +1,7 @@
 using System.Reflection;
 using System.Threading;
 using CPF.Drawing;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 using SOLTADEX.Passive;
 using SOLTADEX.Server;
 using Xunit;

@@ -16,7 +16,7 @@ using CPF.Drawing;
 using MainThreadLaunchers;
 using TextEditing;
 using Extensions;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 
 namespace PanelControls
 {

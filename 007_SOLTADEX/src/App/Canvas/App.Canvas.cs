@@ -9,7 +9,7 @@ using Dialogs;
 using FontPicker;
 using ColorPalette;
 using App.Localization;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 
 namespace App.Canvas
 {

@@ -10,7 +10,7 @@ using App.Localization;
 using Dialogs;
 using Extensions;
 using ColorPalette;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 
 
 namespace App.Canvas

@@ -5,7 +5,7 @@ using CPF.Drawing;
 using Dialogs;
 using SOLTADEX.Passive;
 
-namespace IoLu2Ej3bGrqR1Ks2aG
+namespace BitmapConversion
 {
     /// <summary>
     /// Turns the pictures of the whiteboard between their stored bytes (any format System.Drawing

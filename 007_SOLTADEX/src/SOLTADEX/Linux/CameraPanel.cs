@@ -1,5 +1,5 @@
 using CPF.Drawing;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 using SOLTADEX.Passive;
 using SOLTADEX.Passive.Video;
 using System;

@@ -9,7 +9,7 @@ using ESBasic;
 using System.Diagnostics;
 using SOLTADEX.Passive;
 using SOLTADEX.Passive.Video;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 using System.Drawing;
 using Multimedia;
 using Point = System.Drawing.Point;

@@ -16,7 +16,7 @@ using App.Canvas;
 using App.Imaging;
 using App.Localization;
 using MainThreadLaunchers;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 
 using Color = CPF.Drawing.Color;
 using Font = CPF.Drawing.Font;

@@ -1,4 +1,4 @@
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 using Newtonsoft.Json;
 using SOLTADEX.Passive;
 using System;

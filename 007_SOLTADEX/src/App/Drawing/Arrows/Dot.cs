@@ -8,7 +8,7 @@ using SOLTADEX.Passive;
 
 using App.Imaging;
 using App.Localization;
-using IoLu2Ej3bGrqR1Ks2aG;
+using BitmapConversion;
 
 namespace App.Drawing.Arrows
 {
