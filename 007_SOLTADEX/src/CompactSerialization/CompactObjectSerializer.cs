@@ -10,7 +10,7 @@ using ESBasic.Serialization;
 using Annotations;
 using Infrastructure;
 using App.Localization;
-using gfILwQFnvxcsl0UaM5;
+using CompactSerializerCore;
 
 namespace CompactSerialization
 {

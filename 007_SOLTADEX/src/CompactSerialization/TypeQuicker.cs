@@ -1,7 +1,7 @@
 using System.Reflection;
 using ESBasic.Emit.ForEntity;
 
-namespace gfILwQFnvxcsl0UaM5
+namespace CompactSerializerCore
 {
     /// <summary>
     /// Infrastructure's TypeMetadata under the names that CompactObjectSerializer calls.

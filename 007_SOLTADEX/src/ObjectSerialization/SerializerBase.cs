@@ -6,7 +6,7 @@ namespace ObjectSerialization
     /// <summary>
     /// The base of CompactObjectSerializer: Infrastructure.SerializerBase's format, with the custom types written by WriteCustom and read by ReadCustom.
     /// </summary>
-    internal abstract class SerializerBase : Infrastructure.SerializerBase, gfILwQFnvxcsl0UaM5.SerializerCore
+    internal abstract class SerializerBase : Infrastructure.SerializerBase, CompactSerializerCore.SerializerCore
     {
         protected abstract void WriteCustom(Type type, object obj, MemoryStream stream);
 
