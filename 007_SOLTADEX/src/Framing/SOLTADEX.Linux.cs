@@ -286,7 +286,7 @@ namespace Expiration
     }
 
 }
-namespace OaloXkaFxptfgr6Ce4F
+namespace ProtocolDefinitions
 {
     internal class ProtocolConstants
     {
