@@ -350,7 +350,7 @@ namespace DynamicGroups
         {
             // Every per-group message carries a routing hop derived from the group ID.
             string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
-            Message contract = rpcClient.Gnn0PPr3qrZ<GroupContract>(mainSessionID, messageTypeRoom.JoinGroup, new GroupContract(cid), routingHop);
+            Message contract = rpcClient.CreateMessage<GroupContract>(mainSessionID, messageTypeRoom.JoinGroup, new GroupContract(cid), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
             // The join request is sent before the cache check, so the group details are fetched
             // only when the cid is not cached yet; a repeated join sends the request again but
@@ -371,14 +371,14 @@ namespace DynamicGroups
             localGroupDict.Remove(cid);
 
             string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
-            Message contract = rpcClient.Gnn0PPr3qrZ<GroupContract>(mainSessionID, messageTypeRoom.QuitGroup, new GroupContract(cid), routingHop);
+            Message contract = rpcClient.CreateMessage<GroupContract>(mainSessionID, messageTypeRoom.QuitGroup, new GroupContract(cid), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void PullIntoGroup(string cid, List<string> memberNameList)
         {
             string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
-            Message contract = rpcClient.Gnn0PPr3qrZ<RecruitOrFireContract>(mainSessionID, messageTypeRoom.PullIntoGroup, new RecruitOrFireContract(cid, memberNameList, mainSessionID), routingHop);
+            Message contract = rpcClient.CreateMessage<RecruitOrFireContract>(mainSessionID, messageTypeRoom.PullIntoGroup, new RecruitOrFireContract(cid, memberNameList, mainSessionID), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
 
             // The local member list is updated right after the send without waiting for the
@@ -394,7 +394,7 @@ namespace DynamicGroups
         public void RemoveFromGroup(string cid, List<string> memberNameList)
         {
             string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
-            Message contract = rpcClient.Gnn0PPr3qrZ<RecruitOrFireContract>(mainSessionID, messageTypeRoom.RemoveFromGroup, new RecruitOrFireContract(cid, memberNameList, mainSessionID), routingHop);
+            Message contract = rpcClient.CreateMessage<RecruitOrFireContract>(mainSessionID, messageTypeRoom.RemoveFromGroup, new RecruitOrFireContract(cid, memberNameList, mainSessionID), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
 
             // Local removal happens without waiting for the server; List.Remove drops only the
@@ -417,7 +417,7 @@ namespace DynamicGroups
         public void InviteJoinGroup(string cid, List<string> noMemberNameList)
         {
             string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
-            Message contract = rpcClient.Gnn0PPr3qrZ<RecruitOrFireContract>(mainSessionID, messageTypeRoom.InviteJoinGroup, new RecruitOrFireContract(cid, noMemberNameList, mainSessionID), routingHop);
+            Message contract = rpcClient.CreateMessage<RecruitOrFireContract>(mainSessionID, messageTypeRoom.InviteJoinGroup, new RecruitOrFireContract(cid, noMemberNameList, mainSessionID), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
         }
 
@@ -434,12 +434,12 @@ namespace DynamicGroups
         private GroupInformation GetGroupInfomation(string cid)
         {
             string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
-            Message contract = rpcClient.Gnn0PPr3qrZ<GroupContract>(mainSessionID, messageTypeRoom.GetGroupInfomation, new GroupContract(cid), routingHop);
+            Message contract = rpcClient.CreateMessage<GroupContract>(mainSessionID, messageTypeRoom.GetGroupInfomation, new GroupContract(cid), routingHop);
             // This is a request that waits for a reply of the same message type, unlike Send,
             // which only queues the message.
             Message response = channel.oyh0LsBhQZa(contract, messageTypeRoom.GetGroupInfomation);
 
-            GroupInformation groupInfo = rpcClient.lDg0P0bsa4t<GroupInformation>(response);
+            GroupInformation groupInfo = rpcClient.ParseBody<GroupInformation>(response);
             // The entry is keyed by the ID the server returns, not by the cid that was asked for.
             localGroupDict.Add(groupInfo.ID, groupInfo);
             return groupInfo;
@@ -449,23 +449,23 @@ namespace DynamicGroups
         {
             // No routing hop is passed, unlike the per-group requests, since the list is not tied
             // to one group.
-            Message contract = rpcClient.Gnn0PPr3qrZ<GroupListRequest>(mainSessionID, messageTypeRoom.GetMyGroups, null);
+            Message contract = rpcClient.CreateMessage<GroupListRequest>(mainSessionID, messageTypeRoom.GetMyGroups, null);
             Message response = channel.oyh0LsBhQZa(contract, messageTypeRoom.GetMyGroups);
-            return rpcClient.lDg0P0bsa4t<List<string>>(response);
+            return rpcClient.ParseBody<List<string>>(response);
         }
 
         public List<string> GetOnlineGroupmates()
         {
-            Message contract = rpcClient.Gnn0PPr3qrZ<GroupListRequest>(mainSessionID, messageTypeRoom.GetOnlineGroupmates, null);
+            Message contract = rpcClient.CreateMessage<GroupListRequest>(mainSessionID, messageTypeRoom.GetOnlineGroupmates, null);
             Message response = channel.oyh0LsBhQZa(contract, messageTypeRoom.GetOnlineGroupmates);
 
-            return rpcClient.lDg0P0bsa4t<List<string>>(response);
+            return rpcClient.ParseBody<List<string>>(response);
         }
 
         public void SetGroupTag(string cid, string newTag)
         {
             string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
-            Message contract = rpcClient.Gnn0PPr3qrZ<SetGroupTagContract>(mainSessionID, messageTypeRoom.SetGroupTag, new SetGroupTagContract(cid, newTag), routingHop);
+            Message contract = rpcClient.CreateMessage<SetGroupTagContract>(mainSessionID, messageTypeRoom.SetGroupTag, new SetGroupTagContract(cid, newTag), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
         }
 
@@ -482,7 +482,7 @@ namespace DynamicGroups
         {
             BroadcastContract2 bCon = new BroadcastContract2(groupID, dataType, data, attachedData);
             string routingHop = GroupNameEncoder.W11Of2iMHNp(groupID);
-            Message contract = rpcClient.Gnn0PPr3qrZ<BroadcastContract2>(mainSessionID, messageTypeRoom.Broadcast, bCon, routingHop);
+            Message contract = rpcClient.CreateMessage<BroadcastContract2>(mainSessionID, messageTypeRoom.Broadcast, bCon, routingHop);
             // Broadcasts use a different channel send call from the other requests.
             channel.hg50I9VXRtA(contract, true, ActionTypeOnChannelIsBusy.Continue);
         }

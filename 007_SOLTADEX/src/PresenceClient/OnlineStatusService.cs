@@ -167,7 +167,7 @@ namespace PresenceClient
             // on a busy channel as well as the network round trip. Fractions are truncated, so
             // 12.9 ms returns as 12.
             DateTime now = DateTime.Now;
-            Message request = this.transport.Gnn0PPr3qrZ<GroupListRequest>(this.userID, this.messageTypes.PingByServer, null);
+            Message request = this.transport.CreateMessage<GroupListRequest>(this.userID, this.messageTypes.PingByServer, null);
             Message response = this.channel.oyh0LsBhQZa(request, new int?(this.messageTypes.PingAck));
             TimeSpan timeSpan = DateTime.Now - now;
             int totalMilliseconds = (int)timeSpan.TotalMilliseconds;
@@ -178,7 +178,7 @@ namespace PresenceClient
         public int MeasurePeerPing(string destUserID)
         {
             DateTime dateTime = DateTime.Now;
-            Message request = this.transport.Gnn0PPr3qrZ<GroupListRequest>(this.userID, this.messageTypes.PingByServer, null, destUserID);
+            Message request = this.transport.CreateMessage<GroupListRequest>(this.userID, this.messageTypes.PingByServer, null, destUserID);
             Message response = this.channel.zRo0LVF0ria(request, new int?(this.messageTypes.PingAck));
             TimeSpan timeSpan = DateTime.Now - dateTime;
             int totalMilliseconds = (int)timeSpan.TotalMilliseconds;
@@ -195,7 +195,7 @@ namespace PresenceClient
                 throw new InvalidOperationException(string.Format(ResourceStringLoader.LoadResourceString(38650), a));
             }
             DateTime now = DateTime.Now;
-            Message request = this.transport.Gnn0PPr3qrZ<GroupListRequest>(this.userID, this.messageTypes.PingByP2PChannel, null, a);
+            Message request = this.transport.CreateMessage<GroupListRequest>(this.userID, this.messageTypes.PingByP2PChannel, null, a);
             this.channel.k3P0c1tNmKf(request, SendOption.P2P, false, a, ActionTypeOnChannelIsBusy.Continue);
             // The reply is matched on both the PingAck type and the request's own MessageID. This
             // keeps an acknowledgement for an earlier or concurrent ping from ending this
@@ -209,9 +209,9 @@ namespace PresenceClient
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IPEndPoint GetMyIPEndPoint()
         {
-            Message transferPacket = this.transport.Gnn0PPr3qrZ(this.userID, this.messageTypes.GetMyIPE);
+            Message transferPacket = this.transport.CreateMessage(this.userID, this.messageTypes.GetMyIPE);
             Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.GetMyIPE));
-            UserIpeResContract userIpeResContract = this.transport.lDg0P0bsa4t<UserIpeResContract>(transferPacket2);
+            UserIpeResContract userIpeResContract = this.transport.ParseBody<UserIpeResContract>(transferPacket2);
             // IP is trimmed before parsing because IPAddress.Parse throws a FormatException on
             // surrounding whitespace. Here a missing IP is not checked for, so a null IP fails
             // inside this call.
@@ -221,9 +221,9 @@ namespace PresenceClient
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IPEndPoint GetUserIPEndPoint(string a)
         {
-            Message transferPacket = this.transport.Gnn0PPr3qrZ<QueryIPEContract>(this.userID, this.messageTypes.GetUserIPE, new QueryIPEContract(a));
+            Message transferPacket = this.transport.CreateMessage<QueryIPEContract>(this.userID, this.messageTypes.GetUserIPE, new QueryIPEContract(a));
             Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.GetUserIPE));
-            UserIpeResContract userIpeResContract = this.transport.lDg0P0bsa4t<UserIpeResContract>(transferPacket2);
+            UserIpeResContract userIpeResContract = this.transport.ParseBody<UserIpeResContract>(transferPacket2);
             IPEndPoint ipendPoint = null;
             // A null IP in the reply yields a null endpoint instead of an exception, so callers
             // must check the result for null.
@@ -237,18 +237,18 @@ namespace PresenceClient
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<string> GetOnlineUsers()
         {
-            Message transferPacket = this.transport.Gnn0PPr3qrZ(this.userID, this.messageTypes.GetAllOnlineUsers);
+            Message transferPacket = this.transport.CreateMessage(this.userID, this.messageTypes.GetAllOnlineUsers);
             Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.GetAllOnlineUsers));
-            return this.transport.lDg0P0bsa4t<ResUsersContract>(transferPacket2).UserList;
+            return this.transport.ParseBody<ResUsersContract>(transferPacket2).UserList;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsUserOnline(string userName)
         {
             QueryOnlineContract queryOnlineContract = new QueryOnlineContract(userName);
-            Message transferPacket = this.transport.Gnn0PPr3qrZ<QueryOnlineContract>(this.userID, this.messageTypes.QueryOnline, queryOnlineContract);
+            Message transferPacket = this.transport.CreateMessage<QueryOnlineContract>(this.userID, this.messageTypes.QueryOnline, queryOnlineContract);
             Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.QueryOnline));
-            return this.transport.lDg0P0bsa4t<ResOnlineContract>(transferPacket2).Online;
+            return this.transport.ParseBody<ResOnlineContract>(transferPacket2).Online;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -260,11 +260,11 @@ namespace PresenceClient
             {
                 return new Dictionary<string, bool>();
             }
-            Message transferPacket = this.transport.Gnn0PPr3qrZ<List<string>>(this.userID, this.messageTypes.QueryOnlines, userNames);
+            Message transferPacket = this.transport.CreateMessage<List<string>>(this.userID, this.messageTypes.QueryOnlines, userNames);
             Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.QueryOnlines));
             // The server's reply is returned as is, so its keys come from the server and may not
             // match userNames.
-            return this.transport.lDg0P0bsa4t<Dictionary<string, bool>>(transferPacket2);
+            return this.transport.ParseBody<Dictionary<string, bool>>(transferPacket2);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -274,9 +274,9 @@ namespace PresenceClient
             // credentials. Note that the parameter order is password, then loginName, while the
             // contract takes loginName first.
             ReqLogonContract reqLogonContract = new ReqLogonContract(loginName, password, ClientInfoProvider.AZTOJcZj7Qv().dahOJ3hHAJf);
-            Message transferPacket = this.transport.Gnn0PPr3qrZ<ReqLogonContract>(this.userID, this.messageTypes.Logon, reqLogonContract);
+            Message transferPacket = this.transport.CreateMessage<ReqLogonContract>(this.userID, this.messageTypes.Logon, reqLogonContract);
             Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.Logon));
-            ResLogonContract resLogonContract = this.transport.lDg0P0bsa4t<ResLogonContract>(transferPacket2);
+            ResLogonContract resLogonContract = this.transport.ParseBody<ResLogonContract>(transferPacket2);
             // ResLogonContract is returned through its LogonFullResponse type.
             return resLogonContract;
         }
@@ -289,9 +289,9 @@ namespace PresenceClient
                 Content = content,
                 QueryType = queryType
             };
-            Message transferPacket = this.transport.Gnn0PPr3qrZ<QueryBeforeLoginContract>(this.userID, this.messageTypes.QueryBeforeLogin, queryBeforeLoginContract);
+            Message transferPacket = this.transport.CreateMessage<QueryBeforeLoginContract>(this.userID, this.messageTypes.QueryBeforeLogin, queryBeforeLoginContract);
             Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.QueryBeforeLogin));
-            ResQueryBeforeLoginContract resQueryBeforeLoginContract = this.transport.lDg0P0bsa4t<ResQueryBeforeLoginContract>(transferPacket2);
+            ResQueryBeforeLoginContract resQueryBeforeLoginContract = this.transport.ParseBody<ResQueryBeforeLoginContract>(transferPacket2);
             string response = resQueryBeforeLoginContract.Response;
             return response;
         }
@@ -301,7 +301,7 @@ namespace PresenceClient
         {
             // A heartbeat is fire-and-forget: no reply is awaited, and if the channel is busy the
             // send goes ahead instead of being skipped.
-            Message transferPacket = this.transport.Gnn0PPr3qrZ<GroupListRequest>(this.userID, this.messageTypes.HeartBeat, null, ResourceStringLoader.LoadResourceString(31190), 0);
+            Message transferPacket = this.transport.CreateMessage<GroupListRequest>(this.userID, this.messageTypes.HeartBeat, null, ResourceStringLoader.LoadResourceString(31190), 0);
             this.channel.Send(transferPacket, false, ActionTypeOnChannelIsBusy.Continue);
         }
 
@@ -310,7 +310,7 @@ namespace PresenceClient
         {
             // Kicking a user out is also sent without waiting for confirmation. This method
             // returns no result, so it cannot tell whether the target was online.
-            Message transferPacket = this.transport.Gnn0PPr3qrZ<KickOutContract>(this.userID, this.messageTypes.KickOut, new KickOutContract(targetUserID), ResourceStringLoader.LoadResourceString(31190));
+            Message transferPacket = this.transport.CreateMessage<KickOutContract>(this.userID, this.messageTypes.KickOut, new KickOutContract(targetUserID), ResourceStringLoader.LoadResourceString(31190));
             this.channel.Send(transferPacket, false, ActionTypeOnChannelIsBusy.Continue);
         }
 

@@ -73,7 +73,7 @@ namespace App.FileTransfer
         {
             if (message.Header.MessageType == MessageTypes.BeginSendFile)
             {
-                BeginSendFileContract beginSendFileContract = Serializer.lDg0P0bsa4t<BeginSendFileContract>(message);
+                BeginSendFileContract beginSendFileContract = Serializer.ParseBody<BeginSendFileContract>(message);
                 // Sender and receiver IDs are passed as DestUserID then UserID, the reverse of the
                 // header order; swapping them changes which side the task is recorded for.
                 FileTaskInfo taskInfo = new FileTaskInfo(beginSendFileContract.ProjectID, beginSendFileContract.IsFolder, beginSendFileContract.OriginPath,
@@ -93,7 +93,7 @@ namespace App.FileTransfer
 
             if (message.Header.MessageType == MessageTypes.RejectOrAcceptFile)
             {
-                RejectOrAcceptFileContract rejectOrAcceptFileContract = Serializer.lDg0P0bsa4t<RejectOrAcceptFileContract>(message);
+                RejectOrAcceptFileContract rejectOrAcceptFileContract = Serializer.ParseBody<RejectOrAcceptFileContract>(message);
                 FileTaskInfo taskInfo = this.ProjectManager.Gdj00ZoPbp3(rejectOrAcceptFileContract.ProjectID);
                 // A reply for a project that is not known locally is dropped silently.
                 if (taskInfo != null)
@@ -126,7 +126,7 @@ namespace App.FileTransfer
 
             if (message.Header.MessageType == MessageTypes.FilePackageData)
             {
-                FilePackage package = Serializer.lDg0P0bsa4t<FilePackage>(message);
+                FilePackage package = Serializer.ParseBody<FilePackage>(message);
                 // Packages are routed using the header's UserID rather than any ID stored inside
                 // the package.
                 this.FileSender.KfZ00vyOeqQ(message.Header.UserID, package);
@@ -135,7 +135,7 @@ namespace App.FileTransfer
 
             if ((message.Header.MessageType == MessageTypes.CancelFileSending))
             {
-                CancelFileContract fileContract = Serializer.lDg0P0bsa4t<CancelFileContract>(message);
+                CancelFileContract fileContract = Serializer.ParseBody<CancelFileContract>(message);
                 // Any cancel from the other side maps to either DestInnerError or DestCancel,
                 // never to ActiveCancel.
                 FileTransDisrupttedType disrupttedType = (fileContract.InnerError) ? FileTransDisrupttedType.DestInnerError : FileTransDisrupttedType.DestCancel;
@@ -145,7 +145,7 @@ namespace App.FileTransfer
 
             if ((message.Header.MessageType == MessageTypes.CancelFileReceiving))
             {
-                CancelFileContract fileContract = Serializer.lDg0P0bsa4t<CancelFileContract>(message);
+                CancelFileContract fileContract = Serializer.ParseBody<CancelFileContract>(message);
                 FileTransDisrupttedType disrupttedType = (fileContract.InnerError)? FileTransDisrupttedType.DestInnerError: FileTransDisrupttedType.DestCancel;
                 // A cancel of receiving is routed to the project manager, while a cancel of
                 // sending goes to the file sender.
@@ -155,7 +155,7 @@ namespace App.FileTransfer
 
             if ((message.Header.MessageType == MessageTypes.SingleFileRevFinishedNotify))
             {
-                SingleFileNotifyContract fileNotifyContract = Serializer.lDg0P0bsa4t<SingleFileNotifyContract>(message);
+                SingleFileNotifyContract fileNotifyContract = Serializer.ParseBody<SingleFileNotifyContract>(message);
                 this.ProjectManager.EWt0tmwwxBZ(fileNotifyContract.ProjectID);
                 return null;
             }

@@ -164,7 +164,7 @@ namespace App.Messaging.Client
         {
             Envelope request;
             DateTime start = DateTime.Now;
-            request = serializer.WyNRMeVxa1X<InviteRequest>
+            request = serializer.CreateMessage<InviteRequest>
                 (userName, messageTypes.PingByServer, null);
             Envelope response = sender.TVaRktYtEQg
             (request, messageTypes.PingAck);
@@ -178,7 +178,7 @@ namespace App.Messaging.Client
         public int PingPeer(string peerID)
         {
             DateTime start = DateTime.Now;
-            Envelope request = serializer.WyNRMeVxa1X<InviteRequest>(userName, messageTypes.PingByServer, null, peerID);
+            Envelope request = serializer.CreateMessage<InviteRequest>(userName, messageTypes.PingByServer, null, peerID);
             Envelope response = sender.TgxRk0rDlAN(request, messageTypes.PingAck);
             TimeSpan elapsed = DateTime.Now - start;
             return (int)elapsed.TotalMilliseconds;
@@ -197,7 +197,7 @@ namespace App.Messaging.Client
                 throw new InvalidOperationException(string.Format(StringTable.jocHkRfkPeS(35524), peerID));
             }
             DateTime start = DateTime.Now;
-            Envelope request = serializer.WyNRMeVxa1X<InviteRequest>
+            Envelope request = serializer.CreateMessage<InviteRequest>
                 (userName, messageTypes.PingByP2PChannel, null, peerID);
             // Sent over the P2P channel. If the channel is busy, sending continues.
             sender.Rp3RCUytVNg(request, ChannelMode.P2P, false, peerID, ActionTypeOnChannelIsBusy.Continue);
@@ -211,9 +211,9 @@ namespace App.Messaging.Client
         public IPEndPoint GetMyIPEndPoint()
         {
             Envelope request;
-            request = serializer.WyNRMeVxa1X(userName, messageTypes.GetMyIPE);
+            request = serializer.CreateMessage(userName, messageTypes.GetMyIPE);
             Envelope response = sender.TVaRktYtEQg(request, messageTypes.GetMyIPE);
-            UserIpeResContract result = serializer.bplRMNoSHly<UserIpeResContract>
+            UserIpeResContract result = serializer.ParseBody<UserIpeResContract>
             (response);
             // The address text is trimmed before parsing.
             return new IPEndPoint(IPAddress.Parse(result.IP.Trim()), result.Port);
@@ -225,9 +225,9 @@ namespace App.Messaging.Client
         public IPEndPoint GetUserIPEndPoint(string userID)
         {
             Envelope request =
-                serializer.WyNRMeVxa1X<QueryIPEContract>(userName, messageTypes.GetUserIPE, new QueryIPEContract(userID));
+                serializer.CreateMessage<QueryIPEContract>(userName, messageTypes.GetUserIPE, new QueryIPEContract(userID));
             Envelope response = sender.TVaRktYtEQg(request, messageTypes.GetUserIPE);
-            UserIpeResContract result = serializer.bplRMNoSHly<UserIpeResContract>(response);
+            UserIpeResContract result = serializer.ParseBody<UserIpeResContract>(response);
             IPEndPoint endPoint = null;
             if (result.IP != null)
             {
@@ -237,18 +237,18 @@ namespace App.Messaging.Client
         }
         public List<string> GetAllOnlineUsers()
         {
-            Envelope request = serializer.WyNRMeVxa1X
+            Envelope request = serializer.CreateMessage
             (userName, messageTypes.GetAllOnlineUsers);
             Envelope response = sender.TVaRktYtEQg(request, messageTypes.GetAllOnlineUsers);
-            ResUsersContract result = serializer.bplRMNoSHly<ResUsersContract>(response);
+            ResUsersContract result = serializer.ParseBody<ResUsersContract>(response);
             return result.UserList;
         }
         public bool IsUserOnline(string userID)
         {
             Envelope request =
-                serializer.WyNRMeVxa1X<QueryOnlineContract>(userName, messageTypes.QueryOnline, new QueryOnlineContract(userID));
+                serializer.CreateMessage<QueryOnlineContract>(userName, messageTypes.QueryOnline, new QueryOnlineContract(userID));
             Envelope response = sender.TVaRktYtEQg(request, messageTypes.QueryOnline);
-            ResOnlineContract result = serializer.bplRMNoSHly<ResOnlineContract>(response);
+            ResOnlineContract result = serializer.ParseBody<ResOnlineContract>(response);
             return result.Online;
         }
         /// <summary>
@@ -260,22 +260,22 @@ namespace App.Messaging.Client
             {
                 return new Dictionary<string, bool>();
             }
-            Envelope request = serializer.WyNRMeVxa1X<List<string>>(userName,
+            Envelope request = serializer.CreateMessage<List<string>>(userName,
                 messageTypes.QueryOnlines
                 , userIDs);
             Envelope response = sender.TVaRktYtEQg(request, messageTypes.QueryOnlines);
             // Keys and values are exactly as the server returns them. No entries are added for IDs
             // the reply leaves out.
-            Dictionary<string, bool> result = serializer.bplRMNoSHly<Dictionary<string, bool>>(response);
+            Dictionary<string, bool> result = serializer.ParseBody<Dictionary<string, bool>>(response);
             return result;
         }
         public LogonFullResponse Logon(string userID, string password)
         {
             // Carries the password, the user ID and a client identity value in one contract.
             ReqLogonContract logonRequest = new ReqLogonContract(password, userID, ClientIdentity.VZRHOlSQwsy().ROTHON6oIyi);
-            Envelope request = serializer.WyNRMeVxa1X<ReqLogonContract>(userName, messageTypes.Logon, logonRequest);
+            Envelope request = serializer.CreateMessage<ReqLogonContract>(userName, messageTypes.Logon, logonRequest);
             Envelope response = sender.TVaRktYtEQg(request, messageTypes.Logon);
-            ResLogonContract result = serializer.bplRMNoSHly<ResLogonContract>(response);
+            ResLogonContract result = serializer.ParseBody<ResLogonContract>(response);
             // This assignment relies on a conversion from ResLogonContract to LogonFullResponse.
             LogonFullResponse fullResponse = result;
             return fullResponse;
@@ -287,9 +287,9 @@ namespace App.Messaging.Client
         public string QueryBeforeLogin(int queryType, string content)
         {
             QueryBeforeLoginContract query = new QueryBeforeLoginContract(){Content = content, QueryType = queryType};
-            Envelope request = serializer.WyNRMeVxa1X<QueryBeforeLoginContract>(userName, messageTypes.QueryBeforeLogin, query);
+            Envelope request = serializer.CreateMessage<QueryBeforeLoginContract>(userName, messageTypes.QueryBeforeLogin, query);
             Envelope response = sender.TVaRktYtEQg(request, messageTypes.QueryBeforeLogin);
-            ResQueryBeforeLoginContract result = serializer.bplRMNoSHly<ResQueryBeforeLoginContract>(response);
+            ResQueryBeforeLoginContract result = serializer.ParseBody<ResQueryBeforeLoginContract>(response);
             string answer = result.Response;
             return answer;
         }
@@ -299,7 +299,7 @@ namespace App.Messaging.Client
         /// </summary>
         public void SendHeartBeat()
         {
-            Envelope request = serializer.WyNRMeVxa1X
+            Envelope request = serializer.CreateMessage
             <InviteRequest>(userName,messageTypes.HeartBeat, null, StringTable.jocHkRfkPeS(28072), 0);
             sender.Send(request, false, ActionTypeOnChannelIsBusy.Continue);
         }
@@ -309,7 +309,7 @@ namespace App.Messaging.Client
         /// </summary>
         public void KickOut(string targetUserID)
         {
-            Envelope request = serializer.WyNRMeVxa1X<KickOutContract>(userName,
+            Envelope request = serializer.CreateMessage<KickOutContract>(userName,
                 messageTypes.KickOut
                 , new KickOutContract(targetUserID), StringTable.jocHkRfkPeS(28072));
             sender.Send(request, false, ActionTypeOnChannelIsBusy.Continue);
