@@ -437,7 +437,7 @@ namespace DynamicGroups
             Message contract = rpcClient.CreateMessage<GroupContract>(mainSessionID, messageTypeRoom.GetGroupInfomation, new GroupContract(cid), routingHop);
             // This is a request that waits for a reply of the same message type, unlike Send,
             // which only queues the message.
-            Message response = channel.oyh0LsBhQZa(contract, messageTypeRoom.GetGroupInfomation);
+            Message response = channel.Query(contract, messageTypeRoom.GetGroupInfomation);
 
             GroupInformation groupInfo = rpcClient.ParseBody<GroupInformation>(response);
             // The entry is keyed by the ID the server returns, not by the cid that was asked for.
@@ -450,14 +450,14 @@ namespace DynamicGroups
             // No routing hop is passed, unlike the per-group requests, since the list is not tied
             // to one group.
             Message contract = rpcClient.CreateMessage<GroupListRequest>(mainSessionID, messageTypeRoom.GetMyGroups, null);
-            Message response = channel.oyh0LsBhQZa(contract, messageTypeRoom.GetMyGroups);
+            Message response = channel.Query(contract, messageTypeRoom.GetMyGroups);
             return rpcClient.ParseBody<List<string>>(response);
         }
 
         public List<string> GetOnlineGroupmates()
         {
             Message contract = rpcClient.CreateMessage<GroupListRequest>(mainSessionID, messageTypeRoom.GetOnlineGroupmates, null);
-            Message response = channel.oyh0LsBhQZa(contract, messageTypeRoom.GetOnlineGroupmates);
+            Message response = channel.Query(contract, messageTypeRoom.GetOnlineGroupmates);
 
             return rpcClient.ParseBody<List<string>>(response);
         }

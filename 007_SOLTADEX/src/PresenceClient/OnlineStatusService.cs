@@ -168,7 +168,7 @@ namespace PresenceClient
             // 12.9 ms returns as 12.
             DateTime now = DateTime.Now;
             Message request = this.transport.CreateMessage<GroupListRequest>(this.userID, this.messageTypes.PingByServer, null);
-            Message response = this.channel.oyh0LsBhQZa(request, new int?(this.messageTypes.PingAck));
+            Message response = this.channel.Query(request, new int?(this.messageTypes.PingAck));
             TimeSpan timeSpan = DateTime.Now - now;
             int totalMilliseconds = (int)timeSpan.TotalMilliseconds;
             return totalMilliseconds;
@@ -196,11 +196,11 @@ namespace PresenceClient
             }
             DateTime now = DateTime.Now;
             Message request = this.transport.CreateMessage<GroupListRequest>(this.userID, this.messageTypes.PingByP2PChannel, null, a);
-            this.channel.k3P0c1tNmKf(request, SendOption.P2P, false, a, ActionTypeOnChannelIsBusy.Continue);
+            this.channel.SendWithContext(request, SendOption.P2P, false, a, ActionTypeOnChannelIsBusy.Continue);
             // The reply is matched on both the PingAck type and the request's own MessageID. This
             // keeps an acknowledgement for an earlier or concurrent ping from ending this
             // measurement.
-            Message response = this.channel.fJx0LXj3QWO().PickupResponse(this.messageTypes.PingAck, request.Header.MessageID);
+            Message response = this.channel.GetNotifier().PickupResponse(this.messageTypes.PingAck, request.Header.MessageID);
             TimeSpan timeSpan = DateTime.Now - now;
             int totalMilliseconds = (int)timeSpan.TotalMilliseconds;
             return totalMilliseconds;
@@ -210,7 +210,7 @@ namespace PresenceClient
         public IPEndPoint GetMyIPEndPoint()
         {
             Message transferPacket = this.transport.CreateMessage(this.userID, this.messageTypes.GetMyIPE);
-            Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.GetMyIPE));
+            Message transferPacket2 = this.channel.Query(transferPacket, new int?(this.messageTypes.GetMyIPE));
             UserIpeResContract userIpeResContract = this.transport.ParseBody<UserIpeResContract>(transferPacket2);
             // IP is trimmed before parsing because IPAddress.Parse throws a FormatException on
             // surrounding whitespace. Here a missing IP is not checked for, so a null IP fails
@@ -222,7 +222,7 @@ namespace PresenceClient
         public IPEndPoint GetUserIPEndPoint(string a)
         {
             Message transferPacket = this.transport.CreateMessage<QueryIPEContract>(this.userID, this.messageTypes.GetUserIPE, new QueryIPEContract(a));
-            Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.GetUserIPE));
+            Message transferPacket2 = this.channel.Query(transferPacket, new int?(this.messageTypes.GetUserIPE));
             UserIpeResContract userIpeResContract = this.transport.ParseBody<UserIpeResContract>(transferPacket2);
             IPEndPoint ipendPoint = null;
             // A null IP in the reply yields a null endpoint instead of an exception, so callers
@@ -238,7 +238,7 @@ namespace PresenceClient
         public List<string> GetOnlineUsers()
         {
             Message transferPacket = this.transport.CreateMessage(this.userID, this.messageTypes.GetAllOnlineUsers);
-            Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.GetAllOnlineUsers));
+            Message transferPacket2 = this.channel.Query(transferPacket, new int?(this.messageTypes.GetAllOnlineUsers));
             return this.transport.ParseBody<ResUsersContract>(transferPacket2).UserList;
         }
 
@@ -247,7 +247,7 @@ namespace PresenceClient
         {
             QueryOnlineContract queryOnlineContract = new QueryOnlineContract(userName);
             Message transferPacket = this.transport.CreateMessage<QueryOnlineContract>(this.userID, this.messageTypes.QueryOnline, queryOnlineContract);
-            Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.QueryOnline));
+            Message transferPacket2 = this.channel.Query(transferPacket, new int?(this.messageTypes.QueryOnline));
             return this.transport.ParseBody<ResOnlineContract>(transferPacket2).Online;
         }
 
@@ -261,7 +261,7 @@ namespace PresenceClient
                 return new Dictionary<string, bool>();
             }
             Message transferPacket = this.transport.CreateMessage<List<string>>(this.userID, this.messageTypes.QueryOnlines, userNames);
-            Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.QueryOnlines));
+            Message transferPacket2 = this.channel.Query(transferPacket, new int?(this.messageTypes.QueryOnlines));
             // The server's reply is returned as is, so its keys come from the server and may not
             // match userNames.
             return this.transport.ParseBody<Dictionary<string, bool>>(transferPacket2);
@@ -275,7 +275,7 @@ namespace PresenceClient
             // contract takes loginName first.
             ReqLogonContract reqLogonContract = new ReqLogonContract(loginName, password, ClientInfoProvider.AZTOJcZj7Qv().dahOJ3hHAJf);
             Message transferPacket = this.transport.CreateMessage<ReqLogonContract>(this.userID, this.messageTypes.Logon, reqLogonContract);
-            Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.Logon));
+            Message transferPacket2 = this.channel.Query(transferPacket, new int?(this.messageTypes.Logon));
             ResLogonContract resLogonContract = this.transport.ParseBody<ResLogonContract>(transferPacket2);
             // ResLogonContract is returned through its LogonFullResponse type.
             return resLogonContract;
@@ -290,7 +290,7 @@ namespace PresenceClient
                 QueryType = queryType
             };
             Message transferPacket = this.transport.CreateMessage<QueryBeforeLoginContract>(this.userID, this.messageTypes.QueryBeforeLogin, queryBeforeLoginContract);
-            Message transferPacket2 = this.channel.oyh0LsBhQZa(transferPacket, new int?(this.messageTypes.QueryBeforeLogin));
+            Message transferPacket2 = this.channel.Query(transferPacket, new int?(this.messageTypes.QueryBeforeLogin));
             ResQueryBeforeLoginContract resQueryBeforeLoginContract = this.transport.ParseBody<ResQueryBeforeLoginContract>(transferPacket2);
             string response = resQueryBeforeLoginContract.Response;
             return response;

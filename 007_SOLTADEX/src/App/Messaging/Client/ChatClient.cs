@@ -166,7 +166,7 @@ namespace App.Messaging.Client
             DateTime start = DateTime.Now;
             request = serializer.CreateMessage<InviteRequest>
                 (userName, messageTypes.PingByServer, null);
-            Envelope response = sender.TVaRktYtEQg
+            Envelope response = sender.Query
             (request, messageTypes.PingAck);
             TimeSpan elapsed = DateTime.Now - start;
             return (int)elapsed.TotalMilliseconds;
@@ -200,10 +200,10 @@ namespace App.Messaging.Client
             Envelope request = serializer.CreateMessage<InviteRequest>
                 (userName, messageTypes.PingByP2PChannel, null, peerID);
             // Sent over the P2P channel. If the channel is busy, sending continues.
-            sender.Rp3RCUytVNg(request, ChannelMode.P2P, false, peerID, ActionTypeOnChannelIsBusy.Continue);
+            sender.SendWithContext(request, ChannelMode.P2P, false, peerID, ActionTypeOnChannelIsBusy.Continue);
             // The reply is matched by the request's message ID, so unrelated PingAck messages are
             // not taken as this one's answer.
-            Envelope response = sender.n6GRkYnwTnV
+            Envelope response = sender.GetNotifier
             ().PickupResponse(messageTypes.PingAck, request.Header.MessageID);
             TimeSpan elapsed = DateTime.Now - start;
             return (int)elapsed.TotalMilliseconds;
@@ -212,7 +212,7 @@ namespace App.Messaging.Client
         {
             Envelope request;
             request = serializer.CreateMessage(userName, messageTypes.GetMyIPE);
-            Envelope response = sender.TVaRktYtEQg(request, messageTypes.GetMyIPE);
+            Envelope response = sender.Query(request, messageTypes.GetMyIPE);
             UserIpeResContract result = serializer.ParseBody<UserIpeResContract>
             (response);
             // The address text is trimmed before parsing.
@@ -226,7 +226,7 @@ namespace App.Messaging.Client
         {
             Envelope request =
                 serializer.CreateMessage<QueryIPEContract>(userName, messageTypes.GetUserIPE, new QueryIPEContract(userID));
-            Envelope response = sender.TVaRktYtEQg(request, messageTypes.GetUserIPE);
+            Envelope response = sender.Query(request, messageTypes.GetUserIPE);
             UserIpeResContract result = serializer.ParseBody<UserIpeResContract>(response);
             IPEndPoint endPoint = null;
             if (result.IP != null)
@@ -239,7 +239,7 @@ namespace App.Messaging.Client
         {
             Envelope request = serializer.CreateMessage
             (userName, messageTypes.GetAllOnlineUsers);
-            Envelope response = sender.TVaRktYtEQg(request, messageTypes.GetAllOnlineUsers);
+            Envelope response = sender.Query(request, messageTypes.GetAllOnlineUsers);
             ResUsersContract result = serializer.ParseBody<ResUsersContract>(response);
             return result.UserList;
         }
@@ -247,7 +247,7 @@ namespace App.Messaging.Client
         {
             Envelope request =
                 serializer.CreateMessage<QueryOnlineContract>(userName, messageTypes.QueryOnline, new QueryOnlineContract(userID));
-            Envelope response = sender.TVaRktYtEQg(request, messageTypes.QueryOnline);
+            Envelope response = sender.Query(request, messageTypes.QueryOnline);
             ResOnlineContract result = serializer.ParseBody<ResOnlineContract>(response);
             return result.Online;
         }
@@ -263,7 +263,7 @@ namespace App.Messaging.Client
             Envelope request = serializer.CreateMessage<List<string>>(userName,
                 messageTypes.QueryOnlines
                 , userIDs);
-            Envelope response = sender.TVaRktYtEQg(request, messageTypes.QueryOnlines);
+            Envelope response = sender.Query(request, messageTypes.QueryOnlines);
             // Keys and values are exactly as the server returns them. No entries are added for IDs
             // the reply leaves out.
             Dictionary<string, bool> result = serializer.ParseBody<Dictionary<string, bool>>(response);
@@ -274,7 +274,7 @@ namespace App.Messaging.Client
             // Carries the password, the user ID and a client identity value in one contract.
             ReqLogonContract logonRequest = new ReqLogonContract(password, userID, ClientIdentity.VZRHOlSQwsy().ROTHON6oIyi);
             Envelope request = serializer.CreateMessage<ReqLogonContract>(userName, messageTypes.Logon, logonRequest);
-            Envelope response = sender.TVaRktYtEQg(request, messageTypes.Logon);
+            Envelope response = sender.Query(request, messageTypes.Logon);
             ResLogonContract result = serializer.ParseBody<ResLogonContract>(response);
             // This assignment relies on a conversion from ResLogonContract to LogonFullResponse.
             LogonFullResponse fullResponse = result;
@@ -288,7 +288,7 @@ namespace App.Messaging.Client
         {
             QueryBeforeLoginContract query = new QueryBeforeLoginContract(){Content = content, QueryType = queryType};
             Envelope request = serializer.CreateMessage<QueryBeforeLoginContract>(userName, messageTypes.QueryBeforeLogin, query);
-            Envelope response = sender.TVaRktYtEQg(request, messageTypes.QueryBeforeLogin);
+            Envelope response = sender.Query(request, messageTypes.QueryBeforeLogin);
             ResQueryBeforeLoginContract result = serializer.ParseBody<ResQueryBeforeLoginContract>(response);
             string answer = result.Response;
             return answer;
