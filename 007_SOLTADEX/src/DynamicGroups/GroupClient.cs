@@ -349,7 +349,7 @@ namespace DynamicGroups
         public void JoinGroup(string cid)
         {
             // Every per-group message carries a routing hop derived from the group ID.
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
+            string routingHop = GroupNameEncoder.Encode(cid);
             Message contract = rpcClient.CreateMessage<GroupContract>(mainSessionID, messageTypeRoom.JoinGroup, new GroupContract(cid), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
             // The join request is sent before the cache check, so the group details are fetched
@@ -370,14 +370,14 @@ namespace DynamicGroups
             // members even though the quit request is only queued.
             localGroupDict.Remove(cid);
 
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
+            string routingHop = GroupNameEncoder.Encode(cid);
             Message contract = rpcClient.CreateMessage<GroupContract>(mainSessionID, messageTypeRoom.QuitGroup, new GroupContract(cid), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void PullIntoGroup(string cid, List<string> memberNameList)
         {
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
+            string routingHop = GroupNameEncoder.Encode(cid);
             Message contract = rpcClient.CreateMessage<RecruitOrFireContract>(mainSessionID, messageTypeRoom.PullIntoGroup, new RecruitOrFireContract(cid, memberNameList, mainSessionID), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
 
@@ -393,7 +393,7 @@ namespace DynamicGroups
 
         public void RemoveFromGroup(string cid, List<string> memberNameList)
         {
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
+            string routingHop = GroupNameEncoder.Encode(cid);
             Message contract = rpcClient.CreateMessage<RecruitOrFireContract>(mainSessionID, messageTypeRoom.RemoveFromGroup, new RecruitOrFireContract(cid, memberNameList, mainSessionID), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
 
@@ -416,7 +416,7 @@ namespace DynamicGroups
         /// </summary>
         public void InviteJoinGroup(string cid, List<string> noMemberNameList)
         {
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
+            string routingHop = GroupNameEncoder.Encode(cid);
             Message contract = rpcClient.CreateMessage<RecruitOrFireContract>(mainSessionID, messageTypeRoom.InviteJoinGroup, new RecruitOrFireContract(cid, noMemberNameList, mainSessionID), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
         }
@@ -433,7 +433,7 @@ namespace DynamicGroups
         }
         private GroupInformation GetGroupInfomation(string cid)
         {
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
+            string routingHop = GroupNameEncoder.Encode(cid);
             Message contract = rpcClient.CreateMessage<GroupContract>(mainSessionID, messageTypeRoom.GetGroupInfomation, new GroupContract(cid), routingHop);
             // This is a request that waits for a reply of the same message type, unlike Send,
             // which only queues the message.
@@ -464,7 +464,7 @@ namespace DynamicGroups
 
         public void SetGroupTag(string cid, string newTag)
         {
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(cid);
+            string routingHop = GroupNameEncoder.Encode(cid);
             Message contract = rpcClient.CreateMessage<SetGroupTagContract>(mainSessionID, messageTypeRoom.SetGroupTag, new SetGroupTagContract(cid, newTag), routingHop);
             channel.Send(contract, true, ActionTypeOnChannelIsBusy.Continue);
         }
@@ -481,7 +481,7 @@ namespace DynamicGroups
         public void Broadcast(string groupID, int dataType, byte[] data, string attachedData)
         {
             BroadcastContract2 bCon = new BroadcastContract2(groupID, dataType, data, attachedData);
-            string routingHop = GroupNameEncoder.W11Of2iMHNp(groupID);
+            string routingHop = GroupNameEncoder.Encode(groupID);
             Message contract = rpcClient.CreateMessage<BroadcastContract2>(mainSessionID, messageTypeRoom.Broadcast, bCon, routingHop);
             // Broadcasts use a different channel send call from the other requests.
             channel.hg50I9VXRtA(contract, true, ActionTypeOnChannelIsBusy.Continue);

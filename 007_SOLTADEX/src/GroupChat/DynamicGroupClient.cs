@@ -221,7 +221,7 @@ namespace GroupChat
 				// calls use the cache until it is cleared when the connection is interrupted.
 				if (!groupMembers.Contains(strGroupName))
 				{
-					string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+					string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 					byte[] data = connection.k1h0Ikrxnnp().MtX0cARQ5yk(strReceiver, groupInfoTypes.GetGroupMembers, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 					List<string> list = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<List<string>>(data, 0);
 					// A null list is not cached, so the next call asks the server again.
@@ -276,14 +276,14 @@ namespace GroupChat
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void JoinGroup(string strGroupName)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.Join, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public bool RecruitMember(string strGroupName, string strMemberName)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.Recruit, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.RecruitOrFireContract(strGroupName, strMemberName)), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 			// The local cache is updated right after the send, without waiting for the server, and
 			// only if the group is already cached.
@@ -305,7 +305,7 @@ namespace GroupChat
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void FireMember(string strGroupName, string strMemberName)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.Fire, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.RecruitOrFireContract(strGroupName, strMemberName)));
 			// The member is removed locally right after the request, and only if the group's list
 			// is cached.
@@ -319,14 +319,14 @@ namespace GroupChat
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void QuitGroup(string strGroupName)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.QuitGroup, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void DestroyGroup(string strGroupName)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.DestroyGroup, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 		}
 
@@ -351,7 +351,7 @@ namespace GroupChat
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public List<string> FetchGroupMembers(string strGroupName)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			byte[] data = connection.k1h0Ikrxnnp().MtX0cARQ5yk(strReceiver, groupInfoTypes.GetGroupMembers, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 			List<string> list = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<List<string>>(data, 0);
 			return list;
@@ -360,7 +360,7 @@ namespace GroupChat
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void Broadcast(string strGroupName, int informationType, byte[] data, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy actionTypeOnChannelIsBusy)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastContract contract = new SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastContract(currentUserID, strGroupName, informationType, data, actionTypeOnChannelIsBusy, false);
 			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.BroadcastByServer, CompactSerialization.CompactObjectSerializer.Instance().Serialize(contract));
 		}
@@ -387,7 +387,7 @@ namespace GroupChat
 				return;
 			}
 
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			// The counter is shared by every call on this instance, so Interlocked gives each
 			// split broadcast its own ID even when several blobs are sent at once from different
 			// threads. Receivers can use the ID to keep fragments of different blobs apart.
@@ -431,7 +431,7 @@ namespace GroupChat
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void BroadcastAudio(string strGroupName, byte[] audioData)
 		{
-			string strReceiver = vG3m4w5Jypqmn1a78pL.GroupNameEncoder.W11Of2iMHNp(strGroupName);
+			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastAudioContract contract = new SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastAudioContract(currentUserID, strGroupName, audioData);
 			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.BroadcastAudioByServer, CompactSerialization.CompactObjectSerializer.Instance().Serialize(contract), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 		}
