@@ -222,7 +222,7 @@ namespace GroupChat
 				if (!groupMembers.Contains(strGroupName))
 				{
 					string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
-					byte[] data = connection.k1h0Ikrxnnp().MtX0cARQ5yk(strReceiver, groupInfoTypes.GetGroupMembers, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
+					byte[] data = connection.GetMessageSender().Query(strReceiver, groupInfoTypes.GetGroupMembers, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 					List<string> list = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<List<string>>(data, 0);
 					// A null list is not cached, so the next call asks the server again.
 					if (list == null)
@@ -277,14 +277,14 @@ namespace GroupChat
 		public void JoinGroup(string strGroupName)
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
-			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.Join, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
+			connection.GetMessageSender().Send(strReceiver, groupInfoTypes.Join, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public bool RecruitMember(string strGroupName, string strMemberName)
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
-			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.Recruit, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.RecruitOrFireContract(strGroupName, strMemberName)), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
+			connection.GetMessageSender().Send(strReceiver, groupInfoTypes.Recruit, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.RecruitOrFireContract(strGroupName, strMemberName)), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 			// The local cache is updated right after the send, without waiting for the server, and
 			// only if the group is already cached.
 			ESBasic.Collections.SortedArray<string> sortedArray = groupMembers.Get(strGroupName);
@@ -306,7 +306,7 @@ namespace GroupChat
 		public void FireMember(string strGroupName, string strMemberName)
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
-			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.Fire, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.RecruitOrFireContract(strGroupName, strMemberName)));
+			connection.GetMessageSender().Send(strReceiver, groupInfoTypes.Fire, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.RecruitOrFireContract(strGroupName, strMemberName)));
 			// The member is removed locally right after the request, and only if the group's list
 			// is cached.
 			ESBasic.Collections.SortedArray<string> sortedArray = groupMembers.Get(strGroupName);
@@ -320,14 +320,14 @@ namespace GroupChat
 		public void QuitGroup(string strGroupName)
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
-			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.QuitGroup, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
+			connection.GetMessageSender().Send(strReceiver, groupInfoTypes.QuitGroup, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void DestroyGroup(string strGroupName)
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
-			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.DestroyGroup, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
+			connection.GetMessageSender().Send(strReceiver, groupInfoTypes.DestroyGroup, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 		}
 
 		/// <summary>
@@ -352,7 +352,7 @@ namespace GroupChat
 		public List<string> FetchGroupMembers(string strGroupName)
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
-			byte[] data = connection.k1h0Ikrxnnp().MtX0cARQ5yk(strReceiver, groupInfoTypes.GetGroupMembers, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
+			byte[] data = connection.GetMessageSender().Query(strReceiver, groupInfoTypes.GetGroupMembers, CompactSerialization.CompactObjectSerializer.Instance().Serialize(new SOLTADEX.Communication.Plus.Raid.DynamicGroup.GroupContract(strGroupName)));
 			List<string> list = CompactSerialization.CompactObjectSerializer.Instance().Deserialize<List<string>>(data, 0);
 			return list;
 		}
@@ -362,7 +362,7 @@ namespace GroupChat
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastContract contract = new SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastContract(currentUserID, strGroupName, informationType, data, actionTypeOnChannelIsBusy, false);
-			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.BroadcastByServer, CompactSerialization.CompactObjectSerializer.Instance().Serialize(contract));
+			connection.GetMessageSender().Send(strReceiver, groupInfoTypes.BroadcastByServer, CompactSerialization.CompactObjectSerializer.Instance().Serialize(contract));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -418,7 +418,7 @@ namespace GroupChat
 				// receiver gets exactly one closing flag per blob ID.
 				SOLTADEX.Communication.Plus.Raid.DynamicGroup.BlobFragmentContract contract = new SOLTADEX.Communication.Plus.Raid.DynamicGroup.BlobFragmentContract(currentUserID, blobID, informationType, index, fragment, index == fragmentCount - 1, strGroupName);
 				byte[] body = CompactSerialization.CompactObjectSerializer.Instance().Serialize(contract);
-				connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.BroadcastBlobByServer, body, true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
+				connection.GetMessageSender().Send(strReceiver, groupInfoTypes.BroadcastBlobByServer, body, true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 				// There is no pause after the final fragment, because nothing follows it. A value
 				// of zero or less never sleeps.
 				if (waitMsWhenSendEachFragment > 0 && index < fragmentCount - 1)
@@ -433,7 +433,7 @@ namespace GroupChat
 		{
 			string strReceiver = GroupNaming.GroupNameEncoder.Encode(strGroupName);
 			SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastAudioContract contract = new SOLTADEX.Communication.Plus.Raid.DynamicGroup.BroadcastAudioContract(currentUserID, strGroupName, audioData);
-			connection.k1h0Ikrxnnp().Send(strReceiver, groupInfoTypes.BroadcastAudioByServer, CompactSerialization.CompactObjectSerializer.Instance().Serialize(contract), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
+			connection.GetMessageSender().Send(strReceiver, groupInfoTypes.BroadcastAudioByServer, CompactSerialization.CompactObjectSerializer.Instance().Serialize(contract), true, SOLTADEX.Communication.Basic.ActionTypeOnChannelIsBusy.Continue);
 		}
 	}
 }

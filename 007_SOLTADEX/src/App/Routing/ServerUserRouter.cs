@@ -81,7 +81,7 @@ namespace App.Routing
                 UserData destClient = this.userManager.Get(msgC.DestUserID);
                 if (destClient != null)
                 {
-                    this.serviceHub.PJYPzAt6AmK().Send(destClient.AppServerID.ToString(), 0, bInformation, true, msgC.Action);
+                    this.serviceHub.GetServerSender().Send(destClient.AppServerID.ToString(), 0, bInformation, true, msgC.Action);
                 }
 
                 if (User2UserDataTranfered != null)
@@ -108,7 +108,7 @@ namespace App.Routing
                             continue;
                         }
                         contentProvidedServerIDList.Add(onClient.AppServerID);
-                        this.serviceHub.PJYPzAt6AmK().Send(onClient.AppServerID.ToString(), 1, bInformation, true, msgC2.Action);
+                        this.serviceHub.GetServerSender().Send(onClient.AppServerID.ToString(), 1, bInformation, true, msgC2.Action);
                     }
 
                     if (User2UserDataTranfered != null)
@@ -129,7 +129,7 @@ namespace App.Routing
                 UserData destClient = this.userManager.Get(msgCF.DestUserID);
                 if (destClient != null)
                 {
-                    this.serviceHub.PJYPzAt6AmK().Send(destClient.AppServerID.ToString(), 2, bInformation, true, ActionTypeOnChannelIsBusy.Continue);
+                    this.serviceHub.GetServerSender().Send(destClient.AppServerID.ToString(), 2, bInformation, true, ActionTypeOnChannelIsBusy.Continue);
                 }
 
                 if (User2UserDataTranfered != null)
@@ -146,7 +146,7 @@ namespace App.Routing
                 }
                 MessageHeader header = this.serviceHub.kXH4cc2uHl().kuA0Ps30vau(bInformation, 0);
                 string serverID = this.tokenAssigner.GetServerIDByToken(userServerTcpIpOnlyText, header.DestUserID);
-                this.serviceHub.PJYPzAt6AmK().Send(serverID, 3, bInformation, true, ActionTypeOnChannelIsBusy.Continue);
+                this.serviceHub.GetServerSender().Send(serverID, 3, bInformation, true, ActionTypeOnChannelIsBusy.Continue);
                 if (User2UserDataTranfered != null)
                 {
                     User2UserDataTranfered(userServerTcpIpOnlyText, serverID, bInformation.Length);
@@ -163,9 +163,9 @@ namespace App.Routing
             {//remove a server token and notify the other servers
                 string token = System.Text.Encoding.UTF8.GetString(bInformation);
                 this.tokenAssigner.RemoveToken(token);
-                foreach (string serverToken in this.serviceHub.QZWPzx24cw2().GetOnlineUserList())
+                foreach (string serverToken in this.serviceHub.GetServerManager().GetOnlineUserList())
                 {
-                    this.serviceHub.PJYPzAt6AmK().Send(serverToken, messageType, bInformation);
+                    this.serviceHub.GetServerSender().Send(serverToken, messageType, bInformation);
                 }
                 return;
             }
@@ -276,11 +276,11 @@ namespace App.Routing
                 byte[] ret;
 
                 List<string> value = new List<string>();
-                foreach (string token in this.serviceHub.QZWPzx24cw2().GetOnlineUserList())
+                foreach (string token in this.serviceHub.GetServerManager().GetOnlineUserList())
                 {
                     if (token != userServerTcpIpOnlyText)//current request server.
                     {
-                        ret = this.serviceHub.PJYPzAt6AmK().vrn0cESkyB6(token, 126, bInformation);
+                        ret = this.serviceHub.GetServerSender().Query(token, 126, bInformation);
                         value.AddRange(CompactObjectSerializer.Instance().Deserialize<List<string>>(ret, 0));
                     }
                 }
@@ -312,7 +312,7 @@ namespace App.Routing
                 ApplicationServerInfo oldServer = this.serverRegistry.GetServer(oldUser.AppServerID);
                 if (oldServer != null && user.AppServerID != oldUser.AppServerID)
                 {
-                    this.serviceHub.PJYPzAt6AmK().Send(oldServer.ServerID, 125, data, true, ActionTypeOnChannelIsBusy.Continue);
+                    this.serviceHub.GetServerSender().Send(oldServer.ServerID, 125, data, true, ActionTypeOnChannelIsBusy.Continue);
                 }
             }
             else
@@ -324,9 +324,9 @@ namespace App.Routing
                 }
             }
 
-            foreach (string serverToken in this.serviceHub.QZWPzx24cw2().GetOnlineUserList())
+            foreach (string serverToken in this.serviceHub.GetServerManager().GetOnlineUserList())
             {
-                this.serviceHub.PJYPzAt6AmK().Send(serverToken, 127, data, true, ActionTypeOnChannelIsBusy.Continue);
+                this.serviceHub.GetServerSender().Send(serverToken, 127, data, true, ActionTypeOnChannelIsBusy.Continue);
             }
         }
 
@@ -334,7 +334,7 @@ namespace App.Routing
         {
             UserTagContract contract = new UserTagContract() { UserID = user.UserID, Tag = user.Tag };
             byte[] data = CompactObjectSerializer.Instance().Serialize<UserTagContract>(contract);
-            this.serviceHub.PJYPzAt6AmK().Send(user.AppServerID, 124, data, true, ActionTypeOnChannelIsBusy.Continue);
+            this.serviceHub.GetServerSender().Send(user.AppServerID, 124, data, true, ActionTypeOnChannelIsBusy.Continue);
         }
 
         public void AddUsers(List<UserData> users)
@@ -381,7 +381,7 @@ namespace App.Routing
             byte[] data = CompactObjectSerializer.Instance().Serialize<UserServerContract>(contract);
             foreach (ApplicationServerInfo serverInfo in this.serverRegistry.GetAllServers())
             {
-                this.serviceHub.PJYPzAt6AmK().Send(serverInfo.ServerID, 128, data, true, ActionTypeOnChannelIsBusy.Continue);
+                this.serviceHub.GetServerSender().Send(serverInfo.ServerID, 128, data, true, ActionTypeOnChannelIsBusy.Continue);
             }
         }
 
@@ -444,18 +444,18 @@ namespace App.Routing
         {
             Information2ServerContract contract = new Information2ServerContract() { InformationType = informationType, Info = info };
             byte[] data = CompactObjectSerializer.Instance().Serialize<Information2ServerContract>(contract);
-            foreach (string serverToken in this.serviceHub.QZWPzx24cw2().GetOnlineUserList())
+            foreach (string serverToken in this.serviceHub.GetServerManager().GetOnlineUserList())
             {
-                this.serviceHub.PJYPzAt6AmK().Send(serverToken, 120, data, true, ActionTypeOnChannelIsBusy.Continue);
+                this.serviceHub.GetServerSender().Send(serverToken, 120, data, true, ActionTypeOnChannelIsBusy.Continue);
             }
         }
 
         public void BroadcastMessage(string message)
         {
             byte[] data = System.Text.Encoding.UTF8.GetBytes(message);
-            foreach (string serverToken in this.serviceHub.QZWPzx24cw2().GetOnlineUserList())
+            foreach (string serverToken in this.serviceHub.GetServerManager().GetOnlineUserList())
             {
-                this.serviceHub.PJYPzAt6AmK().Send(serverToken, 121, data, true, ActionTypeOnChannelIsBusy.Continue);
+                this.serviceHub.GetServerSender().Send(serverToken, 121, data, true, ActionTypeOnChannelIsBusy.Continue);
             }
         }
 
@@ -463,14 +463,14 @@ namespace App.Routing
         {
             Information2ServerContract contract = new Information2ServerContract() { InformationType = informationType, Info = info };
             byte[] data = CompactObjectSerializer.Instance().Serialize<Information2ServerContract>(contract);
-            return this.serviceHub.PJYPzAt6AmK().vrn0cESkyB6(serverID, 122, data);
+            return this.serviceHub.GetServerSender().Query(serverID, 122, data);
         }
 
         public bool SendInformationToServer(string serverID, int informationType, byte[] info)
         {
             Information2ServerContract contract = new Information2ServerContract() { InformationType = informationType, Info = info };
             byte[] data = CompactObjectSerializer.Instance().Serialize<Information2ServerContract>(contract);
-            this.serviceHub.PJYPzAt6AmK().Send(serverID, 123, data, true, ActionTypeOnChannelIsBusy.Continue);
+            this.serviceHub.GetServerSender().Send(serverID, 123, data, true, ActionTypeOnChannelIsBusy.Continue);
             return true;
         }
 
