@@ -156,7 +156,7 @@ namespace App.Routing
             if (messageType == 12)
             {//ServerCount Refresh
                 PerformanceContract p = CompactObjectSerializer.Instance().Deserialize<PerformanceContract>(bInformation, 0);
-                this.serverRegistry.XG1tqosill(userServerTcpIpOnlyText, p.OnlineCount);
+                this.serverRegistry.SetOnlineUserCount(userServerTcpIpOnlyText, p.OnlineCount);
                 return;
             }
             if (messageType == 13)
@@ -305,7 +305,7 @@ namespace App.Routing
 
             UserData oldUser = this.userManager.Get(user.UserID);
             this.userManager.Add(user.UserID, user);
-            user.YmrOjnxq6Zw(new ESBasic.CbGeneric<UserData>(this.NotifyUserTagChanged));
+            user.AddTagChanged(new ESBasic.CbGeneric<UserData>(this.NotifyUserTagChanged));
 
             if (oldUser != null)
             {
@@ -343,7 +343,7 @@ namespace App.Routing
             {
                 bool existed = this.userManager.Contains(user.UserID);
                 this.userManager.Add(user.UserID, user);
-                user.YmrOjnxq6Zw(new ESBasic.CbGeneric<UserData>(this.NotifyUserTagChanged));
+                user.AddTagChanged(new ESBasic.CbGeneric<UserData>(this.NotifyUserTagChanged));
                 ApplicationServerInfo server = this.serverRegistry.GetServer(user.AppServerID);
                 if (server != null && !existed)
                 {
@@ -359,7 +359,7 @@ namespace App.Routing
             {
                 return;
             }
-            user.zfJOjcxtaf4(tag);
+            user.SetTag(tag);
         }
 
         public void RemoveUser(string userID)
