@@ -80,13 +80,13 @@ namespace App.FileTransfer
                     beginSendFileContract.LastUpdateTime, message.Header.DestUserID, message.Header.UserID, beginSendFileContract.TotalSize, false, beginSendFileContract.Comment);
                 // The request kind is obtained before the task is handed to the sender, so it
                 // reflects the state before this offer is registered.
-                FileRequestKind requestKind = FileSender.qJX00goa6qm(taskInfo);
-                FileSender.fYu00YbXV9A(taskInfo);
+                FileRequestKind requestKind = FileSender.PrepareReceiving(taskInfo);
+                FileSender.AddPendingProject(taskInfo);
 
 
                 // Only the bare file name from OriginPath is passed on, never the sender's full
                 // path.
-                this.fileReceiver.kOZOBNNNiLQ(beginSendFileContract.ProjectID, message.Header.UserID, ESBasic.Helpers.FileHelper.GetFileNameNoPath(beginSendFileContract.OriginPath),
+                this.fileReceiver.RaiseFileRequestAsync(beginSendFileContract.ProjectID, message.Header.UserID, ESBasic.Helpers.FileHelper.GetFileNameNoPath(beginSendFileContract.OriginPath),
                     beginSendFileContract.TotalSize, requestKind, beginSendFileContract.Comment);
                 return null;
             }
@@ -94,29 +94,29 @@ namespace App.FileTransfer
             if (message.Header.MessageType == MessageTypes.RejectOrAcceptFile)
             {
                 RejectOrAcceptFileContract rejectOrAcceptFileContract = Serializer.ParseBody<RejectOrAcceptFileContract>(message);
-                FileTaskInfo taskInfo = this.ProjectManager.Gdj00ZoPbp3(rejectOrAcceptFileContract.ProjectID);
+                FileTaskInfo taskInfo = this.ProjectManager.GetProject(rejectOrAcceptFileContract.ProjectID);
                 // A reply for a project that is not known locally is dropped silently.
                 if (taskInfo != null)
                 {
                     // The reject cause is stored before the receiver is notified, so handlers
                     // already see it even when the offer was accepted.
-                    taskInfo.pQTz4jrSid(rejectOrAcceptFileContract.RejectCause);
-                    this.fileReceiver.QI6OB8R9yme(taskInfo, rejectOrAcceptFileContract.Agree);
+                    taskInfo.SetRejectCause(rejectOrAcceptFileContract.RejectCause);
+                    this.fileReceiver.RaiseFileResponseAsync(taskInfo, rejectOrAcceptFileContract.Agree);
                     if (!rejectOrAcceptFileContract.Agree)//拒绝接收
                     {
                         // A rejection ends the project with RejectAccepting; the contract's cause
                         // is not forwarded here.
-                        this.ProjectManager.XNV0t5U66Ym(rejectOrAcceptFileContract.ProjectID, FileTransDisrupttedType.RejectAccepting, null);
+                        this.ProjectManager.CancelSending(rejectOrAcceptFileContract.ProjectID, FileTransDisrupttedType.RejectAccepting, null);
                     }
                     else//同意接受
                     {
                         // The start time and the flag are set before resuming, so the transfer is
-                        // marked as started when pR80tI9YxQh runs.
-                        taskInfo.aSCOKVf3RFU(System.DateTime.Now);
-                        taskInfo.DkMOK9uGtvS(true);
+                        // marked as started when StartSending runs.
+                        taskInfo.SetStartTime(System.DateTime.Now);
+                        taskInfo.SetAccepted(true);
                         // The received counts and the interrupted file path let the transfer
                         // resume rather than restart.
-                        this.ProjectManager.pR80tI9YxQh(rejectOrAcceptFileContract.ProjectID, rejectOrAcceptFileContract.ReceivedCount,
+                        this.ProjectManager.StartSending(rejectOrAcceptFileContract.ProjectID, rejectOrAcceptFileContract.ReceivedCount,
                                                             rejectOrAcceptFileContract.DisrupttedFileRelativePath,
                                                             rejectOrAcceptFileContract.DisrupttedFileReceivedCount);
                     }
@@ -129,7 +129,7 @@ namespace App.FileTransfer
                 FilePackage package = Serializer.ParseBody<FilePackage>(message);
                 // Packages are routed using the header's UserID rather than any ID stored inside
                 // the package.
-                this.FileSender.KfZ00vyOeqQ(message.Header.UserID, package);
+                this.FileSender.HandleFilePackage(message.Header.UserID, package);
                 return null;
             }
 
@@ -139,7 +139,7 @@ namespace App.FileTransfer
                 // Any cancel from the other side maps to either DestInnerError or DestCancel,
                 // never to ActiveCancel.
                 FileTransDisrupttedType disrupttedType = (fileContract.InnerError) ? FileTransDisrupttedType.DestInnerError : FileTransDisrupttedType.DestCancel;
-                this.FileSender.LUl006b9hnt(fileContract.ProjectID, disrupttedType, fileContract.Cause);
+                this.FileSender.CancelReceiving(fileContract.ProjectID, disrupttedType, fileContract.Cause);
                 return null;
             }
 
@@ -149,14 +149,14 @@ namespace App.FileTransfer
                 FileTransDisrupttedType disrupttedType = (fileContract.InnerError)? FileTransDisrupttedType.DestInnerError: FileTransDisrupttedType.DestCancel;
                 // A cancel of receiving is routed to the project manager, while a cancel of
                 // sending goes to the file sender.
-                this.ProjectManager.XNV0t5U66Ym(fileContract.ProjectID, disrupttedType, fileContract.Cause);
+                this.ProjectManager.CancelSending(fileContract.ProjectID, disrupttedType, fileContract.Cause);
                 return null;
             }
 
             if ((message.Header.MessageType == MessageTypes.SingleFileRevFinishedNotify))
             {
                 SingleFileNotifyContract fileNotifyContract = Serializer.ParseBody<SingleFileNotifyContract>(message);
-                this.ProjectManager.EWt0tmwwxBZ(fileNotifyContract.ProjectID);
+                this.ProjectManager.OnSingleFileReceived(fileNotifyContract.ProjectID);
                 return null;
             }
 
