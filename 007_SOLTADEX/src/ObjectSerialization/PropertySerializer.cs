@@ -79,10 +79,10 @@ namespace ObjectSerialization
             // The body goes to its own stream first so its byte length is known before the prefix
             // is written.
             MemoryStream body = new MemoryStream();
-            for (int i = 0; i < info.BtOTIlTVw().Length; i++)
+            for (int i = 0; i < info.GetProperties().Length; i++)
             {
-                object propertyValue = info.T4MoQh3CS().GetValue(value, info.BtOTIlTVw()[i].Name);
-                y06sMBJqV(body, info.BtOTIlTVw()[i].PropertyType, propertyValue);
+                object propertyValue = info.GetPropertyQuicker().GetValue(value, info.GetProperties()[i].Name);
+                WriteValue(body, info.GetProperties()[i].PropertyType, propertyValue);
             }
 
             byte[] data = body.ToArray();
@@ -104,10 +104,10 @@ namespace ObjectSerialization
             {
                 instance = Activator.CreateInstance(type);
                 J7w6PRpunMFty7ZeK2.TypeInfo info = GetTypeInfo(type);
-                for (int i = 0; i < info.BtOTIlTVw().Length; i++)
+                for (int i = 0; i < info.GetProperties().Length; i++)
                 {
-                    object propertyValue = T0NX4uS1I(info.BtOTIlTVw()[i].PropertyType, buffer, ref offset);
-                    SetPropertyValue(type, info.T4MoQh3CS(), instance, info.BtOTIlTVw()[i].Name, propertyValue);
+                    object propertyValue = ReadValue(info.GetProperties()[i].PropertyType, buffer, ref offset);
+                    SetPropertyValue(type, info.GetPropertyQuicker(), instance, info.GetProperties()[i].Name, propertyValue);
                 }
             }
             return instance;
@@ -178,11 +178,11 @@ namespace ObjectSerialization
             offset = offset + 4;
 
             J7w6PRpunMFty7ZeK2.TypeInfo info = GetTypeInfo(type);
-            for (int i = 0; i < info.BtOTIlTVw().Length; i++)
+            for (int i = 0; i < info.GetProperties().Length; i++)
             {
                 // Nested properties recurse in the same sorted order used when writing, so offsets
                 // match the binary layout.
-                AppendTypeSchema(info.BtOTIlTVw()[i].Name, info.BtOTIlTVw()[i].PropertyType, ref offset, trace, schema);
+                AppendTypeSchema(info.GetProperties()[i].Name, info.GetProperties()[i].PropertyType, ref offset, trace, schema);
             }
         }
 
