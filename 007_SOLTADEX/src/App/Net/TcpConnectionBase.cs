@@ -91,7 +91,7 @@ namespace App.Net
         /// <summary>
         /// With true, only clients on this machine can connect: the listener takes the loopback address.
         /// </summary>
-        public void XFGOU2ypwHh(bool value) { this.localOnly = value; }
+        public void SetLocalOnly(bool value) { this.localOnly = value; }
 
         public void SetMaxMessageSize(int size) { this.maxMessageSize = size; }
 

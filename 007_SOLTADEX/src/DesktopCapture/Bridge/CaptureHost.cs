@@ -97,7 +97,7 @@ namespace DesktopCapture.Bridge
         {            
             AccessGate.IsRestricted = true;
             this.sessionHandler = new TcpSessionHandler(port, new DefaultTextContractHelper(new string[] { ResourceStringLoader.LoadResourceString(27304) }));
-            this.sessionHandler.XFGOU2ypwHh(true);
+            this.sessionHandler.SetLocalOnly(true);
             this.sessionHandler.ClientCountChanged += new CbGeneric<int>(this.OnClientCountChanged);
             this.sessionHandler.ClientConnected += new CbGeneric<IPEndPoint>(this.OnClientConnected);
             this.sessionHandler.ClientDisconnected += new CbGeneric<IPEndPoint>(this.OnClientDisconnected);
