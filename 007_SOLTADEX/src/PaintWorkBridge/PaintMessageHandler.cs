@@ -38,7 +38,7 @@ namespace PaintWorkBridge
             // deserialization, so foreign payloads never reach the serializer.
             if (!broadcastTypes.Contains(broadcastType)) return;
 
-            SOLTADEX.Paint.IWork work = workLookup.UhWPzJJhatm(groupId);
+            SOLTADEX.Paint.IWork work = workLookup.GetWork(groupId);
             // A broadcast for a group with no local board is dropped silently; nothing is queued
             // for a board created later.
             if (work == null) return;
@@ -208,7 +208,7 @@ namespace PaintWorkBridge
             var contract = serializer.Deserialize<SOLTADEX.Paint.RequestWorkContract>(info, 0);
             // The board is looked up by the group named in the request; if no board matches, the
             // response is still built from whatever the lookup returns and sent back to the asker.
-            SOLTADEX.Paint.Work work = workLookup.UhWPzJJhatm(contract.GroupID);
+            SOLTADEX.Paint.Work work = workLookup.GetWork(contract.GroupID);
             response.responseBytes = serializer.Serialize<SOLTADEX.Paint.ResponseWorkContract>(new SOLTADEX.Paint.ResponseWorkContract(contract.GroupID, work));
             // Replies of 2048 bytes or fewer go out at once on the calling thread; anything larger
             // is handed to a thread-pool task so this handler returns without waiting on the send.

@@ -47,7 +47,7 @@ namespace App.Messaging
             endpointResolver.AllP2PChannelClosed += new CbGeneric(this.OnAllP2PChannelClosed);
 
             //Initialize Dic
-            Dictionary<string, ChannelEventArgs> pChannelList = endpointResolver.Xch0tQSb2Rm();
+            Dictionary<string, ChannelEventArgs> pChannelList = endpointResolver.GetP2PChannelList();
             foreach (ChannelEventArgs pChannel in pChannelList.Values)
             {
                 string userID = pChannel.DestUserID;
