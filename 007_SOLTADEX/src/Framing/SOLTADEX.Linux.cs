@@ -86,7 +86,7 @@ namespace Framing
                     // written, so those bytes are never parsed as a frame.
                     this.position = 0;
                     byte[] bytes = TextCodec.wdEO62J73uC().hpC0PGmCcI3(handshake.QyeON7tcf3L());
-                    this.WqS0J8bHnFO().Write(bytes, 0, bytes.Length);
+                    this.GetStream().Write(bytes, 0, bytes.Length);
                     return null;
                 }
             }
@@ -143,22 +143,22 @@ namespace Framing
                     }
                 }
                 this.fragments.Clear();
-                Info2.MessageHeaderFormat messageHeader = Info2.MessageHeaderFormat.byHGgh1PCQ(payload, 0);
+                Info2.MessageHeaderFormat messageHeader = Info2.MessageHeaderFormat.Parse(payload, 0);
                 // A client type already set to WxSocket is kept. Any other value is replaced based
                 // on the stream: an SslStream gives WxSocket and any other stream gives PCSocket.
-                if (messageHeader.hG10PLMh6bt() != ClientType.WxSocket)
+                if (messageHeader.GetClientType() != ClientType.WxSocket)
                 {
-                    messageHeader.W8n0PJ9LNHk((this.WqS0J8bHnFO() is SslStream) ? ClientType.WxSocket : ClientType.PCSocket);
+                    messageHeader.SetClientType((this.GetStream() is SslStream) ? ClientType.WxSocket : ClientType.PCSocket);
                 }
-                return new MessagePacket(messageHeader, payload, messageHeader.Hwl0PH7YR0G(), this.Rt40JhAxCQO());
+                return new MessagePacket(messageHeader, payload, messageHeader.GetBodyOffset(), this.Rt40JhAxCQO());
             }
             if (this.position < this.headerSize)
             {
                 return null;
             }
-            Info2.MessageHeaderFormat header = Info2.MessageHeaderFormat.byHGgh1PCQ(this.buffer, 0);
-            int bodyOffset = header.Hwl0PH7YR0G();
-            int bodyLength = header.B2d0P2MUPE0();
+            Info2.MessageHeaderFormat header = Info2.MessageHeaderFormat.Parse(this.buffer, 0);
+            int bodyOffset = header.GetBodyOffset();
+            int bodyLength = header.GetBodyLength();
             // Negative values or an offset past the buffer come from a malformed header. No packet
             // is returned and nothing is consumed.
             if (bodyOffset < 0 || bodyLength < 0 || bodyOffset > this.buffer.Length)
