@@ -270,7 +270,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             {
                 continue;
             }
-            menuItem.Visibility = ControlExtensions.LUj70phxat(m_editorVisible && m_manageEnabled);
+            menuItem.Visibility = ControlExtensions.ToVisibility(m_editorVisible && m_manageEnabled);
             count++;
         }
         m_canvas.IsExpanded = m_editorVisible;
@@ -436,7 +436,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             // A copy is kept in the group store so this client can show the file without
             // downloading it again.
             File.Copy(name, localPath, true);
-            this.Visibility = ControlExtensions.LUj70phxat(true);
+            this.Visibility = ControlExtensions.ToVisibility(true);
             m_transferManager.StartUpload(new string[] { name });
         }
         catch (Exception exception)
@@ -792,7 +792,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     private void DoDownloadCourseware(string fileName)
     {
-        this.Visibility = ControlExtensions.LUj70phxat(true);
+        this.Visibility = ControlExtensions.ToVisibility(true);
         m_transferManager.Cancel();
         string savePath = string.Concat(m_launcherPath, m_groupID, ESBasic.Helpers.FileHelper.GetFilePathSeparatorChar().ToString());
         m_transferManager.StartDownload(savePath, new string[] { fileName });
@@ -996,11 +996,11 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     private void DoUpdateFileMenu(bool hasFile)
     {
-        m_closeMenuItem.Visibility = ControlExtensions.LUj70phxat(hasFile);
+        m_closeMenuItem.Visibility = ControlExtensions.ToVisibility(hasFile);
         // Item 4 of the canvas menu stays visible while a file is shown, or while the editor is
         // visible and managing is enabled.
         MenuItem menuItem = (MenuItem)((ItemsControl<MenuItem>)m_canvas.GetContextMenu()).Items[4];
-        menuItem.Visibility = ControlExtensions.LUj70phxat(hasFile || m_editorVisible && m_manageEnabled);
+        menuItem.Visibility = ControlExtensions.ToVisibility(hasFile || m_editorVisible && m_manageEnabled);
         m_canvas.IsExpanded = !hasFile && m_editorVisible;
     }
 
@@ -1194,7 +1194,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     private void DoSetVisible(bool visible)
     {
-        this.Visibility = ControlExtensions.LUj70phxat(visible);
+        this.Visibility = ControlExtensions.ToVisibility(visible);
     }
 
     /// <summary>
@@ -1208,9 +1208,9 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     private void DoResetIndicators()
     {
-        m_progressOverlay.Visibility = ControlExtensions.LUj70phxat(false);
-        m_transferView.Visibility = ControlExtensions.LUj70phxat(false);
-        m_finshedLabel.Visibility = ControlExtensions.LUj70phxat(false);
+        m_progressOverlay.Visibility = ControlExtensions.ToVisibility(false);
+        m_transferView.Visibility = ControlExtensions.ToVisibility(false);
+        m_finshedLabel.Visibility = ControlExtensions.ToVisibility(false);
         m_finshedLabel.Text = "";
     }
 
@@ -1340,7 +1340,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
     public void DisplayError(string message)
     {
         m_finshedLabel.Text = message;
-        m_finshedLabel.Visibility = ControlExtensions.LUj70phxat(true);
-        this.Visibility = ControlExtensions.LUj70phxat(true);
+        m_finshedLabel.Visibility = ControlExtensions.ToVisibility(true);
+        this.Visibility = ControlExtensions.ToVisibility(true);
     }
 }

@@ -22,14 +22,6 @@ namespace Extensions
             return value ? CPF.Visibility.Visible : CPF.Visibility.Collapsed;
         }
 
-        /// <summary>
-        /// ToVisibility under the name that the page and courseware panels call.
-        /// </summary>
-        public static CPF.Visibility LUj70phxat(bool value)
-        {
-            return ToVisibility(value);
-        }
-
         public static void SaveToFile(this Image img, string fileName)
         {
             // CreateNew throws if the file already exists, so existing files are never

@@ -210,8 +210,8 @@ namespace PageViewer
                 // The mode label and the button panel are shown alternately: exactly one of them
                 // is visible.
                 this.pageInfoVisible = value;
-                this.lblModel.Visibility = ControlExtensions.LUj70phxat(value);
-                this.stackletControlPanel.Visibility = ControlExtensions.LUj70phxat(!value);
+                this.lblModel.Visibility = ControlExtensions.ToVisibility(value);
+                this.stackletControlPanel.Visibility = ControlExtensions.ToVisibility(!value);
             }
         }
 

@@ -64,7 +64,7 @@ namespace App.Canvas {
 
         public bool IsCompact {
             set {
-                contentGrid.Visibility = ControlExtensions.LUj70phxat(value);
+                contentGrid.Visibility = ControlExtensions.ToVisibility(value);
                 // Read from ActualSize so the new size is based on the laid-out size, not on the
                 // requested Width and Height.
                 int width = (int)ActualSize.Width;
@@ -81,8 +81,8 @@ namespace App.Canvas {
             get { return isExpanded; }
             set {
                 isExpanded = value;
-                headerPanel.Visibility = ControlExtensions.LUj70phxat(value);
-                Label19.Visibility = ControlExtensions.LUj70phxat(value);
+                headerPanel.Visibility = ControlExtensions.ToVisibility(value);
+                Label19.Visibility = ControlExtensions.ToVisibility(value);
             }
         }
 
