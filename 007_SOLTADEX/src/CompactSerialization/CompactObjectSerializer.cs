@@ -84,10 +84,10 @@ namespace CompactSerialization
             }
             TypeQuicker typeQuicker = GetTypeQuicker(type);
             MemoryStream bodyStream = new MemoryStream();
-            for (int i = 0; i < typeQuicker.prex3wATI().Length; i++)
+            for (int i = 0; i < typeQuicker.GetProperties().Length; i++)
             {
-                object value = typeQuicker.CaYEwjDw2().GetValue(obj, typeQuicker.prex3wATI()[i].Name);
-                WriteValue(bodyStream, typeQuicker.prex3wATI()[i].PropertyType, value);
+                object value = typeQuicker.GetPropertyQuicker().GetValue(obj, typeQuicker.GetProperties()[i].Name);
+                WriteValue(bodyStream, typeQuicker.GetProperties()[i].PropertyType, value);
             }
             byte[] body = bodyStream.ToArray();
             // The body is built first so its length is known: the result is a 4-byte length
@@ -112,10 +112,10 @@ namespace CompactSerialization
                 TypeQuicker typeQuicker = GetTypeQuicker(type);
                 // Properties are read in the same sorted order WriteCustom wrote them; the body
                 // length read above is not used to bound this loop.
-                for (int i = 0; i < typeQuicker.prex3wATI().Length; i++)
+                for (int i = 0; i < typeQuicker.GetProperties().Length; i++)
                 {
-                    object value = ReadValue(typeQuicker.prex3wATI()[i].PropertyType, buffer, ref offset);
-                    SetPropertyValue(type, typeQuicker.CaYEwjDw2(), obj, typeQuicker.prex3wATI()[i].Name, value);
+                    object value = ReadValue(typeQuicker.GetProperties()[i].PropertyType, buffer, ref offset);
+                    SetPropertyValue(type, typeQuicker.GetPropertyQuicker(), obj, typeQuicker.GetProperties()[i].Name, value);
                 }
             }
             return obj;
@@ -220,9 +220,9 @@ namespace CompactSerialization
             // recursively in the same sorted order used for writing.
             length = length + 4;
             TypeQuicker typeQuicker = GetTypeQuicker(type);
-            for (int i = 0; i < typeQuicker.prex3wATI().Length; i++)
+            for (int i = 0; i < typeQuicker.GetProperties().Length; i++)
             {
-                AppendMemberCode(typeQuicker.prex3wATI()[i].Name, typeQuicker.prex3wATI()[i].PropertyType, ref length, tailBuilder, codeBuilder);
+                AppendMemberCode(typeQuicker.GetProperties()[i].Name, typeQuicker.GetProperties()[i].PropertyType, ref length, tailBuilder, codeBuilder);
             }
         }
     }

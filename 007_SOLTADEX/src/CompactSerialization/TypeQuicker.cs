@@ -4,23 +4,13 @@ using ESBasic.Emit.ForEntity;
 namespace CompactSerializerCore
 {
     /// <summary>
-    /// Infrastructure's TypeMetadata under the names that CompactObjectSerializer calls.
+    /// Infrastructure's TypeMetadata under the type name that CompactObjectSerializer uses.
     /// </summary>
     internal class TypeQuicker : Infrastructure.TypeMetadata
     {
         public TypeQuicker(IPropertyQuicker propertyQuicker, PropertyInfo[] properties)
             : base(propertyQuicker, properties)
         {
-        }
-
-        public IPropertyQuicker CaYEwjDw2()
-        {
-            return this.GetPropertyQuicker();
-        }
-
-        public PropertyInfo[] prex3wATI()
-        {
-            return this.GetProperties();
         }
     }
 
