@@ -16,10 +16,10 @@ namespace PaintWorkBridge
 
         private o2qILXfXtoKfi6QWnYX.PaintBroadcaster broadcaster;
 
-        private BUgqyEhpQTAXcmtP6ck.ResponseSender responseSender;
+        private Broadcasting.ResponseSender responseSender;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void Initialize(int informationType, SOLTADEX.Paint.WBBroadcastTypes broadcastTypes, YaqsMpCNr9L8dqKZg9O.WorkLookup workLookup, o2qILXfXtoKfi6QWnYX.PaintBroadcaster broadcaster, BUgqyEhpQTAXcmtP6ck.ResponseSender responseSender)
+        public void Initialize(int informationType, SOLTADEX.Paint.WBBroadcastTypes broadcastTypes, YaqsMpCNr9L8dqKZg9O.WorkLookup workLookup, o2qILXfXtoKfi6QWnYX.PaintBroadcaster broadcaster, Broadcasting.ResponseSender responseSender)
         {
             this.informationType = informationType;
             this.broadcastTypes = broadcastTypes;
@@ -215,7 +215,7 @@ namespace PaintWorkBridge
             // The same 2048 is passed to the sender in both paths.
             if (response.responseBytes.Length <= 2048)
             {
-                responseSender.AAf0cbG5xTh(response.context.senderId, informationType, response.responseBytes, 2048);
+                responseSender.Send(response.context.senderId, informationType, response.responseBytes, 2048);
             }
             else
             {
@@ -229,7 +229,7 @@ namespace PaintWorkBridge
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SendResponse(string receiverId, byte[] data)
         {
-            responseSender.AAf0cbG5xTh(receiverId, informationType, data, 2048);
+            responseSender.Send(receiverId, informationType, data, 2048);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

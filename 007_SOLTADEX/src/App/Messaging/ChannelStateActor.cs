@@ -193,13 +193,13 @@ namespace App.Messaging
                 if (couldTransmit)
                 {
                     ChannelBusyAction ctrlType = ChannelBusyAction.Free;
-                    messageSender.AAf0cbG5xTh(receiverUserID, netType, msg, startIndex, ctrlType);
+                    messageSender.Send(receiverUserID, netType, msg, startIndex, ctrlType);
                     break;
                 }
                 else
                 {
                     ChannelBusyAction ctrlType = ChannelBusyAction.Congested;
-                    messageSender.AAf0cbG5xTh(receiverUserID, netType, msg, startIndex, ctrlType);
+                    messageSender.Send(receiverUserID, netType, msg, startIndex, ctrlType);
                     break;
                 }
             } while (false);
