@@ -98,7 +98,7 @@ namespace Framing
                 while (true)
                 {
                     int consumed = 0;
-                    MessageDecoder frame = MessageDecoder.a5COkYpAIgY(this.buffer, this.position, out consumed);
+                    MessageDecoder frame = MessageDecoder.TryDecode(this.buffer, this.position, out consumed);
                     // A null frame means the buffered bytes do not yet hold a whole frame.
                     // Fragments already collected are kept for the next call.
                     if (frame == null)
