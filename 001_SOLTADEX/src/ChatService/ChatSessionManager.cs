@@ -32,7 +32,7 @@ namespace ChatService
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void AddAudioSubscriptionHandler(CbGeneric<string, string, List<string>, ChatType> handler)
+        public void AddUserJoinedHandler(CbGeneric<string, string, List<string>, ChatType> handler)
         {
             // Lock-free add: retries the CompareExchange until no other thread has swapped the
             // delegate in between, so concurrent adds are not lost. This method adds to
@@ -49,7 +49,7 @@ namespace ChatService
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void RemoveAudioSubscriptionHandler(CbGeneric<string, string, List<string>, ChatType> handler)
+        public void RemoveUserJoinedHandler(CbGeneric<string, string, List<string>, ChatType> handler)
         {
             // Same retry loop as the add, but removes from userJoinedHandler.
             CbGeneric<string, string, List<string>, ChatType> current = this.userJoinedHandler;
@@ -64,7 +64,7 @@ namespace ChatService
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void AddVideoSubscriptionHandler(CbGeneric<string, string, List<string>, ChatType> handler)
+        public void AddUserLeftHandler(CbGeneric<string, string, List<string>, ChatType> handler)
         {
             // Lock-free add to userLeftHandler, retried until the swap wins.
             CbGeneric<string, string, List<string>, ChatType> current = this.userLeftHandler;
@@ -79,7 +79,7 @@ namespace ChatService
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void RemoveVideoSubscriptionHandler(CbGeneric<string, string, List<string>, ChatType> handler)
+        public void RemoveUserLeftHandler(CbGeneric<string, string, List<string>, ChatType> handler)
         {
             // Lock-free removal from userLeftHandler, retried until the swap wins.
             CbGeneric<string, string, List<string>, ChatType> current = this.userLeftHandler;

@@ -121,8 +121,8 @@ namespace Classroom.Relay
             this.coursewareIndex = coursewareIndex;
 
             this.chatSessionManager.BindConnection(this.server);
-            this.chatSessionManager.AddVideoSubscriptionHandler(new ESBasic.CbGeneric<string, string, List<string>, SOLTADEX.Contracts.ChatType>(this.NotifyGroupUserLeaveBroadcast));
-            this.chatSessionManager.AddAudioSubscriptionHandler(new ESBasic.CbGeneric<string, string, List<string>, SOLTADEX.Contracts.ChatType>(this.OnUserJoinedChatGroup));
+            this.chatSessionManager.AddUserLeftHandler(new ESBasic.CbGeneric<string, string, List<string>, SOLTADEX.Contracts.ChatType>(this.NotifyGroupUserLeaveBroadcast));
+            this.chatSessionManager.AddUserJoinedHandler(new ESBasic.CbGeneric<string, string, List<string>, SOLTADEX.Contracts.ChatType>(this.OnUserJoinedChatGroup));
         }
 
         public List<string> FindChatGroupMembers(SOLTADEX.Contracts.ChatType chatType, string groupID)
