@@ -60,10 +60,7 @@ namespace SOLTADEX.Engine.Paint.Views
                 this.viewClicked -= value;
             }
         }
-        /// <summary>
-        /// This field is not marked NonSerialized, so CopyAndClearEventHandler detaches its
-        /// subscribers while the page is serialized.
-        /// </summary>
+        [NonSerialized]
         private CbView viewAddedByOther;
 
         /// <summary>当有本地View被其他玩家添加后，此事件触发
@@ -1034,18 +1031,9 @@ namespace SOLTADEX.Engine.Paint.Views
             using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
             {
                 // This is a deep copy through BinaryFormatter. NonSerialized fields come back null
-                // or default, including viewIDCreator, the pen, the reference view and the click
-                // event, so ViewIDCreator must be set again before views are added.
-                CbView addedHandlers = this.viewAddedByOther;
-                this.viewAddedByOther = null;
-                try
-                {
-                    formatter.Serialize(stream, this);
-                }
-                finally
-                {
-                    this.viewAddedByOther = addedHandlers;
-                }
+                // or default, including viewIDCreator, the pen, the reference view and the click and
+                // added-by-other events, so ViewIDCreator must be set again before views are added.
+                formatter.Serialize(stream, this);
                 stream.Position = 0;
 
                 Page obj = (Page)formatter.Deserialize(stream);
