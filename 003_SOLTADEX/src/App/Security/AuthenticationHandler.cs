@@ -3,14 +3,15 @@ using SOLTADEX.Communication.Basic.Server;
 namespace App.Security
 {
     /// <summary>
-    /// 仅仅用于测试，完成第一个VerifyUser的接口，
+    /// Verifies a logon with the application's default check of the user's ID and password
+    /// (SOLTADEX.Server.DefaultUserVerifier: a valid ID, and the authorized user once one is set).
     /// </summary>
     internal class AuthenticationHandler : IAuthenticator
     {
         public bool VerifyUser(string loginName, string loginPass, string serialNo, out string returnMsg)
         {
-            returnMsg = "本服务器校验模块暂时未实现validateLogin模块！";
-            return true;
+            returnMsg = null;
+            return new SOLTADEX.Server.DefaultUserVerifier().VerifyUser(loginName, loginPass);
         }
 
         public string GetSessionKey(SOLTADEX.Communication.Basic.AgileIPE ipe, int userName, string password)
