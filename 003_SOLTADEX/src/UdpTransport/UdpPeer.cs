@@ -88,7 +88,7 @@ namespace UdpTransport
 
 		public UdpPeer()
 		{
-			this.udpClientV4 = new UdpClient(AddressFamily.InterNetwork);
+			this.udpClientV4 = new UdpClient(0, AddressFamily.InterNetwork);
 			if (Socket.OSSupportsIPv6)
 			{
 				int localPort = ((IPEndPoint)this.udpClientV4.Client.LocalEndPoint).Port;
