@@ -440,11 +440,9 @@ namespace SOLTADEX.Engine.Paint.Views
             }
             this.viewList.Remove(view);
 
-            // Removal raises the same event as an add by another participant, so handlers cannot
-            // tell an add from a removal.
-            if (this.viewAddedByOther != null)
+            if (this.viewRemoved != null)
             {
-                this.viewAddedByOther(view);
+                this.viewRemoved(this._pageID, viewID);
             }
         }
 
