@@ -193,9 +193,7 @@ namespace SOLTADEX.Windows
         {
             get
             {
-                // This returns true whether or not BeginConnect or Disconnect was called, so it
-                // does not show the real link state.
-                return true;
+                return this.connector.Connected;
             }
         }
         /// <summary>
