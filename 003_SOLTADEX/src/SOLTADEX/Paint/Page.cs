@@ -1002,9 +1002,7 @@ namespace SOLTADEX.Paint
             }
             if (viewIDs != null && viewIDs.Count > 0)
             {
-                // The line width is sent with the TextFontSizeChanged action type, so receivers
-                // must interpret it under that type.
-                DoActionEventArgs para = new DoActionEventArgs(viewIDs, ActionType.TextFontSizeChanged, lineWidth);
+                DoActionEventArgs para = new DoActionEventArgs(viewIDs, ActionType.LineWidthChanged, lineWidth);
                 this.OnActionDone(para);
             }
         }
