@@ -38,6 +38,7 @@ namespace CoursewareWhiteBoardSync
         MessageBoxService workContainer;
 
         bool useAlternativeMessages = false;
+        string uploadingFileName = null;
         bool displayWhiteBoardWhenAutoChangingCourseware = false;
 
         CoursewareProcessState currentState;
@@ -110,6 +111,7 @@ namespace CoursewareWhiteBoardSync
                 return;
             }
 
+            this.uploadingFileName = null;
             // A failed upload leaves the shared list unchanged, so other clients are never told
             // about a file that is not on the server.
             if (!succeeded)
@@ -215,7 +217,8 @@ namespace CoursewareWhiteBoardSync
             try
             {
                 // The list changed. Every local file that is no longer listed is deleted together
-                // with its converted page folder, so clients stay in step with the shared list.
+                // with its converted page folder, so clients stay in step with the shared list. The
+                // copy of a file whose upload is still running is not listed yet and is kept.
                 if (index == 0)
                 {
                     string tag = newTag;
@@ -237,7 +240,7 @@ namespace CoursewareWhiteBoardSync
 
                     foreach (string each in existingFileNames)
                     {
-                        if (!collection.Contains(each))
+                        if (!collection.Contains(each) && each != this.uploadingFileName)
                         {
                             this.DeleteLocalFile(each);
                         }
@@ -453,6 +456,7 @@ namespace CoursewareWhiteBoardSync
                 }
 
                 string targetPath = this.GetCourseRootFolder() + ESBasic.Helpers.FileHelper.GetFileNameNoPath(localFileName);
+                this.uploadingFileName = ESBasic.Helpers.FileHelper.GetFileNameNoPath(localFileName);
                 // An existing local file with the same name is overwritten.
                 File.Copy(localFileName, targetPath, true);
 
