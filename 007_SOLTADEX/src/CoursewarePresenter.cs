@@ -44,6 +44,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
     SOLTADEX.Paint.Work m_work;
     string m_groupID;
     bool m_refreshed = false;
+    string m_uploadingFile;
 
     CanvasEditorPage m_canvas;
     MenuItem m_uploadMenuItem;
@@ -433,6 +434,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
                 }
             }
             string localPath = GetFileStorePath() + ESBasic.Helpers.FileHelper.GetFileNameNoPath(name);
+            m_uploadingFile = ESBasic.Helpers.FileHelper.GetFileNameNoPath(name);
             // A copy is kept in the group store so this client can show the file without
             // downloading it again.
             File.Copy(name, localPath, true);
@@ -653,7 +655,9 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
 
     private void OnSynchronizeCompleted(string fileName, bool downloaded, bool succeed)
     {
-        // A failed transfer does nothing here, and the status keeps its last value.
+        // Any transfer's end means no upload is running: the manager runs one at a time.
+        m_uploadingFile = null;
+        // A failed transfer does nothing more here, and the status keeps its last value.
         if (!succeed)
         {
             return;
@@ -807,7 +811,8 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
             {
                 RefreshCoursewareMenu();
                 // Tag 0 holds the shared list of uploaded files. Any local file not in that list
-                // is deleted, so the store follows the list.
+                // is deleted, so the store follows the list; the copy of a file whose upload is
+                // still running is not listed yet and is kept.
                 Coursewares coursewares = Coursewares.Deserialize(tag);
                 string dir = GetFileStorePath();
                 // No store folder means nothing is cached locally, so there is nothing to delete.
@@ -823,7 +828,7 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
                 }
                 foreach (string fileName in fileNames)
                 {
-                    if (!coursewares.Contains(fileName))
+                    if (!coursewares.Contains(fileName) && fileName != m_uploadingFile)
                     {
                         DeleteLocalFile(fileName);
                     }
