@@ -238,9 +238,13 @@ namespace CoursewareWhiteBoardSync
                         existingFileNames.Add(each.Name);
                     }
 
+                    // A courseware opened from a URL is stored under its bare file name and never
+                    // listed, so its file is kept as well.
+                    CurrentCoursewareFileInfo current = this.paintTool.GetTag(1) == null ? new CurrentCoursewareFileInfo() : new CurrentCoursewareFileInfo(this.paintTool.GetTag(1));
+                    string urlFileName = current.FileNameOrUrl != null && current.FileNameOrUrl.ToLower().StartsWith(ResourceStringLoader.LoadResourceString(5766)) ? ESBasic.Helpers.FileHelper.GetFileNameNoPath(current.FileNameOrUrl) : null;
                     foreach (string each in existingFileNames)
                     {
-                        if (!collection.Contains(each) && each != this.uploadingFileName)
+                        if (!collection.Contains(each) && each != this.uploadingFileName && each != urlFileName)
                         {
                             this.DeleteLocalFile(each);
                         }
