@@ -826,9 +826,13 @@ internal class CoursewarePresenter : Control, SOLTADEX.Linux.WhiteBoard.IPageCon
                 {
                     fileNames.Add(fileInfo.Name);
                 }
+                // A courseware shown from a URL is stored under its last path segment and never
+                // listed, so its file is kept as well.
+                CurrentCoursewareFileInfo current = m_work.GetTag(1) == null ? new CurrentCoursewareFileInfo() : new CurrentCoursewareFileInfo(m_work.GetTag(1));
+                string urlFileName = current.FileNameOrUrl != null && current.FileNameOrUrl.ToLower().StartsWith("http://") ? ESBasic.Helpers.FileHelper.GetFileNameNoPath(current.FileNameOrUrl) : null;
                 foreach (string fileName in fileNames)
                 {
-                    if (!coursewares.Contains(fileName) && fileName != m_uploadingFile)
+                    if (!coursewares.Contains(fileName) && fileName != m_uploadingFile && fileName != urlFileName)
                     {
                         DeleteLocalFile(fileName);
                     }
