@@ -321,6 +321,7 @@ namespace CoursewareWhiteBoardSync
                     {
                         this.FileLoaded(this.courseName, null);//远程课件已经切换
                     }
+                    this.RaiseCoursewareClosed();
 
                     return;
                 }
@@ -718,8 +719,6 @@ namespace CoursewareWhiteBoardSync
                     this.paintTool.Boundary = new Rectangle(0, 0, image.Size.Width + 20, image.Size.Height + 20);
                 }
             }
-
-            this.RaiseCoursewareClosed();
         }
 
         #endregion
