@@ -143,6 +143,15 @@ namespace SOLTADEX.Tests
                 Assert.True(a.WaitFor(() => canvas.CurrentPage.GetView(id) != null));
                 Assert.Equal(new System.Drawing.Rectangle(10, 20, 30, 40), canvas.CurrentPage.GetView(id).Bounds);
                 Assert.True(connector.whiteBoardPresenter.IsEnabled);
+
+                // A zoom entry tagged 1.5 shows the page at 1.5 times, also where the culture writes 1,5.
+                CPF.UIElement zoom = (CPF.UIElement)((CPF.Controls.ContextMenu)typeof(App.Canvas.CanvasEditorPage).GetField("ExtraMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(connector.whiteBoardPresenter)).Items[0];
+                zoom.Tag = "1.5";
+                System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { zoom.RaiseEvent(new CPF.Input.MouseButtonEventArgs(), App.Localization.ResourceStringLoader.LoadResourceString(4468)); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+                Assert.Equal(1.5f, ((SOLTADEX.Paint.CoordinateTransformatter)typeof(SOLTADEX.Paint.ViewCanvas).GetField("coordinateTransformatter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(canvas)).Scale);
             }
             finally
             {

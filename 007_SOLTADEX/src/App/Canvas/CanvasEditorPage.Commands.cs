@@ -199,9 +199,9 @@ foreach (AppMenuItem item in ExtraMenu.Items)
 AppMenuItem selectedItem = (AppMenuItem)sender;
 
 selectedItem.Icon = SOLTADEX.Linux.CpfRenderHelper.FindAssetsBitmap(ResourceStringLoader.LoadResourceString(10988));
-// Parses with the current culture, so a Tag written with a decimal point depends on the culture's
-// separator. A missing or non-numeric Tag throws here.
-float savedScale = float.Parse(selectedItem.Tag.ToString());
+// Parses with the invariant culture, so a Tag written with a decimal point reads the same whatever
+// the culture's separator. A missing or non-numeric Tag throws here.
+float savedScale = float.Parse(selectedItem.Tag.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 
 PageZoomFactor scale;
 // The menu Tag holds a scale factor and the enum value is that factor times 100, so a Tag of "1.5"
