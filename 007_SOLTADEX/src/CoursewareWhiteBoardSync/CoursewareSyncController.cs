@@ -38,6 +38,7 @@ namespace CoursewareWhiteBoardSync
         MessageBoxService workContainer;
 
         bool useAlternativeMessages = false;
+        string uploadingFileName = null;
         bool displayWhiteBoardWhenAutoChangingCourseware = false;
 
         CoursewareProcessState currentState;
@@ -110,6 +111,7 @@ namespace CoursewareWhiteBoardSync
                 return;
             }
 
+            this.uploadingFileName = null;
             // A failed upload leaves the shared list unchanged, so other clients are never told
             // about a file that is not on the server.
             if (!succeeded)
@@ -215,7 +217,8 @@ namespace CoursewareWhiteBoardSync
             try
             {
                 // The list changed. Every local file that is no longer listed is deleted together
-                // with its converted page folder, so clients stay in step with the shared list.
+                // with its converted page folder, so clients stay in step with the shared list. The
+                // copy of a file whose upload is still running is not listed yet and is kept.
                 if (index == 0)
                 {
                     string tag = newTag;
@@ -235,9 +238,13 @@ namespace CoursewareWhiteBoardSync
                         existingFileNames.Add(each.Name);
                     }
 
+                    // A courseware opened from a URL is stored under its bare file name and never
+                    // listed, so its file is kept as well.
+                    CurrentCoursewareFileInfo current = this.paintTool.GetTag(1) == null ? new CurrentCoursewareFileInfo() : new CurrentCoursewareFileInfo(this.paintTool.GetTag(1));
+                    string urlFileName = current.FileNameOrUrl != null && current.FileNameOrUrl.ToLower().StartsWith(ResourceStringLoader.LoadResourceString(5766)) ? ESBasic.Helpers.FileHelper.GetFileNameNoPath(current.FileNameOrUrl) : null;
                     foreach (string each in existingFileNames)
                     {
-                        if (!collection.Contains(each))
+                        if (!collection.Contains(each) && each != this.uploadingFileName && each != urlFileName)
                         {
                             this.DeleteLocalFile(each);
                         }
@@ -314,6 +321,7 @@ namespace CoursewareWhiteBoardSync
                     {
                         this.FileLoaded(this.courseName, null);//远程课件已经切换
                     }
+                    this.RaiseCoursewareClosed();
 
                     return;
                 }
@@ -453,6 +461,7 @@ namespace CoursewareWhiteBoardSync
                 }
 
                 string targetPath = this.GetCourseRootFolder() + ESBasic.Helpers.FileHelper.GetFileNameNoPath(localFileName);
+                this.uploadingFileName = ESBasic.Helpers.FileHelper.GetFileNameNoPath(localFileName);
                 // An existing local file with the same name is overwritten.
                 File.Copy(localFileName, targetPath, true);
 
@@ -710,8 +719,6 @@ namespace CoursewareWhiteBoardSync
                     this.paintTool.Boundary = new Rectangle(0, 0, image.Size.Width + 20, image.Size.Height + 20);
                 }
             }
-
-            this.RaiseCoursewareClosed();
         }
 
         #endregion
