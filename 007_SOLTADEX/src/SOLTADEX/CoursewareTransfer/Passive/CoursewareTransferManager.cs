@@ -326,16 +326,14 @@ namespace SOLTADEX.CoursewareTransfer.Passive
 
         private void fileTransceiver_FileRequestReceived(string projectID, string senderID, string filePath, ulong fileLength, FileRequestKind kind, string comment)
         {
-            // The ID is stored before parsing, so Cancel can refer to this offer even if it is
-            // then ignored.
-            this.currentTransferID = projectID;
             CoursewareTransferParameters parameters = Comment4CoursewareTransfer.Parse(comment);
             // Offers whose comment does not parse are not courseware transfers and are left
-            // untouched.
+            // untouched, so the ID that Cancel uses stays the courseware transfer's.
             if (parameters == null)
             {
                 return;
             }
+            this.currentTransferID = projectID;
             // The relative path comes from the transfer comment, so the joined path is checked
             // against the target folder before anything is created or received.
             string localFilePath = this.clientDirPath + FileHelper.GetFilePathSeparatorChar() + parameters.FileRelativePath;
