@@ -113,6 +113,37 @@ namespace SOLTADEX.Tests
             }
         }
 
+        [Fact]
+        public void WebCoursewareDownload_CancelledByTheUser_StopsAndEndsAsFailed_AndRefusesASecondStartMeanwhile()
+        {
+            int port = WebBridgeTests.FreePort();
+            HttpListener web = new HttpListener();
+            web.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            web.Start();
+            string dir = Path.Combine(Path.GetTempPath(), "cw" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(dir);
+            ManualResetEvent ended = new ManualResetEvent(false);
+            try
+            {
+                // The page sends half its length, and no more.
+                web.BeginGetContext(ar => { HttpListenerResponse response = web.EndGetContext(ar).Response; response.ContentLength64 = 6000; response.OutputStream.Write(new byte[3000], 0, 3000); ended.WaitOne(5000); }, null);
+                CoursewareTransferManager manager = new CoursewareTransferManager();
+                manager.multimediaManager = (Multimedia.MultimediaSession)MultimediaManagerFactory.GetSingleton(true);
+                manager.Initialize("g1", "token", new View());
+                string url = "http://127.0.0.1:" + port + "/lesson.pdf";
+                Assert.False(Run(manager, () => { manager.StartDownloadUrl(dir, url); Assert.ThrowsAny<Exception>(() => manager.StartDownloadUrl(dir, url)); manager.Cancel(); }));
+                // As the courseware bar does, another download may start straight after the cancel.
+                manager.StartDownloadUrl(dir, url);
+                manager.Cancel();
+            }
+            finally
+            {
+                ended.Set();
+                web.Close();
+                Directory.Delete(dir, true);
+            }
+        }
+
         /// <summary>
         /// Waits up to five seconds for the board's courseware list, as the bar reads it, to name the file.
         /// </summary>

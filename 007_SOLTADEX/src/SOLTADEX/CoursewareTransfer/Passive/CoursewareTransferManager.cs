@@ -137,6 +137,7 @@ namespace SOLTADEX.CoursewareTransfer.Passive
             this.fileNames = null;
             this.clientDirPath = null;
             this.currentTransferID = null;
+            this.urlDownloader = null;
             this.view.SetVisiable(val);
         }
 
@@ -192,6 +193,9 @@ namespace SOLTADEX.CoursewareTransfer.Passive
                 this.DisplayMessage(fileUrl, "无效的课件地址");
                 return;
             }
+            // As for the other downloads, the state is set before the download starts, so Cancel
+            // and a second start see an active download until it completes or fails.
+            this.synState = SynchronizePanelState.Downloading;
             // The local path is the folder and the name joined with no separator, so currentDir
             // has to end with one.
             this.urlDownloader = new HttpDownloader(fileUrl, currentDir + fileName);
@@ -255,9 +259,19 @@ namespace SOLTADEX.CoursewareTransfer.Passive
                 return;
             }
             this.isCanceledTransfering = true;
-            // The direction decides which cancel is used. Downloads are cancelled with the server
-            // token, and uploads by the transfer ID alone.
-            if (this.syncFlag)
+            // A web download is stopped through its downloader, detached first so that it reports
+            // nothing more, and its end is reported here at once, as a cancelled transfer's is.
+            // Otherwise the direction decides which cancel is used: downloads are cancelled with
+            // the server token, and uploads by the transfer ID alone.
+            if (this.urlDownloader != null)
+            {
+                this.urlDownloader.Completed -= new CbGeneric<HttpDownloader>(this.urlDownloader_Completed);
+                this.urlDownloader.Failed -= new CbGeneric<HttpDownloader, string>(this.urlDownloader_Failed);
+                this.urlDownloader.ProgressChanged -= new CbGeneric<HttpDownloader, ulong, ulong>(this.urlDownloader_ProgressChanged);
+                this.urlDownloader.CancelDownload();
+                this.DisplayMessage(this.urlDownloader.GetFileName(), FileTransDisrupttedType.ActiveCancel.ToString());
+            }
+            else if (this.syncFlag)
             {
                 this.fileTransceiverClient.GetFileTransceiver().CancelReceiving(this.serverToken, this.currentTransferID);
             }
