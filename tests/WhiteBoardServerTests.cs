@@ -48,6 +48,14 @@ namespace SOLTADEX.Tests
                 c = new Board(server, "cc03", root);
                 Assert.NotNull(c.Page.GetView(ellipse));
                 Assert.Null(c.Page.GetView(rectangle));
+
+                // A reply that comes after LoadContent gave up is not taken for the next request's.
+                WBOutter outter = (WBOutter)typeof(DynamicWhiteBoardConnector).GetField("currentDisplayer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c.Connector);
+                outter.Timeout4LoadContent = 0;
+                int getWork = c.Client.GetInfoTypes().GetWhiteboardWork;
+                Assert.Throws<System.TimeoutException>(() => outter.LoadContent(getWork));
+                Assert.True(((System.Threading.ManualResetEvent)typeof(WBOutter).GetField("mreResp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(outter)).WaitOne(5000));
+                Assert.Throws<System.TimeoutException>(() => outter.LoadContent(getWork));
             }
             finally
             {

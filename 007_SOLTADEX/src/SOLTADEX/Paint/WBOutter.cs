@@ -86,6 +86,9 @@ namespace SOLTADEX.Paint
             // because all requests share one event and one response field.
             lock (this)
             {
+                // A reply that came after an earlier call timed out is cleared first, so this call
+                // waits for the reply to its own request.
+                this.mreResp.Reset();
                 // The request goes straight to the server, which keeps the group's work, instead of
                 // through the broadcast channel, with pageID as the message type argument.
                 this.sender.Send(null, pageID, CompactObjectSerializer.Instance().Serialize<RequestWorkContract>(new RequestWorkContract(this.replyToUser)));
@@ -103,8 +106,8 @@ namespace SOLTADEX.Paint
                     else
                     {
                         // Resetting the event on success lets the next LoadContent call wait for
-                        // its own reply. If a reply comes in after a timeout, the event stays set,
-                        // and the next call returns at once with that stale response.
+                        // its own reply. A reply that comes in after a timeout sets it again, and
+                        // the next call clears it before its request.
                         this.mreResp.Reset();
                         break;
                     }
