@@ -252,7 +252,7 @@ namespace GroupChat
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public bool IsConnectionLost()
+		public bool IsInitialized()
 		{
 			return initialized;
 		}
