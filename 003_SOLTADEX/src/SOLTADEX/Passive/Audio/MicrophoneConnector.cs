@@ -178,7 +178,12 @@ namespace SOLTADEX.Passive.Audio
             //渐渐被废弃，使用IMMediaClient_ReceivedRemoteData2来获取音频数据
             byte[] decode = remoteData;
             
-            // Listeners are called before the mute check, so they receive data even while muted.
+            // Listeners, buffering and statistics are skipped only when muted and
+            // SpringReceivedEventWhenMute is false.
+            if (this.Mute && !this.SpringReceivedEventWhenMute)
+            {
+                return;
+            }
             if (this.audioDataReceived != null)
             {
                 this.audioDataReceived(decode);
@@ -186,12 +191,6 @@ namespace SOLTADEX.Passive.Audio
             if (this.audioDataReceived2 != null)
             {
                 this.audioDataReceived2(ownerID, decode);
-            }
-            // Buffering and statistics are skipped only when muted and SpringReceivedEventWhenMute
-            // is false.
-            if (this.Mute && !this.SpringReceivedEventWhenMute)
-            {
-                return;
             }
 
             this.playMixer.PutIntoBuffer(0, decode);
@@ -211,7 +210,11 @@ namespace SOLTADEX.Passive.Audio
                 return;
             }
 
-            // As above, listeners are notified before mute is considered.
+            // As above, mute is considered before listeners are notified.
+            if (this.Mute && !this.SpringReceivedEventWhenMute)
+            {
+                return;
+            }
             if (this.audioDataReceived != null)
             {
                 this.audioDataReceived(remoteData);
@@ -219,10 +222,6 @@ namespace SOLTADEX.Passive.Audio
             if (this.audioDataReceived2 != null)
             {
                 this.audioDataReceived2(ownerID, remoteData);
-            }
-            if (this.Mute && !this.SpringReceivedEventWhenMute)
-            {
-                return;
             }
 
             this.playMixer.PutIntoBuffer(0, remoteData);
