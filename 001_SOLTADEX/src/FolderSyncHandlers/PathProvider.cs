@@ -164,7 +164,7 @@ namespace FolderSyncHandlers
 			}
 			ulong directorySize = FileHelper.GetDirectorySize(directoryPath);
 			List<string> offspringFiles = FileHelper.GetOffspringFiles(directoryPath);
-			ResDirectoryContract resDirectoryContract = new ResDirectoryContract(offspringFiles, (int)directorySize);
+			ResDirectoryContract resDirectoryContract = new ResDirectoryContract(offspringFiles, directorySize);
 			return ObjectSerializer.DefaultSerializer().Serialize<ResDirectoryContract>(resDirectoryContract);
 		}
 

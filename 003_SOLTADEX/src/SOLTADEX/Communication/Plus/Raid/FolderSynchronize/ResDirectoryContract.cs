@@ -19,11 +19,11 @@ namespace SOLTADEX.Communication.Plus.Raid.FolderSynchronize
         /// </summary>
         /// <param name="_files">文件的具体路径（服务器端（路径当前工作目录）填相对路径）。</param>
         /// <param name="size">文件列表的总字节大小。</param>
-        public ResDirectoryContract(List<string> _files, int size)
+        public ResDirectoryContract(List<string> _files, ulong size)
         {
             // The list itself is stored, not copied, so later changes by the caller show up here.
             this.Files = _files;
-            // Taken as given rather than computed from Files; int caps it at 2,147,483,647 bytes.
+            // Taken as given rather than computed from Files.
             this.TotalSize = size;
         }
 
@@ -40,7 +40,7 @@ namespace SOLTADEX.Communication.Plus.Raid.FolderSynchronize
         /// 文件列表的总字节大小。
         /// 注意：响应的一方必须主动设置该属性。
         /// </summary>
-        public int TotalSize
+        public ulong TotalSize
         {
             get;
             set;
