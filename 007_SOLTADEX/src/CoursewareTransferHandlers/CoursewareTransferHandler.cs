@@ -212,8 +212,7 @@ namespace CoursewareTransferHandlers
                 UInt64 directorySize = FileHelper.GetDirectorySize(path);
 
                 List<string> files = FileHelper.GetOffspringFiles(path);
-                // The cast truncates totals above Int32.MaxValue.
-                ResDirectoryContract res = new ResDirectoryContract(files, (int)directorySize);
+                ResDirectoryContract res = new ResDirectoryContract(files, directorySize);
                 b = CompactObjectSerializer.Instance().Serialize<ResDirectoryContract>(res);
 
             }

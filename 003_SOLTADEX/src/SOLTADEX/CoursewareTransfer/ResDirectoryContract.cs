@@ -8,16 +8,15 @@ namespace SOLTADEX.CoursewareTransfer
         private List<String> files;
 
         /// <summary>
-        /// An int limits the total to about 2 GB; the constructor stores it with no check against
-        /// the files.
+        /// The constructor stores it with no check against the files.
         /// </summary>
-        private int totalSize;
+        private ulong totalSize;
 
         public ResDirectoryContract()
         {
         }
 
-        public ResDirectoryContract(List<String> _files, int size)
+        public ResDirectoryContract(List<String> _files, ulong size)
         {
             // Keeps the caller's list rather than a copy, so later changes to it show here.
             this.files = _files;
@@ -30,7 +29,7 @@ namespace SOLTADEX.CoursewareTransfer
             set { files = value; }
         }
 
-        public int TotalSize
+        public ulong TotalSize
         {
             get { return totalSize; }
             set { totalSize = value; }

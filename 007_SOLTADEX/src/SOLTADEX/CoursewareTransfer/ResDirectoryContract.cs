@@ -8,7 +8,7 @@ namespace SOLTADEX.CoursewareTransfer
    /// </summary>
    public class ResDirectoryContract
     {
-        public ResDirectoryContract(List<string> _files, int size)
+        public ResDirectoryContract(List<string> _files, ulong size)
         {
             // These defaults are overwritten right below, so Files is whatever list the caller
             // passed, null included.
@@ -18,10 +18,6 @@ namespace SOLTADEX.CoursewareTransfer
             TotalSize = size;
         }
         public List<string> Files { get; set; }
-        /// <summary>
-        /// Int32 size; the caller narrows a UInt64 total, so directories over about 2 GB do not
-        /// fit.
-        /// </summary>
-        public Int32 TotalSize { get; set; }
+        public UInt64 TotalSize { get; set; }
     }
 }
