@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using Multimedia;
 using SOLTADEX.Contracts;
+using SOLTADEX.Passive.Audio;
 using SOLTADEX.Passive.MultiChat;
 using SOLTADEX.Passive.ShortMessages;
 using SOLTADEX.Server;
@@ -44,6 +45,13 @@ namespace SOLTADEX.Tests
                 string failure;
                 Assert.True(failed.TryTake(out failure, 5000));
                 Assert.Equal("aa01 zz09 " + sent.ID, failure);
+                // While a's microphone call keeps the engine capturing, a message holds only what follows StartCapture.
+                MicrophoneConnector fromB = new MicrophoneConnector();
+                fromB.SetManager(a);
+                fromB.BeginConnect("bb02");
+                Thread.Sleep(1000);
+                a.AudioMessageController.StartCapture();
+                Assert.InRange(a.AudioMessageController.StopCapture().AudioList.Count, 0, 4);
 
                 IChatGroup groupA = a.ChatGroupEntrance.Join(ChatType.Audio, "g1");
                 IChatGroup groupB = b.ChatGroupEntrance.Join(ChatType.Audio, "g1");

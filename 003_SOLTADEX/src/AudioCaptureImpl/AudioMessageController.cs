@@ -44,7 +44,9 @@ namespace AudioCaptureImpl
         //接收到的音频帧，加入帧列表。
         private void OnFrameReceived(byte[] data)
         {
-            if (data == null)
+            // The engine also captures for microphone calls; frames outside StartCapture and
+            // StopCapture belong to no message.
+            if (data == null || !this.isCapturing)
             {
                 return;
             }
